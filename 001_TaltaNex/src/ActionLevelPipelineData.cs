@@ -1,0 +1,10 @@
+namespace TaltaNex
+{
+    /// <summary>
+    /// Holds the content file name for an action level asset.
+    /// </summary>
+    public class ActionLevelPipelineData
+    {
+        public string fileName;
+    }
+}

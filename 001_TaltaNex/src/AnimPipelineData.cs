@@ -1,0 +1,10 @@
+namespace TaltaNex
+{
+    /// <summary>
+    /// Holds the content file name for an animation clip asset.
+    /// </summary>
+    public class AnimPipelineData
+    {
+        public string fileName;
+    }
+}

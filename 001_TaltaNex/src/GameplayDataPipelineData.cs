@@ -1,0 +1,10 @@
+namespace TaltaNex
+{
+    /// <summary>
+    /// Holds the content file name for a gameplay data asset.
+    /// </summary>
+    public class GameplayDataPipelineData
+    {
+        public string fileName;
+    }
+}

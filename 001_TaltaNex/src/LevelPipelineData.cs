@@ -1,0 +1,10 @@
+namespace TaltaNex
+{
+    /// <summary>
+    /// Holds the content file name for a level asset.
+    /// </summary>
+    public class LevelPipelineData
+    {
+        public string fileName;
+    }
+}

@@ -1,0 +1,10 @@
+namespace TaltaNex
+{
+    /// <summary>
+    /// Holds the content file name for a subtitle asset.
+    /// </summary>
+    public class SubtitlePipelineData
+    {
+        public string fileName;
+    }
+}

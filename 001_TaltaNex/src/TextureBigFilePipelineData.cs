@@ -1,0 +1,10 @@
+namespace TaltaNex
+{
+    /// <summary>
+    /// Holds the content file name for a bundled texture file.
+    /// </summary>
+    public class TextureBigFilePipelineData
+    {
+        public string fileName;
+    }
+}

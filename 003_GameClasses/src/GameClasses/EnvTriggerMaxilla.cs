@@ -1,0 +1,34 @@
+using System.IO.Compression;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+using Microsoft.Xna.Framework.Input.Touch;
+
+using Low;
+using Low.EffectsLib;
+using Low.UI;
+using Low.Serialization;
+using EHelp;
+using DrawNodeLib;
+
+namespace GameClasses
+{
+    /// <summary>
+    /// Trigger that, once it leaves the waiting state, also hides itself and turns off collision.
+    /// </summary>
+    [LevEditClass]
+    public class EnvTriggerMaxilla : EnvTriggerObj
+    {
+        public override void WaitingStateOff()
+        {
+            waitingState = false;
+            DrawOn = false;
+            CollOn = false;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Editor-placeable marker volume with no added behaviour.
+/// </summary>
+[LevEditClass]
+public class SecretVolume : VolumeSimple
+{
+}
