@@ -5,11 +5,9 @@ using Microsoft.Xna.Framework.Input;
 
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
 
-using ParticleMaker;
 
 /// <summary>
 /// Edge detection compares the live Mouse.GetState() against oldState. PostUpdate must be called

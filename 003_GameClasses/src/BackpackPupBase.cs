@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using EHelp;
 
 /// <summary>
 /// Base for backpack pickups; subclasses set backpackName, which becomes the pickup message.

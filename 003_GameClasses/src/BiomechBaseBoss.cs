@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
-using EffectHelper;
 
 /// <summary>
 /// Boss enemy built on BossBase: a state machine driven by the CurrentState setter and Update, with

@@ -1,5 +1,4 @@
 using System;
-using EHelp;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
-using LevelDataTypes;
 
 /// <summary>
 /// An in-game menu, shown only while paused, that collects typed text and tries it as a cheat when

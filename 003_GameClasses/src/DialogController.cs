@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EHelp;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

@@ -1,4 +1,3 @@
-using EHelp;
 using Microsoft.Xna.Framework;
 
 //this class is used for playing dialog in scripts - basically it incriments the index everytime its called of the dialog samples. This needs to be defined for every script/volume that it uses

@@ -6,9 +6,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
-using EHelp;
-using DrawNodeLib;
 
 /// <summary>
 /// Base for hostile characters. It keeps health, burning, ground contact, attack target and blood

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.GamerServices;
 
 /// <summary>
 /// Pooled boss rocket. It flies in FLY, can turn to DAMAGED, blows up in HIT, then lingers as a

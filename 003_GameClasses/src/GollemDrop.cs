@@ -1,22 +1,13 @@
 using Microsoft.Xna.Framework;
-using DrawNodeLib;
 #region Using Statements
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Storage;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
 using System.Xml.Serialization;
-using System.Windows.Forms;
-using ItemStuff;
-using boatFerryClasses;
-using DrawNodeLib;
-using EHelp;
 
-using Bomb = BomberShot;
 #endregion
 
 public class GollemDrop : EnemyShot

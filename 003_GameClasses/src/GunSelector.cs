@@ -1,11 +1,8 @@
 using System;
 using Microsoft.Xna.Framework;
-using LevelDataTypes;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
-using WinFormsGraphicsDevice;
 using Microsoft.Xna.Framework.Content;
-using InputHelper;
 
 /// <summary>
 /// Shows two arrow markers on either side of a slot that bob in and out. Hidden until setOffset is

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using EHelp;
 
 /// <summary>
 /// Level-editor placeable pickup that grants the gun stacker.

@@ -1,8 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
-using CollisionDetectionNS;
 using System.IO;
-using CinemaSys;
 
 
 [LevEditClass]

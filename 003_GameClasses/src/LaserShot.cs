@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using EHelp;
 
 /// <summary>
 /// Hero laser projectile drawn from a pooled ManyList; it flies straight, then on a hit applies

@@ -1,14 +1,10 @@
 using System.Threading;
 
-using DrawNodeLib;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
 
-using FEGameEngine;
-using FEGameEngine.Input;
-using FEGameEngine.Rand;
 
 public class LoadingThreadManager
 {

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using CoreEngine;
 using Microsoft.Xna.Framework.Audio;
 
 /// <summary>

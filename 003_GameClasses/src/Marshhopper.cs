@@ -2,13 +2,9 @@ using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 
-using Training;
-using Color = Microsoft.Xna.Framework.Graphics.Color;
-using GameData = DoodleGame;
 
 /// <summary>
 /// Hopping enemy that jumps at the hero and explodes on contact. Instances are pooled through

@@ -1,7 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using LevelDataTypes;
-using Microsoft.Xna.Framework.Xact;
 
 /// <summary>
 /// A button that opens changeToMenu as a submenu of its parent when clicked, and flags that menu as

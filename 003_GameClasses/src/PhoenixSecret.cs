@@ -1,9 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using LevelDataTypes;
 using Microsoft.Xna.Framework.Content;
-using WinFormsGraphicsDevice;
 
 /// <summary>
 /// Scenery that loops random animations. If linked to a trigger, it waits, hidden unless StartOn,

@@ -1,9 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 
-using Anim2DLib;
-using CollisionTestLib;
-using EHelp;
 using System.IO;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -1,5 +1,4 @@
 using GameClasses;
-using EHelp;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 

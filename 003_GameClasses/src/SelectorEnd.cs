@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Storage;
 
 /* Animated selector marker, kept at a fixed screen offset regardless of the camera.*/
 [LevEditClass]

@@ -1,10 +1,8 @@
 using System;
-using DrawNodeLib;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using EHelp;
 
 [LevEditClass]
 public class SheMech : BossBase

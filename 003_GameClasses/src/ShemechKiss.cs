@@ -2,13 +2,9 @@ using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 
-using Training;
-using Color = Microsoft.Xna.Framework.Graphics.Color;
-using GameData = DoodleGame;
 
 /// <summary>
 /// Projectile that flies in a sine wave. On hitting the hero skeleton it confuses the hero; on

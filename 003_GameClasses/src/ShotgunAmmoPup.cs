@@ -1,10 +1,6 @@
 using Microsoft.Xna.Framework;
 using GameClasses;
 using Microsoft.Xna.Framework.Graphics;
-using DrawNodeLib;
-using Low;
-using HadronTypes;
-using HadronTypes.PropertyEditor;
 
 [LevEditClass]
 public class ShotgunAmmoPup : AmmoPupBase

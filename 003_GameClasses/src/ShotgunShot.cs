@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using EHelp;
 
 /// <summary>
 /// Hero shotgun pellet: pooled like the laser shot, with random speed, a shorter life and a

@@ -2,22 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 
 using Microsoft.Xna.Framework.Graphics;
-using EHelp;
-using Low.Camera;
-using Low.CollisionLib;
-using Low.Damage;
-using Low.Drawing;
-using Low.Emitter;
-using Low.Equipment;
-using Low.General;
-using Low.HUD;
-using Low.Input;
-using Low.Interpolation;
-using Low.Props;
-using Low.Weapons;
-using Low.Characters;
-using Low.Help;
-using Low.Gameplay;
 
 public class SoldierBase : Enemy
 {

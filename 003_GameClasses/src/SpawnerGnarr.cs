@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using LevelDataTypes;
 
 /// <summary>
 /// Spawns male or female enemies, chosen by Gender, from shared pools, up to a global live limit.

@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Low;
-using EHelp;
 
 [LevEditClass]
 public class Spino : DinoBase

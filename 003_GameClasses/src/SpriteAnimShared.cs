@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using EHelp;
 using Microsoft.Xna.Framework.Content;
 
 /// <summary>

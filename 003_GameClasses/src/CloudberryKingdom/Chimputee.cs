@@ -1,9 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using System.IO;
-using FuncLib;
-using InputHelper;
-using ComponentBasedLib;
 
 namespace CloudberryKingdom
 {

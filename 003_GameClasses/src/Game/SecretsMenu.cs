@@ -1,6 +1,5 @@
 namespace Game
 {
-    using EHelp;
     using GameClasses;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Content;

@@ -1,8 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using EHelp;
-using DrawNodeLib;
 
 namespace GameClasses
 {

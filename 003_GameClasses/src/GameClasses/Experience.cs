@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Storage;
 using System.IO;
-using System.Windows.Forms;
 
 namespace GameClasses
 {

@@ -1,10 +1,6 @@
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Storage;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Net;
-using LowLevelDLL;
 
 namespace GameClasses
 {

@@ -1,9 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using Boid.Interface;
-using InputHelper;
-using EHelp;
 
 namespace GameClasses
 {

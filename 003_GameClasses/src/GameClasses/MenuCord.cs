@@ -1,9 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using DrawNodeLib;
-using EHelp;
-using System.Windows.Forms;
 
 namespace GameClasses
 {

@@ -1,8 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using DrawNodeLib;
-using EHelp;
 using Microsoft.Xna.Framework.Input;
 
 namespace GameClasses

@@ -3,7 +3,6 @@ using System;
 // System.Windows.Forms brings up a bunch of namespace conflicts,
 // not to mention tying this code explicitly to the Windows platform, 
 // so we should avoid it if possible
-using System.Windows.Forms;
 #endif
 
 using Microsoft.Xna.Framework;
@@ -12,8 +11,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Design;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
-using EventInput;
 
 namespace GameClasses
 {

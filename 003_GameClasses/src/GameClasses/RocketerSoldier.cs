@@ -2,11 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Storage;
-using Microsoft.Xna.Framework.Xact;
 using Microsoft.Xna.Framework.Input;
-using DrawNodeLib;
-using EHelp;
 
 namespace GameClasses
 {

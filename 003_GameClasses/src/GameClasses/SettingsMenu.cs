@@ -1,18 +1,11 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Input.Touch;
 
-using Low;
-using Low.EffectsLib;
-using Low.UI;
-using Low.Serialization;
-using EHelp;
-using DrawNodeLib;
 
 namespace GameClasses
 {

@@ -1,15 +1,5 @@
 using Microsoft.Xna.Framework;
-using CoreEngine;
 using GameClasses;
-using GameDataStuff;
-using DrawListHandlers;
-using PolyCollParts;
-using PolyCollRuntime;
-using GameEditClasses;
-using MyCoreCommand;
-using CollisionStuff;
-using MapSystem;
-using MidLevels;
 
 namespace GameClasses
 {

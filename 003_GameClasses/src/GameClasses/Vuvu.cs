@@ -6,33 +6,9 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 
 using GameClasses;
-using GameDataStuff;
-using DrawNodeStuff;
-using CoreEngine;
-using EngineEnums;
-using CollisionStuff;
-using AnimStuff;
-using CoreClasses;
-using InputObjs;
-using EffectObjs;
-using DrawListHandlers;
-using MidLevels;
-using SuperLandDemo;
-using HeroDataStuff;
-using MapSystem;
-using HelperClasses;
 
-using PolyCollParts;
-using PolyCollRuntime;
-using GameEditClasses;
-using MyCoreCommand;
-using GameEditObjs;
-using MidGameStuff;
 
 
 namespace GameClasses

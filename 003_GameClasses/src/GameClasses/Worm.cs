@@ -4,9 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Audio;
-using System.Windows.Forms;
 
 namespace GameClasses {
     /// <summary>

@@ -8,9 +8,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Low;
-using DrawNodeNamespace;
-using EHelp;
 
 #endregion
 

@@ -3,10 +3,6 @@ using Microsoft.Xna.Framework;
 using System.IO;
 using Microsoft.Xna.Framework.Graphics;
 
-using EloAnimLib;
-using EloEditGameplay;
-using LevelInfo;
-using ParticleMath;
 
 namespace GameplayDefs
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
-using ProjectMercury.GameClasses.Misc;
 
 namespace ProjectMercury.GameClasses
 {
