@@ -1,0 +1,5 @@
+using System;
+using System; using System.IO; using System.Collections.Generic;
+using Microsoft.Xna.Framework; using Microsoft.Xna.Framework.Graphics; using Microsoft.Xna.Framework.Content;
+
+public class CollExtents { public CollExtents() { } public void GetInfo(ref Vector2 centerPos, ref Vector2 halfSize) { } public void Reset() { } }

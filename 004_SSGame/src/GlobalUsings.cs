@@ -1,0 +1,2 @@
+global using GameClasses;
+global using GameClasses.Low;
