@@ -392,7 +392,7 @@ public class Caterfighter : Enemy
 		ScarabFlame.SpawnObjList( this, layer );
 		
 		//create head shooter
-		SetHead( (CaterfighterHead)GameObj.SpawnObj( "CaterfighterHead", this, this, Pos, 0, Scale, 1, 1, LevelAccess, Layer, AddStyle.DONT_ADD ) );
+		SetHead( (CaterfighterHead)GameObj.SpawnObj( "GameClasses.CaterfighterHead", this, this, Pos, 0, Scale, 1, 1, LevelAccess, Layer, AddStyle.DONT_ADD ) );
 	}
 	
 	public virtual void SpawnInGameplay( ManyList newManyList, Vector2 newPos, Vector2 startVel, int newThreadIndex, bool newDoIntro )

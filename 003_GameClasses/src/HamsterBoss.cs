@@ -391,7 +391,7 @@ public class HamsterBoss : BossBase
 		UniformScale = hamsterScale;
 
 		// The wheel is made with DONT_ADD, so the boss itself updates, draws and destroys it.
-		wheelCenter=(HamsterWheelCenter)GameObj.SpawnObj("HamsterWheelCenter", wheelCenter, this,
+		wheelCenter=(HamsterWheelCenter)GameObj.SpawnObj("GameClasses.HamsterWheelCenter", wheelCenter, this,
 				Pos, 0.0f, Scale, 1, 1, LevelAccess, layer, GameObj.AddStyle.DONT_ADD);
 
 		wheelCenter.setParentHamster(this);

@@ -658,7 +658,7 @@ public class HeroObj : GameObj
         int gunIndex = 0;
         for (int i = 0; i < maxGunsPerType; ++i)
         {
-            AllocateWeapon(i, "MachinePistol",
+            AllocateWeapon(i, "GameClasses.MachinePistol",
                 heroPersist.gunAmmos[HeroPersist.WEAPON_MACHINEPISTOL]);
         }
 
@@ -666,21 +666,21 @@ public class HeroObj : GameObj
 
         for (int i = 0; i < maxGunsPerType; ++i)
         {
-            AllocateWeapon(i + gunIndex, "ShotGun",
+            AllocateWeapon(i + gunIndex, "GameClasses.ShotGun",
                 heroPersist.gunAmmos[HeroPersist.WEAPON_SHOTGUN]);
         }
         gunIndex += maxGunsPerType;
 
         for (int i = 0; i < maxGunsPerType; ++i)
         {
-            AllocateWeapon(i + gunIndex, "TommyGun",
+            AllocateWeapon(i + gunIndex, "GameClasses.MachinePistol",
                 heroPersist.gunAmmos[HeroPersist.WEAPON_TOMMYGUN]);
         }
         gunIndex += maxGunsPerType;
 
         for (int i = 0; i < maxGunsPerType; ++i)
         {
-            AllocateWeapon(i + gunIndex, "LaserGun",
+            AllocateWeapon(i + gunIndex, "GameClasses.LaserGun",
                 heroPersist.gunAmmos[HeroPersist.WEAPON_LASERGUN]);
         }
         gunIndex += maxGunsPerType;
@@ -708,7 +708,7 @@ public class HeroObj : GameObj
 
         for (int i = 0; i < maxGunsPerType; ++i)
         {
-            AllocateWeapon(i + gunIndex, "Flamethrower",
+            AllocateWeapon(i + gunIndex, "GameClasses.Flamethrower",
                 heroPersist.gunAmmos[HeroPersist.WEAPON_FLAMETHROWER]);
         }
         gunIndex += maxGunsPerType;

@@ -24,9 +24,9 @@ public class LoadGameMenu : MenuBase
 
         menuTitle = StringsMore.LoadGameMenuTitle;
         //Find these already, since they aren't necessarily spawned:
-        optionsMenu = (OptionsMenu)GameObj.SpawnObj("OptionsMenu", this, this, Vector2.Zero, 0.0f, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+        optionsMenu = (OptionsMenu)GameObj.SpawnObj("GameClasses.OptionsMenu", this, this, Vector2.Zero, 0.0f, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
 
-        loadQuickSaveMenu = (LoadQuickSaveMenu)GameObj.SpawnObj("LoadQuickSaveMenu", this, this, Vector2.Zero, 0.0f, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+        loadQuickSaveMenu = (LoadQuickSaveMenu)GameObj.SpawnObj("GameClasses.LoadQuickSaveMenu", this, this, Vector2.Zero, 0.0f, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
         // Set so that the quick-save menu can return to this menu.
         loadQuickSaveMenu.parentMenu = this;
 

@@ -431,7 +431,7 @@ public class MenuBase : GameObj
 
         // The reticule and selector are static, so the last menu to load replaces the ones spawned
         // by earlier menus.
-        reticule = (SelectionReticule)SpawnObj("SelectionReticule", this, this, "", "hero\\reticule", Vector2.Zero, Angle, .5f * Scale, 1, 1, level, Layer, AddStyle.DONT_ADD);
+        reticule = (SelectionReticule)SpawnObj("Game.SelectionReticule", this, this, "", "hero\\reticule", Vector2.Zero, Angle, .5f * Scale, 1, 1, level, Layer, AddStyle.DONT_ADD);
         reticule.Tint = new Vector3(0, 1, 0);
         reticule.Scale = new Vector2(1.5f);
 

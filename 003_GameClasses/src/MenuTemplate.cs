@@ -25,7 +25,7 @@ public class MenuTemplate : MenuBase
     {
         base.PostLoad();
         // The options menu is spawned with DONT_ADD and is only reached through the first button.
-        optionsMenu = (OptionsMenu)GameObj.SpawnObj("OptionsMenu", this, this, Vector2.Zero, 0.0f, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+        optionsMenu = (OptionsMenu)GameObj.SpawnObj("GameClasses.OptionsMenu", this, this, Vector2.Zero, 0.0f, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
         Vector2 pos = Vector2.Zero;
         // Buttons stack downward 40 units apart: the first sits at (0,0) and the back button at
         // (0,40).

@@ -86,21 +86,21 @@ public override void PostLoad()
 	// Starts hidden; becoming ACTIVE plays the idle animation.
 	PlayAnim((int)ANIMS.GONE, 0, playSpeed );
 	
-	pauseMenu = (MenuPause)SpawnObj( "MenuPause",
+	pauseMenu = (MenuPause)SpawnObj( "GameClasses.MenuPause",
 	                                this, this,
 	                                Vector2.Zero, 0, Vector2.One,
 	                                 1,1,
 	                                 this.LevelAccess, this.Layer, AddStyle.DONT_ADD );
 	pauseMenu.parentMenu = this;
 	
-	deadMenu = (MenuDead)SpawnObj( "MenuDead",
+	deadMenu = (MenuDead)SpawnObj( "GameClasses.MenuDead",
 	                                this, this,
 	                                Vector2.Zero, 0, Vector2.One,
 	                                 1,1,
 	                                 this.LevelAccess, this.Layer, AddStyle.DONT_ADD );
 	deadMenu.parentMenu = this;
 
-	frontMenu = (FrontMenu)SpawnObj( "FrontMenu",
+	frontMenu = (FrontMenu)SpawnObj( "GameClasses.FrontMenu",
 	                                this, this,
 	                                Vector2.Zero, 0, Vector2.One,
 	                                 1,1,

@@ -1092,7 +1092,7 @@ public class SheMech : BossBase
         shot = (BiomechSmall)objList.GetNew();
         if (shot == null)
         {
-            shot = (BiomechSmall)GameObj.SpawnObj("BiomechSmall", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
+            shot = (BiomechSmall)GameObj.SpawnObj("GameClasses.BiomechSmall", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
             shot.ManyNode = objList.AddNewObj(shot);
             shot.ManyListAccess = newManyList;
             obj.ASSERT(obj.DepthFull == 0.0f, "DepthFull is not zero for this shot--probably an object in the wrong layer.");

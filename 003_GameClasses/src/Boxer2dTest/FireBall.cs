@@ -171,7 +171,7 @@ namespace Boxer2dTest
                 // If we have modifications we need to make, they should be added to
                 // newObj here.
                 newObj = (FireBall)SpawnObj(
-                    "FireBall",
+                    "Boxer2dTest.FireBall",
                     obj,
                     obj,
                     obj.Pos,

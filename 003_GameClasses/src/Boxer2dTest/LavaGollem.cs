@@ -941,7 +941,7 @@ namespace Boxer2dTest
             {
                 // If we have modifications we need to make, they should be added to
                 // newObj here.
-                newObj = (LavaGollem)SpawnObj("LavaGollem", obj, obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER);
+                newObj = (LavaGollem)SpawnObj("Boxer2dTest.LavaGollem", obj, obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER);
                 newObj.ManyNode = objList.AddNewObj(newObj);
                 newObj.ManyListAccess = newManyList;
                 obj.ASSERT(obj.DepthFull == 0, "DepthFull is not zero for this shot--probably an object in the wrong layer.");

@@ -958,7 +958,7 @@ namespace CloudberryKingdom
             // Spawn new object if none are available on the object list
             if (new_obj == null)
             {
-                new_obj = (Chimputee)GameObj.SpawnObj("Chimputee", obj, obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.AFTER_OBJ);
+                new_obj = (Chimputee)GameObj.SpawnObj("CloudberryKingdom.Chimputee", obj, obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.AFTER_OBJ);
                 new_obj.ManyNode = objList.AddNewObj(new_obj);
                 new_obj.ManyListAccess = newManyList;
 

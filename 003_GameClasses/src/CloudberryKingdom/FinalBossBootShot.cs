@@ -104,7 +104,7 @@ namespace CloudberryKingdom
             string assembly = GameObj.GetGameClassAssembly().FullName;
             if (baseShot == null)
             {
-                baseShot = (FinalBossBootShot)FinalBossBootShot.SpawnObj("FinalBossBootShot", obj,
+                baseShot = (FinalBossBootShot)FinalBossBootShot.SpawnObj("CloudberryKingdom.FinalBossBootShot", obj,
                     obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.AFTER_OBJ);
                 baseShot.ManyNode = objList.AddNewObj(baseShot);
                 baseShot.ManyListAccess = newManyList;

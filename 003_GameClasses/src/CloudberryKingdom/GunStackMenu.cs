@@ -73,7 +73,7 @@ namespace CloudberryKingdom
         /// </summary>
         public static InventoryButton buttonFactory(MenuBase newParent, int newGunNum, Vector2 newOffset)
         {
-            InventoryButton newButton = (InventoryButton)GameObj.SpawnObj("InventoryButton", newParent, newParent, Vector2.Zero, 0, Vector2.One,
+            InventoryButton newButton = (InventoryButton)GameObj.SpawnObj("CloudberryKingdom.InventoryButton", newParent, newParent, Vector2.Zero, 0, Vector2.One,
                                                                            1, 1, newParent.LevelAccess, newParent.Layer, GameObj.AddStyle.DONT_ADD);
             
             // Set offset

@@ -101,7 +101,7 @@ namespace CloudberryKingdom
             // If there isn't an object available, spawn one
             if (newObj == null)
             {
-                newObj = (ThalasHelmet)GameObj.SpawnObj("ThalasHelmet", obj, obj, obj.Pos, 0, obj.Scale,
+                newObj = (ThalasHelmet)GameObj.SpawnObj("CloudberryKingdom.ThalasHelmet", obj, obj, obj.Pos, 0, obj.Scale,
                                                                      1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.DONT_ADD);
                 newObj.ManyNode = objList.AddNewObj(newObj);
                 newObj.ManyListAccess = newManyList;

@@ -158,7 +158,7 @@ namespace Game
             // Create a new base on Make.  Change in all three places
             if (o == null)
             {
-                o = (BiomechRocket)GameObj.SpawnObj("BiomechRocket", obj,
+                o = (BiomechRocket)GameObj.SpawnObj("Game.BiomechRocket", obj,
                     obj, obj.Pos, 0f, obj.Scale, 1, 1,
                     obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
                 o.ManyNode = objList.AddNewObj(o);

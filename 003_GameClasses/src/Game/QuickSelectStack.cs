@@ -51,7 +51,7 @@ namespace Game
 
         public static QuickSelectStack buttonFactory(MenuBase newParent, int newStackNumber, Vector2 newOffset)
         {
-            QuickSelectStack ss = (QuickSelectStack)GameObj.SpawnObj("QuickSelectStack", newParent, newParent, Vector2.Zero, 0f, Vector2.One, 1, 1, newParent.LevelAccess, newParent.Layer, GameObj.AddStyle.DONT_ADD);
+            QuickSelectStack ss = (QuickSelectStack)GameObj.SpawnObj("Game.QuickSelectStack", newParent, newParent, Vector2.Zero, 0f, Vector2.One, 1, 1, newParent.LevelAccess, newParent.Layer, GameObj.AddStyle.DONT_ADD);
             ss.setParent(newParent);
             ss.Offset = newOffset;
             ss.stackNumber = newStackNumber;

@@ -298,7 +298,7 @@ namespace Game
             this.extraTitleOffset = new Vector2(0f, -200f);
             // DONT_ADD keeps the menu out of the level's object list; addSubMenu makes this menu
             // own it.
-            this.secretDetailMenu = (SecretDetailMenu)GameObj.SpawnObj("SecretDetailMenu", this, this, Vector2.Zero, 0f, Vector2.One, 1, 1, this.LevelAccess, this.Layer, GameObj.AddStyle.DONT_ADD);
+            this.secretDetailMenu = (SecretDetailMenu)GameObj.SpawnObj("GameClasses.SecretDetailMenu", this, this, Vector2.Zero, 0f, Vector2.One, 1, 1, this.LevelAccess, this.Layer, GameObj.AddStyle.DONT_ADD);
             base.addSubMenu(this.secretDetailMenu);
             this.buttonPosStartPerc = new Vector2(0.25f, 0.05f);
             Vector2 buttonStart = Vector2.Zero;

@@ -210,7 +210,7 @@ namespace Game
             // Create a new base on Make.  Change in all three places
             if (o == null)
             {
-                o = (ShemechRocket)GameObj.SpawnObj("ShemechRocket", obj,
+                o = (ShemechRocket)GameObj.SpawnObj("Game.ShemechRocket", obj,
                     obj, obj.Pos, 0f, obj.Scale, 1, 1,
                     obj.LevelAccess, useLayer, GameObj.AddStyle.AFTER_OBJ);
                 o.ManyNode = objList.AddNewObj(o);

@@ -24,7 +24,7 @@ namespace GameClasses
         /// </summary>
         public static ApplyResButton buttonFactory(MenuBase newParent, Vector2 newPos)
         {
-            ApplyResButton button = (ApplyResButton)GameObj.SpawnObj("ApplyResButton", newParent, newParent,
+            ApplyResButton button = (ApplyResButton)GameObj.SpawnObj("GameClasses.ApplyResButton", newParent, newParent,
                 Vector2.Zero, 0, Vector2.One, 1, 1, newParent.LevelAccess, newParent.Layer, GameObj.AddStyle.DONT_ADD);
 
             button.setParent(newParent);

@@ -30,7 +30,7 @@ namespace GameClasses
 		/// </summary>
 		public static BackButton buttonFactory(MenuBase newParent, string name, string newDesc, Vector2 newPos)
 		{
-			BackButton b = (BackButton)SpawnObj("BackButton", newParent, newParent, Vector2.Zero, 0, Vector2.One, 1, 1,
+			BackButton b = (BackButton)SpawnObj("GameClasses.BackButton", newParent, newParent, Vector2.Zero, 0, Vector2.One, 1, 1,
 				newParent.LevelAccess, newParent.Layer, AddStyle.DONT_ADD);
 			b.setParent(newParent);
 			b.description = newDesc;

@@ -298,7 +298,7 @@ namespace GameClasses
             {
 
                 // Unlike the caterpillar head, these pooled mechs are added into the given layer.
-                newObj = (BiomechSmall)SpawnObj("BiomechSmall",
+                newObj = (BiomechSmall)SpawnObj("GameClasses.BiomechSmall",
                                                    obj, obj,
                                                    obj.Pos, 0.0f,
                                                    obj.Scale, 1, 1,

@@ -49,7 +49,7 @@ namespace GameClasses
             Vector2 newPos, BoolButton.theSetter setr, BoolButton.theGetter getr)
         {
             // Spawned with DONT_ADD; the parent menu adds and links the button.
-            BoolButton newButt = (BoolButton)GameObj.SpawnObj("BoolButton",
+            BoolButton newButt = (BoolButton)GameObj.SpawnObj("GameClasses.BoolButton",
                 newParent, newParent, Vector2.Zero, 0, Vector2.One, 1, 1, newParent.LevelAccess,
                 newParent.Layer, GameObj.AddStyle.DONT_ADD);
 

@@ -188,7 +188,7 @@ namespace GameClasses
             if (newObj == null)
             {
 
-                newObj = (CaterfighterHead)SpawnObj("CaterfighterHead",
+                newObj = (CaterfighterHead)SpawnObj("GameClasses.CaterfighterHead",
                                                    obj, obj,
                                                    obj.Pos, 0.0f,
                                                    obj.Scale, 1, 1,

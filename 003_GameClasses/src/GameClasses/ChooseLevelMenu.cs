@@ -87,7 +87,7 @@ namespace GameClasses
             base.PostLoad();
             // Created without being added to the level and attached as a submenu. levelStart
             // passes it the chosen level.
-            difficultyMenu = (MenuDifficulty)GameObj.SpawnObj("MenuDifficulty", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            difficultyMenu = (MenuDifficulty)GameObj.SpawnObj("GameClasses.MenuDifficulty", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             addSubMenu(difficultyMenu);
             menuTitle = GameClasses.StringsMore.LevelSelectMenuTitle;
             PlayAnim(0, 0.0f, 0.6f);

@@ -31,7 +31,7 @@ namespace GameClasses
             base.PostLoad();
 
             menuTitle = StringsMore.ContinueGame;
-            chooseLevelMenu = (ChooseLevelMenu)GameObj.SpawnObj("ChooseLevelMenu",
+            chooseLevelMenu = (ChooseLevelMenu)GameObj.SpawnObj("GameClasses.ChooseLevelMenu",
                                             this, this,
                                             Vector2.Zero,
                                             GlobalConstAngle, Vector2.One,
@@ -39,7 +39,7 @@ namespace GameClasses
                                             LevelAccess, Layer, AddStyle.DONT_ADD);
             addSubMenu(chooseLevelMenu);
 
-            continueGameMenu = (LoadQuickSaveMenu)GameObj.SpawnObj("LoadQuickSaveMenu",
+            continueGameMenu = (LoadQuickSaveMenu)GameObj.SpawnObj("GameClasses.LoadQuickSaveMenu",
                                             this, this,
                                             Vector2.Zero,
                                             GlobalConstAngle, Vector2.One,

@@ -30,7 +30,7 @@ namespace GameClasses
             string name,
             Vector2 newPos)
         {
-            CreditButton newButton = (CreditButton)GameObj.SpawnObj("CreditButton",
+            CreditButton newButton = (CreditButton)GameObj.SpawnObj("GameClasses.CreditButton",
                 newParent, newParent, Vector2.Zero,
                 0, Vector2.One, 1, 1, newParent.LevelAccess, newParent.Layer,
                 GameObj.AddStyle.DONT_ADD);

@@ -102,7 +102,7 @@ namespace GameClasses
             if (newObj == null)
             {
 
-                newObj = (FireCrackerShot)GameObj.SpawnObj("FireCrackerShot", obj, obj, obj.Pos, 0f,
+                newObj = (FireCrackerShot)GameObj.SpawnObj("GameClasses.FireCrackerShot", obj, obj, obj.Pos, 0f,
                     obj.Scale, 1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
              
                 newObj.UniformScale = SoldierBase.bomberScale*2;

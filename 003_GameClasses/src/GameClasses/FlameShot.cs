@@ -122,7 +122,7 @@ namespace GameClasses
             FlameShot shot = (FlameShot)shotList.GetNew();
             if (shot == null)
             {
-                shot = (FlameShot)SpawnObj("FlameShot", obj, obj, obj.Pos,
+                shot = (FlameShot)SpawnObj("GameClasses.FlameShot", obj, obj, obj.Pos,
                                             0, obj.Scale,
                                             1, 1,
                                             obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER);

@@ -393,7 +393,7 @@ namespace GameClasses
 
             if (nextShot == null)
             {
-                nextShot = (Flea)SpawnObj("Flea", obj, obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
+                nextShot = (Flea)SpawnObj("GameClasses.Flea", obj, obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
                 nextShot.ManyNode = objList.AddNewObj(nextShot);
                 nextShot.ManyListAccess = newManyList;
                 obj.ASSERT(obj.DepthFull == 0, "DepthFull is not zero for this shot--probably an object in the wrong layer.");

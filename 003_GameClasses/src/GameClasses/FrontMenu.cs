@@ -53,7 +53,7 @@ namespace GameClasses
             // Spawned with DONT_ADD, so each submenu is reached only through addSubMenu and its
             // link button, not as a standalone level object.
             newGameDiff = (NewGameDifficulty)(GameObj.SpawnObj(
-                "NewGameDifficulty",
+                "GameClasses.NewGameDifficulty",
                 this,
                 this,
                 Vector2.Zero,
@@ -75,7 +75,7 @@ namespace GameClasses
             DALSATIX.SteamFacade.SteamStuff.SpawnStatic(this);
 
             optionsMenu = ((HelpAndOptionsMenu)(GameObj.SpawnObj(
-                "HelpAndOptionsMenu",
+                "GameClasses.HelpAndOptionsMenu",
                 this,
                 this,
                 Vector2.Zero,
@@ -89,7 +89,7 @@ namespace GameClasses
             addSubMenu(optionsMenu);
 
             secretsMenu = (SecretsMenu)(GameObj.SpawnObj(
-                "SecretsMenu",
+                "Game.SecretsMenu",
                 this,
                 this,
                 Vector2.Zero,
@@ -103,7 +103,7 @@ namespace GameClasses
             addSubMenu(secretsMenu);
            
             achievementMenu = (AchievementMenu)(GameObj.SpawnObj(
-                "AchievementMenu",
+                "GameClasses.AchievementMenu",
                 this,
                 this,
                 Vector2.Zero,
@@ -117,7 +117,7 @@ namespace GameClasses
             addSubMenu(achievementMenu);
 
             challengeMenu = (ChallengeMenu)(GameObj.SpawnObj(
-                "ChallengeMenu",
+                "GameClasses.ChallengeMenu",
                 this,
                 this,
                 Vector2.Zero,
@@ -134,7 +134,7 @@ namespace GameClasses
             
 
             loadQuickSaveMenu = (ContinueMenu)GameObj.SpawnObj(
-                "ContinueMenu",
+                "GameClasses.ContinueMenu",
                 this,
                 this,
                 Vector2.Zero,
@@ -148,7 +148,7 @@ namespace GameClasses
             addSubMenu(loadQuickSaveMenu);
 
             menuDifficulty = (StartNewGameMenu)(GameObj.SpawnObj(
-                "StartNewGameMenu",
+                "GameClasses.StartNewGameMenu",
                 this,
                 this,
                 Vector2.Zero,
@@ -162,7 +162,7 @@ namespace GameClasses
             addSubMenu(menuDifficulty);
 
             exitMenu = (ExitMenu)GameObj.SpawnObj(
-                "ExitMenu",
+                "GameClasses.ExitMenu",
                 this,
                 this,
                 Vector2.Zero,
@@ -180,7 +180,7 @@ namespace GameClasses
             if (MidGame.pcDemo)
             {
                 demoUpsellMenu = (MenuDemoUpsell)GameObj.SpawnObj(
-                    "MenuDemoUpsell",
+                    "GameClasses.MenuDemoUpsell",
                     this,
                     this,
                     Vector2.Zero,

@@ -123,7 +123,7 @@ namespace GameClasses
 
         public static GamepadRemapButton buttonFactory(MenuBase newParent, string name, Vector2 newPos, theSetter setr, theGetter getr, BUTTON_TYPE newButtonType)
         {
-            GamepadRemapButton spawn = (GamepadRemapButton)GameObj.SpawnObj("GamepadRemapButton", newParent, newParent, 
+            GamepadRemapButton spawn = (GamepadRemapButton)GameObj.SpawnObj("GameClasses.GamepadRemapButton", newParent, newParent, 
                                     Vector2.Zero, 0, Vector2.One, 1, 1, newParent.LevelAccess, newParent.Layer, GameObj.AddStyle.DONT_ADD);
             spawn.setParent(newParent);
 

@@ -101,7 +101,7 @@ namespace GameClasses
 
             if( monster == null )
             {
-                monster = (GnarrFemale)SpawnObj( "GnarrFemale", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER );
+                monster = (GnarrFemale)SpawnObj( "GameClasses.GnarrFemale", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER );
 
                 // The node links the instance back to the pool, so a later death returns it to the
                 // pool.

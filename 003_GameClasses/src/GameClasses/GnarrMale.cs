@@ -100,7 +100,7 @@ namespace GameClasses
 
             if( monster == null )
             {
-                monster = (GnarrMale)SpawnObj( "GnarrMale", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER );
+                monster = (GnarrMale)SpawnObj( "GameClasses.GnarrMale", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER );
 
                 monster.ManyNode = objList.AddNewObj( monster );
                 monster.ManyListAccess = newManyList;

@@ -45,7 +45,7 @@ namespace GameClasses
             if (newExplosion == null)
             {
                 // had to make a new one
-                newExplosion = (HamsterExplosion)SpawnObj("HamsterExplosion", obj, obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER);
+                newExplosion = (HamsterExplosion)SpawnObj("GameClasses.HamsterExplosion", obj, obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER);
                 newExplosion.ManyNode = newManyList.AddNewObj(newExplosion);
                 newExplosion.ManyListAccess = newManyList;
                 obj.ASSERT(obj.DepthFull == 0, "DepthFull is not zero for this shot--probably an object in the wrong layer.");

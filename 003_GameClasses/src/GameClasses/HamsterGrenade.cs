@@ -150,7 +150,7 @@ namespace GameClasses
             if (newObj == null)
             {
 
-                newObj = (HamsterGrenade)GameObj.SpawnObj("HamsterGrenade", obj, obj, obj.Pos, 0f,
+                newObj = (HamsterGrenade)GameObj.SpawnObj("GameClasses.HamsterGrenade", obj, obj, obj.Pos, 0f,
                     obj.Scale, 1, 1, obj.LevelAccess,
                     useLayer, GameObj.AddStyle.AFTER_OBJ);
 

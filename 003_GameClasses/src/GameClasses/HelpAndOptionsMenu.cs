@@ -37,7 +37,7 @@ namespace GameClasses
             // No help submenu is created here, so the how-to-play button below has no target.
             optionsMenu = null;
 
-            creditsMenu = (CreditsMenu)GameObj.SpawnObj("CreditsMenu",
+            creditsMenu = (CreditsMenu)GameObj.SpawnObj("GameClasses.CreditsMenu",
                                             this, this,
                                             Vector2.Zero,
                                             GlobalConstAngle, Vector2.One,
@@ -47,7 +47,7 @@ namespace GameClasses
             // this menu.
             addSubMenu(creditsMenu);
 
-            settingsMenu = (SettingsMenu)GameObj.SpawnObj("SettingsMenu",
+            settingsMenu = (SettingsMenu)GameObj.SpawnObj("GameClasses.SettingsMenu",
                                             this, this,
                                             Vector2.Zero,
                                             GlobalConstAngle, Vector2.One,
@@ -57,7 +57,7 @@ namespace GameClasses
             settingsMenu.MenuSpaceOffMan = new Vector2(400, 400);
             addSubMenu(settingsMenu);
 
-            statsMenu = (StatsMenu)GameObj.SpawnObj("StatsMenu",
+            statsMenu = (StatsMenu)GameObj.SpawnObj("GameClasses.StatsMenu",
                                             this, this,
                                             Vector2.Zero,
                                             GlobalConstAngle, Vector2.One,

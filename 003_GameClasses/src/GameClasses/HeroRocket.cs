@@ -99,7 +99,7 @@ namespace GameClasses
             if (shot == null)
             {
                 // make a new one!
-                shot = (HeroRocket)GameObj.SpawnObj("HeroRocket", obj, obj, obj.Pos, 0, obj.Scale,
+                shot = (HeroRocket)GameObj.SpawnObj("GameClasses.HeroRocket", obj, obj, obj.Pos, 0, obj.Scale,
                     1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
                 shot.ManyNode = shotList.AddNewObj(shot);
                 shot.ManyListAccess = newManyList;

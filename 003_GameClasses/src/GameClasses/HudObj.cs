@@ -953,7 +953,7 @@ namespace GameClasses
             {
                 GameObj.postLoading = true;
 
-                staticHud = (HudObj)GameObj.SpawnObj("HudObj", heroOwner, heroOwner, Vector2.Zero, 0.0f, Vector2.One, 1, 1, heroOwner.LevelAccess, heroOwner.Layer, AddStyle.LIST_END);
+                staticHud = (HudObj)GameObj.SpawnObj("GameClasses.HudObj", heroOwner, heroOwner, Vector2.Zero, 0.0f, Vector2.One, 1, 1, heroOwner.LevelAccess, heroOwner.Layer, AddStyle.LIST_END);
 
                 GameObj.postLoading = false;
             }
@@ -1033,7 +1033,7 @@ namespace GameClasses
             challengeHud.Alpha = 0.0f;
 
             // Updated and drawn only while the hero is dead.
-            deathCover = (DeathCover)GameObj.SpawnObj("DeathCover", this, this, Vector2.Zero, 0.0f, Vector2.One, 1, 1, this.LevelAccess, Layer, AddStyle.DONT_ADD);
+            deathCover = (DeathCover)GameObj.SpawnObj("GameClasses.DeathCover", this, this, Vector2.Zero, 0.0f, Vector2.One, 1, 1, this.LevelAccess, Layer, AddStyle.DONT_ADD);
 
             bossHealthBack = MidGameAccess.Content.Load<Texture2D>("textures\\menus\\HUD_bosshealth_back");
             bossHealthBar = MidGameAccess.Content.Load<Texture2D>("textures\\menus\\HUD_bosshealth_bar");

@@ -127,7 +127,7 @@ namespace GameClasses
             if (newShot == null)
             {
                 // had to make a new one
-                newShot = (Jumppad)GameObj.SpawnObj("Jumppad", obj, obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER);
+                newShot = (Jumppad)GameObj.SpawnObj("GameClasses.Jumppad", obj, obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER);
                 newShot.ManyNode = shotList.AddNewObj(newShot);
                 newShot.ManyListAccess = newManyList;
                 obj.ASSERT(obj.DepthFull == 0, "DepthFull is not zero for this shot--probably an object in the wrong layer.");

@@ -560,7 +560,7 @@ namespace GameClasses
         /// </summary>
         public static AchievementButton buttonFactory(MenuBase newParent, string name, string newDesc, int newIndex, Vector2 newPos)
         {
-            AchievementButton newAchievement = (AchievementButton)GameObj.SpawnObj("AchievementButton", newParent, newParent, Vector2.Zero, 0, Vector2.One, 1, 1, newParent.LevelAccess, newParent.Layer, GameObj.AddStyle.DONT_ADD);
+            AchievementButton newAchievement = (AchievementButton)GameObj.SpawnObj("GameClasses.AchievementButton", newParent, newParent, Vector2.Zero, 0, Vector2.One, 1, 1, newParent.LevelAccess, newParent.Layer, GameObj.AddStyle.DONT_ADD);
             newAchievement.setParent(newParent);
             // offset and Pos both start at newPos.
             newAchievement.offset = newPos;

@@ -98,7 +98,7 @@ namespace GameClasses
             if (shot == null)
             {
                 // make a new one!
-                shot = (MPistolShot)GameObj.SpawnObj("MPistolShot", obj, obj, obj.Pos, 0, obj.Scale,
+                shot = (MPistolShot)GameObj.SpawnObj("GameClasses.MPistolShot", obj, obj, obj.Pos, 0, obj.Scale,
                     1, 1, obj.LevelAccess,
                     useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
                 shot.ManyNode = shotList.AddNewObj(shot);

@@ -46,7 +46,7 @@ namespace GameClasses
 			MarshExplosion explode = (MarshExplosion)newManyList.GetNew();
 			if (explode == null)
 			{
-				explode = (MarshExplosion)SpawnObj("MarshExplosion", obj, obj, obj.Pos,
+				explode = (MarshExplosion)SpawnObj("GameClasses.MarshExplosion", obj, obj, obj.Pos,
 					0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
 
 				explode.ManyNode = newManyList.AddNewObj(explode);

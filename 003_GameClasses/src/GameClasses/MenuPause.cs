@@ -70,19 +70,19 @@ namespace GameClasses
             gunstackMenu = (GunStackMenu)GameObj.SpawnObj("GunStackMenu", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             gunstackMenu.parentMenu = this;
 
-            quickSaveCover = (QuickSaveCover)GameObj.SpawnObj("QuickSaveCover", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            quickSaveCover = (QuickSaveCover)GameObj.SpawnObj("GameClasses.QuickSaveCover", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             quickSaveCover.parentMenu = this;
 
-            quickSelectMenu = (QuickSelectMenu)GameObj.SpawnObj("QuickSelectMenu", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            quickSelectMenu = (QuickSelectMenu)GameObj.SpawnObj("GameClasses.QuickSelectMenu", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             quickSelectMenu.parentMenu = this;
 
-            optionsMenu = (HelpAndOptionsMenu)GameObj.SpawnObj("HelpAndOptionsMenu", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            optionsMenu = (HelpAndOptionsMenu)GameObj.SpawnObj("GameClasses.HelpAndOptionsMenu", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             addSubMenu(optionsMenu);
 
-            loadMenu = (LoadQuickSaveMenu)GameObj.SpawnObj("LoadQuickSaveMenu", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            loadMenu = (LoadQuickSaveMenu)GameObj.SpawnObj("GameClasses.LoadQuickSaveMenu", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             addSubMenu(loadMenu);
 
-            exitMenu = (ExitMenu)GameObj.SpawnObj("ExitMenu", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            exitMenu = (ExitMenu)GameObj.SpawnObj("GameClasses.ExitMenu", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             addSubMenu(exitMenu);
 
             cheatMenu = (CheatMenu)GameObj.SpawnObj("CheatMenu", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);

@@ -47,7 +47,7 @@ namespace GameClasses
             Vector2 buttonYOffset = new Vector2(0, 40f);
             ButtonBase button = null;
 
-            gamepadConfig = (MenuGamepadConfig)GameObj.SpawnObj("MenuGamepadConfig", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            gamepadConfig = (MenuGamepadConfig)GameObj.SpawnObj("GameClasses.MenuGamepadConfig", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
 
             // Submenus are registered before the buttons that link to them are made.
             addSubMenu(gamepadConfig);

@@ -35,7 +35,7 @@ namespace GameClasses
 
         public static NewGameButton buttonFactory(MenuBase newParent, String name, Vector2 newPos, int newLevelIndex, startGame newStartGameMethod, isLocked checkIsLockedMethod)
         {
-            NewGameButton newButton = (NewGameButton)GameObj.SpawnObj("NewGameButton", newParent, newParent,
+            NewGameButton newButton = (NewGameButton)GameObj.SpawnObj("GameClasses.NewGameButton", newParent, newParent,
             Vector2.Zero, 0, Vector2.One, 1, 1, newParent.LevelAccess, newParent.Layer, AddStyle.DONT_ADD);
             newButton.setParent(newParent);
             newButton.startGameMethod = newStartGameMethod;

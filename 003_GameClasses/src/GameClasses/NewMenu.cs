@@ -31,10 +31,10 @@ namespace GameClasses
 
             menuTitleOff = menuTitle;
 
-            ball = (MenuBall)GameObj.SpawnObj("MenuBall", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            ball = (MenuBall)GameObj.SpawnObj("GameClasses.MenuBall", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             ball.SetPlaySpeed((float)(MenuBall.maxPlaySpeed - MenuBall.minPlaySpeed) * (float)MidGame.Rand.NextDouble() + MenuBall.minPlaySpeed);
 
-            menuCord = (MenuCord)GameObj.SpawnObj("MenuCord", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            menuCord = (MenuCord)GameObj.SpawnObj("GameClasses.MenuCord", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
         }
         public void RefreshBallDisc(int newThreadIndex, FrameTime frameTime)
         {

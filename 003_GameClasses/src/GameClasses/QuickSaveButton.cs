@@ -58,7 +58,7 @@ namespace GameClasses
 
         public static QuickSaveButton buttonFactory(MenuBase newParent)
         {
-            QuickSaveButton newButton = (QuickSaveButton)GameObj.SpawnObj("QuickSaveButton", newParent, newParent,
+            QuickSaveButton newButton = (QuickSaveButton)GameObj.SpawnObj("GameClasses.QuickSaveButton", newParent, newParent,
             Vector2.Zero, 0, Vector2.One, 1, 1, newParent.LevelAccess, newParent.Layer, AddStyle.DONT_ADD);
             newButton.setParent(newParent);
             return newButton;

@@ -24,7 +24,7 @@ namespace GameClasses
         /// </summary>
         public static ResetDefaultsButton buttonFactory(MenuBase newParent, String name, String newDesc, Vector2 newPos)
         {
-            ResetDefaultsButton button = (ResetDefaultsButton)GameObj.SpawnObj("ResetDefaultsButton", newParent, newParent,
+            ResetDefaultsButton button = (ResetDefaultsButton)GameObj.SpawnObj("GameClasses.ResetDefaultsButton", newParent, newParent,
                 Vector2.Zero, 0, Vector2.One, 1, 1, newParent.LevelAccess, newParent.Layer, GameObj.AddStyle.DONT_ADD);
 
             button.setParent(newParent);

@@ -131,7 +131,7 @@ namespace GameClasses
 
             if( shot == null )
             {
-                shot = (RocketerShot)SpawnObj( "RocketerShot", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER );
+                shot = (RocketerShot)SpawnObj( "GameClasses.RocketerShot", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER );
 
                 // Scale set at pool creation; Fire overrides it with a zoom-based value.
                 shot.UniformScale = SoldierBase.bomberScale * 2.0f;

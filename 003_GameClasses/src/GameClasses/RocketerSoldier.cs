@@ -129,7 +129,7 @@ namespace GameClasses
 
             if( monster == null )
             {
-                monster = (RocketerSoldier)SpawnObj( "RocketerSoldier", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER );
+                monster = (RocketerSoldier)SpawnObj( "GameClasses.RocketerSoldier", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER );
 
                 monster.ManyNode = objList.AddNewObj( monster );
                 monster.ManyListAccess = newManyList;

@@ -75,7 +75,7 @@ public class ScrollThroughButton : ButtonBase
 	public static ScrollThroughButton buttonFactory( MenuBase newParent, string name, string newDesc, Vector2 newPos, 
 																		  Setter setr, Getter getr, string[] newMessages )
 	{
-		ScrollThroughButton scrollButton = (ScrollThroughButton)GameObj.SpawnObj( "ScrollThroughButton", 
+		ScrollThroughButton scrollButton = (ScrollThroughButton)GameObj.SpawnObj( "GameClasses.ScrollThroughButton", 
 																														newParent, newParent, Vector2.Zero, 0.0f,
 																														Vector2.One, 1, 1, newParent.LevelAccess, 
 																														newParent.Layer, GameObj.AddStyle.DONT_ADD );

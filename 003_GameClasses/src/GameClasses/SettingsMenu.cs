@@ -51,16 +51,16 @@ namespace GameClasses
 
             // Submenus are spawned with DONT_ADD and registered through addSubMenu, so this menu
             // owns them rather than the level's object list.
-            videoOptions = (MenuSettingsVideo)GameObj.SpawnObj("MenuSettingsVideo", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            videoOptions = (MenuSettingsVideo)GameObj.SpawnObj("GameClasses.MenuSettingsVideo", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             addSubMenu(videoOptions);
 
-            soundOptions = (MenuSettingsSound)GameObj.SpawnObj("MenuSettingsSound", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            soundOptions = (MenuSettingsSound)GameObj.SpawnObj("GameClasses.MenuSettingsSound", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             addSubMenu(soundOptions);
 
-            controlOptions = (MenuSettingsControls)GameObj.SpawnObj("MenuSettingsControls", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            controlOptions = (MenuSettingsControls)GameObj.SpawnObj("GameClasses.MenuSettingsControls", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             addSubMenu(controlOptions);
 
-            gameOptions = (MenuSettingsGame)GameObj.SpawnObj("MenuSettingsGame", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            gameOptions = (MenuSettingsGame)GameObj.SpawnObj("GameClasses.MenuSettingsGame", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             addSubMenu(gameOptions);
 
             // Buttons link in this order, which sets the on-screen order and the navigation order:

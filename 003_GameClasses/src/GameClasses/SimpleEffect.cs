@@ -443,7 +443,7 @@ namespace GameClasses
 			effectObj = (SimpleEffect)(slist.GetNew());
 			if (effectObj == null)
 			{
-				effectObj = InitEffect("SimpleEffect", newId, slist, "", newGameplayName,
+				effectObj = InitEffect("GameClasses.SimpleEffect", newId, slist, "", newGameplayName,
 					effectMaker, effectLayer, AddStyle.IN_SPECIFIC_LAYER);
 			}
 
@@ -471,7 +471,7 @@ namespace GameClasses
 			effectObj = (SimpleEffect)(slist.GetNew());
 			if (effectObj == null)
 			{
-				effectObj = InitEffect("SimpleEffect", newId, slist, "", newGameplayName,
+				effectObj = InitEffect("GameClasses.SimpleEffect", newId, slist, "", newGameplayName,
 					effectMaker,
 					effectMaker.Layer,
 					AddStyle.IN_SPECIFIC_LAYER);

@@ -78,7 +78,7 @@ namespace GameClasses
         
         public static Slider buttonFactory(MenuBase newParent, string name, string newDesc, Vector2 newPos, Setter setr, Getter getr, float newRate)
         {
-            Slider newHealthSlider = (Slider)SpawnObj("Slider", newParent, newParent,
+            Slider newHealthSlider = (Slider)SpawnObj("GameClasses.Slider", newParent, newParent,
                 Vector2.Zero, 0, Vector2.One,
                 1, 1, newParent.LevelAccess, newParent.Layer, GameObj.AddStyle.DONT_ADD);
             newHealthSlider.setParent(newParent);

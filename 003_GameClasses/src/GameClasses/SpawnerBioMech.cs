@@ -75,7 +75,7 @@ namespace GameClasses
             {
                 // The intro soldier is created here and handed only to small biomechs at spawn
                 // time.
-                squishSoldier = (RocketerSoldier)SpawnObj("RocketerSoldier", this, this, Pos, 0, Scale, 1, 1, LevelAccess, layer, AddStyle.DONT_ADD);
+                squishSoldier = (RocketerSoldier)SpawnObj("GameClasses.RocketerSoldier", this, this, Pos, 0, Scale, 1, 1, LevelAccess, layer, AddStyle.DONT_ADD);
             }
         }
 

@@ -266,7 +266,7 @@ public class SpiderBig : SpiderBase
 		// nothing free in the list, so spawn a fresh one and add it
 		if ( spider == null )
 		{
-			spider = (SpiderBig)GameObj.SpawnObj( "SpiderBig", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess,
+			spider = (SpiderBig)GameObj.SpawnObj( "GameClasses.SpiderBig", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess,
 																						useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER );
 			spider.ManyNode = objList.AddNewObj( spider );
 			spider.ManyListAccess = newManyList;

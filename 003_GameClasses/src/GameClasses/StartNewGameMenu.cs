@@ -44,7 +44,7 @@ namespace GameClasses
 
             // The difficulty menu is spawned without adding it to the level, so it is reached only
             // through this menu.
-            newGameDiff = (NewGameDifficulty)GameObj.SpawnObj("NewGameDifficulty", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, this.LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            newGameDiff = (NewGameDifficulty)GameObj.SpawnObj("GameClasses.NewGameDifficulty", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, this.LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             addSubMenu(newGameDiff);
 
             Vector2 buttonGo = Vector2.Zero;

@@ -1012,7 +1012,7 @@ namespace GameClasses
             Theriz shot = (Theriz)objList.GetNew();
             if (shot == null)
             {
-                shot = (Theriz)GameObj.SpawnObj("Theriz", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
+                shot = (Theriz)GameObj.SpawnObj("GameClasses.Theriz", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
                 shot.ManyNode = objList.AddNewObj(shot);
                 shot.ManyListAccess = newManyList;
                 obj.ASSERT(obj.DepthFull == 0.0f, "DepthFull is not zero for this shot--probably an object in the wrong layer.");

@@ -926,7 +926,7 @@ namespace GameClasses
             Vuvu newGameObj = (Vuvu)objList.GetNew();
             if (newGameObj == null)
             {
-                newGameObj = (Vuvu)SpawnObj("Vuvu", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
+                newGameObj = (Vuvu)SpawnObj("GameClasses.Vuvu", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
                 newGameObj.ManyNode = objList.AddNewObj(newGameObj);
                 newGameObj.ManyListAccess = newManyList;
 

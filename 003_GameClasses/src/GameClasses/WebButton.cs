@@ -24,7 +24,7 @@ namespace GameClasses
         public static WebButton buttonFactory(MenuBase newParent, Vector2 newPos, String newWebLink, String newName)
         {
             // Created with DONT_ADD, so it is only reachable through the parent menu set below.
-            WebButton result = (WebButton)GameObj.SpawnObj("WebButton", newParent, newParent, Vector2.Zero, 0, Vector2.One, 1, 1, newParent.LevelAccess, newParent.Layer, AddStyle.DONT_ADD);
+            WebButton result = (WebButton)GameObj.SpawnObj("GameClasses.WebButton", newParent, newParent, Vector2.Zero, 0, Vector2.One, 1, 1, newParent.LevelAccess, newParent.Layer, AddStyle.DONT_ADD);
             result.setParent(newParent);
             // Offset and Pos both start at the given position; offset is relative to the parent.
             result.offset = newPos;

@@ -112,7 +112,7 @@ public class WormSmall : Worm
       
 			if ( pot == null )
 			{
-				pot = (WormSmall)GameObj.SpawnObj( "WormSmall", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1,	obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER );
+				pot = (WormSmall)GameObj.SpawnObj( "GameClasses.WormSmall", obj, obj, obj.Pos, 0.0f, obj.Scale, 1, 1,	obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER );
 				pot.ManyNode = objList.AddNewObj( pot );
 				pot.ManyListAccess = newManyList;
 

@@ -664,7 +664,7 @@ namespace GameplayClasses
             Kamikaze newObj = (Kamikaze)objList.GetNew();
             if (newObj == null)
             {
-                newObj = (Kamikaze)GameObj.SpawnObj("Kamikaze", obj, obj, obj.Pos, 0.0f, obj.Scale,
+                newObj = (Kamikaze)GameObj.SpawnObj("GameplayClasses.Kamikaze", obj, obj, obj.Pos, 0.0f, obj.Scale,
                     1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.IN_SPECIFIC_LAYER);
                 newObj.ManyNode = objList.AddNewObj(newObj);
                 newObj.ManyListAccess = newManyList;

@@ -119,7 +119,7 @@ namespace ProjectMayhem
 
             if (newObj == null)
             {
-                newObj = (HamsterWheelSection)GameObj.SpawnObj("HamsterWheelSection", obj, obj, obj.Pos, 0, obj.Scale,
+                newObj = (HamsterWheelSection)GameObj.SpawnObj("ProjectMayhem.HamsterWheelSection", obj, obj, obj.Pos, 0, obj.Scale,
                     1, 1, obj.LevelAccess, useLayer, GameObj.AddStyle.DONT_ADD);
                 newObj.ManyNode = objList.AddNewObj(newObj);
                 newObj.ManyListAccess = newManyList;

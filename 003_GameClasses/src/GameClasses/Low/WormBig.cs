@@ -84,7 +84,7 @@ namespace GameClasses.Low
 
             if (shot == null)
             {
-                shot = (WormBig)SpawnObj("WormBig", obj, obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER);
+                shot = (WormBig)SpawnObj("GameClasses.Low.WormBig", obj, obj, obj.Pos, 0, obj.Scale, 1, 1, obj.LevelAccess, useLayer, AddStyle.IN_SPECIFIC_LAYER);
                 shot.ManyNode = objList.AddNewObj(shot);
                 shot.ManyListAccess = newManyList;
                 // The pooled worm is expected at depth zero in its layer; any other depth points

@@ -1119,7 +1119,7 @@ namespace ProjectMercury.GameClasses
             if (tempObj == null)
             {
                 tempObj =
-                    (Thalas)GameObj.SpawnObj("Thalas", obj, obj, obj.Pos, 0,
+                    (Thalas)GameObj.SpawnObj("ProjectMercury.GameClasses.Thalas", obj, obj, obj.Pos, 0,
                     obj.Scale, 1, 1, obj.LevelAccess, useLayer,
                     GameObj.AddStyle.IN_SPECIFIC_LAYER);
                 tempObj.ManyNode = objList.AddNewObj(tempObj);
