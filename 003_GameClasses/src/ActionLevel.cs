@@ -180,13 +180,13 @@ public class ActionLevel : Level
 		Color color = new Color(Vector3.UnitY);
 		pos = TBox.PosToScreen(graphics, pos);
 
-		LowGame.fonts[SpriteFont.NameKeys.TimesNewRomanx20].DrawString("active target list:", pos, color);
+		LowGame.fonts[3].DrawString("active target list:", pos, color);
 		pos.Y += 30.0f;
 		for (GameTargetNode node = gameTargetList.head;
 			node != null;
 			node = node.next)
 		{
-			LowGame.fonts[SpriteFont.NameKeys.TimesNewRomanx20].DrawString("j:" + node.jointId
+			LowGame.fonts[3].DrawString("j:" + node.jointId
 				+ " obj: " + node.gameObj.GetType().ToString() + " id: " + node.gameObj.id, pos, color);
 			pos.Y += 30.0f;
 		}

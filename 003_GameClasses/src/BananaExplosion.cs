@@ -100,7 +100,7 @@ public class BananaExplosion : EnemyExplosion
             explode.UpdateDead = false;
 
             explode.Explode(explodeList, (GameObj)explode, newPos, (float)(explode.LevelAccess.Rand.NextDouble() * Math.PI), 
-                explodeDamageRadius, useDamage, (int)CollNode.HitFlags.HOT_ALL, 1.0f, newThreadIndex);
+                explodeDamageRadius, useDamage, CollNode.ALL_HIT_FLAGS, 1.0f, newThreadIndex);
 
             SparkNormal.LaunchGroupSpread(8, explode.MidGameAccess, 
                 FxSparkLists.thisObj, explode.Pos, (float)(Math.PI * 2),

@@ -26,13 +26,13 @@ public class BiomechBase : Enemy
 	{
 		get
 		{
-			return currentState;
+			return state;
 		}
 		set
 		{
 			// The outgoing state is read before it is overwritten so leaving FALLING can shorten
 			// the blend and leaving TRIGGER_WAIT can make the robot visible and collidable again.
-			Enemy.STATES sTATES = currentState;
+			Enemy.STATES sTATES = state;
 			float blendTime = AnimBlend.defaultBlendTime;
 			switch (sTATES)
 			{
@@ -44,11 +44,11 @@ public class BiomechBase : Enemy
 				CollOn = true;
 				break;
 			}
-			currentState = value;
-			// Every state change restarts stateTimer, so timed states such as JUMP_UP_PAD count
+			state = value;
+			// Every state change restarts stateTime, so timed states such as JUMP_UP_PAD count
 			// from entry, even when a state is set again.
-			stateTimer = 0f;
-			switch (currentState)
+			stateTime = 0f;
+			switch (state)
 			{
 			case STATES.TRIGGER_WAIT:
 				vel = Vector2.Zero;
@@ -430,7 +430,7 @@ public class BiomechBase : Enemy
 								MidGameAccess.CamShakeAndControllerVibration(LevelAccess.Rand, 7f, 10f, 500f, 10f, 10f, 600f);
 							}
 						}
-						NewGround(collSharedInfo.generalCollHit.HitObj, collSharedInfo.generalCollHit.pos, collSharedInfo.generalCollHit.normal, onGround: true, collSharedInfo.generalCollHit.collNode.HitFlags);
+						NewGround(collSharedInfo.generalCollHit.HitObj, collSharedInfo.generalCollHit.pos, collSharedInfo.generalCollHit.normal, newOnGround: true, collSharedInfo.generalCollHit.collNode.HitFlags);
 						SetAttachInfo(collSharedInfo.generalCollHit);
 					}
 					groundInfo.lastGroundPos = collSharedInfo.generalCollHit.pos;
@@ -441,7 +441,7 @@ public class BiomechBase : Enemy
 		else if (groundInfo.GroundTimer > realFallTime && groundInfo.OnGround)
 		{
 			ClearGround();
-			if (!IsDead() && currentState != STATES.FALLING)
+			if (!IsDead() && state != STATES.FALLING)
 			{
 				CurrentState = STATES.FALLING;
 			}
@@ -453,7 +453,7 @@ public class BiomechBase : Enemy
 		{
 			num = facingDirX;
 		}
-		if (currentState == STATES.FALLING)
+		if (state == STATES.FALLING)
 		{
 			// While falling, also probe backward so a wall behind the robot pushes it out.
 			vector2 = vector - (float)num * forwardTestLen * UniformScale * Vector2.UnitX;
@@ -467,7 +467,7 @@ public class BiomechBase : Enemy
 				if ((vel.X > 0f && facingDirX > 0) || (vel.X < 0f && facingDirX < 0))
 				{
 					vel.X = 0f;
-					if (currentState == STATES.RUN)
+					if (state == STATES.RUN)
 					{
 						CalcWalkSpeed();
 					}
@@ -485,7 +485,7 @@ public class BiomechBase : Enemy
 			if ((vel.X > 0f && facingDirX > 0) || (vel.X < 0f && facingDirX < 0))
 			{
 				vel.X = 0f;
-				if (currentState == STATES.RUN)
+				if (state == STATES.RUN)
 				{
 					// A running robot that hits a wall turns round and stands; if it also has no
 					// sight of its target it goes inactive, so it does not run again until it sees
@@ -543,7 +543,7 @@ public class BiomechBase : Enemy
 				}
 				// Shooting only starts from RUN or STAND, with the shot timer ready and the target
 				// past swipeTestDistanceX horizontally.
-				if ((currentState == STATES.RUN || currentState == STATES.STAND) && value > swipeTestDistanceX && shotTimer.isReady())
+				if ((state == STATES.RUN || state == STATES.STAND) && value > swipeTestDistanceX && shotTimer.isReady())
 				{
 					if (objToAttack == null)
 					{
@@ -559,11 +559,11 @@ public class BiomechBase : Enemy
 				}
 			}
 		}
-		else if (currentState != STATES.RUN && ((!hasSight && active) || (hasSight && (Pos - objToAttack.Pos).Length() > maxDistToPlayer)) && (groundInfo.groundObj == null || !(groundInfo.groundObj is DinoBase)))
+		else if (state != STATES.RUN && ((!hasSight && active) || (hasSight && (Pos - objToAttack.Pos).Length() > maxDistToPlayer)) && (groundInfo.groundObj == null || !(groundInfo.groundObj is DinoBase)))
 		{
 			CurrentState = STATES.RUN;
 		}
-		if (currentState == STATES.RUN)
+		if (state == STATES.RUN)
 		{
 			CalcWalkSpeed();
 		}
@@ -577,9 +577,9 @@ public class BiomechBase : Enemy
 		shotTimer.update(frameTime.GetStep() * playSpeed);
 		// Physics is skipped while waiting for a trigger and for dead robots already on the
 		// ground, so corpses keep falling until they land.
-		if (currentState != STATES.TRIGGER_WAIT && (!IsDead() || !groundInfo.OnGround))
+		if (state != STATES.TRIGGER_WAIT && (!IsDead() || !groundInfo.OnGround))
 		{
-			if (currentState == STATES.JUMP_UP_PAD)
+			if (state == STATES.JUMP_UP_PAD)
 			{
 				vel += frameTime.GetStep() * jumpPadGravityVec;
 			}
@@ -598,16 +598,16 @@ public class BiomechBase : Enemy
 			{
 				// Collision is tested every frame while falling or on a jump pad, but only every
 				// collTestTime otherwise.
-				if (currentState != STATES.FALLING && currentState != STATES.JUMP_UP_PAD)
+				if (state != STATES.FALLING && state != STATES.JUMP_UP_PAD)
 				{
 					collTestTimer = collTestTime;
 				}
 				CollTest();
 			}
 		}
-		stateTimer += step;
+		stateTime += step;
 		groundInfo.GroundTimer += step;
-		switch (currentState)
+		switch (state)
 		{
 		case STATES.INIT:
 			if (!doIntro)
@@ -674,7 +674,7 @@ public class BiomechBase : Enemy
 			break;
 		case STATES.JUMP_UP_PAD:
 			vel.X = jumpPadVel.X;
-			if (stateTimer > jumpPadLaunchTime)
+			if (stateTime > jumpPadLaunchTime)
 			{
 				CurrentState = STATES.FALLING;
 			}

@@ -70,13 +70,13 @@ public class BiomechBaseBoss : BossBase
     {
         get
         {
-            return this.currentState;
+            return this.state;
         }
         set
         {
             // The blend time is picked from the state being left, so it must be read before
-            // currentState is overwritten below.
-            Enemy.STATES prevState = this.currentState;
+            // state is overwritten below.
+            Enemy.STATES prevState = this.state;
             float newBlendTime = AnimBlend.defaultBlendTime;
 
             switch (prevState)
@@ -88,12 +88,12 @@ public class BiomechBaseBoss : BossBase
                     break;
             }
 
-            this.currentState = value;
+            this.state = value;
             // Every state change restarts the state clock; JUMP_UP_PAD relies on this to time its
             // launch.
-            this.currentStateTime = 0f;
+            this.stateTime = 0f;
 
-            switch (this.currentState)
+            switch (this.state)
             {
                 case Enemy.STATES.STAND:
                     this.vel = Vector2.Zero;
@@ -290,11 +290,11 @@ public class BiomechBaseBoss : BossBase
 
     public override void PlaySpawnEffect()
     {
-        ElectricSpawnSparks.LaunchGroupSpread(8, this.MidGameAccess, MidGameParticleLists.FxSparkLists.thisObj,
+        ElectricSpawnSparks.LaunchGroupSpread(8, this.MidGameAccess, FxSparkLists.thisObj,
                                      this.Pos, 400.0f, 2.0f * (float)Math.PI,
                                      Vector2.UnitY, new Vector2(3, 3), Color.White);
 
-        FlashObj.LaunchGroupSpread(1, this.MidGameAccess, MidGameParticleLists.FxSparkLists.thisObj, this.Pos, 8f, 12f, 400.0f, Color.White);
+        FlashObj.LaunchGroupSpread(1, this.MidGameAccess, FxSparkLists.thisObj, this.Pos, 8f, 12f, 400.0f, Color.White);
 
         this.PlaySound("SpawnEffect");
     }
@@ -448,7 +448,7 @@ public class BiomechBaseBoss : BossBase
                 this.ClearGround();
                 if (this.IsDead() == false)
                 {
-                    if (this.currentState != Enemy.STATES.FALLING)
+                    if (this.state != Enemy.STATES.FALLING)
                     {
                         this.CurrentState = Enemy.STATES.FALLING;
                     }
@@ -464,7 +464,7 @@ public class BiomechBaseBoss : BossBase
             moveDir = this.facingDirX;
         }
 
-        if (this.currentState == Enemy.STATES.FALLING)
+        if (this.state == Enemy.STATES.FALLING)
         {
             // While falling, a side probe is cast backward from the old position, against moveDir,
             // to push the boss out of a wall behind it.
@@ -489,7 +489,7 @@ public class BiomechBaseBoss : BossBase
                     {
                         this.vel.X = 0;
 
-                        if (this.currentState == Enemy.STATES.RUN)
+                        if (this.state == Enemy.STATES.RUN)
                         {
                             this.CalcWalkSpeed();
                         }
@@ -522,7 +522,7 @@ public class BiomechBaseBoss : BossBase
                 {
                     this.vel.X = 0;
 
-                    if (this.currentState == Enemy.STATES.RUN)
+                    if (this.state == Enemy.STATES.RUN)
                     {
                         if (this.hasSight == false)
                         {
@@ -597,7 +597,7 @@ public class BiomechBaseBoss : BossBase
                     this.FacingDirX = 1;
                 }
 
-                if ((this.currentState == Enemy.STATES.RUN) || (this.currentState == Enemy.STATES.STAND))
+                if ((this.state == Enemy.STATES.RUN) || (this.state == Enemy.STATES.STAND))
                 {
                     // A shot needs a horizontal gap over swipeTestDistanceX and a ready shot
                     // timer; without sight nothing fires and the timer is not reset.
@@ -627,7 +627,7 @@ public class BiomechBaseBoss : BossBase
         {
             // Between timed checks, a standing boss starts running when it is active but blind, or
             // when it sees the target beyond maxDistToPlayer.
-            if (this.currentState != Enemy.STATES.RUN)
+            if (this.state != Enemy.STATES.RUN)
             {                         
                 if ((this.hasSight == false && this.active == true)||
 				(this.hasSight == true && ((this.Pos - this.objToAttack.Pos).Length() > this.maxDistToPlayer)))
@@ -641,7 +641,7 @@ public class BiomechBaseBoss : BossBase
             }
         }
 
-        if (this.currentState == Enemy.STATES.RUN)
+        if (this.state == Enemy.STATES.RUN)
         {
             CalcWalkSpeed();
         }
@@ -660,13 +660,13 @@ public class BiomechBaseBoss : BossBase
         // The shot cooldown runs faster with playSpeed, so faster bosses can fire more often.
         this.shotTimer.update(frameTime.GetStep() * this.playSpeed);
 
-        if (this.currentState == Enemy.STATES.JUMP_UP_PAD)
+        if (this.state == Enemy.STATES.JUMP_UP_PAD)
         {
-            this.vel += frameTime.GetStep() * Enemy.jumpPadGravityVec;
+            this.vel += frameTime.GetStep() * this.jumpPadGravityVec;
         }
         else
         {
-            this.vel += frameTime.GetStep() * Enemy.gravityVec;
+            this.vel += frameTime.GetStep() * this.gravityVec;
         }
 
         // Gravity makes vel.Y negative when falling here, so this is a lower bound.
@@ -682,12 +682,12 @@ public class BiomechBaseBoss : BossBase
 
         if (this.collTestTimer < 0)
         {
-            if (this.currentState != Enemy.STATES.FALLING)
+            if (this.state != Enemy.STATES.FALLING)
             {
                 // Give it a little extra time on the ground, so fall animations will have
                 // a chance to play, and so the pair of feet going right off an edge will
                 // have a chance to be checked.
-                if (this.currentState != Enemy.STATES.JUMP_UP_PAD)
+                if (this.state != Enemy.STATES.JUMP_UP_PAD)
                 {
                     // While falling or on a jump pad the timer is not reloaded and stays below
                     // zero, so collision is tested every frame.
@@ -698,12 +698,12 @@ public class BiomechBaseBoss : BossBase
             this.CollTest();
         }
 
-        this.currentStateTime += elapsedTime;
+        this.stateTime += elapsedTime;
 
         this.groundInfo.GroundTimer += elapsedTime;
 
 
-        switch (this.currentState)
+        switch (this.state)
         {
             case Enemy.STATES.INIT:
                 this.CurrentState = Enemy.STATES.STAND;
@@ -751,11 +751,11 @@ public class BiomechBaseBoss : BossBase
                 }
                 break;
             case Enemy.STATES.JUMP_UP_PAD:
-                this.vel.X = Enemy.jumpPadVel.X;
+                this.vel.X = this.jumpPadVel.X;
 
                 // Launch lasts jumpPadLaunchTime, counted from entering the state, then normal
                 // gravity takes over as FALLING.
-                if (this.currentStateTime > Enemy.jumpPadLaunchTime)
+                if (this.stateTime > Enemy.jumpPadLaunchTime)
                 {
                     this.CurrentState = Enemy.STATES.FALLING;
                 }
@@ -940,7 +940,7 @@ public class BiomechBaseBoss : BossBase
                 this.knockbackTracker.addDamage(damage.amount);
 
                 if (this.knockbackTracker.isReady() == true &&
-                    this.currentState != Enemy.STATES.KNOCK_BACK &&
+                    this.state != Enemy.STATES.KNOCK_BACK &&
                     this.groundInfo.OnGround == true)
                 {
                     this.CurrentState = Enemy.STATES.KNOCK_BACK;

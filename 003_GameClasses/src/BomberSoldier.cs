@@ -179,14 +179,14 @@ public class BomberSoldier : SoldierBase
         {
             float frame = GetAnimFrame();
             // Sparks pause from just after the shoot frame through frame 31 of the normal attack.
-            if (!(CurrentAnimIndex() == (int)ENEMY_ANIMS.ATTACK_NORMAL &&
+            if (!(CurrentAnimIndex() == (int)ANIMS.SHOOT &&
                 (frame > gunShootFrame &&  frame <= 31)))
             {
                 UpdateSparks(frameTime.GetStep());
             }
         }
 
-        switch (currentState)
+        switch (state)
         {
             case STATES.DIE:
                 // blowedup makes the explosion and gore happen once per life; SpawnInSetup clears

@@ -96,9 +96,9 @@ public class BossBeacon : Enemy
             // Reset after the base setter so every state here starts its own timer from zero.
             base.CurrentState = value;
             
-            currentStateTime = 0;
+            stateTime = 0;
 
-            switch (currentState)
+            switch (state)
             {
                 case STATES.INIT:
                     DrawOn = false;
@@ -324,7 +324,7 @@ public class BossBeacon : Enemy
 
     override public void TriggerOn(int number)
     {
-        if (currentState == STATES.INIT)
+        if (state == STATES.INIT)
         {
             // INIT is checked first, so repeated triggers and stand-ons do nothing.
             CurrentState = STATES.FLY;          
@@ -360,9 +360,9 @@ public class BossBeacon : Enemy
     {
         base.Update(frameTime, newThreadIndex);
 
-        currentStateTime += frameTime.GetStep();
+        stateTime += frameTime.GetStep();
 
-        switch (currentState)
+        switch (state)
         {
             case STATES.INIT:
                 if (triggerObj.IsDead())
@@ -373,7 +373,7 @@ public class BossBeacon : Enemy
                 break;
             case STATES.FLY:
                 Pos = Pos + vel * frameTime.GetStep();
-                if (flyTime <= currentStateTime)
+                if (flyTime <= stateTime)
                 {
                     CurrentState = STATES.IDLE;
                 }
@@ -408,7 +408,7 @@ public class BossBeacon : Enemy
                 // the movie.
                 if (AnimDone())
                 {
-                    if (currentStateTime > waitChangeLevelTime)
+                    if (stateTime > waitChangeLevelTime)
                     {
                         // postMovieDirLink must be set, or this dereferences null.
                         postMovieDirObj.ForceOn();
@@ -443,13 +443,13 @@ public class BossBeacon : Enemy
                 }
                 break;
             case STATES.MOVIE_WAIT:
-                if (currentStateTime <= flyTime)
+                if (stateTime <= flyTime)
                 {
                     Pos = Pos + vel * frameTime.GetStep();
                 }
 
                 // Waits at least 1 second so the movie has started before its end is checked.
-                if (currentStateTime > 1000 &&
+                if (stateTime > 1000 &&
                     MidGame.MoviePlaying == false &&
                         MidGame.NonHeroMoviePlaying == false)
                 {
@@ -457,14 +457,14 @@ public class BossBeacon : Enemy
 
                     if (targetLoadVolume != null)
                     {
-                        // The hero teleport effect is started only once. currentStateTime is reset
+                        // The hero teleport effect is started only once. stateTime is reset
                         // again so MOVIE_WARP waits its full time after it.
                         if (!hasTeleported)
                         {
                             hasTeleported = true;
                             if (GetHero().IsDead() == false) // if the hero is already dead, this really isn't necessary, the animation will crash on the update
                             {
-                                currentStateTime = 0;
+                                stateTime = 0;
                                 GetHero().teleportEffect();
                             }
                         }
@@ -472,7 +472,7 @@ public class BossBeacon : Enemy
                 }
                 break;
             case STATES.MOVIE_WARP:
-                if (currentStateTime > waitChangeLevelTime)
+                if (stateTime > waitChangeLevelTime)
                 {
                     HeroObj player = GetHero();
                     if (player.IsDead() == false)
@@ -503,9 +503,9 @@ public class BossBeacon : Enemy
         StartMoveSound();
 
         // Loaded after the object was already removed: remove it again so it does not come back.
-        if( (currentState == STATES.DIE ||
-            currentState == STATES.MOVIE_WAIT ||
-            currentState == STATES.MOVIE_WARP)
+        if( (state == STATES.DIE ||
+            state == STATES.MOVIE_WAIT ||
+            state == STATES.MOVIE_WARP)
             && postMovieDeleteObj != null )
         {
             postMovieDeleteObj.CollOn = false;

@@ -57,7 +57,7 @@ public class Caterfighter : Enemy
 		{
 			// Leaving TRIGGER_WAIT is handled before the new state is applied, so the boss becomes
 			// visible and collidable again whatever the next state is.
-			current_old_state = state;
+			Enemy.STATES current_old_state = state;
 
 			float blendTimeDef = AnimBlend.defaultBlendTime;
 			switch( current_old_state )
@@ -179,7 +179,7 @@ public class Caterfighter : Enemy
 				break;
 				
 			case STATES.DEAD_VISIBLE:
-				HitFlagsOverride = (int)Enemy.HIT_TYPES.OTHER;
+				HitFlagsOverride = CollNode.ALL_HIT_FLAGS;
 				break;
 
 			case STATES.DIE:
@@ -192,7 +192,7 @@ public class Caterfighter : Enemy
 				
 				bodyTimer.reset();
 				
-				HitFlagsOverride = (int)Enemy.HIT_TYPES.OTHER;
+				HitFlagsOverride = CollNode.ALL_HIT_FLAGS;
 				
 				caterHead.Exploding = true;
 				caterHead.CollOn = false;
@@ -524,8 +524,8 @@ public class Caterfighter : Enemy
 			
 			// We use collTestTimer because we don't want pass-through objects 
 			// (like the bomber's bomb) to keep pushing us up each frame
-			if (ms.generalCollHit.collNode != null && ((ms.generalCollHit.collNode.HitFlags & (int)HIT_TYPES.WALKABLE) != 0 || 
-				(ms.generalCollHit.collNode.HitFlags & (int)HIT_TYPES.FLY_WALKABLE) != 0 && !ms.generalCollHit.startInside && vel.Y <= 0))
+			if (ms.generalCollHit.collNode != null && ((ms.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 || 
+				(ms.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && !ms.generalCollHit.startInside && vel.Y <= 0))
 			{
 				collTestTimer = 0;
 				
@@ -588,7 +588,7 @@ public class Caterfighter : Enemy
 
 		if ( level.LineCollFull( this, envSideCollFlags, startPos, endPos, ms.generalCollHit ) )
 		{
-			if (!ms.generalCollHit.startInside && ms.generalCollHit.collNode != null && !(ms.generalCollHit.gameObj is Caterfighter) && (ms.generalCollHit.collNode.HitFlags & (int)HIT_TYPES.WALKABLE) != 0)
+			if (!ms.generalCollHit.startInside && ms.generalCollHit.collNode != null && !(ms.generalCollHit.gameObj is Caterfighter) && (ms.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
 			{
 				collTestTimer = 0;
 				
@@ -1321,7 +1321,7 @@ public class Caterfighter : Enemy
 	protected void SetDeadHitFlags()
 	{
 		//hit by anything, not really necessary since already dead
-		HitFlagsOverride = (int)(HIT_TYPES.OTHER);
+		HitFlagsOverride = CollNode.ALL_HIT_FLAGS;
 	}
 	
 	/// <summary>

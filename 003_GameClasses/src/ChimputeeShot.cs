@@ -216,7 +216,7 @@ public class ChimputeeShot : EnemyShot
                         if (Shot.bulletColl && level.LineCollFull(this, attackCollFlags, oldPos, newPos, collInfo.generalCollHit))
                         {
                             //One way coll
-                            if ((collInfo.generalCollHit.collNode.HitFlags & (int)(COLL_TYPE.ONE_WAY_NEG)) != 0)
+                            if ((collInfo.generalCollHit.collNode.HitFlags & (int)CollNode.FlagEnum.BOUNCE) != 0)
                             {
                                 BounceShot(ref collInfo, updateStep);
                             }

@@ -43,15 +43,15 @@ public class ControlConfig
     /// </summary>
     public static string GetMouseStr(GameMouse.BUTTONS checkButton)
     {
-        if (checkButton == GameMouse.BUTTONS.LEFT)
+        if (checkButton == GameMouse.BUTTONS.LEFT_)
         {
             return StringsMore.LeftMouseButton;
         }
-        else if (checkButton == GameMouse.BUTTONS.RIGHT)
+        else if (checkButton == GameMouse.BUTTONS.RIGHT_)
         {
             return StringsMore.RightMouseButton;
         }
-        else if (checkButton == GameMouse.BUTTONS.MIDDLE)
+        else if (checkButton == GameMouse.BUTTONS.MIDDLE_)
         {
             return StringsMore.MiddleMouseButton;
         }
@@ -137,8 +137,8 @@ public class ControlConfig
         keyMenusCancel = Keys.Escape;
 
         // mouse
-        mouseShoot = GameMouse.BUTTONS.LEFT;
-        mouseJumpPad = GameMouse.BUTTONS.RIGHT;
+        mouseShoot = GameMouse.BUTTONS.LEFT_;
+        mouseJumpPad = GameMouse.BUTTONS.RIGHT_;
         mouseJump = GameMouse.BUTTONS.NONE;
         mouseJumpDown = GameMouse.BUTTONS.NONE;
         mouseSwapGuns = GameMouse.BUTTONS.NONE;
@@ -159,8 +159,8 @@ public class ControlConfig
     /// The field initializers here duplicate the values set in SetDefaultsKeyboard. If a default is
     /// changed in one place, it should be changed in the other as well.
     /// </summary>
-    public GameMouse.BUTTONS mouseShoot = GameMouse.BUTTONS.LEFT;
-    public GameMouse.BUTTONS mouseJumpPad = GameMouse.BUTTONS.RIGHT;
+    public GameMouse.BUTTONS mouseShoot = GameMouse.BUTTONS.LEFT_;
+    public GameMouse.BUTTONS mouseJumpPad = GameMouse.BUTTONS.RIGHT_;
     public GameMouse.BUTTONS mouseJump = GameMouse.BUTTONS.NONE;
     public GameMouse.BUTTONS mouseJumpDown = GameMouse.BUTTONS.NONE;
     public GameMouse.BUTTONS mouseSwapGuns = GameMouse.BUTTONS.NONE;
@@ -396,15 +396,15 @@ public class ControlConfig
             {
                 if (string.Compare(mLeft, checkStr, true) == 0)
                 {
-                    return GameMouse.BUTTONS.LEFT;
+                    return GameMouse.BUTTONS.LEFT_;
                 }
                 else if (string.Compare(mMiddle, checkStr, true) == 0)
                 {
-                    return GameMouse.BUTTONS.MIDDLE;
+                    return GameMouse.BUTTONS.MIDDLE_;
                 }
                 else if (string.Compare(mRight, checkStr, true) == 0)
                 {
-                    return GameMouse.BUTTONS.RIGHT;
+                    return GameMouse.BUTTONS.RIGHT_;
                 }
             }
         }

@@ -641,7 +641,7 @@ public class Enemy : GameObj
     public static void GibExplosion(GameObj obj, Vector2 hitPos, Vector2 hitNormal, float damageEffectsScale)
     {
     }
-    public static void StandardDamageEffects(GameObj obj, Vector2 hitPos, Vector2 hitNormal, float damageEffectsScale)
+    public static void StandardDamageEffects(GameObj obj, Vector2 hitPos, Vector2 hitNormal, float damageEffectsScale = 1f)
     {
     }
 

@@ -68,10 +68,10 @@ public class Femikaze : Enemy
 
     public override Enemy.STATES CurrentState
     {
-        get { return curState; }
+        get { return state; }
         set
         {
-            Enemy.STATES oldCurState = curState;
+            Enemy.STATES oldCurState = state;
             float newBlendTime = AnimBlend.defaultBlendTime;
 
             // Only leaving FALLING uses a short 50 blend; other states use the default blend.
@@ -86,12 +86,12 @@ public class Femikaze : Enemy
                     break;
             }
 
-            curState = value;
-            // elapsedTime restarts on every state change, including setting the same state again,
+            state = value;
+            // stateTime restarts on every state change, including setting the same state again,
             // so timed states such as JUMP_UP_PAD count from the last assignment.
-            elapsedTime = 0.0f;
+            stateTime = 0.0f;
 
-            switch (curState)
+            switch (state)
             {
 
                 case STATES.STAND:
@@ -569,10 +569,10 @@ public class Femikaze : Enemy
         oldPos = Pos;
         Pos = pos + vel * frameTime.GetStep();
         CollTest();
-        elapsedTime += timeStep;
+        stateTime += timeStep;
         groundInfo.GroundTimer += timeStep;
 
-		switch (curState)
+		switch (state)
 		{
 			case STATES.INIT:
 				CurrentState = STATES.STAND;
@@ -594,7 +594,7 @@ public class Femikaze : Enemy
                 break;
             case STATES.JUMP_UP_PAD:
                 vel.X = jumpPadVel.X;
-                if (elapsedTime > jumpPadLaunchTime)
+                if (stateTime > jumpPadLaunchTime)
                 {
                     CurrentState = STATES.FALLING;
                 }

@@ -36,9 +36,9 @@ public class FinalBossBeacon : BossBeacon
 
             base.CurrentState = value;
 
-            currentStateTime = 0;
+            stateTime = 0;
 
-            switch (currentState)
+            switch (state)
             {
                 case STATES.INIT:
                     DrawOn = false;
@@ -152,9 +152,9 @@ public class FinalBossBeacon : BossBeacon
         // Skips BossBeacon.Update so the final states below are the only ones that run.
         doLowUpdate(frameTime, newThreadIndex);
 
-        currentStateTime += frameTime.GetStep();
+        stateTime += frameTime.GetStep();
 
-        switch (currentState)
+        switch (state)
         {
             case STATES.INIT:
                 if (triggerObj.IsDead())
@@ -166,7 +166,7 @@ public class FinalBossBeacon : BossBeacon
                 break;
             case STATES.FLY:
                 Pos = Pos + vel * frameTime.GetStep();
-                if (flyTime <= currentStateTime)
+                if (flyTime <= stateTime)
                 {
                     CurrentState = STATES.IDLE;
                 }
@@ -182,12 +182,12 @@ public class FinalBossBeacon : BossBeacon
                 }
                 break;
             case STATES.MOVIE_WAIT:
-                if (currentStateTime <= flyTime)
+                if (stateTime <= flyTime)
                 {
                     Pos = Pos + vel * frameTime.GetStep();
                 }
 
-                if (currentStateTime > 1000 &&
+                if (stateTime > 1000 &&
                     MidGame.MoviePlaying == false &&
                         MidGame.NonHeroMoviePlaying == false)
                 {
@@ -219,7 +219,7 @@ public class FinalBossBeacon : BossBeacon
 
                 if (AnimDone())
                 {
-                    if (currentStateTime > waitChangeLevelTime)
+                    if (stateTime > waitChangeLevelTime)
                     {
                         postMovieDirObj.ForceOn();
 
@@ -251,7 +251,7 @@ public class FinalBossBeacon : BossBeacon
                 }
                 break;
             case STATES.MOVIE_WARP:
-                if (currentStateTime > waitChangeLevelTime)
+                if (stateTime > waitChangeLevelTime)
                 {
                     // Keeps every layer updating while exiting. The early return skips
                     // GatherCollExtents on this last frame.
@@ -276,7 +276,7 @@ public class FinalBossBeacon : BossBeacon
     {
         base.Draw(graphics, ddraw, camInfo);
 
-        if (currentState == STATES.MOVIE_WAIT &&
+        if (state == STATES.MOVIE_WAIT &&
             rollCredits)
         {
             // Keeps the hero alive while the credits roll, turned on again every frame.
@@ -290,7 +290,7 @@ public class FinalBossBeacon : BossBeacon
             Vector2 worldTranslate = MenuBase.translateAboutCenter(Vector2.Zero, MidGameAccess);
             worldTranslate.Y = worldTranslate.Y + 200;
 
-            BitmapFont fontToUse = LowGame.fonts[(int)GameFonts.Ariel_20_Bold];
+            BitmapFont fontToUse = LowGame.fonts[4];
             // to stop things from breaking when alpha is used
             LowGame.spriteBatch.End();
             LowGame.SpriteBatchBegin();
@@ -334,7 +334,7 @@ public class FinalBossBeacon : BossBeacon
         base.QuickLoad( sr );
 
         // Restores always-update during the credit and warp states after a quick load.
-        if( currentState == STATES.MOVIE_WAIT || currentState == STATES.MOVIE_WARP )
+        if( state == STATES.MOVIE_WAIT || state == STATES.MOVIE_WARP )
         {
             A_U = true;
             SetAlwaysUpdateLayers( true );

@@ -30,7 +30,7 @@ public class GSConnector : HudSpriteObj
 
         // This replaces the static shared animation array for every HudSpriteObj each time a
         // connector is constructed.
-        HudSpriteObj.spriteAnimShared = new SpriteAnimShared[(int)ANIMS.NUM_ANIMS];
+        HudSpriteObj.spriteAnimShared = new SpriteAnimShared[(int)ANIMS.MAX];
 
         cellWidth = 79;
         cellHeight = 79;
@@ -58,13 +58,13 @@ public class GSConnector : HudSpriteObj
 
         float slowSpeed = 1;
 
-        InitAnim(spriteSheet, (int)ANIMS.OPEN, true, 1, 1, new Point(0, 0), 1, slowSpeed);
+        InitAnim(spriteSheet, (int)ANIMS.IDLE, true, 1, 1, new Point(0, 0), 1, slowSpeed);
 
         CurrentState = STATES.IDLE;
 
         // Starting and then stopping the animation leaves it parked on frame 0. animLocked then
         // stops other state changes from replacing it.
-        PlayAnim((int)ANIMS.OPEN, playSpeed);
+        PlayAnim((int)ANIMS.IDLE, playSpeed);
         StopAnim();
 
         SetAnimFrame(0);

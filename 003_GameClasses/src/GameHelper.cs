@@ -239,7 +239,7 @@ public class OptionsSave
 
         // Achievement flags read from the file are followed by a refresh from Steam, which may
         // change them again.
-        SteamLinkHook.SH.UpdateAchievementsFromSteam();
+        SteamStuff.UpdateAchievementsFromSteam();
     }
 }
 
@@ -634,7 +634,7 @@ public class GroundInfo
 
     public bool OnJumpThrough()
     {
-        if (onGround && ((groundHitFlags & (int)CollHitGame.GROUND_FLAGS.JUMPTHROUGH) != 0))
+        if (onGround && ((groundHitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0))
             return true;
         else
             return false;
@@ -644,8 +644,8 @@ public class GroundInfo
     {
         // Standing on cosmetic geometry counts as standing on an enemy.
         if (onGround
-            && (((groundHitFlags & (int)CollHitGame.GROUND_FLAGS.ENEMY) != 0)
-                || ((groundHitFlags & (int)CollHitGame.GROUND_FLAGS.COSMETIC) != 0)
+            && (((groundHitFlags & CollNode.ALL_ENEMY) != 0)
+                || ((groundHitFlags & CollNode.COSMETIC) != 0)
                 )
             )
             return true;
@@ -746,7 +746,14 @@ public class DamageInfo
         HEAVY_EXPLOSION,
         FIRE,
         CHAINSAW,
-        INSTANT_DEATH
+        INSTANT_DEATH,
+        BLUNT_KILL,
+        BOMB,
+        BURNING,
+        KNOCKBACK,
+        NO_DEATH_DROP,
+        SLASH,
+        STATIC
     };
 
     public Style style;

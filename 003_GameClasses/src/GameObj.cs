@@ -25,6 +25,11 @@ public class GameObj : LowObj {
     public float updateDistSquared;
     protected float distSquaredToTarget = 0.0f;
 
+    /// <summary>
+    /// Plain defaults that menus and shots pass by name: no rotation, no blend-in, normal play speed.
+    /// </summary>
+    protected const float GlobalConstAngle = 0f, GlobalConstAnimStart = 0f, GlobalConstAnimSpeed = 1f;
+
     public static float rangeModifierDefault = 1.0f;
     private static float rangeModifier = rangeModifierDefault;
 

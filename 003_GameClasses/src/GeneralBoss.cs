@@ -70,10 +70,10 @@ public class GeneralBoss : Enemy
 		}
 		set
 		{
-			// Every state change restarts the state clock, so each "time >" test below counts from
+			// Every state change restarts the state clock, so each "stateTime >" test below counts from
 			// entry into the current state.
 			this.state = value;
-			this.time = 0f;
+			this.stateTime = 0f;
 			switch (this.state)
 			{
 			case Enemy.STATES.SAFE_WAIT:
@@ -252,7 +252,7 @@ public class GeneralBoss : Enemy
 		{
 			// Shake and the death cry only repeat during the first second of DIE. Blood keeps
 			// spraying every 300 ms for as long as this is called.
-			if (!this.IsDead() && this.time < 1000f)
+			if (!this.IsDead() && this.stateTime < 1000f)
 			{
 				MidGameAccess.CamShakeAndControllerVibration(MidGame.Rand, 0.5f, 10f, 300f, 5f, 5f, 300f);
 				this.playDeathSound();
@@ -293,7 +293,7 @@ public class GeneralBoss : Enemy
 		// Moves by the velocity from the last frame before the states below change it. FLY and
 		// SHOOT zero it, so only MOVIE_WARP actually moves the boss.
 		this.Pos = this.pos + this.vel * frameTime.GetStep();
-		this.time += frameTime.GetStep();
+		this.stateTime += frameTime.GetStep();
 		this.groundInfo.GroundTimer = this.groundInfo.GroundTimer + frameTime.GetStep();
 		switch (this.state)
 		{
@@ -332,7 +332,7 @@ public class GeneralBoss : Enemy
 			this.UpdateBlood(frameTime.GetStep());
 			// Waits at least one second, and for any movie to end, before going on to the fly-out
 			// phase.
-			if (!MidGame.NonHeroMoviePlaying && !MidGame.MoviePlaying && this.time > 1000f)
+			if (!MidGame.NonHeroMoviePlaying && !MidGame.MoviePlaying && this.stateTime > 1000f)
 			{
 				this.CurrentState = Enemy.STATES.MOVIE_WAIT;
 				this.A_U = true;
@@ -347,7 +347,7 @@ public class GeneralBoss : Enemy
 		}
 		case Enemy.STATES.DEAD_VISIBLE:
 		{
-			if (this.time > 200f)
+			if (this.stateTime > 200f)
 			{
 				this.CurrentState = Enemy.STATES.DEAD;
 				this.MidGameAccess.QuickSaveGameDataStart();
@@ -363,7 +363,7 @@ public class GeneralBoss : Enemy
 		{
 			this.vel = Vector2.Zero;
 			this.UpdateAction(frameTime);
-			if (this.time > GeneralBoss.flyTime)
+			if (this.stateTime > GeneralBoss.flyTime)
 			{
 				this.CurrentState = Enemy.STATES.SHOOT;
 			}
@@ -383,13 +383,13 @@ public class GeneralBoss : Enemy
 			// playing, the next branch waits for 3 s in this state.
 			if (!MidGame.NonHeroMoviePlaying && !MidGame.MoviePlaying)
 			{
-				if (this.time > 2000f)
+				if (this.stateTime > 2000f)
 				{
 					MovieDirectorVolume movieDirectorVolume = (MovieDirectorVolume)this.ConnectObj(this.deadFlyMovieDirectorLink);
 					movieDirectorVolume.ForceOn();
 				}
 			}
-			else if (this.time > 3000f)
+			else if (this.stateTime > 3000f)
 			{
 				this.CurrentState = Enemy.STATES.MOVIE_WARP;
 				this.finalBossObj.WarpIn();

@@ -270,7 +270,7 @@ public class GrenaderGrenade : EnemyShot
 						collShared.generalCollHit.Reset();
 						if (bulletColl && level.LineCollFull(this, EnemyShot.attackCollFlags, orgPos, movePos, collShared.generalCollHit))
 						{
-							if ((collShared.generalCollHit.collNode.HitFlags & (int)ColLayers.ENEMY_THROUGH_WALL) != 0)
+							if ((collShared.generalCollHit.collNode.HitFlags & (int)CollNode.FlagEnum.BOUNCE) != 0)
 							{
 								this.BounceShot(ref collShared, step);
 							}

@@ -64,7 +64,7 @@ public class GunSelector : SpriteGameObj
         // The texture is loaded only once, so later LoadContent calls keep the same one.
         if ( selector == null )
             {
-                selector = ((Game)MidGameAccess).Content.Load<Texture2D>( @"textures\menus\gunselector" );
+                selector = ((Microsoft.Xna.Framework.Game)MidGameAccess).Content.Load<Texture2D>( @"textures\menus\gunselector" );
                 }
         }
 

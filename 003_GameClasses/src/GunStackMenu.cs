@@ -705,7 +705,7 @@ public class GunStackMenu : MenuBase
                 LowGame.spriteBatch.End();
                 LowGame.SpriteBatchBegin();
 
-                BitmapFont normalFont = LowGame.fonts[(int)GlobalFonts.dialogFont]; 
+                BitmapFont normalFont = LowGame.fonts[4]; 
                 Vector2 wholePos = -subtitleOfs + new Vector2(0, -200);
 
                 if (talkingBitIndex == 0)
@@ -772,8 +772,8 @@ public class GunStackMenu : MenuBase
                 //draw text
                 Vector2 wholePos = HudObj.headTextPos + HudObj.headBoxRightTextPosAdd;
 
-                BitmapFont normalFont = LowGame.fonts[(int)GlobalFonts.dialogFont];
-                BitmapFont gameCutsceneFont = LowGame.fonts[(int)GlobalFonts.dialogFont];
+                BitmapFont normalFont = LowGame.fonts[4];
+                BitmapFont gameCutsceneFont = LowGame.fonts[4];
 
                 string printStr = tutorialParts[talkingWholeIndex].bits[talkingBitIndex].drawStr;
                 printStr = HudObj.StrButtonReplace(printStr, MidGameAccess);
@@ -861,7 +861,7 @@ public class GunStackMenu : MenuBase
                     connColor = Color.Red;
 
 
-                BitmapFont mainFont = LowGame.fonts[(int)GlobalFonts.dialogFont];
+                BitmapFont mainFont = LowGame.fonts[4];
                 
 
                 LowGame.spriteBatch.End();

@@ -249,14 +249,14 @@ public class HamsterBoss : BossBase
 	{
 		get
 		{
-			return currentState;
+			return state;
 		}
 		set
 		{
 			base.CurrentState = value;
-			currentState = value;
-			curStateTime = 0;
-			switch (currentState)
+			state = value;
+			stateTime = 0;
+			switch (state)
 			{
 				case Enemy.STATES.INIT:
 					switch (initState)
@@ -655,7 +655,7 @@ public class HamsterBoss : BossBase
 
 	public override bool IsDead()
 	{
-		if (currentState == Enemy.STATES.DIE && curStateTime > dieTime)
+		if (state == Enemy.STATES.DIE && stateTime > dieTime)
 			return true;
 		return false;
 	}
@@ -663,7 +663,7 @@ public class HamsterBoss : BossBase
 	public override void Update(FrameTime frameTime, int newThreadIndex)
 	{
 		base.Update(frameTime, newThreadIndex);
-		curStateTime += frameTime.GetStep();
+		stateTime += frameTime.GetStep();
 		checkAttackTimer.update(frameTime);
 		HeroObj hObj = GetHero();
 
@@ -671,7 +671,7 @@ public class HamsterBoss : BossBase
 		{
 			// The hero counts as underground when more than underGroundThresY below the boss. The
 			// X position is saved only once per dive, on the first frame.
-			if (hObj.PosSam.Y - pos.Y < -underGroundThresY && currentState!=Enemy.STATES.INIT)
+			if (hObj.PosSam.Y - pos.Y < -underGroundThresY && state!=Enemy.STATES.INIT)
 			{
 				if (!samUnderground)
 				{
@@ -698,14 +698,14 @@ public class HamsterBoss : BossBase
 			float oldXPos = pos.X;
 			// During INIT stage 0 the boss stays still. In later INIT stages it moves by vel, but
 			// gravity and collision stay off.
-			if (currentState != Enemy.STATES.INIT || initState>0)
+			if (state != Enemy.STATES.INIT || initState>0)
 			{
-				if (!inTube && currentState!=Enemy.STATES.INIT)
+				if (!inTube && state!=Enemy.STATES.INIT)
 				{
 					vel += frameTime.GetStep() * gravityVec;
 				}
 				Pos = pos + vel * frameTime.GetStep();
-				if (currentState != Enemy.STATES.INIT)
+				if (state != Enemy.STATES.INIT)
 				{
 					if (inWheel)
 					{
@@ -719,7 +719,7 @@ public class HamsterBoss : BossBase
 				GatherCollExtents(newThreadIndex);
 			}
 
-			if (inWheel && currentState!=Enemy.STATES.INIT)
+			if (inWheel && state!=Enemy.STATES.INIT)
 			{
 
 				wheelCenter.Pos =Pos+wheelOffset*new Vector2(FacingDirX,1);
@@ -807,7 +807,7 @@ public class HamsterBoss : BossBase
 							}
 						}
 
-						if (curStateTime > 3000)
+						if (stateTime > 3000)
 						{
 							initTimer.reset();
 							initState++;
@@ -819,7 +819,7 @@ public class HamsterBoss : BossBase
 						// The wheel is updated here only while not dropping. After 2000 in this
 						// state, dropping starts and the landing at Y 421 is handled below.
 						if(!wheelCenter.Dropping)wheelCenter.Update(frameTime, newThreadIndex);
-						if (curStateTime < 2000)
+						if (stateTime < 2000)
 							return;
 						initTimer.update(frameTime.GetStep());
 						if(wheelCenter.Dropping)wheelCenter.Update(frameTime, newThreadIndex);
@@ -835,7 +835,7 @@ public class HamsterBoss : BossBase
 								PlaySound("ExplosionKamikaze");
 								MidGameAccess.CamShakeAndControllerVibration(LevelAccess.Rand, 0.5f, 10, 800f, 10, 10, 1000);
 								wheelCenter.Dropping = false;
-								curStateTime = 0;
+								stateTime = 0;
 								DustPuff.LaunchGroupSpread(8, MidGameAccess, FxSparkLists.thisObj,
 									wheelCenter.Pos - Vector2.UnitY * colRad * 4,
 									6,
@@ -843,7 +843,7 @@ public class HamsterBoss : BossBase
 							}
 							else
 							{
-								if (curStateTime > 3000)
+								if (stateTime > 3000)
 								{
 
 									initTimer.reset();
@@ -907,7 +907,7 @@ public class HamsterBoss : BossBase
 						{
 							inTube = false;
 							RefreshSkel(newThreadIndex);
-							curStateTime = 0;
+							stateTime = 0;
 							initState++;
 							CurrentState = Enemy.STATES.INIT;
 						}
@@ -1034,7 +1034,7 @@ public class HamsterBoss : BossBase
 
 						Pos = pos + startPoint - endPoint;
 						RefreshSkel(newThreadIndex);
-						curStateTime = 0;
+						stateTime = 0;
 
 						vel.X = 0;
 						vel.Y = 0.8f;
@@ -1079,8 +1079,8 @@ public class HamsterBoss : BossBase
 							ManyList mList = HamsterGrenade.ObjListAccess;
 							for(int i=0;i<tubes.Length;i++)
 							{
-								HamsterGrenade hObj = (HamsterGrenade)HamsterGrenade.ObjListAccess.GetNew();
-								if (hObj != null)
+								HamsterGrenade grenade = (HamsterGrenade)HamsterGrenade.ObjListAccess.GetNew();
+								if (grenade != null)
 								{
 									// Bombs dropped from the tubes also lower bombsLeft. BOMB
 									// state sets the count again on entry.
@@ -1088,8 +1088,8 @@ public class HamsterBoss : BossBase
 									Vector2 dropVel = Vector2.Zero;
 									Vector2 dropPos = tubes[i].Pos;
 
-									hObj.Fire(mList, dropPos, FacingDirX, 1, dropVel, newThreadIndex);
-									hObj.dropTimer = 2000;
+									grenade.Fire(mList, dropPos, FacingDirX, 1, dropVel, newThreadIndex);
+									grenade.dropTimer = 2000;
 								}
 							}
 							tubeTimer.reset();
@@ -1110,7 +1110,7 @@ public class HamsterBoss : BossBase
 					{
 						inTube = false;
 						RefreshSkel(newThreadIndex);
-						curStateTime = 0;
+						stateTime = 0;
 
 						CurrentState = Enemy.STATES.RUN;
 					}
@@ -1251,8 +1251,8 @@ public class HamsterBoss : BossBase
 					bombTimer.reset();
 					ManyList mList = HamsterGrenade.ObjListAccess;
 					{
-						HamsterGrenade hObj = (HamsterGrenade)HamsterGrenade.ObjListAccess.GetNew();
-						if (hObj != null)
+						HamsterGrenade grenade = (HamsterGrenade)HamsterGrenade.ObjListAccess.GetNew();
+						if (grenade != null)
 						{
 							Vector2 velBase = vomitVelBase * FacingDirX ;
 							
@@ -1263,7 +1263,7 @@ public class HamsterBoss : BossBase
 							Vector2 dropPos = GetJoint(grenadeJoints[currentGrenadeJoint++]).DrawPos;
 							if (currentGrenadeJoint >= grenadeJoints.Length)
 								currentGrenadeJoint = 0;
-							hObj.Fire(mList, dropPos, FacingDirX, 1, dropVel, newThreadIndex);
+							grenade.Fire(mList, dropPos, FacingDirX, 1, dropVel, newThreadIndex);
 						}
 					}
 				}
@@ -1286,7 +1286,7 @@ public class HamsterBoss : BossBase
 				Pos -= new Vector2(0, 0.01f) * step;
 				// The boss fades out over dieTimeFull. IsDead is true after dieTime, so shakes and
 				// death sounds stop, but blood keeps spurting until the DEAD state.
-				Alpha = MathHelper.Lerp(1.0f, 0, curStateTime / dieTimeFull);
+				Alpha = MathHelper.Lerp(1.0f, 0, stateTime / dieTimeFull);
 				bloodTimer.update(step);
 				if (bloodTimer.isReady())
 				{
@@ -1310,12 +1310,12 @@ public class HamsterBoss : BossBase
 					}
 				}
 				// The other enemies are cleared only once, when dieTime is reached.
-				if (curStateTime >= dieTime && !killedAllEnemies)
+				if (stateTime >= dieTime && !killedAllEnemies)
 				{
 					KillAllEnemiesAndSpawners(newThreadIndex);
 					killedAllEnemies = true;
 				}
-				if (curStateTime > dieTimeFull)
+				if (stateTime > dieTimeFull)
 				{
 					CurrentState = Enemy.STATES.DEAD;
 				}
@@ -1413,7 +1413,7 @@ public class HamsterBoss : BossBase
 							// This relies on the order of Enemy.STATES: any state after INIT is
 							// sent to seek the tube nearest the hero. Going up a stage during INIT
 							// skips the tube trip.
-							if ((int)currentState > (int)(Enemy.STATES.INIT))
+							if ((int)state > (int)(Enemy.STATES.INIT))
 							{
 								CurrentState = Enemy.STATES.RUN;
 								seekSpot = true;
@@ -1564,7 +1564,7 @@ public class HamsterBoss : BossBase
 		currentStage = AnimNode.ReadIntInternational(sr);
 		// The boss bar is restored only when the boss was fighting when saved. The check uses the
 		// state that base.QuickLoad restored.
-		if (currentState != Enemy.STATES.INIT && !IsDead())
+		if (state != Enemy.STATES.INIT && !IsDead())
 		{
 			MidGame.BossCurrent = this;
 		}

@@ -64,7 +64,7 @@ public class HeroGrenade:HeroShot
         flyTime = 2000;
         usesJumpPad = true;
 
-        gunType =(int)HeroPersistInfo.GunNums.GRENADE;
+        gunType =(int)HeroGun.GUN_LIST.GRENADELAUNCHER;
     }
     /// <summary>
     /// Builds the shared pool only once; the preMakeShotList grenades are created then all marked
@@ -232,8 +232,8 @@ public class HeroGrenade:HeroShot
                             }
                             if (cInfo.generalCollHit.collNode.HitMaterial==CollNode.HitMaterialEnum.FLESH)
                             {
-                                BloodHit.LaunchGroupSpread(3, hitObj.MidGameAccess, FxSparkLists.thisObj, hitLoc, .3F, Vector2.UnitY, new Vector2(1,1), (int)BloodHit.GfxType.SPURT);
-                                BloodSpew.LaunchGroupSpread(4, hitObj.MidGameAccess, FxSparkLists.thisObj, hitLoc, MathHelper.TwoPi, Vector2.UnitY, new Vector2(1.4f, 1.4f), 1, (int)BloodSpew.GfxType.SPURT);
+                                BloodHit.LaunchGroupSpread(3, hitObj.MidGameAccess, FxSparkLists.thisObj, hitLoc, .3F, Vector2.UnitY, new Vector2(1,1), 0);
+                                BloodSpew.LaunchGroupSpread(4, hitObj.MidGameAccess, FxSparkLists.thisObj, hitLoc, MathHelper.TwoPi, Vector2.UnitY, new Vector2(1.4f, 1.4f), 1, 0);
                             }
 
                             // The explosion may come back null, so the direct hit is only applied

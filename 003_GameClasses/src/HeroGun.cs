@@ -302,7 +302,7 @@ public class HeroGun : GameObj
                 return true;
             }
 
-            if (gameMouse.ButtonDown((int)HeroObj.controlConfig[playerPadIndex].mouseShoot))
+            if (gameMouse.ButtonDown(HeroObj.controlConfig[playerPadIndex].mouseShoot))
             {
                 if (MidGame.MoviePlaying)
                 {
@@ -334,7 +334,7 @@ public class HeroGun : GameObj
                 return true;
             }
 
-            if (gameMouse.ButtonPressed((int)HeroObj.controlConfig[playerPadIndex].mouseShoot))
+            if (gameMouse.ButtonPressed(HeroObj.controlConfig[playerPadIndex].mouseShoot))
             {
                 return true;
             }

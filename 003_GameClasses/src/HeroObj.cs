@@ -3555,19 +3555,19 @@ public class HeroObj : GameObj
                         bendAngle += 0.2f;
 
                         //clean up the intersection
-                        if (bendAngle > MathHelp.Pi)
+                        if (bendAngle > MathHelper.Pi)
                         {
-                            bendAngle = -(MathHelp.TwoPi - bendAngle);
+                            bendAngle = -(MathHelper.TwoPi - bendAngle);
                             bendAngle += 0.2f;
                             bendAngle *= 0.4f;
                         }
                     }
                     else
                     {
-                        bendAngle += MathHelp.TwoPi * 0.35f;
+                        bendAngle += MathHelper.TwoPi * 0.35f;
                     }
 
-                    leftShoulder.drawInfo.angle = MathHelp.Pi * 0.5f * (bendAngle + startBackArmAngle);
+                    leftShoulder.drawInfo.angle = MathHelper.Pi * 0.5f * (bendAngle + startBackArmAngle);
 
                     currentSamObj.ReprocessJoint(leftShoulder, updateThreadIndex);
                 }
@@ -3595,7 +3595,7 @@ public class HeroObj : GameObj
                 if (!controlConfig[playerPadIndex].usingMouse && padRightStickDir.Length() < Controls.minStickMove
                         && !aiming)
                 {
-                    testAng = FacingDirX > 0 ? 0 : MathHelp.Pi;
+                    testAng = FacingDirX > 0 ? 0 : MathHelper.Pi;
                     checkGunJoint.drawInfo.angle = testAng;
                 }
                 else
@@ -3604,7 +3604,7 @@ public class HeroObj : GameObj
                     {
                         if (padRightStickDir.Length() < Controls.minStickMove)
                         {
-                            testAng = FacingDirX > 0 ? 0 : MathHelp.Pi;
+                            testAng = FacingDirX > 0 ? 0 : MathHelper.Pi;
                         }
                     }
 
@@ -3618,7 +3618,7 @@ public class HeroObj : GameObj
                 }
                 else
                 {
-                    checkGunJoint.drawInfo.angle = -testAng - MathHelp.Pi;
+                    checkGunJoint.drawInfo.angle = -testAng - MathHelper.Pi;
                 }
 
                 currentSamObj.ReprocessJoint(checkGunJoint, updateThreadIndex);
@@ -3636,7 +3636,7 @@ public class HeroObj : GameObj
                 }
                 else
                 {
-                    testAng = -checkGunJoint.drawInfo.angle - MathHelp.Pi;
+                    testAng = -checkGunJoint.drawInfo.angle - MathHelper.Pi;
                 }
             }
 
@@ -3660,13 +3660,13 @@ public class HeroObj : GameObj
 
         if (!controlConfig[playerPadIndex].usingMouse && padRightStickDir.Length() < Controls.minStickMove)
         {
-            testAng = FacingDirX > 0 ? 0 : MathHelp.Pi;
+            testAng = FacingDirX > 0 ? 0 : MathHelper.Pi;
         }
         else
         {
             if (padRightStickDir.Length() < Controls.minStickMove)
             {
-                testAng = FacingDirX > 0 ? 0 : MathHelp.Pi;
+                testAng = FacingDirX > 0 ? 0 : MathHelper.Pi;
             }
 
             if (FacingDirX > 0)
@@ -3675,7 +3675,7 @@ public class HeroObj : GameObj
             }
             else
             {
-                headJoint.drawInfo.angle = -testAng - MathHelp.Pi;
+                headJoint.drawInfo.angle = -testAng - MathHelper.Pi;
             }
 
             currentSamObj.ReprocessJoint(headJoint, updateThreadIndex);
@@ -3717,7 +3717,7 @@ public class HeroObj : GameObj
 
         if (controlConfig[playerPadIndex].usingMouse)
         {
-            Vector2 mouseDir = GameMouse.MouseScreenPosGame(MidGameAccess.graphics, MidGameAccess);
+            Vector2 mouseDir = GameMouse.MouseScreenPosGame(MidGameAccess.graphics);
 
             rightGunReticuleAimPos = AimReticuleStartPos() + mouseDir;
 
@@ -3850,14 +3850,14 @@ public class HeroObj : GameObj
                     PlayAnimSam((int) ANIMS_RUN_SHOOT.STAND_HIT_GROUND, blendTime, hitGroundMovePlaySpeed);
                 }
             }
-            else if (targetAimAngle > MathHelp.Pi * 1.3f && targetAimAngle < MathHelp.Pi * 1.8f)
+            else if (targetAimAngle > MathHelper.Pi * 1.3f && targetAimAngle < MathHelper.Pi * 1.8f)
             {
                 if (currentAnimIndex != (int) ANIMS_RUN_SHOOT.STAND_AIM_DOWN)
                 {
                     PlayAnimSam((int) ANIMS_RUN_SHOOT.STAND_AIM_DOWN, AnimBlend.defaultBlendTime, playSpeed);
                 }
             }
-            else if (targetAimAngle > MathHelp.Pi * 0.3f && targetAimAngle < MathHelp.Pi * 0.8f)
+            else if (targetAimAngle > MathHelper.Pi * 0.3f && targetAimAngle < MathHelper.Pi * 0.8f)
             {
                 if (currentAnimIndex != (int) ANIMS_RUN_SHOOT.STAND_AIM_UP)
                 {
@@ -3892,7 +3892,7 @@ public class HeroObj : GameObj
         if ((vel.X < 0 && FacingDirX > 0) ||
                 (vel.X > 0 && FacingDirX < 0))
         {
-            if (targetAimAngle > MathHelp.Pi * 1.3f && targetAimAngle < MathHelp.Pi * 1.8f)
+            if (targetAimAngle > MathHelper.Pi * 1.3f && targetAimAngle < MathHelper.Pi * 1.8f)
             {
                 if (currentAnimIndex != (int) ANIMS_RUN_SHOOT.RUN_BACK_DOWN)
                 {
@@ -3907,7 +3907,7 @@ public class HeroObj : GameObj
                     }
                 }
             }
-            else if (targetAimAngle > MathHelp.Pi * 0.3f && targetAimAngle < MathHelp.Pi * 0.8f)
+            else if (targetAimAngle > MathHelper.Pi * 0.3f && targetAimAngle < MathHelper.Pi * 0.8f)
             {
                 if (CurrentAnimIndexSam() != (int) ANIMS_RUN_SHOOT.RUN_BACK_UP)
                 {
@@ -3944,7 +3944,7 @@ public class HeroObj : GameObj
                 {
                     PlayAnimSam((int) ANIMS_RUN_SHOOT.RUN_HIT_GROUND, blendTime, hitGroundMovePlaySpeed);
                 }
-                else if (targetAimAngle > MathHelp.Pi * 1.3f && targetAimAngle < MathHelp.Pi * 1.8f)
+                else if (targetAimAngle > MathHelper.Pi * 1.3f && targetAimAngle < MathHelper.Pi * 1.8f)
                 {
                     if (currentAnimIndex != (int) ANIMS_RUN_SHOOT.RUN_DOWN)
                     {
@@ -3958,7 +3958,7 @@ public class HeroObj : GameObj
                         }
                     }
                 }
-                else if (targetAimAngle > MathHelp.Pi * 0.3f && targetAimAngle < MathHelp.Pi * 0.8f)
+                else if (targetAimAngle > MathHelper.Pi * 0.3f && targetAimAngle < MathHelper.Pi * 0.8f)
                 {
                     if (CurrentAnimIndexSam() != (int) ANIMS_RUN_SHOOT.RUN_UP)
                     {
@@ -4131,7 +4131,7 @@ public class HeroObj : GameObj
                     }
                     else
                     {
-                        gunsStackedCurrent[i].UpdatePosition(-rightGun.Angle - MathHelp.Pi,
+                        gunsStackedCurrent[i].UpdatePosition(-rightGun.Angle - MathHelper.Pi,
                             -gunStackerYTarget * currentPos - currentForward);
                     }
 
@@ -4149,7 +4149,7 @@ public class HeroObj : GameObj
 
     public void teleportEffect()
     {
-        ElectricSpawnSparks.LaunchGroupSpread(4, MidGameAccess, FxSparkLists.thisObj, this.Pos, 0, MathHelp.TwoPi,
+        ElectricSpawnSparks.LaunchGroupSpread(4, MidGameAccess, FxSparkLists.thisObj, this.Pos, 0, MathHelper.TwoPi,
                 Vector2.UnitY, Vector2.One, Color.White);
 
         FlashObj.LaunchGroupSpread(1, MidGameAccess, FxSparkLists.thisObj, this.Pos, 2, 4, 300, Color.White);
@@ -4429,7 +4429,7 @@ public class HeroObj : GameObj
                     {
                         sparkTimer = spawnEffectsTime;
 
-                        ElectricSpawnSparks.LaunchGroupSpread(2, MidGameAccess, FxSparkLists.thisObj, Pos, 150, MathHelp.TwoPi,
+                        ElectricSpawnSparks.LaunchGroupSpread(2, MidGameAccess, FxSparkLists.thisObj, Pos, 150, MathHelper.TwoPi,
                                 Vector2.UnitY, new Vector2(1.5f), Color.White);
 
                         FlashObj.LaunchGroupSpread(1, MidGameAccess, FxSparkLists.thisObj, Pos, 2, 4, 100, Color.White);
@@ -4749,8 +4749,8 @@ public class HeroObj : GameObj
                 }
                 else
                 {
-                    sideAdjustY = MathHelp.RotateVector(sideAdjustY, -rightGun.Angle - MathHelp.Pi);
-                    sideAdjustX = MathHelp.RotateVector(-sideAdjustX, -rightGun.Angle - MathHelp.Pi);
+                    sideAdjustY = MathHelp.RotateVector(sideAdjustY, -rightGun.Angle - MathHelper.Pi);
+                    sideAdjustX = MathHelp.RotateVector(-sideAdjustX, -rightGun.Angle - MathHelper.Pi);
                 }
                 float padGunStackerCheckDir = padRightStickDir.Y - padRightStickDirOld.Y;
                 //test rotating stack angle (handling this is a bit hacky right now - if gun is above 
@@ -4942,7 +4942,7 @@ public class HeroObj : GameObj
         else
         {
             float flashVal = 100;
-            HudObj.staticHud.damageEdge.DrawAlpha = (byte)(((255f - Math.Abs(flashVal * (float)Math.Sin(MathHelp.Pi*10 * confusionTime / maxConfusionTime)))) 
+            HudObj.staticHud.damageEdge.DrawAlpha = (byte)(((255f - Math.Abs(flashVal * (float)Math.Sin(MathHelper.Pi*10 * confusionTime / maxConfusionTime)))) 
                 * confusionTime / maxConfusionTime);
         }
         //Draw the base
@@ -4980,7 +4980,7 @@ public class HeroObj : GameObj
 
                         if (FacingDirX > 0)
                         {
-                            wingAngle = MathHelp.VectorToAng(firstPos - lastPos) - MathHelp.Pi;
+                            wingAngle = MathHelp.VectorToAng(firstPos - lastPos) - MathHelper.Pi;
                         }
                         else
                         {
@@ -5165,7 +5165,7 @@ public class HeroObj : GameObj
                         if (null != damage.damager && damage.damager is Lava)
                         {
                             BurnFire.LaunchGroupSpread(1, null, MidGameAccess, FxSparkLists.thisObj, damage.hitPos + new Vector2(0,-25),
-                                MathHelp.TwoPi, Vector2.UnitY, Vector2.One, false, 1000);
+                                MathHelper.TwoPi, Vector2.UnitY, Vector2.One, false, 1000);
                         }
 
                         float damageNum;

@@ -44,6 +44,13 @@ public class HeroPersist
     public bool[] gunsCollected = new bool[8 * HeroObj.maxGunsPerType];
     public bool[] gunsCollectedCheatProtect = new bool[8 * HeroObj.maxGunsPerType];
     /// <summary>
+    /// Gun type numbers, the same values as HeroGun.GUN_LIST (indices into gunAmmos).
+    /// </summary>
+    public const int WEAPON_MACHINEPISTOL = (int)HeroGun.GUN_LIST.MACHINEPISTOL, WEAPON_SHOTGUN = (int)HeroGun.GUN_LIST.SHOTGUN,
+        WEAPON_TOMMYGUN = (int)HeroGun.GUN_LIST.TOMMYGUN, WEAPON_LASERGUN = (int)HeroGun.GUN_LIST.LASERGUN,
+        WEAPON_ROCKETLAUNCHER = (int)HeroGun.GUN_LIST.ROCKETLAUNCHER, WEAPON_CHAINSAW = (int)HeroGun.GUN_LIST.CHAINSAW,
+        WEAPON_GRENADELAUNCHER = (int)HeroGun.GUN_LIST.GRENADELAUNCHER, WEAPON_FLAMETHROWER = (int)HeroGun.GUN_LIST.FLAMETHROWER;
+    /// <summary>
     /// Index is the gun type; Reset writes that index back into GunType, so the order here must
     /// match the gun type numbering.
     /// </summary>

@@ -172,7 +172,7 @@ public class Longi : DinoBase
                 if ((vel.X > 0 && facingDirX > 0) || (vel.X < 0 && facingDirX < 0))
                 {
                     vel.X = 0;
-                    if (currentState == STATES.RUN)
+                    if (state == STATES.RUN)
                     {
                         // Jumps at most once per 5 seconds; between jumps a wall turns the
                         // creature around.
@@ -208,21 +208,21 @@ public class Longi : DinoBase
     static float forwardTestLen = 140.0f;
 
     /// <summary>
-    /// Each state entry sets up its animation and speed and clears currentStateTime. STAND and IDLE
+    /// Each state entry sets up its animation and speed and clears stateTime. STAND and IDLE
     /// stop all movement, including vertical.
     /// </summary>
     public override STATES CurrentState
     {
         get
         {
-            return currentState;
+            return state;
         }
         set
         {
-            STATES saveCurrentState = currentState;
-            currentState = value;
+            STATES saveCurrentState = state;
+            state = value;
 
-            switch (currentState)
+            switch (state)
             {
                 case STATES.INIT:
                     break;
@@ -244,7 +244,7 @@ public class Longi : DinoBase
                     PlayAnim((int)ANIMS.DIE, AnimBlend.defaultBlendTime, playSpeedDef);
                     break;
             }
-            currentStateTime = 0;
+            stateTime = 0;
         }
     }
 
@@ -289,7 +289,7 @@ public class Longi : DinoBase
     override public void Update( FrameTime frameTime, int newThreadIndex )
     {
         // Counted before base.Update so this frame's state logic sees the new time.
-        currentStateTime += frameTime.GetStep();
+        stateTime += frameTime.GetStep();
 
         base.Update( frameTime, newThreadIndex);
 
@@ -313,7 +313,7 @@ public class Longi : DinoBase
 
         }
 
-        switch (currentState)
+        switch (state)
         {
             case STATES.INIT:
                 CurrentState = STATES.IDLE;

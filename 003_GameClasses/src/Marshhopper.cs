@@ -57,16 +57,16 @@ public class Marshhopper : Enemy
     {
         get
         {
-            return currentState;
+            return state;
         }
         set
         {
-            Enemy.STATES oldState = currentState;
+            Enemy.STATES oldState = state;
             float blendTime = AnimBlend.defaultBlendTime;
-            currentState = value;
-            currentStateTime = 0.0f;
+            state = value;
+            stateTime = 0.0f;
 
-            switch (currentState)
+            switch (state)
             {
                 case Enemy.STATES.STAND:
                     vel = Vector2.Zero;
@@ -241,7 +241,7 @@ public class Marshhopper : Enemy
                 ClearGround();
                 if (!IsDead())
                 {
-                    if (currentState != STATES.JUMP_ATTACK && currentState != STATES.FALLING)
+                    if (state != STATES.JUMP_ATTACK && state != STATES.FALLING)
                     {
                         CurrentState = Enemy.STATES.FALLING;
                     }
@@ -256,7 +256,7 @@ public class Marshhopper : Enemy
             dirMult = facingDirX;
         // While falling, the side opposite to the movement is also tested, so the hopper isn't
         // left overlapping a wall behind it.
-        if (currentState == Enemy.STATES.FALLING)
+        if (state == Enemy.STATES.FALLING)
         {
             desiredPos = Pos - forwardTestLen*dirMult*UniformScale*Vector2.UnitX;	//Would be better with an angle for this
             collShared.generalCollHit.Reset();
@@ -357,7 +357,7 @@ public class Marshhopper : Enemy
         // frame unless a hit inside CollTest resets it to 0.
         if (collTestTimer < 0)
         {
-            if (currentState != Enemy.STATES.FALLING && currentState != Enemy.STATES.JUMP_ATTACK && currentState != Enemy.STATES.JUMP_UP_PAD)
+            if (state != Enemy.STATES.FALLING && state != Enemy.STATES.JUMP_ATTACK && state != Enemy.STATES.JUMP_UP_PAD)
                 collTestTimer = collTestTime;
             CollTest();
         }
@@ -370,17 +370,17 @@ public class Marshhopper : Enemy
         Pos = pos + vel * frameTime.GetStep();
         if (!groundInfo.OnGround)
         {
-            if (currentState == Enemy.STATES.JUMP_ATTACK)
+            if (state == Enemy.STATES.JUMP_ATTACK)
                 vel += frameTime.GetStep() * diveGravityVec;
-            else if (currentState == Enemy.STATES.JUMP_UP_PAD)
+            else if (state == Enemy.STATES.JUMP_UP_PAD)
                 vel += frameTime.GetStep() * jumpPadGravityVec;
             else
                 vel += frameTime.GetStep() * gravityVec;
         }
 
-        currentStateTime += amtToMove;
+        stateTime += amtToMove;
         groundInfo.GroundTimer += amtToMove;
-        switch (currentState)
+        switch (state)
         {
             case STATES.INIT:
                 CurrentState = Enemy.STATES.STAND;
@@ -390,7 +390,7 @@ public class Marshhopper : Enemy
                 break;
             case STATES.JUMP_UP_PAD:
                 vel.X = jumpPadVel.X;
-                if (currentStateTime > jumpPadLaunchTime)
+                if (stateTime > jumpPadLaunchTime)
                 {
                     CurrentState = Enemy.STATES.FALLING;
                 }

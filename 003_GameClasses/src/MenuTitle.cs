@@ -143,7 +143,7 @@ public void DrawTitle(GraphicsDeviceManager graphics, DebugDraw ddraw,
 private void DrawActive( GraphicsDeviceManager graphics, DebugDraw ddraw,
 																CamInfo camInfo )
 {
-	SpriteFont font = LowGame.fonts[(int)MENU_FONT_INDEX.FONT_LARGE].Font;
+	SpriteFont font = LowGame.fonts[5].Font;
 
 	Vector2 position = new Vector2(
 			  graphics.GraphicsDevice.Viewport.X +
@@ -239,13 +239,13 @@ public override void Draw(GraphicsDeviceManager graphics, DebugDraw ddraw,
 		     graphics.GraphicsDevice.Viewport.Height * 0.6f);
 
 		{
-			SpriteFont font = LowGame.fonts[(int)MENU_FONT_INDEX.FONT_LARGE].Font;
+			SpriteFont font = LowGame.fonts[5].Font;
 			ShadowDrawString(LowGame.spriteBatch, font, LoadStr1,
 				position - (font.MeasureString(LoadStr1) * copyrightScale) * 0.5f,
 				copyrightScale, Color.LightGoldenrodYellow, 0f);
 
 			position.Y += 35;
-			SpriteFont smallerFont = LowGame.fonts[(int)MENU_FONT_INDEX.FONT_MEDIUM].Font;
+			SpriteFont smallerFont = LowGame.fonts[4].Font;
 			ShadowDrawString(LowGame.spriteBatch, smallerFont, LoadStr2,
 				position - (smallerFont.MeasureString(LoadStr2) * 0.5f),
 				Vector2.One,

@@ -83,15 +83,15 @@ public class ObbedexHorse : Enemy
     public static float obbedexScale = 0.45f;
 
     /// <summary>
-    /// Setting the state always restarts curTime; the old state is read first so FALLING or
+    /// Setting the state always restarts stateTime; the old state is read first so FALLING or
     /// DIVE_SWIPE can shorten the blend and leaving RUN can stop its loop sound.
     /// </summary>
     public override Enemy.STATES CurrentState
     {
-        get { return currentState; }
+        get { return state; }
         set
         {
-            Enemy.STATES oldState = currentState;
+            Enemy.STATES oldState = state;
             float blendTime = AnimBlend.defaultBlendTime;
             switch (oldState)
             {
@@ -103,9 +103,9 @@ public class ObbedexHorse : Enemy
                     StopSound(ref runSound);
                     break;
             }
-            currentState = value;
-            curTime = 0.0f;
-            switch (currentState)
+            state = value;
+            stateTime = 0.0f;
+            switch (state)
             {
                 case Enemy.STATES.STAND:
                     vel = Vector2.Zero;
@@ -585,7 +585,7 @@ public class ObbedexHorse : Enemy
         }
         CollTest();
 
-        curTime += step;
+        stateTime += step;
         groundInfo.GroundTimer += step;
 
         switch (CurrentState)
@@ -598,7 +598,7 @@ public class ObbedexHorse : Enemy
                 break;
             case Enemy.STATES.POST_DIVE_STAND:
                 // Lie there for a bit
-                if (curTime > postDiveRecoverTime)
+                if (stateTime > postDiveRecoverTime)
                 {
                     checkAttackTimer = 0.0f;
                     CurrentState = Enemy.STATES.STAND;
@@ -620,7 +620,7 @@ public class ObbedexHorse : Enemy
                 break;
             case Enemy.STATES.JUMP_UP_PAD:
                 vel.X = jumpPadVel.X;
-                if (curTime > Enemy.jumpPadLaunchTime)
+                if (stateTime > Enemy.jumpPadLaunchTime)
                 {
                     CurrentState = Enemy.STATES.FALLING;
                 }

@@ -325,7 +325,7 @@ public class PowerupBase : GameObj
                 PlaySound("Armorpickup");
                 HudObj.staticHud.DoHUDMessage(pickupMessage, false, -1);
             }
-            else if (this is HealthBigHeart)
+            else if (this is HealthBox)
             {
                 PlaySound("HealthXXL");
                 HudObj.staticHud.DoHUDMessage(pickupMessage, false, -1);

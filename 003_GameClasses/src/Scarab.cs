@@ -117,7 +117,7 @@ public class Scarab : Enemy
         set
         {
             flying = value;
-            if (k == STATES.FALLING && flying)
+            if (state == STATES.FALLING && flying)
             {
                 CurrentState = STATES.STAND;
                 standTime.reset();
@@ -131,7 +131,7 @@ public class Scarab : Enemy
         set
         {
             flyBySpecial = value;
-            if (k == STATES.FALLING && flyBySpecial)
+            if (state == STATES.FALLING && flyBySpecial)
             {
                 CurrentState = STATES.FLYBY_SPECIAL;
             }
@@ -289,15 +289,15 @@ public class Scarab : Enemy
     {
         get
         {
-            return k;
+            return state;
         }
         set
         {
             float blendTime = AnimBlend.defaultBlendTime;
-            // First switch runs exit actions for the state being left, using the old k; the second
+            // First switch runs exit actions for the state being left, using the old state; the second
             // switch runs entry actions for the new one. Swapping their order would make the exit
             // actions act on the new state.
-            switch (k)
+            switch (state)
             {
                 case STATES.INIT:
                     DrawOn = true;  // was turned off, or at least was intended to be so
@@ -319,11 +319,11 @@ public class Scarab : Enemy
                     break;
             }
 
-            k = value;
-            // l counts time spent in the current state; Update adds the timestep each frame and
+            state = value;
+            // stateTime counts time spent in the current state; Update adds the timestep each frame and
             // checks it against thresholds such as chaseTime and postDiveRecoverTime.
-            l = 0;  // nice to reset the local state timer here
-            switch (k)
+            stateTime = 0;  // nice to reset the local state timer here
+            switch (state)
             {
 
                 case STATES.INIT:
@@ -633,7 +633,7 @@ public class Scarab : Enemy
                 Vector2 downTestPos = posTest - downTestDust * UniformScale * Vector2.UnitY;
                 collShared.generalCollHit.Reset();
                 debugDraw.DrawLine(posTest, downTestPos, Vector3.UnitY);
-                if (level.LineCollFull(this, HitChecker.COLL_FLAG_ENV, posTest, downTestPos, collShared.generalCollHit))
+                if (level.LineCollFull(this, CollNode.SOLID, posTest, downTestPos, collShared.generalCollHit))
                 {
                     float distSolid = posTest.Y - collShared.generalCollHit.pos.Y;
                     // Dust strength falls with height: touching ground gives 0.7, ground at the
@@ -682,12 +682,12 @@ public class Scarab : Enemy
 
         // Ground tests run for dead, walking or intro-flying Scarabs; a normally flying one never
         // lands here.
-        if (IsDead() || !flying || k == STATES.FLY_INTRO)
+        if (IsDead() || !flying || state == STATES.FLY_INTRO)
         {
             {
                 // On the ground a different flag mask is used than in the air, so surfaces it can
                 // stand on differ from those it lands on.
-                int barrierFlags = groundInfo.OnGround ? 16448 : HitChecker.COLL_FLAG_ENV;
+                int barrierFlags = groundInfo.OnGround ? 16448 : CollNode.SOLID;
                 if (level.LineCollFull(this, barrierFlags,
                     oldPosTest, posTest, collShared.generalCollHit))
                 {
@@ -697,7 +697,7 @@ public class Scarab : Enemy
                     }
 
                     if (collShared.generalCollHit.collNode != null &&
-                        ( (collShared.generalCollHit.collNode.HitFlags & HitChecker.COLL_FLAG_ENV) != 0 ||
+                        ( (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 ||
                           (collShared.generalCollHit.collNode.HitFlags & 128) != 0 &&
                                 !collShared.generalCollHit.startInside && vel.Y <= 0)
                         )
@@ -735,7 +735,7 @@ public class Scarab : Enemy
                                         CurrentState = STATES.FALL_RECOVER;
                                     }
                                     else
-                                        if (k == STATES.FLY_INTRO)
+                                        if (state == STATES.FLY_INTRO)
                                         {
                                             MidGameAccess.CamShakeAndControllerVibration(LevelAccess.Rand, 7, 10, 500, 10, 10, 1000);
                                             CurrentState = STATES.TAUNT_INTRO;
@@ -769,7 +769,7 @@ public class Scarab : Enemy
                         }
                         else
                         {
-                            if (k == STATES.CHARGE)
+                            if (state == STATES.CHARGE)
                             {
                                 dustTimer.update(timestep);
                                 if (dustTimer.isReady())
@@ -807,7 +807,7 @@ public class Scarab : Enemy
                             ClearGround();
                             if (!IsDead())
                             {
-                                if (k != STATES.FALLING && !flying)
+                                if (state != STATES.FALLING && !flying)
                                 {
                                     CurrentState = STATES.FALLING;
                                 }
@@ -832,7 +832,7 @@ public class Scarab : Enemy
             }
 
             // if falling, check horizontal that way too
-            if (k == STATES.FALLING)
+            if (state == STATES.FALLING)
             {
                 // While falling the side test also runs backward, so walls on both sides stop
                 // drift.
@@ -842,7 +842,7 @@ public class Scarab : Enemy
                 if (level.LineCollFull(this, Enemy.envSideCollFlags, oldPosTest, posTest, collShared.generalCollHit))
                 {
                     if (!collShared.generalCollHit.startInside && collShared.generalCollHit.collNode != null
-                               && (collShared.generalCollHit.collNode.HitFlags & HitChecker.COLL_FLAG_ENV) != 0)
+                               && (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                     {
                         collTestTimer = 0;
 
@@ -853,7 +853,7 @@ public class Scarab : Enemy
                         if (vel.X > 0 && facingDirX > 0 || vel.X < 0 && facingDirX < 0)
                         {
                             vel.X = 0;
-                            if (k == STATES.RUN)
+                            if (state == STATES.RUN)
                             {
                                 CalcWalkSpeed();
                             }
@@ -868,7 +868,7 @@ public class Scarab : Enemy
             if (level.LineCollFull(this, Enemy.envSideCollFlags, oldPosTest, posTest, collShared.generalCollHit))
             {
                 if (!collShared.generalCollHit.startInside && collShared.generalCollHit.collNode != null 
-                    && (collShared.generalCollHit.collNode.HitFlags & HitChecker.COLL_FLAG_ENV) != 0 )
+                    && (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 )
                 {
                     collTestTimer = 0;
 
@@ -881,14 +881,14 @@ public class Scarab : Enemy
                     if (vel.X > 0 && facingDirX > 0 || vel.X < 0 && facingDirX < 0)
                     {
                         vel.X = 0;
-                        if (k == STATES.RUN)
+                        if (state == STATES.RUN)
                         {
                             // A running Scarab that hits a wall turns around; a charging one ends
                             // the charge with dust, camera shake and a crash sound.
                             FacingDirX = -FacingDirX;
                             CalcWalkSpeed();
                         }
-                        else if (k == STATES.CHARGE)
+                        else if (state == STATES.CHARGE)
                         {
                             CurrentState = STATES.CHARGE_END;
                             DustPuff.LaunchGroupSpread(
@@ -963,20 +963,20 @@ public class Scarab : Enemy
                     ClearGround();
                     CalcJumpSpeed();
                 }
-                else if (k == STATES.RUN)
+                else if (state == STATES.RUN)
                 {
                     // After chaseTime (1000 ms) of running it stops to attack from standing.
-                    if (l > chaseTime)  // ran for a while, now stand and attack
+                    if (stateTime > chaseTime)  // ran for a while, now stand and attack
                     {
                         CurrentState = STATES.STAND;
                     }
                 }
                 else
-                    if (k != STATES.RUN && absPlayDistX > approachDist)
+                    if (state != STATES.RUN && absPlayDistX > approachDist)
                 {
                     CurrentState = STATES.RUN;
                 }
-                if (k == STATES.RUN)
+                if (state == STATES.RUN)
                 {
                     CalcWalkSpeed();
                 }
@@ -990,12 +990,12 @@ public class Scarab : Enemy
     {
         base.Update(frameTime, newThreadIndex);
         // Movies freeze the Scarab except during its own intro, which plays alongside it.
-        if (k != STATES.FLY_INTRO && k != STATES.TAUNT_INTRO &&
+        if (state != STATES.FLY_INTRO && state != STATES.TAUNT_INTRO &&
             (MidGame.MoviePlaying || MidGame.NonHeroMoviePlaying))  // if this is "Intro" then ignore the MoviePlaying because this movie is on-screen only and follows this same boss.
         {
             return;
         }
-        if (k == STATES.INIT && triggerObj != null)
+        if (state == STATES.INIT && triggerObj != null)
         {
             if (!triggerObj.isActive())
             {
@@ -1011,7 +1011,7 @@ public class Scarab : Enemy
             chargeTime.update(frameTime);
             betweenFlames.update(frameTime);
 
-            if (k == STATES.JUMP_UP_PAD)
+            if (state == STATES.JUMP_UP_PAD)
             {
                 vel += timestep * jumpPadGravityVec;
             }
@@ -1022,7 +1022,7 @@ public class Scarab : Enemy
         }
         else
         {
-            if (k == STATES.DIE_FALLING || k == STATES.FALLING)
+            if (state == STATES.DIE_FALLING || state == STATES.FALLING)
             {
                 vel += timestep * gravityVec;
             }
@@ -1034,13 +1034,13 @@ public class Scarab : Enemy
         Pos = pos + vel * timestep;
 
         // FLYBY_SPECIAL skips collision completely, so the flyby passes through geometry.
-        if (k != STATES.FLYBY_SPECIAL && (!IsDead() || k == STATES.FALLING))
+        if (state != STATES.FLYBY_SPECIAL && (!IsDead() || state == STATES.FALLING))
         {
             collTestTimer -= timestep;
             if (collTestTimer < 0)
             {
                 // FALLING and JUMP_UP_PAD test every frame; other states test every 50 ms.
-                if (k != STATES.FALLING && k != STATES.JUMP_UP_PAD)
+                if (state != STATES.FALLING && state != STATES.JUMP_UP_PAD)
                 {
                     collTestTimer = collTestTime;
                 }
@@ -1050,10 +1050,10 @@ public class Scarab : Enemy
         CollTestDustFly(timestep);
 
 
-        l += timestep;
+        stateTime += timestep;
         groundInfo.GroundTimer += timestep;
 
-        switch (k)
+        switch (state)
         {
             case STATES.INIT:
                 if (triggerObj != null && flyIntroDestVol != null)
@@ -1082,7 +1082,7 @@ public class Scarab : Enemy
             case STATES.TAUNT_INTRO:
                 // Waits 500 ms after landing before the taunt. The taunt runs CHARGE_REV, shakes
                 // at frame 28, then SHOOT_FIRE at half speed before going to STAND.
-                if (l > 500)
+                if (stateTime > 500)
                 {
                         if (CurrentAnimIndex() == (int)ANIMS.CHARGE_REV)
                         {
@@ -1152,7 +1152,7 @@ public class Scarab : Enemy
                 }
                 break;
             case STATES.POST_SWIPE:
-                if (l > postDiveRecoverTime)
+                if (stateTime > postDiveRecoverTime)
                 {
                     checkAttackTimer = 0;
                     CurrentState = STATES.STAND;
@@ -1305,7 +1305,7 @@ public class Scarab : Enemy
                 break;
             case STATES.JUMP_UP_PAD:
                 vel.X = jumpPadVel.X;
-                if (l > jumpPadLaunchTime)
+                if (stateTime > jumpPadLaunchTime)
                 {
                     CurrentState = STATES.FALLING;
                 }
@@ -1411,7 +1411,7 @@ public class Scarab : Enemy
             knockbackTracker.addDamage(damage.amount);
             // Knockback only on the ground and not while already knocked back.
             if (knockbackTracker.isReady() && 
-                groundInfo.OnGround && k != STATES.KNOCK_BACK  // already in knockback recovery
+                groundInfo.OnGround && state != STATES.KNOCK_BACK  // already in knockback recovery
                 )
             {
                 PlaySound("ScarabHurt");
@@ -1634,7 +1634,7 @@ public class Scarab : Enemy
     {
         base.QuickLoad(sr);
         // Kept before Flying is set, because that setter can change the state.
-        STATES holdState = k;
+        STATES holdState = state;
         // Goes through the Flying property rather than the field, so a load that finds the Scarab
         // FALLING while flying switches it to STAND.
         Flying = ReadBool(sr);
@@ -1644,7 +1644,7 @@ public class Scarab : Enemy
         // (animation, sounds, velocity), so the restored state rebuilds its side effects; the
         // Flying setter above may have changed the state, which this undoes.
         CurrentState = holdState;
-        if (k == STATES.FLYBY_SPECIAL)
+        if (state == STATES.FLYBY_SPECIAL)
         {
             // The FLYBY_SPECIAL entry action sets a fresh launch velocity from the hero's side;
             // this puts back the saved velocity so the flyby continues mid-arc instead of
@@ -1654,7 +1654,7 @@ public class Scarab : Enemy
 
         // The boss marker is only set by the intro trigger and cleared on death, so a restored
         // intro boss that is alive and past INIT has to be registered again here.
-        if (!IsDead() && triggerObj != null && flyIntroDestVol != null && k != STATES.INIT)
+        if (!IsDead() && triggerObj != null && flyIntroDestVol != null && state != STATES.INIT)
         {
             MidGame.BossCurrent = this;
         }

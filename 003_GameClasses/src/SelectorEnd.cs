@@ -26,7 +26,7 @@ public class SelectorEnd : GameObj
 		// The selector has no collision and keeps updating off screen so its animation runs while
 		// the camera is elsewhere.
 		this.CollOn = false;
-		this.UpdateOffScreen = true;
+		this.A_U = true;
 	}
 
 	public override void PostLoad()

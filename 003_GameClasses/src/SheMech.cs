@@ -42,10 +42,10 @@ public class SheMech : BossBase
             }
 
 
-            // currentState is written before stateTimer is cleared and the switch runs, so every
+            // state is written before stateTime is cleared and the switch runs, so every
             // case below sees the new state.
-            currentState = value;
-            stateTimer = 0.0f;
+            state = value;
+            stateTime = 0.0f;
             switch (CurrentState)
             {
                 case STATES.STAND:
@@ -334,7 +334,7 @@ public class SheMech : BossBase
     {
         // DIE counts as dead only after dieTime (3000 ms), so effects tied to IsDead keep playing
         // during the early part of the death animation.
-        if (CurrentState == STATES.DIE && stateTimer > dieTime || CurrentState == STATES.DEAD_VISIBLE) return true;
+        if (CurrentState == STATES.DIE && stateTime > dieTime || CurrentState == STATES.DEAD_VISIBLE) return true;
         else return false;
     }
 
@@ -343,7 +343,7 @@ public class SheMech : BossBase
         manyList = newManyList;
         
         Reset();
-        HitFlagsOverride = Level.CollSpecialFlags.NONE;
+        HitFlagsOverride = 0;
         Alpha = 1.0f;
         CurrentState = STATES.STAND;
         Pos = newPos;
@@ -655,9 +655,9 @@ public class SheMech : BossBase
             }
         }
 
-        // Both timers advance after the state switch logic above may have reset stateTimer, so a
+        // Both timers advance after the state switch logic above may have reset stateTime, so a
         // freshly entered state starts counting from this frame's step.
-        stateTimer += step;
+        stateTime += step;
         groundInfo.GroundTimer += step;
         switch (CurrentState)
         {
@@ -735,7 +735,7 @@ public class SheMech : BossBase
                 break;
             case STATES.JUMP_UP_PAD:
                 vel.X = jumpPadVel.X;
-                if (stateTimer > jumpPadLaunchTime)
+                if (stateTime > jumpPadLaunchTime)
                 {
                     CurrentState = STATES.FALLING;
                 }
@@ -778,7 +778,7 @@ public class SheMech : BossBase
                 }
                 // killedAllEnemies makes the sweep of remaining enemies run once, at 3000 ms into
                 // DIE.
-                if (stateTimer >= dieTime && killedAllEnemies == false)
+                if (stateTime >= dieTime && killedAllEnemies == false)
                 {
                     KillAllEnemiesAndSpawners(newThreadIndex);
                     killedAllEnemies = true;
@@ -786,7 +786,7 @@ public class SheMech : BossBase
                 }
                 // After 7000 ms the boss is removed even if the animation or fade has not
                 // finished.
-                if (stateTimer > dieTimeFull)
+                if (stateTime > dieTimeFull)
                 {
                     CurrentState = STATES.DEAD;
                 }

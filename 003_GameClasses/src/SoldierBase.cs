@@ -104,9 +104,9 @@ public class SoldierBase : Enemy
             if(prevState == STATES.FALLING)
                 animBlend = 50.0f;
 
-            currentState = value;
-            currentTimer = 0f;
-            switch (currentState)
+            state = value;
+            stateTime = 0f;
+            switch (state)
             {
                 case STATES.STAND:
                     vel = Vector2.Zero;
@@ -396,7 +396,7 @@ public class SoldierBase : Enemy
                     vel.Y = 0.0f;
                     // State changes only on a real landing; a soldier already grounded and walking
                     // keeps its state.
-                    if (!groundInfo.OnGround || currentState == STATES.FALLING || currentState == STATES.FALLING_DEAD || currentState == STATES.DIE_FALLING)
+                    if (!groundInfo.OnGround || state == STATES.FALLING || state == STATES.FALLING_DEAD || state == STATES.DIE_FALLING)
                     {
                         // facing < 0 means the ray went down, so this hit is ground and not a
                         // ceiling.
@@ -444,7 +444,7 @@ public class SoldierBase : Enemy
                 ClearGround();
                 if (!IsDead())
                 {
-                    if(currentState != STATES.FALLING)
+                    if(state != STATES.FALLING)
                         CurrentState = STATES.FALLING;
                 }
                 else
@@ -476,7 +476,7 @@ public class SoldierBase : Enemy
         }
 
         // Joust if we are running off something
-        if (currentState == STATES.FALLING)
+        if (state == STATES.FALLING)
         {
             // While falling, this ray is cast backward so a soldier that ran off a ledge is pushed
             // off the wall it just left.
@@ -525,7 +525,7 @@ public class SoldierBase : Enemy
                 if (vel.X > 0 && facingDirX > 0)
                 {
                     vel.X = 0;
-                    if (currentState == STATES.RUN)
+                    if (state == STATES.RUN)
                     {
                         // Lost him
                         if (!hasSight)
@@ -538,7 +538,7 @@ public class SoldierBase : Enemy
                 else if (vel.X < 0 && facingDirX < 0)
                 {
                     vel.X = 0;
-                    if (currentState == STATES.RUN)
+                    if (state == STATES.RUN)
                     {
                         // Lost him
                         if(!hasSight)
@@ -603,7 +603,7 @@ public class SoldierBase : Enemy
                     }
 
                     // Shoot the player!
-                    if (currentState == STATES.RUN || currentState == STATES.STAND)
+                    if (state == STATES.RUN || state == STATES.STAND)
                     {
                         // Maybe do gun here
                         if (deltaX > SoldierBase.swipeTestDistanceX && shotTimer.isReady())
@@ -628,7 +628,7 @@ public class SoldierBase : Enemy
             {
                 // Runs only between checks, toward a player that was lost while active, or one
                 // seen beyond maxDistToPlayer.
-                if (currentState != STATES.RUN)
+                if (state != STATES.RUN)
                 {
                     if ((!hasSight && active) || (hasSight && (Pos - player.Pos).Length() > maxDistToPlayer))
                     {
@@ -650,7 +650,7 @@ public class SoldierBase : Enemy
     {
         // Blood is requested before the base update, ahead of the switch below that turns
         // EXPLODE_DEAD into DEAD.
-        if(currentState == STATES.EXPLODE_DEAD)
+        if(state == STATES.EXPLODE_DEAD)
         {
             BloodSplatRequestPool();
             makeBlood = true;
@@ -662,12 +662,12 @@ public class SoldierBase : Enemy
 
         shotTimer.update(frameTime.GetStep() * playSpeed);
         // Gravity
-        if (currentState != STATES.DIE && currentState != STATES.EXPLODE_DEAD)
+        if (state != STATES.DIE && state != STATES.EXPLODE_DEAD)
         {
-            if (currentState == STATES.JUMP_UP_PAD && !IsDead())
+            if (state == STATES.JUMP_UP_PAD && !IsDead())
                 vel += frameTime.GetStep() * jumpPadGravityVec;
             else if (!IsDead() || CurrentState == STATES.JUMP_UP_PAD ||
-                                (currentState == STATES.FALLING || currentState == STATES.DIE_FALLING))
+                                (state == STATES.FALLING || state == STATES.DIE_FALLING))
                 vel += frameTime.GetStep() * gravityVec;
 
             // Falling velocity is negative, so this caps fall speed at maxFallSpeedY.
@@ -684,17 +684,17 @@ public class SoldierBase : Enemy
             {
                 // Collision is tested every frame while falling or on a jump pad, since the timer
                 // is not reset then. Other states wait collTestTime between tests.
-                if (currentState != STATES.FALLING && currentState != STATES.DIE_FALLING && currentState != STATES.JUMP_UP_PAD)
+                if (state != STATES.FALLING && state != STATES.DIE_FALLING && state != STATES.JUMP_UP_PAD)
                     collTestTimer = SoldierBase.collTestTime;
 
                 CollTest();
             }
         }
 
-        currentTimer += dt;
+        stateTime += dt;
         groundInfo.GroundTimer += dt;
 
-        switch (currentState)
+        switch (state)
         {
             case STATES.INIT:
                 collTestTimer = 0.0f;
@@ -739,7 +739,7 @@ public class SoldierBase : Enemy
                 vel.X = jumpPadVel.X;
 
                 // Time to end
-                if (currentTimer > SoldierBase.jumpPadLaunchTime)
+                if (stateTime > SoldierBase.jumpPadLaunchTime)
                 {
                     CurrentState = SoldierBase.STATES.FALLING;
                     break;

@@ -26,11 +26,11 @@ public class SpawnerCaterpillar : Spawner
 		}
 		set
 		{
-			// Clamped to the range from 0 to QUAD_SIZE.HALF_SIZE.
+			// Clamped to the range from 0 to 1.
 			if (value < 0)
 				value = 0;
-			if (value > (int)Special2DAnimSpawner.QUAD_SIZE.HALF_SIZE)
-				value = (int)Special2DAnimSpawner.QUAD_SIZE.HALF_SIZE;
+			if (value > 1)
+				value = 1;
 			this.soldierType = value;			
 		}
 	}

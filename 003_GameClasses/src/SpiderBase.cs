@@ -77,8 +77,8 @@ public class SpiderBase : Enemy
             }
 
             base.CurrentState = value;
-            // Every state change restarts stateTimer, which the JUMP_UP_PAD timeout reads.
-            stateTimer = 0;
+            // Every state change restarts stateTime, which the JUMP_UP_PAD timeout reads.
+            stateTime = 0;
 
             switch (CurrentState)
             {
@@ -766,7 +766,7 @@ public class SpiderBase : Enemy
             }
         }
 
-        stateTimer += elapsedTime;
+        stateTime += elapsedTime;
         groundInfo.GroundTimer += elapsedTime;
         switch (CurrentState)
         {
@@ -892,7 +892,7 @@ public class SpiderBase : Enemy
 
                 {
                     vel.X = jumpPadVel.X;
-                    if (stateTimer > jumpPadLaunchTime)
+                    if (stateTime > jumpPadLaunchTime)
                     {
                         CurrentState = STATES.FALLING;
                     }

@@ -56,14 +56,14 @@ public class Spino : DinoBase
     Enemy.STATES lastState = Enemy.STATES.INIT;
     public override Enemy.STATES CurrentState
     {
-        get { return currentState; }
+        get { return state; }
         set
         {
             // lastState keeps the state being left. Every assignment, even to the same state,
-            // reruns the entry actions below and resets stateTimer.
-            lastState = currentState;
-            currentState = value;
-            switch (currentState)
+            // reruns the entry actions below and resets stateTime.
+            lastState = state;
+            state = value;
+            switch (state)
             {
                 case STATES.INIT:
                     break;
@@ -72,10 +72,10 @@ public class Spino : DinoBase
                     break;
                 case STATES.STAND:
                     vel = Vector2.Zero;
-                    PlayAnim((int)ANIMS.IDLE, defaultBlendTime, playSpeedDef);
+                    PlayAnim((int)ANIMS.IDLE, AnimBlend.defaultBlendTime, playSpeedDef);
                     break;
                 case STATES.RUN:
-                    PlayAnim((int)ANIMS.WALK, defaultBlendTime, playSpeedDef * 1.5f);
+                    PlayAnim((int)ANIMS.WALK, AnimBlend.defaultBlendTime, playSpeedDef * 1.5f);
                     break;
 
                 case STATES.SAFE_WALK:
@@ -86,30 +86,30 @@ public class Spino : DinoBase
                         FacingDirX = (safeVolObj.Pos.X > pos.X) ? 1 : -1;
                     }
                     vel.X = facingDirX * runningSpeed;
-                    PlayAnim((int)ANIMS.WALK, defaultBlendTime, playSpeedDef * 1.5f);
+                    PlayAnim((int)ANIMS.WALK, AnimBlend.defaultBlendTime, playSpeedDef * 1.5f);
                     break;
                 case STATES.SAFE_WAIT:
                     vel = Vector2.Zero;
-                    PlayAnim((int)ANIMS.IDLE, defaultBlendTime, playSpeedDef);
+                    PlayAnim((int)ANIMS.IDLE, AnimBlend.defaultBlendTime, playSpeedDef);
                     break;
                 case STATES.JUMP_UP_PAD:
                     eatingPlants = false;
-                    PlayAnim((int)ANIMS.FALLING, defaultBlendTime, playSpeed);
+                    PlayAnim((int)ANIMS.FALLING, AnimBlend.defaultBlendTime, playSpeed);
                     break;
                 case STATES.FALLING:
-                    PlayAnim((int)ANIMS.FALLING, defaultBlendTime, playSpeed);
+                    PlayAnim((int)ANIMS.FALLING, AnimBlend.defaultBlendTime, playSpeed);
                     break;
                 case STATES.TAUNT_INTRO:
                     vel = Vector2.Zero;
-                    PlayAnim((int)ANIMS.ROAR, defaultBlendTime, playSpeed);
+                    PlayAnim((int)ANIMS.ROAR, AnimBlend.defaultBlendTime, playSpeed);
                     break;
                 case STATES.FALL_RECOVER:
                     vel = Vector2.Zero;
-                    PlayAnim((int)ANIMS.FALL_RECOVER, defaultBlendTime, playSpeed);
+                    PlayAnim((int)ANIMS.FALL_RECOVER, AnimBlend.defaultBlendTime, playSpeed);
                     break;
                 case STATES.MELEE_WAIT:
                     vel = Vector2.Zero;
-                    PlayAnim((int)ANIMS.IDLE, defaultBlendTime, playSpeedDef);
+                    PlayAnim((int)ANIMS.IDLE, AnimBlend.defaultBlendTime, playSpeedDef);
                     playFireSound();
                     break;
                 case STATES.MELEE:
@@ -150,33 +150,33 @@ public class Spino : DinoBase
 
                     if (swipeType == SWIPE_TYPE.BACK)
                     {
-                        PlayAnim((int)ANIMS.BITE_BACK, defaultBlendTime, meleePlaySpeed);
+                        PlayAnim((int)ANIMS.BITE_BACK, AnimBlend.defaultBlendTime, meleePlaySpeed);
                     }
                     else if (swipeType == SWIPE_TYPE.MIDDLE)
                     {
-                        PlayAnim((int)ANIMS.BITE_MID, defaultBlendTime, meleePlaySpeed);
+                        PlayAnim((int)ANIMS.BITE_MID, AnimBlend.defaultBlendTime, meleePlaySpeed);
                     }
                     else if (swipeType == SWIPE_TYPE.KICK)
                     {
-                        PlayAnim((int)ANIMS.KICK, defaultBlendTime, meleePlaySpeed);
+                        PlayAnim((int)ANIMS.KICK, AnimBlend.defaultBlendTime, meleePlaySpeed);
                     }
                     else
                     {
-                        PlayAnim((int)ANIMS.BITE_DOWN, defaultBlendTime, meleePlaySpeed);
+                        PlayAnim((int)ANIMS.BITE_DOWN, AnimBlend.defaultBlendTime, meleePlaySpeed);
                     }
                     break;
                 case STATES.KNOCK_BACK:
                     vel = Vector2.Zero;
-                    PlayAnim((int)ANIMS.KNOCK_BACK, defaultBlendTime, playSpeedDef);
+                    PlayAnim((int)ANIMS.KNOCK_BACK, AnimBlend.defaultBlendTime, playSpeedDef);
                     break;
                 case STATES.DIE_FALLING:
-                    PlayAnim((int)ANIMS.FALLING, defaultBlendTime, playSpeedDef);
+                    PlayAnim((int)ANIMS.FALLING, AnimBlend.defaultBlendTime, playSpeedDef);
                     health = 0;
                     dead = true;
                     break;
                 case STATES.DIE:
-                    PlayAnim((int)ANIMS.DIE, defaultBlendTime, 0.7f);
-                    HitFlagsOverride = (int)HitAttr.HIT_GROUND;
+                    PlayAnim((int)ANIMS.DIE, AnimBlend.defaultBlendTime, 0.7f);
+                    HitFlagsOverride = CollNode.ONE_SIDED_PASSTHROUGH;
                     break;
                 case STATES.INTRO:
                     break;
@@ -197,7 +197,7 @@ public class Spino : DinoBase
                 default:
                     break;
             }
-            stateTimer = 0.0f;
+            stateTime = 0.0f;
         }
     }
 
@@ -276,7 +276,7 @@ public class Spino : DinoBase
         Vector2 startPos;
         Vector2 endPos;
         int dir;
-        HitInfo downCollHit = collShared.generalCollHit;
+        CollHitGame downCollHit = collShared.generalCollHit;
 
         startPos = oldPos;
 		// The down probe is cast in the direction of vertical travel, scaled by UniformScale. For
@@ -291,15 +291,15 @@ public class Spino : DinoBase
         {
             if (checkForJumpPad(collShared)) return;
 
-            if (((downCollHit.collNode.HitFlags & ((int)HitAttr.HIT_GROUND)) != 0) && downCollHit.startInside && vel.Y <= 0 && groundInfo.OnGround)
+            if (((downCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0) && downCollHit.startInside && vel.Y <= 0 && groundInfo.OnGround)
             {
                 vel.Y = 0;
                 pos.Y = oldPos.Y;
             }
             else
             if ((downCollHit.collNode != null) &&
-                ((downCollHit.collNode.HitFlags & ((int)HitAttr.HIT_LEFT)) != 0 ||
-                 ((downCollHit.collNode.HitFlags & ((int)HitAttr.HIT_GROUND)) != 0 && !downCollHit.startInside && (vel.Y <= 0))))
+                ((downCollHit.collNode.HitFlags & CollNode.SOLID) != 0 ||
+                 ((downCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && !downCollHit.startInside && (vel.Y <= 0))))
             {
                 // The hit point minus the probe end is the overshoot, and adding it pulls the
                 // position back onto the surface. The extra unit keeps the body from resting
@@ -381,7 +381,7 @@ public class Spino : DinoBase
         if (level.LineCollFull(this, envCollFlags, startPos, endPos, downCollHit))
         {
             if (!downCollHit.startInside && (downCollHit.collNode != null) &&
-                ((downCollHit.collNode.HitFlags & ((int)HitAttr.HIT_LEFT)) != 0))
+                ((downCollHit.collNode.HitFlags & CollNode.SOLID) != 0))
             {
                 Vector2 diff = downCollHit.pos - endPos; // negative value to go back
                 Pos = pos + diff - Vector2.UnitX;
@@ -447,7 +447,7 @@ public class Spino : DinoBase
     {
         // The timer is advanced before the base update and the state switch, so any state set
         // during this frame starts again from zero.
-        stateTimer += frameTime.GetStep();
+        stateTime += frameTime.GetStep();
         
         base.Update(frameTime, newThreadIndex);
 
@@ -588,7 +588,7 @@ public class Spino : DinoBase
                 }
                 break;
             case STATES.POST_SWIPE:
-                if (stateTimer > postDiveRecoverTime)
+                if (stateTime > postDiveRecoverTime)
                 {
                     CurrentState = STATES.STAND;
                 }
@@ -906,7 +906,7 @@ public class Spino : DinoBase
         {
             // Re-assigning the current state reruns its setter entry code. For SAFE_WALK this
             // re-aims at the freshly connected volume and restarts walking, and for SAFE_WAIT it
-            // zeroes velocity and restarts the idle animation. It also resets stateTimer to zero.
+            // zeroes velocity and restarts the idle animation. It also resets stateTime to zero.
             CurrentState = CurrentState;
         }
 

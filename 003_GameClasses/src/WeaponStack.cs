@@ -140,7 +140,7 @@ public void doOnClick()
 			if(gunArray[gapSpot] > -1)
 			{
 				int stackBack = 0;
-				tempHero.RemoveFromGunStack(stackNumber, gapSpot, out stackBack  );
+				tempHero.RemoveFromGunStack(stackNumber, gapSpot, ref stackBack  );
 				gunStackMenu.setCurrentGun( stackBack  );
 				// Makes the next Update skip the shift-up animation for this pickup.
 				cameFromHere = true;
@@ -214,7 +214,7 @@ public override void onLooseFocus()
 			GunStack tempGunStack = tempHero.HeroPersistAccess.gunsQuickselect[stackNumber];
 			int throwAway = -1;
 			stack[tempPlacement].Alpha = 1;
-			tempHero.RemoveFromGunStack( stackNumber, tempPlacement, out throwAway );
+			tempHero.RemoveFromGunStack( stackNumber, tempPlacement, ref throwAway );
 			if(displacedGun != -1)
 			{
 				tempHero.AddToGunStack(stackNumber, displacedGun);
@@ -337,7 +337,7 @@ public override void Update(FrameTime frameTime, int newThreadIndex)
 
 			if(tempPlacement != -1) {
 
-				tempHero.RemoveFromGunStack( stackNumber, tempPlacement, out throwAway );
+				tempHero.RemoveFromGunStack( stackNumber, tempPlacement, ref throwAway );
 				stack[tempPlacement].Alpha = 1;
 				tempPlacement = -1;
 			}
@@ -361,7 +361,7 @@ public override void Update(FrameTime frameTime, int newThreadIndex)
 			}
 			if(gapSpot > maxInsertionSpot)
 				gapSpot = maxInsertionSpot;
-			tempHero.AddToGunStack( stackNumber, gapSpot, gunStackMenu.currentRetGun, out throwAway );
+			tempHero.AddToGunStack( stackNumber, gapSpot, gunStackMenu.currentRetGun, ref throwAway );
 			gunStackMenu.gunSelector.setOffset( stack[gapSpot].Pos );
 
 			// If nothing was pushed out but the stack now goes past the insertion limit, the top
@@ -370,7 +370,7 @@ public override void Update(FrameTime frameTime, int newThreadIndex)
 				if(currentStack.gunArray[gapSpot + 1] != -1 &&
 							currentStack.activeNum - 1 > maxInsertionSpot) {
 					tempHero.RemoveFromGunStack( stackNumber, currentStack.activeNum - 1,
-						out throwAway );
+						ref throwAway );
 				}
 			}
 
@@ -473,7 +473,7 @@ public override void Draw(GraphicsDeviceManager graphics, DebugDraw ddraw,
 		}
 	}
 
-	BitmapFont font = LowGame.fonts[(int)MENU_FONT_INDEX.FONT_MEDIUM];
+	BitmapFont font = LowGame.fonts[4];
 	// Restarts the batch so the text uses default state, then restores the game's batch setup for
 	// connectors.
 	LowGame.spriteBatch.End();

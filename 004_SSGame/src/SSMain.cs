@@ -549,7 +549,7 @@ namespace SSGame
             StartFirstActionLevel();
             // The title menu is turned off after the level starts, so frontMenuLevel must already
             // be loaded.
-            frontMenuLevel.MenuTitleAccess.CurrentState = MenuBase.STATES.OFF;
+            frontMenuLevel.MenuTitleAccess.CurrentState = MenuBase.STATES.INACTIVE;
         }
 
         public void DebugStartLoadedGame()

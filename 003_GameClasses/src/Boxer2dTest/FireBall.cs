@@ -368,10 +368,10 @@ namespace Boxer2dTest
                     sharedInfo.generalCollHit.Reset();
 
                     // Test from startPos to endPos.
-                    if (bulletColl && level.LineCollFull(this, (int)attackCollFlags | (int)CollType.HERO, startPos, endPos, sharedInfo.generalCollHit))
+                    if (bulletColl && level.LineCollFull(this, (int)attackCollFlags | CollNode.ALL_HERO, startPos, endPos, sharedInfo.generalCollHit))
                     {
                         // If we hit a damage stopper, go ahead and stop now.
-                        if ((sharedInfo.generalCollHit.collNode.HitFlags & (int)Collision.HitType.DAMAGE_STOPPER) != 0)
+                        if ((sharedInfo.generalCollHit.collNode.HitFlags & (int)CollNode.FlagEnum.BOUNCE) != 0)
                         {
                             // Damage stoppers bounce the shot instead of exploding it.
                             BounceShot(ref sharedInfo, step);

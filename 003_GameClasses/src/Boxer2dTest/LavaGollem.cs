@@ -144,7 +144,7 @@ namespace Boxer2dTest
         private int fakeFacingDirX = 1;
         #region State Change/Set
         /// <summary>
-        /// Setting a state resets stateTimer and starts that state's animation. Assigning the same
+        /// Setting a state resets stateTime and starts that state's animation. Assigning the same
         /// state again restarts the animation, which is how RUN loops.
         /// </summary>
         public override Enemy.STATES CurrentState
@@ -156,10 +156,10 @@ namespace Boxer2dTest
 
                 float blendTime = AnimBlend.defaultBlendTime;
 
-                enemyState = value;
+                state = value;
 
-                // Update uses stateTimer to time the jump-pad state.
-                stateTimer = 0;
+                // Update uses stateTime to time the jump-pad state.
+                stateTime = 0;
 
                 switch (CurrentState)
                 {
@@ -390,13 +390,13 @@ namespace Boxer2dTest
                 {
                     return;
                 }
-                else if (sharedInfo.generalCollHit.collNode != null && ((sharedInfo.generalCollHit.collNode.HitFlags & (int)Collision.HitType.GROUND) != 0 || ((sharedInfo.generalCollHit.collNode.HitFlags & (int)Collision.HitType.HALF_GROUND) != 0 && !sharedInfo.generalCollHit.startInside && vel.Y <= 0)))
+                else if (sharedInfo.generalCollHit.collNode != null && ((sharedInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 || ((sharedInfo.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && !sharedInfo.generalCollHit.startInside && vel.Y <= 0)))
                 {
                     collTestTimer = 0;
 
                     // Half-ground is ignored when it is more than 100 units above the hero's
                     // PosSam.Y, so a golem can drop through platforms toward a hero below.
-                    if ((sharedInfo.generalCollHit.collNode.HitFlags & (int)Collision.HitType.HALF_GROUND) == 0 || (GetHero().PosSam.Y - sharedInfo.generalCollHit.pos.Y) >= -100)
+                    if ((sharedInfo.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) == 0 || (GetHero().PosSam.Y - sharedInfo.generalCollHit.pos.Y) >= -100)
                     {
                         Vector2 newPos = sharedInfo.generalCollHit.pos - endPos;
                         // This snaps to the contact point and lifts the golem by one unit, so the
@@ -478,7 +478,7 @@ namespace Boxer2dTest
 
                     if (level.LineCollFull(this, envSideCollFlags, startPos, endPos, sharedInfo.generalCollHit))
                     {
-                        if (!sharedInfo.generalCollHit.startInside && sharedInfo.generalCollHit.collNode != null && (sharedInfo.generalCollHit.collNode.HitFlags & (int)Collision.HitType.GROUND) != 0)
+                        if (!sharedInfo.generalCollHit.startInside && sharedInfo.generalCollHit.collNode != null && (sharedInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                         {
                             collTestTimer = 0;
 
@@ -506,7 +506,7 @@ namespace Boxer2dTest
             // off a wall.
             if (vel.X != 0 && level.LineCollFull(this, envSideCollFlags, startPos, endPos, sharedInfo.generalCollHit))
             {
-                if (!sharedInfo.generalCollHit.startInside && sharedInfo.generalCollHit.collNode != null && (sharedInfo.generalCollHit.collNode.HitFlags & (int)Collision.HitType.GROUND) != 0)
+                if (!sharedInfo.generalCollHit.startInside && sharedInfo.generalCollHit.collNode != null && (sharedInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                 {
                     collTestTimer = 0;
                     Vector2 newPos = sharedInfo.generalCollHit.pos - endPos;
@@ -693,7 +693,7 @@ namespace Boxer2dTest
             }
             #endregion
 
-            stateTimer += newStep;
+            stateTime += newStep;
             groundInfo.GroundTimer += newStep;
 
             #region Damage Heros for Jump
@@ -727,9 +727,9 @@ namespace Boxer2dTest
 
                     if (AnimDone())
                     {
-                        // This sets enemyState directly, which skips the setter. STAND's animation
-                        // does not restart, and stateTimer keeps running.
-                        enemyState = STATES.STAND;
+                        // This sets state directly, which skips the setter. STAND's animation
+                        // does not restart, and stateTime keeps running.
+                        state = STATES.STAND;
                     }
                     break;
                 case STATES.STAND:
@@ -780,7 +780,7 @@ namespace Boxer2dTest
                     break;
                 case STATES.JUMP_UP_PAD:
                     vel.X = jumpPadVel.X;
-                    if (stateTimer > jumpPadLaunchTime)
+                    if (stateTime > jumpPadLaunchTime)
                     {
                         CurrentState = STATES.FALLING;
                     }

@@ -73,7 +73,7 @@ namespace CloudberryKingdom
             set
             {
                 state = value;
-                time = 0;
+                stateTime = 0;
 
                 if (state == STATES.HOVER)
                 {
@@ -349,7 +349,7 @@ namespace CloudberryKingdom
                 {
                     vel.Normalize();
                     vel = flySpeed * vel;
-                    // Re-entering FLY resets time and restarts the fly animation, so it is only
+                    // Re-entering FLY resets stateTime and restarts the fly animation, so it is only
                     // set when the state actually changes.
                     if (state != STATES.FLY)
                     {
@@ -539,7 +539,7 @@ namespace CloudberryKingdom
                 }
             }
 
-            time += frameTime.GetStep();
+            stateTime += frameTime.GetStep();
 
             groundInfo.GroundTimer += frameTime.GetStep();
 
@@ -570,7 +570,7 @@ namespace CloudberryKingdom
                 case STATES.HOVER:
                     if (doAttack)
                     {
-                        if (time > travelTime)
+                        if (stateTime > travelTime)
                         {
                             if (hasSight && objToAttack != null)
                             {
@@ -639,7 +639,7 @@ namespace CloudberryKingdom
                     }
                     else if (doAttack)
                     {
-                        if (time > travelTime)
+                        if (stateTime > travelTime)
                         {
                             CurrentState = STATES.HOVER;
                         }
@@ -648,7 +648,7 @@ namespace CloudberryKingdom
                     {
                         // While repairing, a leg that has run out of time, or has stalled, picks a
                         // new point. Reaching the thruster's area starts a repair swipe.
-                        if (time > travelTime || vel.Length() < 0.01f)
+                        if (stateTime > travelTime || vel.Length() < 0.01f)
                         {
                             PickFlyDestination();
                         }

@@ -182,19 +182,19 @@ namespace CloudberryKingdom
         }
         public override STATES CurrentState
         {
-            get { return _CurrentState; }
+            get { return state; }
             set
             {
-                STATES old = _CurrentState;
+                STATES old = state;
                 const float blendTime = 400;
 
                 float playScale = playSpeed;
 
-                _CurrentState = value;
-                // Every assignment restarts timeout, even to the same state, and replays that
+                state = value;
+                // Every assignment restarts stateTime, even to the same state, and replays that
                 // state's entry actions. FLY, DIE and the death timers all measure from here.
-                timeout = 0;
-                switch (_CurrentState)
+                stateTime = 0;
+                switch (state)
                 {
                     case STATES.INIT:
                         PlayLayeredAnim((int)ANIMS.JET_LAYER_WITH_BLADE, AnimBlend.defaultBlendTime, jetsPlaySpeed);
@@ -523,7 +523,7 @@ namespace CloudberryKingdom
                 shared.generalCollHit.Reset();
 
                 debugDraw.DrawLine(a, b, Vector3.UnitZ);
-                if (level.LineCollFull(this, (int)CollideType.TileCollision, a, b, shared.generalCollHit))
+                if (level.LineCollFull(this, CollNode.SOLID, a, b, shared.generalCollHit))
                 {
                     if (!shared.generalCollHit.startInside)
                     {
@@ -564,7 +564,7 @@ namespace CloudberryKingdom
                 shared.generalCollHit.Reset();
 
                 debugDraw.DrawLine(a, b, Vector3.UnitZ);
-                if (level.LineCollFull(this, (int)CollideType.TileCollision, a, b, shared.generalCollHit))
+                if (level.LineCollFull(this, CollNode.SOLID, a, b, shared.generalCollHit))
                 {
                     if (!shared.generalCollHit.startInside)
                     {
@@ -777,7 +777,7 @@ namespace CloudberryKingdom
             // Intro
             if (MidGame.MoviePlaying || MidGame.NonHeroMoviePlaying)
             {
-                if (_CurrentState == STATES.TRIGGER_WAIT)
+                if (state == STATES.TRIGGER_WAIT)
                 {
                     if (triggerVol.isActive())
                     {
@@ -788,7 +788,7 @@ namespace CloudberryKingdom
                         playBladeSound();
                     }
                 }
-                if (_CurrentState != STATES.DIE)
+                if (state != STATES.DIE)
                     return;
             }
 
@@ -866,7 +866,7 @@ namespace CloudberryKingdom
             }
 
             //update main timer
-            timeout += step;
+            stateTime += step;
             groundInfo.GroundTimer += step;
             Vector2 spawnLoc;
             
@@ -969,7 +969,7 @@ namespace CloudberryKingdom
                     }
                     else
                     {
-                        if ((timeout > travelTime) || ((pos - targetPos).Length() < destinationRange) || (vel == Vector2.Zero))
+                        if ((stateTime > travelTime) || ((pos - targetPos).Length() < destinationRange) || (vel == Vector2.Zero))
                         {
                             CurrentState = STATES.HOVER;
                         }
@@ -1073,7 +1073,7 @@ namespace CloudberryKingdom
                 #region Dieing
                 case STATES.DIE:
                     Pos -= new Vector2(0, deadFallRate) * step;
-                    Alpha = MathHelper.Lerp(1, 0, timeout / dieTimeFull);
+                    Alpha = MathHelper.Lerp(1, 0, stateTime / dieTimeFull);
 
                     bloodTimer.update( step );
                     if( bloodTimer.isReady() )
@@ -1094,22 +1094,22 @@ namespace CloudberryKingdom
                         if( MidGame.allowGoreChunks == true )
                         {
                             BoneChunks.LaunchGroupSpread( 2, this, MidGameAccess, FxSparkLists.thisObj, Pos, 3, Vector2.UnitY,
-                                new Vector2( 1 ), 1, 1, (int)BoneChunks.FRAME.THIGH, 0.5f, Color.Red );
+                                new Vector2( 1 ), 1, 1, (int)BoneChunks.ANIMS.GNARR_LIMB, 0.5f, Color.Red );
                             BoneChunks.LaunchGroupSpread( 2, this, MidGameAccess, FxSparkLists.thisObj, Pos, 3, Vector2.UnitY,
-                                new Vector2( 2 ), 1, .9f, (int)BoneChunks.FRAME.SKULL, 0.3f, Color.Red );
+                                new Vector2( 2 ), 1, .9f, (int)BoneChunks.ANIMS.GNARR_BODY, 0.3f, Color.Red );
                         }
                     }
 
                     // KillAllEnemiesAndSpawners runs once, when IsDead first turns true at dieTime
                     // (3000). The fade and sink continue until dieTimeFull (7000), when the boss
                     // becomes DEAD.
-                    if( timeout >= dieTime && !killedAllEnemies )
+                    if( stateTime >= dieTime && !killedAllEnemies )
                     {
                         KillAllEnemiesAndSpawners( newThreadIndex );
                         killedAllEnemies = true;
                     }
 
-                    if (timeout > dieTimeFull)
+                    if (stateTime > dieTimeFull)
                     {
                         CurrentState = GorillaBoss.STATES.DEAD;
                     }
@@ -1385,7 +1385,7 @@ namespace CloudberryKingdom
         /// </summary>
         public override bool IsDead()
         {
-            if (CurrentState == STATES.DIE && timeout > dieTime)
+            if (CurrentState == STATES.DIE && stateTime > dieTime)
                 return true;
             return false;
         }
@@ -1400,7 +1400,7 @@ namespace CloudberryKingdom
         public override bool DamageHit(DamageInfo damage)
         {
             // Non-positive damage and hits during DIE are ignored.
-            if (damage.amount <= 0 || _CurrentState == STATES.DIE) return false;
+            if (damage.amount <= 0 || state == STATES.DIE) return false;
 
             Vector2 hitDir = Vector2.UnitY;
             if (CurrentState != STATES.FALL_RECOVER)
@@ -1528,7 +1528,7 @@ namespace CloudberryKingdom
 
             // A boss still waiting on its trigger or already dead must not reclaim the
             // current-boss slot.
-            if (_CurrentState != STATES.TRIGGER_WAIT && !IsDead())
+            if (state != STATES.TRIGGER_WAIT && !IsDead())
             {
                 MidGame.BossCurrent = this;
             }

@@ -275,7 +275,7 @@ namespace Game
                             attackCollFlags, from, to, collShared.generalCollHit) == true)
                         {
                             if ((collShared.generalCollHit.collNode.HitFlags &
-                                CollTile.BULLET_BOUNCE_ME_BIT) != 0)
+                                (int)CollNode.FlagEnum.BOUNCE) != 0)
                             {
                                 // Use generalized bounce code in Shot.cs.
                                 BounceShot(ref collShared, checkStep);

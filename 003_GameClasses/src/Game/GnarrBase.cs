@@ -128,9 +128,9 @@ namespace Game
 				// The previous state is read above through CurrentState, so the new state must
 				// only be stored after that switch has run.
 				state = value;
-				// Every state change restarts mainTimer, so timed states like POST_SWIPE and
+				// Every state change restarts stateTime, so timed states like POST_SWIPE and
 				// JUMP_UP_PAD count from their own entry.
-				mainTimer = 0;
+				stateTime = 0;
 				switch (state)
 				{
 					case STATES.STAND:
@@ -796,7 +796,7 @@ namespace Game
                 }
             }
 
-            mainTimer += deltaTime;
+            stateTime += deltaTime;
             groundInfo.GroundTimer += deltaTime;
 
             switch (state)
@@ -825,7 +825,7 @@ namespace Game
                     }
                     break;
                 case STATES.POST_SWIPE:
-                    if (mainTimer > postDiveRecoverTime)
+                    if (stateTime > postDiveRecoverTime)
                     {
 						// Zeroing the timer makes the enemy re-evaluate its target on the first
 						// frame back in STAND.
@@ -850,7 +850,7 @@ namespace Game
                     break;
                 case STATES.JUMP_UP_PAD:
                     vel.X = jumpPadVel.X;
-                    if (mainTimer > Enemy.jumpPadLaunchTime)
+                    if (stateTime > Enemy.jumpPadLaunchTime)
                     {
                         CurrentState = STATES.FALLING;
                     }

@@ -86,7 +86,7 @@ namespace Game
 
                 collShared.generalCollHit.Reset();
                 debugDraw.DrawLine(from, to, Vector3.UnitZ);
-                if (level.LineCollFull(this, CollTile.COLLISION | CollTile.COLL_ENEMY, from, to, collShared.generalCollHit) == true)
+                if (level.LineCollFull(this, CollNode.SOLID | CollNode.ALL_ENEMY, from, to, collShared.generalCollHit) == true)
                 {
                     if (collShared.generalCollHit.startInside == false)
                     {
@@ -130,7 +130,7 @@ namespace Game
 
                 collShared.generalCollHit.Reset();
                 debugDraw.DrawLine(from, to, Vector3.UnitZ);
-                // The wall probe uses a raw flag value of 64 rather than the named CollTile
+                // The wall probe uses a raw flag value of 64 rather than the named CollNode
                 // constants that the ground probe uses.
                 if (level.LineCollFull(this, 64, from, to, collShared.generalCollHit) == true)
                 {
@@ -229,7 +229,7 @@ namespace Game
             if (damageTimer.isReady())
             {
                 didDamage = false;
-                GameObj hitObj = AttackDamageFull(pos, damageRad, damageRad, dAmount, CollTile.COLL_SAM | CollTile.COLL_GORILLA, DamageInfo.Style.HEAVY_CONTACT, newThreadIndex);
+                GameObj hitObj = AttackDamageFull(pos, damageRad, damageRad, dAmount, CollNode.ALL_HERO | CollNode.ALL_ENEMY, DamageInfo.Style.HEAVY_CONTACT, newThreadIndex);
                 if (hitObj != null)
                 {
                     if (hitObj is SamSkelObj)

@@ -15,13 +15,13 @@ namespace Game
     public class SecretsMenu : NewMenu
     {
         private BackButton backButton;
-        public Game.SecretButton[] secretButtons;
+        public SecretButton[] secretButtons;
         /// <summary>
         /// Shared statically, indexed by secret value, so other code can read secrets without
         /// holding this menu.
         /// </summary>
         public static Secret[] secretsList;
-        public List<Game.SecretButton>[] levelSecrets;
+        public List<SecretButton>[] levelSecrets;
         public ButtonBase[] levelButtons;
         private SecretDetailMenu secretDetailMenu;
         public int highlightedLevel = -1;
@@ -311,13 +311,13 @@ namespace Game
             updateStringNames();
             // One button and Secret per slot of secretStrNames (180), including unused values, so
             // they can be indexed directly by SECRETS value.
-            this.secretButtons = new Game.SecretButton[SecretsMenu.secretStrNames.Length];
+            this.secretButtons = new SecretButton[SecretsMenu.secretStrNames.Length];
             SecretsMenu.secretsList = new Secret[SecretsMenu.secretStrNames.Length];
-            this.levelSecrets = new List<Game.SecretButton>[NewGameMenu.levelStrNames.Length];
+            this.levelSecrets = new List<SecretButton>[NewGameMenu.levelStrNames.Length];
             this.levelButtons = new ButtonBase[NewGameMenu.levelStrNames.Length];
             for (int i = 0; i < NewGameMenu.levelStrNames.Length; i++)
             {
-                this.levelSecrets[i] = new List<Game.SecretButton>();
+                this.levelSecrets[i] = new List<SecretButton>();
                 this.levelButtons[i] = NewGameButton.buttonFactory(this, NewGameMenu.levelStrNames[i], buttonStart, i, new NewGameButton.startGame(this.gotoLevelDetails), new NewGameButton.isLocked(NewGameMenu.isLocked));
                 buttonStart += offset;
                 this.addAndLinkButton(this.levelButtons[i]);

@@ -350,7 +350,7 @@ namespace Game
                             // Surfaces flagged for bouncing deflect the rocket without damage or a
                             // state change.
                             if ((collShared.generalCollHit.collNode.HitFlags &
-                                CollTile.BULLET_BOUNCE_ME_BIT) != 0)
+                                (int)CollNode.FlagEnum.BOUNCE) != 0)
                             {
                                 // Use generalized bounce code in Shot.cs.
                                 BounceShot(ref collShared, checkStep);
@@ -444,7 +444,7 @@ namespace Game
                             attackCollFlags, from, to, collShared.generalCollHit) == true)
                         {
                             if ((collShared.generalCollHit.collNode.HitFlags &
-                                CollTile.BULLET_BOUNCE_ME_BIT) != 0)
+                                (int)CollNode.FlagEnum.BOUNCE) != 0)
                             {
                                 // Use generalized bounce code in Shot.cs.
                                 BounceShot(ref collShared, checkStep);

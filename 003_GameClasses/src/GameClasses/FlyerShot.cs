@@ -117,7 +117,7 @@ namespace GameClasses
                     Vector2 newPos = Pos;
                     // Collision scratch data is shared per update thread, so it must be reset
                     // before each line test.
-                    GameObj.CollSharedInfo collShared = GameObj.CollSharedInfo.collShared[updateThreadIndex];
+                    CollSharedInfo collShared = CollSharedInfo.collShared[updateThreadIndex];
 
                     collShared.generalCollHit.Reset();
                     if (bulletColl && level.LineCollFull(this, attackCollFlags, dpos, newPos, collShared.generalCollHit))

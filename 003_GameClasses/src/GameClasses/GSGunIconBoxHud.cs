@@ -59,7 +59,7 @@ namespace GameClasses
             {
                 if (hero.gunsStackedCurrent[i] != null)
                 {
-                    if (hero.gunsStackedCurrent[i].GunType == CurrentGun)
+                    if ((int)hero.gunsStackedCurrent[i].GunType == CurrentGun)
                     {
                         stackCount++;
                         hasBack = true;
@@ -112,7 +112,7 @@ namespace GameClasses
                             else
                                 drawColor = new Color(1, 0, 0, 0.5f);
                             // The icon is drawn at pos, not at drawPos.
-                            currentAnim.Draw(batch, pos + gunIconOff, GlobalConstAngle,
+                            currentAnim.Draw(batch, pos + gunIconOff, 0f,
                                                     origin, new Vector2(gunIconScale, gunIconScale), drawColor);
 
                             if (!isInfinite)

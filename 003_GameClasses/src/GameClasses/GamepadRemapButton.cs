@@ -259,19 +259,19 @@ namespace GameClasses
 
             // Input is ignored while the game window is not active, so clicks made in other
             // windows are not captured as bindings.
-            if (((Game)MidGameAccess).IsActive)
+            if (((Microsoft.Xna.Framework.Game)MidGameAccess).IsActive)
             {
                 if (LowGame.ButtonPressed(curState.LeftButton, lastState.LeftButton))
                 {
-                    return (int)GameMouse.BUTTONS.LEFT; ;
+                    return (int)GameMouse.BUTTONS.LEFT_; ;
                 }
                 else if (LowGame.ButtonPressed(curState.RightButton, lastState.RightButton))
                 {
-                    return (int)GameMouse.BUTTONS.RIGHT;
+                    return (int)GameMouse.BUTTONS.RIGHT_;
                 }
                 else if (LowGame.ButtonPressed(curState.MiddleButton, lastState.MiddleButton))
                 {
-                    return (int)GameMouse.BUTTONS.MIDDLE;
+                    return (int)GameMouse.BUTTONS.MIDDLE_;
                 }
                 else if (LowGame.ButtonPressed(curState.XButton1, lastState.XButton1))
                 {
@@ -289,7 +289,7 @@ namespace GameClasses
         {
             KeyboardState curKeyboard = Keyboard.GetState();
             KeyboardState lastKeyboard = game.lastKeyboardState;
-            if (((Game)MidGameAccess).IsActive)
+            if (((Microsoft.Xna.Framework.Game)MidGameAccess).IsActive)
             {
                 Keys[] pressedCurKeys = curKeyboard.GetPressedKeys();
                 Keys[] pressedLastKeys = lastKeyboard.GetPressedKeys();
@@ -426,7 +426,7 @@ namespace GameClasses
 
         /// <summary>
         /// This is the reverse of ApplyOneButtonMouse. A key that parses clears the paired mouse
-        /// button to GameMouse.BUTTONS.None.
+        /// button to GameMouse.BUTTONS.NONE.
         /// </summary>
         private void ApplyOneButtonKey(ref Keys applyButton, ref GameMouse.BUTTONS cancelOtherButton, string buttonStr)
         {
@@ -443,7 +443,7 @@ namespace GameClasses
             }
             if (applyWorked)
             {
-                cancelOtherButton = GameMouse.BUTTONS.None;
+                cancelOtherButton = GameMouse.BUTTONS.NONE;
             }
         }
 
@@ -699,7 +699,7 @@ namespace GameClasses
                 }
                 // A None mouse binding is cleared to an empty string. This lets the key text stand
                 // alone, with no " , " separator in front of it.
-                if (String.Compare(ControlConfig.GetMouseStr(GameMouse.BUTTONS.None), buttonStr, StringComparison.InvariantCultureIgnoreCase) == 0 || String.IsNullOrEmpty(buttonStr))
+                if (String.Compare(ControlConfig.GetMouseStr(GameMouse.BUTTONS.NONE), buttonStr, StringComparison.InvariantCultureIgnoreCase) == 0 || String.IsNullOrEmpty(buttonStr))
                 {
                     buttonStr = "";
                 }

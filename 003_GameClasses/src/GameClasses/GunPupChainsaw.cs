@@ -25,8 +25,8 @@ namespace GameClasses
 
             gotWhat = "Insanesaw-brand Chainsaw!";
 
-            // The pickup type decides which weapon the hero receives.
-            pickupType = (int)HeroObj.PickupType.CHAIN;
+            // The pickup type goes into the saved pickup id (NewEquipPupBase.createNumber).
+            pickupType = (int)PICKUP_TYPE.CHAINSAW;
         }
     }
 }

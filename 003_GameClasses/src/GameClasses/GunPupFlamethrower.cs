@@ -20,7 +20,7 @@ namespace GameClasses
             powerupScale = 0.5f;
             // Text shown when the item is collected.
             gotWhat = "O-4377 Flamethrower!";
-            pickupType = (int)HeroObj.GunBaseType.Flamethrower;
+            pickupType = (int)PICKUP_TYPE.FLAME;
         }
         public GunPupFlamethrower()
         {

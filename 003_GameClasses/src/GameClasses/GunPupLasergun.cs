@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 namespace GameClasses
 {
     /// <summary>
-    /// Pickup that gives the hero one lasergun; pickupType chooses the gun.
+    /// Pickup that gives the hero one lasergun; pickupType goes into its saved id.
     /// </summary>
     [LevEditClass]
     public class GunPupLasergun : NewEquipPupBase
@@ -20,7 +20,7 @@ namespace GameClasses
             powerupScale = 0.5f;
             // Text shown when the item is collected.
             gotWhat = "XL4 Lasergun!";
-            pickupType = (int)HeroObj.GunBaseType.Lasergun;
+            pickupType = (int)PICKUP_TYPE.LASERGUN;
         }
         public GunPupLasergun()
         {

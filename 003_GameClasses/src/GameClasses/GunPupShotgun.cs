@@ -10,11 +10,11 @@ namespace GameClasses
             base.Initialize(newLevel, startPos, objName);
             drawNodeName = "hero\\shotgunpup";
 
-            // A weapon pickup grants one item, and pickupType picks the shotgun upgrade.
+            // A weapon pickup grants one item, and pickupType (the shotgun's PICKUP_TYPE) goes into its saved id.
             giveAmount = 1;
             powerupScale = 0.5f;
             gotWhat = "12 Gauge Shotgun!";
-            pickupType = (int)UpgradeObj.UPGRADE_TYPE.GUN_SHOTGUN;
+            pickupType = (int)PICKUP_TYPE.SHOTGUN;
         }
     }
 }

@@ -1343,7 +1343,7 @@ namespace GameClasses
         /// Shows a message for messageTime and restarts the fade-in only when the raw text changed.
         /// Repeating the same message just extends its time.
         /// </summary>
-        public void DoHUDMessage(string newMessageString, bool doSound, int messageEnum)
+        public void DoHUDMessage(string newMessageString, bool doSound = false, int messageEnum = -1)
         {
             movieMessage = false;
 

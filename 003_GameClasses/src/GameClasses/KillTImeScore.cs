@@ -29,7 +29,7 @@ namespace GameClasses
         public KillTimeScore()
             : base()
         {
-            scoreType = SCORE_TYPE.KILL_TIME;
+            scoreType = (int)ScoreBase.ScoreTypes.KILL_TIME;
         }
 
         public override void saveState(BinaryWriter fs)

@@ -20,7 +20,7 @@ namespace GameClasses
         }
         bool dead = false;
         static Vector2 sparkScale = new Vector2(.3f, .3f);
-        static int[] sparksJointId = {(int)JointAndCollNode.Tracker.FEMI_HAIR_1,(int)JointAndCollNode.Tracker.FEMI_HAIR_2};
+        static int[] sparksJointId = {460, 461}; // the hair joints Femikaze sparks from
         /// <summary>
         /// Fires a spark burst every 100 time units, one spark per listed hair joint.
         /// </summary>

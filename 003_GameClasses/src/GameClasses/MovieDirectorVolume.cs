@@ -385,7 +385,7 @@ namespace GameClasses
                         if( driveTime > 0f )
                         {
                             driveTime -= frameTime.GetStep();
-                            HeroObj guy = GetHero();
+                            guy = GetHero();
                             guy.DriveMovie( driveSpeed );
                             // Goes from 0 to 1 as driveTime runs down. Example: start 4, remaining
                             // 1 gives 0.75 of the way; only X is forced, so the hero's Y stays

@@ -379,6 +379,12 @@ namespace GameClasses
                                      "level13", "level14", "finalboss"
                                      };
 
+        /// <summary>
+        /// Index into levelStrNames. Level N owns the secrets numbered N*10 and up (SecretsMenu.SECRETS).
+        /// </summary>
+        public enum LEVELS { TUTORIAL, LABORATORY, ROOFTOPS, SEWERS, CITY, DINO_CHASE, CAVES, DEVILLAIR, TOWERING_SPIRES,
+            HIGHRISE, PUMPING_STATION, BARRANCA, CATACOMBS, BATTLEGROUND, SKYWAY, GREWTHORP, CHOPPING_MALL, WAREHOUSE }
+
         public static string[] cosmeticNames;
         public static String[] cosmeticDesc;
         public static void updateNameList()

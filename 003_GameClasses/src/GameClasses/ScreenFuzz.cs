@@ -84,8 +84,8 @@ namespace GameClasses
             {
                 // Integer halves: with an odd size such as 1281, the two 640-wide quarters cover
                 // 1280 columns.
-                int centerX = GameClasses.MidGameAccess.GraphicsDevice.Viewport.Width / 2;
-                int centerY = GameClasses.MidGameAccess.GraphicsDevice.Viewport.Height / 2;
+                int centerX = MidGameAccess.GraphicsDevice.Viewport.Width / 2;
+                int centerY = MidGameAccess.GraphicsDevice.Viewport.Height / 2;
                 Rectangle upperLeft = new Rectangle(0, 0, centerX, centerY);
                 Rectangle upperRight = new Rectangle(centerX, 0, centerX, centerY);
                 Rectangle lowerLeft = new Rectangle(0, centerY, centerX, centerY);

@@ -61,7 +61,7 @@ namespace GameClasses
 
 
 
-                SpawnerMarsh.BaseSpawnSetup((Enemy)obj, this);
+                BaseSpawnSetup((Enemy)obj, this);
 
             }
             lastSpawned = obj;

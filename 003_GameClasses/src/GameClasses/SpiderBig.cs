@@ -159,7 +159,7 @@ public class SpiderBig : SpiderBase
 		// units apart.
 		if ( currentFrame >= 10.0f && currentFrame <= 22.0f )
 		{
-			if ( sincePlaySound > 100.0f )
+			if ( stateTime > 100.0f )
 			{
 				// Spawn the rocket.
 				for ( int i = 0; i < 1; i++ )
@@ -202,7 +202,7 @@ public class SpiderBig : SpiderBase
 					// launch small missile with a curve travel
 					missiles[currentMissileLimb].launchMissile();
 					currentMissileLimb++;
-					sincePlaySound = 0.0f;
+					stateTime = 0.0f;
 					if ( currentMissileLimb >= missiles.Length ) currentMissileLimb = 0;
 				}
 			}

@@ -106,7 +106,7 @@ namespace GameClasses
 
         public override STATES CurrentState
         {
-            get { return currentState; }
+            get { return state; }
             set
             {
                 // Leaving TRIGGER_WAIT turns drawing and collision back on before the new state's
@@ -117,7 +117,7 @@ namespace GameClasses
                     DrawOn = true;
                     CollOn = true;
                 }
-                currentState = value;
+                state = value;
                 switch (CurrentState)
                 {
                     case STATES.IDLE:
@@ -193,7 +193,7 @@ namespace GameClasses
                         PlayAnim((int)ANIMS.DIE, AnimBlend.defaultBlendTime, 0.7f);
                         // While dying, the body becomes ground that others stand on but cannot
                         // walk inside.
-                        HitFlagsOverride = (int)HitFlags.NO_WALK_INSIDE;
+                        HitFlagsOverride = CollNode.ONE_SIDED_PASSTHROUGH;
                         break;
                     case STATES.JUMP_UP_PAD:
                         eatingPlants = false;
@@ -222,7 +222,7 @@ namespace GameClasses
                 }
                 // Every state change restarts the state timer, even when the state is set to the
                 // value it already has.
-                stateTimer = 0.0f;
+                stateTime = 0.0f;
             }
         }
 
@@ -255,12 +255,12 @@ namespace GameClasses
                 // Starting inside no-walk-inside geometry while on the ground and not falling
                 // freezes vertical movement instead of snapping, so the body does not pop up
                 // through that shape.
-                if ((collShared.generalCollHit.collNode.HitFlags & (int)HitFlags.NO_WALK_INSIDE) != 0 && collShared.generalCollHit.startInside && vel.Y <= 0.0f && groundInfo.OnGround == true)
+                if ((collShared.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && collShared.generalCollHit.startInside && vel.Y <= 0.0f && groundInfo.OnGround == true)
                 {
                     vel.Y = 0.0f;
                     pos.Y = oldPos.Y;
                 }
-                else if (collShared.generalCollHit.collNode != null && ((collShared.generalCollHit.collNode.HitFlags & (int)HitFlags.NO_WALK) != 0 || ((collShared.generalCollHit.collNode.HitFlags & (int)HitFlags.NO_WALK_INSIDE) != 0 && !collShared.generalCollHit.startInside && vel.Y <= 0.0f)))
+                else if (collShared.generalCollHit.collNode != null && ((collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 || ((collShared.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && !collShared.generalCollHit.startInside && vel.Y <= 0.0f)))
                 {
                     Vector2 diff = collShared.generalCollHit.pos - toVec;
                     // The extra unit up keeps the feet just above the surface, so the next probe
@@ -334,7 +334,7 @@ namespace GameClasses
             debugDraw.DrawLine(fromVec, toVec, Vector3.UnitZ);
             if (level.LineCollFull(this, Enemy.envCollFlags, fromVec, toVec, collShared.generalCollHit))
             {
-                if (collShared.generalCollHit.startInside == false && collShared.generalCollHit.collNode != null && (collShared.generalCollHit.collNode.HitFlags & (int)HitFlags.NO_WALK) != 0)
+                if (collShared.generalCollHit.startInside == false && collShared.generalCollHit.collNode != null && (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                 {
                     Vector2 diff = collShared.generalCollHit.pos - toVec;
                     Pos = pos + diff - Vector2.UnitX;
@@ -468,7 +468,7 @@ namespace GameClasses
         public override void Update(FrameTime frameTime, int newThreadIndex)
         {           
 
-            stateTimer += frameTime.GetStep();
+            stateTime += frameTime.GetStep();
 
             base.Update(frameTime, newThreadIndex);
             // Once dead, gravity, movement and collision stop unless the body is in DIE_FALLING,
@@ -820,7 +820,7 @@ namespace GameClasses
                 // Armour shows the helmet and limits which hit types reach the body; without
                 // armour the alpha is pushed well below zero.
                 armorJoint.Alpha = 0.0f;
-                HitFlagsOverride = (int)HitFlags.BULLET | (int)HitFlags.LIGHTNING | (int)HitFlags.SPIKE;
+                HitFlagsOverride = CollNode.BULLET | CollNode.LIGHTNING | CollNode.SPIKE;
             }
             else
             {

@@ -18,11 +18,11 @@ namespace GameClasses
         
         public override STATES CurrentState
         {
-            get { return currentState; }
+            get { return state; }
             set
             {
                 STATES oldState = CurrentState;
-                currentState = value;
+                state = value;
                 switch (CurrentState)
                 {
                     case STATES.IDLE:
@@ -54,7 +54,7 @@ namespace GameClasses
                         }
                         break;      
                 }
-                stateTimer = 0.0f;
+                stateTime = 0.0f;
             }
         }
 
@@ -83,7 +83,7 @@ namespace GameClasses
 
             float step = frameTime.GetStep();
 
-            stateTimer += step;
+            stateTime += step;
             // The ground timer is advanced here directly; this object never runs a ground test.
             groundInfo.GroundTimer += step;
 

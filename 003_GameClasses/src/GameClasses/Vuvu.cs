@@ -85,12 +85,12 @@ namespace GameClasses
         {
             get
             {
-                return curState;
+                return state;
             }
 
             set
             {
-                Enemy.STATES oldVal = curState;
+                Enemy.STATES oldVal = state;
                 // Leaving FALLING or SWIPE uses a short 50 ms blend so the landing or end of the
                 // attack snaps into the next pose.
                 float blendSpeed = AnimBlend.defaultBlendTime;
@@ -102,12 +102,12 @@ namespace GameClasses
                         break;
                 }
 
-                curState = value;
-                // Every state entry restarts stateCounter, which JUMP_UP_PAD and SWIPE compare
+                state = value;
+                // Every state entry restarts stateTime, which JUMP_UP_PAD and SWIPE compare
                 // against their time limits.
-                stateCounter = 0;
+                stateTime = 0;
 
-                switch (curState)
+                switch (state)
                 {
                     case STATES.STAND:
                         vel = Vector2.Zero;
@@ -298,7 +298,7 @@ namespace GameClasses
             Vector2 vertDistVec = dir * footDownTestLen * UniformScale * Vector2.UnitY;
             Vector2 endPos = Pos + vertDistVec;
 
-            SingleCollHit hitInfo = sharedInfo.generalCollHit;
+            CollHitGame hitInfo = sharedInfo.generalCollHit;
             hitInfo.Reset();
 
             debugDraw.DrawLine(startPos, endPos, Vector3.UnitZ);
@@ -341,7 +341,7 @@ namespace GameClasses
                         {
                             if (IsDead())
                             {
-                                if (curState == STATES.DIE_FALLING)
+                                if (state == STATES.DIE_FALLING)
                                 {
                                     playDeathSound();
                                     CurrentState = STATES.DIE;
@@ -395,7 +395,7 @@ namespace GameClasses
                         ClearGround();
                         if (!IsDead())
                         {
-                            if (curState != STATES.FALLING)
+                            if (state != STATES.FALLING)
                             {
                                 CurrentState = STATES.FALLING;
                             }
@@ -416,7 +416,7 @@ namespace GameClasses
                 {
                     dir = facingDirX;
                 }
-                if (curState == STATES.FALLING)
+                if (state == STATES.FALLING)
                 {
                     //wall side trace.  Only do it if the enemy is moving INTO the wall and not OUTOF the wall.  
                     if ((vel.X > 0 && facingDirX < 0) || (vel.X < 0 && facingDirX > 0))
@@ -441,7 +441,7 @@ namespace GameClasses
                                 if ((vel.X > 0 && facingDirX > 0) || (vel.X < 0 && facingDirX < 0))
                                 {
                                     vel.X = 0;
-                                    if (curState == STATES.RUN)
+                                    if (state == STATES.RUN)
                                     {
                                         CalcWalkSpeed();
                                     }
@@ -480,7 +480,7 @@ namespace GameClasses
                         if ((vel.X > 0 && facingDirX > 0) || (vel.X < 0 && facingDirX < 0))
                         {
                             vel.X = 0;
-                            if (curState == STATES.RUN)
+                            if (state == STATES.RUN)
                             {
                                 //turn around
                                 FacingDirX = -FacingDirX;
@@ -555,7 +555,7 @@ namespace GameClasses
                     }
                     else
                     {
-                        if (curState == STATES.RUN)
+                        if (state == STATES.RUN)
                         {
                             if (dist < swipeTestDistanceX)
                             {
@@ -567,13 +567,13 @@ namespace GameClasses
                                 }
                             }
                         }
-                        else if (curState != STATES.RUN)
+                        else if (state != STATES.RUN)
                         {
                             CurrentState = STATES.RUN;
                         }
                     }
 
-                    if (curState == STATES.RUN)
+                    if (state == STATES.RUN)
                     {
                         CalcWalkSpeed();
                     }
@@ -595,7 +595,7 @@ namespace GameClasses
 
             if (IsDead() == false)
             {
-                if (curState == STATES.JUMP_UP_PAD)
+                if (state == STATES.JUMP_UP_PAD)
                 {
                     // JUMP_UP_PAD uses its own gravity; the else branch only covers FALLING, since
                     // JUMP_UP_PAD is already taken.
@@ -606,7 +606,7 @@ namespace GameClasses
                     vel += frameTime.GetStep() * gravityVec;
                 }
             }
-            else if (curState == STATES.DIE_FALLING)
+            else if (state == STATES.DIE_FALLING)
             {
                 vel += frameTime.GetStep() * gravityVec;
             }
@@ -620,14 +620,14 @@ namespace GameClasses
 
             oldPos = Pos;
             Pos = pos + vel * frameTime.GetStep();
-            if (IsDead() == false || curState == STATES.DIE_FALLING)
+            if (IsDead() == false || state == STATES.DIE_FALLING)
             {
                 collTestTimer -= step;
                 if (collTestTimer < 0)
                 {
                     // In the air the probe runs every frame; on the ground it is throttled to once
                     // every collTestTime ms.
-                    if (curState != STATES.FALLING && curState != STATES.JUMP_UP_PAD)
+                    if (state != STATES.FALLING && state != STATES.JUMP_UP_PAD)
                     {
                         collTestTimer = collTestTime;
                     }
@@ -635,9 +635,9 @@ namespace GameClasses
                 }
             }
 
-            stateCounter += step;
+            stateTime += step;
             groundInfo.GroundTimer += step;
-            switch (curState)
+            switch (state)
             {
                 case STATES.INIT:
                     CurrentState = STATES.STAND;
@@ -666,7 +666,7 @@ namespace GameClasses
                     // Hold the launch X speed for the whole jump until jumpPadLaunchTime, then
                     // switch to FALLING.
                     vel.X = jumpPadVel.X;
-                    if (stateCounter > jumpPadLaunchTime)
+                    if (stateTime > jumpPadLaunchTime)
                     {
                         CurrentState = STATES.FALLING;
                     }
@@ -699,7 +699,7 @@ namespace GameClasses
                             didDamage = false;
                         }
 
-                        if (stateCounter > swipeAttackTime)
+                        if (stateTime > swipeAttackTime)
                         {
                             CurrentState = STATES.STAND;
                         }

@@ -104,12 +104,12 @@ namespace GameClasses {
         /// </summary>
         public override STATES CurrentState
         {
-            get { return currentState; }
+            get { return state; }
             set
             {
                 float blendTime = AnimBlend.defaultBlendTime;
 
-                STATES lastState = currentState;
+                STATES lastState = state;
                 
                 switch (lastState)
                 {
@@ -126,12 +126,12 @@ namespace GameClasses {
                         }                        
                 }
 
-                // currentStateTime resets on every assignment, including re-entering the same
+                // stateTime resets on every assignment, including re-entering the same
                 // state.
-                currentState = value;
+                state = value;
 
-                currentStateTime = 0;
-                switch (currentState)
+                stateTime = 0;
+                switch (state)
                 {
                     case STATES.INIT: { break; }
                     case STATES.STAND:
@@ -389,7 +389,7 @@ namespace GameClasses {
             int dirY = -1;
 
             // While rising in a dive the probe points up, so the floor just left is not hit again.
-            if (currentState == STATES.DIVE_SWIPE && vel.Y > 0)
+            if (state == STATES.DIVE_SWIPE && vel.Y > 0)
             {
                 // Don't collide with floor upon jumping
                 dirY = 1;
@@ -435,7 +435,7 @@ namespace GameClasses {
                     }
 
                     vel.Y = 0;
-                    if (!groundInfo.OnGround || currentState == STATES.FALLING || currentState == STATES.FALLING_DEAD || currentState == STATES.DIE_FALLING)
+                    if (!groundInfo.OnGround || state == STATES.FALLING || state == STATES.FALLING_DEAD || state == STATES.DIE_FALLING)
                     {
                         // When Landing
                         if (dirY < 0)
@@ -444,14 +444,14 @@ namespace GameClasses {
                             {
                                 // Keeps a death already in progress from being restarted by
                                 // another landing.
-                                if (currentState != STATES.DIE && currentState != STATES.DEAD  && currentState != STATES.EXPLODE_DEAD)
+                                if (state != STATES.DIE && state != STATES.DEAD  && state != STATES.EXPLODE_DEAD)
                                 {
                                     CurrentState = STATES.DIE;
                                 }
                             }
                             else
                             {
-                                if (currentState == STATES.DIVE_SWIPE)
+                                if (state == STATES.DIVE_SWIPE)
                                 {
                                     CurrentState = STATES.POST_DIVE_STAND;
                                 }
@@ -477,7 +477,7 @@ namespace GameClasses {
                     ClearGround();
                     if (!IsDead())
                     {
-                        if (currentState != STATES.DIVE_SWIPE && currentState != STATES.FALLING)
+                        if (state != STATES.DIVE_SWIPE && state != STATES.FALLING)
                         {
                             // Only fall when not dive swiping or alredy falling
                             CurrentState = STATES.FALLING;
@@ -499,7 +499,7 @@ namespace GameClasses {
 
             // While falling, the back side is probed as well, so walls behind the worm also stop
             // it.
-            if( currentState == STATES.FALLING )
+            if( state == STATES.FALLING )
             {
                 footTestEnd = Pos - forwardTestLen * dirY * UniformScale * Vector2.UnitX;
 
@@ -540,7 +540,7 @@ namespace GameClasses {
                         vel.X = 0;
                         
                         // A running worm that reaches a wall turns around.
-                        if (currentState == STATES.RUN)
+                        if (state == STATES.RUN)
                         {
                             FacingDirX = -FacingDirX;
                         }
@@ -584,7 +584,7 @@ namespace GameClasses {
                     }
                     else
                     {
-                        if (currentState != STATES.RUN)
+                        if (state != STATES.RUN)
                         {
                             CurrentState = STATES.RUN;
                         }
@@ -610,7 +610,7 @@ namespace GameClasses {
         {
             base.EnteredUpdateRange();
             
-            if (currentState == STATES.RUN)
+            if (state == STATES.RUN)
             {
                 StartRunSound();
             }
@@ -636,7 +636,7 @@ namespace GameClasses {
         /// </summary>
         public override void AddVelocity(Vector2 newVelocity)
         {
-            if (currentState != STATES.DEAD_VISIBLE && currentState != STATES.EXPLODE_DEAD && newVelocity != Vector2.Zero)
+            if (state != STATES.DEAD_VISIBLE && state != STATES.EXPLODE_DEAD && newVelocity != Vector2.Zero)
             {
                 // Only change states in ground or no velocity is applied
                 {
@@ -667,13 +667,13 @@ namespace GameClasses {
             collTestTimer -= curStep;
 
             // Handle gravity
-            if (!IsDead() && currentState != STATES.STAND_NEW || currentState == STATES.DIE_FALLING) // Unless your showing off the worm
+            if (!IsDead() && state != STATES.STAND_NEW || state == STATES.DIE_FALLING) // Unless your showing off the worm
             {
-                if (currentState == STATES.JUMP_UP_PAD)
+                if (state == STATES.JUMP_UP_PAD)
                 {
                     vel += frameTime.GetStep() * jumpPadGravityVec;
                 }
-                else if (currentState == STATES.DIVE_SWIPE)
+                else if (state == STATES.DIVE_SWIPE)
                 {
                     vel += frameTime.GetStep() * diveGravityVec;
                 }
@@ -695,11 +695,11 @@ namespace GameClasses {
             Pos = pos + vel * frameTime.GetStep();
 
             // Check Different Collision Cases
-            if (currentState != STATES.STAND_NEW)
+            if (state != STATES.STAND_NEW)
             {
                 // The collision timer is refreshed except while airborne upright; it does not gate
                 // CollTest.
-                if ((currentState != STATES.FALLING && currentState != STATES.DIVE_SWIPE && currentState != STATES.JUMP_UP_PAD) || Angle != 0)
+                if ((state != STATES.FALLING && state != STATES.DIVE_SWIPE && state != STATES.JUMP_UP_PAD) || Angle != 0)
                 {
                     collTestTimer = collTestTime;
                 }
@@ -707,12 +707,12 @@ namespace GameClasses {
             }
 
             // Update State Data
-            currentStateTime += curStep;
+            stateTime += curStep;
             groundInfo.GroundTimer += curStep;
             // Each frame the body moves 10% of the way toward targetAngle, easing rotation onto
             // slopes.
             Angle = MathHelper.Lerp(angle, targetAngle, angleLerp);
-            switch (currentState)
+            switch (state)
             {
                 case STATES.INIT:
                     {
@@ -773,7 +773,7 @@ namespace GameClasses {
                 case STATES.POST_DIVE_STAND:
                     {
                         vel.X = 0;
-                        if (currentStateTime > postDiveRecoverTime)
+                        if (stateTime > postDiveRecoverTime)
                         {
                             // Zeroing the timer makes STAND check for an attack on its first
                             // frame.
@@ -831,7 +831,7 @@ namespace GameClasses {
                     {
                         vel.X = jumpPadVel.X;
 
-                        if (currentStateTime > Worm.jumpPadLaunchTime)
+                        if (stateTime > Worm.jumpPadLaunchTime)
                         {
                             CurrentState = STATES.FALLING;
                         }

@@ -44,12 +44,12 @@ namespace GameplayClasses
 
         public override Enemy.STATES CurrentState
         {
-            get { return currentState; }
+            get { return state; }
             set
             {
                 // Leaving FALLING shortens the blend to 50. Only the STAND and RUN animations use
                 // this value.
-                Enemy.STATES oldState = currentState;
+                Enemy.STATES oldState = state;
                 float blendTime = AnimBlend.defaultBlendTime;
                 switch (oldState)
                 {
@@ -58,12 +58,12 @@ namespace GameplayClasses
                         break;
                 }
 
-                currentState = value;
+                state = value;
                 // The life timer restarts on every assignment, even when the state is set to the
                 // one it already has.
-                stateLifeTimer = 0.0f;
+                stateTime = 0.0f;
 
-                switch (currentState)
+                switch (state)
                 {
                     case Enemy.STATES.STAND:
                         vel = Vector2.Zero;
@@ -498,7 +498,7 @@ namespace GameplayClasses
             CollTest();
 
 
-            stateLifeTimer += timeStep;
+            stateTime += timeStep;
             groundInfo.GroundTimer += timeStep;
 
             switch (CurrentState)
@@ -525,7 +525,7 @@ namespace GameplayClasses
 
                 case STATES.JUMP_UP_PAD:
                     vel.X = jumpPadVel.X;
-                    if (stateLifeTimer > jumpPadLaunchTime)
+                    if (stateTime > jumpPadLaunchTime)
                     {
                         CurrentState = STATES.FALLING;
                     }

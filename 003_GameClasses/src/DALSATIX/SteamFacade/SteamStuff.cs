@@ -21,6 +21,14 @@ namespace DALSATIX.SteamFacade
             }
         }
 
+        /// <summary>
+        /// Called after the achievement flags are loaded from the save file. The facade has no Steam
+        /// connection to refresh them from, so the loaded flags stand.
+        /// </summary>
+        public static void UpdateAchievementsFromSteam()
+        {
+        }
+
         private AchievementSprite[] sprites = null;
         /// <summary>
         /// Static, so its contents outlive any one SteamStuff instance. The size of 30 must match
@@ -36,7 +44,7 @@ namespace DALSATIX.SteamFacade
             for (int i = 0; i < sprites.Length; i++)
             {
                 sprites[i] = new AchievementSprite(i);
-                sprites[i].LoadContent(((Game)MidGameAccess).Content, MidGameAccess);
+                sprites[i].LoadContent(((Microsoft.Xna.Framework.Game)MidGameAccess).Content, MidGameAccess);
                 sprites[i].LaunchInternal(this, Vector2.Zero);
             }
 

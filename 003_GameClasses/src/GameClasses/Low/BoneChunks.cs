@@ -343,7 +343,7 @@ namespace GameClasses.Low
                 colShared.generalCollHit.Reset();
 
                 if (owner.LevelAccess.LineCollFull(owner,
-                    ((int)CollTag.SRTAG_WALLS),
+                    (CollNode.SOLID),
                     oldPos, testPos, colShared.generalCollHit))
                 {
                     #region Collision happened

@@ -74,7 +74,7 @@ namespace ProjectMercury.GameClasses
         private Enemy.STATES lastState = STATES.INIT;
         /// <summary>
         /// The setter first undoes what the state being left switched off, then sets up the new
-        /// state, then zeroes stateTimer. Assigning the state it already has still replays its
+        /// state, then zeroes stateTime. Assigning the state it already has still replays its
         /// setup and restarts the timer.
         /// </summary>
         public override Enemy.STATES CurrentState
@@ -169,7 +169,7 @@ namespace ProjectMercury.GameClasses
                         PlayAnim((int)ANIMS.DEAD_HIT_GROUND, AnimBlend.defaultBlendTime,
                             playSpeedDef);
                         // Once dead on the ground, the body only collides with monsters.
-                        HitFlagsOverride = (int)HitFlags.MONSTER_COLL_ONLY;
+                        HitFlagsOverride = CollNode.ONE_SIDED_PASSTHROUGH;
                         break;
                     case STATES.DEAD:
                         // dead and health are set before Die(), so code running from Die() already
@@ -182,7 +182,7 @@ namespace ProjectMercury.GameClasses
 
                 // Every timed check (CHARGE 2000 ms, TURNING turningTime, RUN 2000 ms before
                 // shooting) counts from the last assignment.
-                stateTimer = 0;
+                stateTime = 0;
             }
         }
 
@@ -348,7 +348,7 @@ namespace ProjectMercury.GameClasses
 
                 Joint armorJoint = GetJoint(armorJointId);
                 armorJoint.Alpha = 0;
-                HitFlagsOverride = (int)(HitFlags.RAY | HitFlags.PIERCE_DAMAGE | HitFlags.Vulnerable);
+                HitFlagsOverride = CollNode.RAY | CollNode.PIERCE_DAMAGE | CollNode.VULNERABLE;
             }
             else
             {
@@ -373,14 +373,14 @@ namespace ProjectMercury.GameClasses
 
             debugDraw.DrawLine(startPos, endPos, Vector3.UnitZ);
 
-            if (level.LineCollFull(this, (int)HitFlags.DEFAULT_COLL, startPos, endPos, pg.generalCollHit))
+            if (level.LineCollFull(this, CollNode.SOLID, startPos, endPos, pg.generalCollHit))
             {
 
                 // Normal collision always stops it. Monster-only collision stops it only when the
                 // ray did not start inside it and the body is not moving toward positive Y.
                 if ((pg.generalCollHit.collNode != null &&
-                    ((pg.generalCollHit.collNode.HitFlags & (int)HitFlags.DEFAULT_COLL) != 0 ||
-                    (pg.generalCollHit.collNode.HitFlags & (int)HitFlags.MONSTER_COLL_ONLY) != 0 &&
+                    ((pg.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 ||
+                    (pg.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 &&
                     !pg.generalCollHit.startInside  && vel.Y <= 0)))
                 {
 
@@ -436,10 +436,10 @@ namespace ProjectMercury.GameClasses
             endPos = Pos + forwardTestLen * testDist * UniformScale * Vector2.UnitX;
             pg.generalCollHit.Reset();
             debugDraw.DrawLine(startPos, endPos, Vector3.UnitZ);
-            if (level.LineCollFull(this, (int)HitFlags.DEFAULT_COLL, startPos, endPos, pg.generalCollHit))
+            if (level.LineCollFull(this, CollNode.SOLID, startPos, endPos, pg.generalCollHit))
             {
 
-                if (!pg.generalCollHit.startInside && pg.generalCollHit.collNode!=null && (pg.generalCollHit.collNode.HitFlags & (int)HitFlags.DEFAULT_COLL) != 0)
+                if (!pg.generalCollHit.startInside && pg.generalCollHit.collNode!=null && (pg.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                 {
                     
                     Vector2 fixitVec = pg.generalCollHit.pos - endPos;
@@ -642,7 +642,7 @@ namespace ProjectMercury.GameClasses
 
         public override void Update(FrameTime frameTime, int newThreadIndex)
         {
-            stateTimer += frameTime.GetStep();
+            stateTime += frameTime.GetStep();
 
             base.Update(frameTime, newThreadIndex);
 
@@ -745,7 +745,7 @@ namespace ProjectMercury.GameClasses
                     else
                         vel.X += frameTime.GetStep()*speed;
 
-                    if (stateTimer > turningTime)
+                    if (stateTime > turningTime)
                     {
                         // IDLE is set first. turnAround then moves an armored Thalas on to RUN.
                         CurrentState = STATES.IDLE;
@@ -792,7 +792,7 @@ namespace ProjectMercury.GameClasses
 
                     break;
                 case STATES.CHARGE:
-                    if (stateTimer > 2000)
+                    if (stateTime > 2000)
                     {
                         CollOn = true;
                         CurrentState = STATES.STAND;
@@ -826,7 +826,7 @@ namespace ProjectMercury.GameClasses
                     {
                         StartTurnAround();
                     }
-                    else if (distance < playerAttackDist && !hasShot && stateTimer > 2000)
+                    else if (distance < playerAttackDist && !hasShot && stateTime > 2000)
                     {
                         if (currentTarget != null)
                         {

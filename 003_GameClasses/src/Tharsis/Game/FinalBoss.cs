@@ -251,12 +251,12 @@ namespace Tharsis.Game
 
         public override Enemy.STATES CurrentState
         {
-            get { return currentState; }
+            get { return state; }
             set
             {
                 // Leaving INIT or TRIGGER_WAIT makes the boss visible and collidable again; those
                 // two states hide it.
-                switch (currentState)
+                switch (state)
                 {
                     case STATES.INIT:
                     case STATES.TRIGGER_WAIT:
@@ -265,11 +265,11 @@ namespace Tharsis.Game
                         break;
                 }
                 float transitionTime = 400;
-                currentState = value;
-                // Every state change restarts stateTimer, which the per-state timeouts in Update
+                state = value;
+                // Every state change restarts stateTime, which the per-state timeouts in Update
                 // measure from.
-                stateTimer = 0;
-                switch (currentState)
+                stateTime = 0;
+                switch (state)
                 {
                     case STATES.INIT:
                         PlayAnim((int)ANIMS.IDLE, transitionTime, playSpeed);
@@ -632,7 +632,7 @@ namespace Tharsis.Game
         {
             // The boss counts as dead after 3000 ms of DIE, while the fade and DEAD transition
             // continue to 7000 ms.
-            if ((currentState == STATES.DIE) && (stateTimer > dieTime))
+            if ((state == STATES.DIE) && (stateTime > dieTime))
                 return true;
             else
                 return false;
@@ -663,7 +663,7 @@ namespace Tharsis.Game
             // The fight starts only while a cutscene is playing and the trigger volume is active.
             if (MidGame.MoviePlaying || MidGame.NonHeroMoviePlaying)
             {
-                if (currentState == STATES.TRIGGER_WAIT)
+                if (state == STATES.TRIGGER_WAIT)
                 {
                     if (triggerVol != null && triggerVol.isActive())
                     {
@@ -697,7 +697,7 @@ namespace Tharsis.Game
                     }
                 }
             }
-            stateTimer += frameTime.GetStep();
+            stateTime += frameTime.GetStep();
             groundInfo.GroundTimer += frameTime.GetStep();
             switch (CurrentState)
             {
@@ -706,7 +706,7 @@ namespace Tharsis.Game
                     break;
                 case STATES.SAFE_WAIT:
                     // Waits at least 2000 ms and until no cutscene is playing before fighting.
-                    if (stateTimer > 2000 && !MidGame.MoviePlaying && !MidGame.NonHeroMoviePlaying)
+                    if (stateTime > 2000 && !MidGame.MoviePlaying && !MidGame.NonHeroMoviePlaying)
                     {
                         CurrentState = STATES.IDLE;
                     }
@@ -720,7 +720,7 @@ namespace Tharsis.Game
                     }
                     // The first 500 ms of a step is spent standing while the step animation blends
                     // in.
-                    if (stateTimer > 500)
+                    if (stateTime > 500)
                     {
                         vel.X = walkSpeed * FacingDirX;
                     }
@@ -810,14 +810,14 @@ namespace Tharsis.Game
                                             }
                                         }
                                     }
-                                    // stateTimer restarts per volley, so the 2000 ms exit wait
+                                    // stateTime restarts per volley, so the 2000 ms exit wait
                                     // counts from the last volley.
-                                    stateTimer = 0;
+                                    stateTime = 0;
                                     shotsToShoot--;
                                 }
                                 else
                                 {
-                                    if (stateTimer > 2000)
+                                    if (stateTime > 2000)
                                     {
                                         CurrentState = STATES.IDLE;
                                     }
@@ -874,7 +874,7 @@ namespace Tharsis.Game
                     else
                     {
                         // Attacks start only after the blend time so the idle pose settles.
-                        if (stateTimer > animBlend)
+                        if (stateTime > animBlend)
                         {
                             pickAttack();
                         }
@@ -977,7 +977,7 @@ namespace Tharsis.Game
                     float step = frameTime.GetStep();
                     Pos -= 0.01f * new Vector2(0, 1) * step;
                     // Fades from 1 at the start of DIE to 0 at 7000 ms.
-                    Alpha = MathHelper.Lerp(1.0f, 0.0f, stateTimer / dieTimeFull);
+                    Alpha = MathHelper.Lerp(1.0f, 0.0f, stateTime / dieTimeFull);
                     bloodTimer.update(step);
                     if (bloodTimer.isReady())
                     {
@@ -1003,12 +1003,12 @@ namespace Tharsis.Game
                         }
                     }
                     // At 3000 ms all active spawners' enemies are killed once.
-                    if ((stateTimer >= dieTime) && !killedAllEnemies)
+                    if ((stateTime >= dieTime) && !killedAllEnemies)
                     {
                         KillAllEnemiesActiveSpawners(newThreadIndex);
                         killedAllEnemies = true;
                     }
-                    if (stateTimer > dieTimeFull)
+                    if (stateTime > dieTimeFull)
                     {
                         CurrentState = STATES.DEAD;
                     }
@@ -1140,7 +1140,7 @@ namespace Tharsis.Game
                             {
                                 // Skipped while already in KNOCK_BACK so the transition and
                                 // cutscene are not restarted.
-                                if (currentState != STATES.KNOCK_BACK)
+                                if (state != STATES.KNOCK_BACK)
                                 {
                                     CurrentState = STATES.KNOCK_BACK;
                                     MovieDirectorVolume moveDir = ((MovieDirectorVolume)ConnectObj(faceMovieDirectorLink));
@@ -1226,7 +1226,7 @@ namespace Tharsis.Game
             ranMissileMovie = AnimNode.ReadBoolInternational(sr);
             // Restored state comes from the base load, so the boss is re-registered as the current
             // boss only once the fight had started and it still has health.
-            if ((currentState != STATES.TRIGGER_WAIT && currentState != STATES.INIT) && health > 0)
+            if ((state != STATES.TRIGGER_WAIT && state != STATES.INIT) && health > 0)
             {
                 MidGame.BossCurrent = this;
             }
