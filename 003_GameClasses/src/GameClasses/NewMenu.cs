@@ -31,10 +31,10 @@ namespace GameClasses
 
             menuTitleOff = menuTitle;
 
-            ball = (MenuBall)GameObj.SpawnObj("MenuBall", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            ball = (MenuBall)GameObj.SpawnObj("GameClasses.MenuBall", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
             ball.SetPlaySpeed((float)(MenuBall.maxPlaySpeed - MenuBall.minPlaySpeed) * (float)MidGame.Rand.NextDouble() + MenuBall.minPlaySpeed);
 
-            menuCord = (MenuCord)GameObj.SpawnObj("MenuCord", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
+            menuCord = (MenuCord)GameObj.SpawnObj("GameClasses.MenuCord", this, this, Vector2.Zero, 0, Vector2.One, 1, 1, LevelAccess, Layer, GameObj.AddStyle.DONT_ADD);
         }
         public void RefreshBallDisc(int newThreadIndex, FrameTime frameTime)
         {
@@ -378,6 +378,12 @@ namespace GameClasses
                                      "level10", "level11", "level12", 
                                      "level13", "level14", "finalboss"
                                      };
+
+        /// <summary>
+        /// Index into levelStrNames. Level N owns the secrets numbered N*10 and up (SecretsMenu.SECRETS).
+        /// </summary>
+        public enum LEVELS { TUTORIAL, LABORATORY, ROOFTOPS, SEWERS, CITY, DINO_CHASE, CAVES, DEVILLAIR, TOWERING_SPIRES,
+            HIGHRISE, PUMPING_STATION, BARRANCA, CATACOMBS, BATTLEGROUND, SKYWAY, GREWTHORP, CHOPPING_MALL, WAREHOUSE }
 
         public static string[] cosmeticNames;
         public static String[] cosmeticDesc;
