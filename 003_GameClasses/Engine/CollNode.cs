@@ -12,7 +12,7 @@ public class CollNode : AnimNode {
     public enum FlagEnum { BOUNCE = 1 }
     public enum SURF_TYPES { FLOOR = 1, PASS_THROUGH = 2 }
     public const int ALL_ENEMY = 0, ALL_HERO = 0, ALL_HIT_FLAGS = -1, BARRIER = 0, COLL = 0, FENCE = 0, FRONT_BODY = 0,
-                     HERO_MELEE_RECIEVE = 0, MOVE = 0, OBSTACLE = 0, ONE_SIDED_PASSTHROUGH = 0, SOLID = 0, VULNERABLE = 0;
+                     HERO_MELEE_RECIEVE = 0, MOVE = 0, BULLET = 0, LIGHTNING = 0, SPIKE = 0, COSMETIC = 0, RAY = 0, PIERCE_DAMAGE = 0, OBSTACLE = 0, ONE_SIDED_PASSTHROUGH = 0, SOLID = 0, VULNERABLE = 0;
     public static Vector3 collNodeColor, defaultCollNodeColor;
     public int HitFlags { get; set; }
     public HitMaterialEnum HitMaterial { get; set; }

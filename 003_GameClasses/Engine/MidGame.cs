@@ -211,7 +211,8 @@ public class MidGame : LowGame {
   public void SavePersistData() { throw new NotImplementedException("7"); }
   public void resetPersistance() { throw new NotImplementedException("7"); }
   public GamePlayTime totalGameplayTime;
-  public object StorageDeviceAccess;
+  public StorageDevice StorageDeviceAccess;
+  public class StorageDevice { public long FreeSpace { get { throw new NotImplementedException("7"); } } }
   public bool StorageDeviceSkipped, guideWasUp;
   public bool StorageDeviceValid() => throw new NotImplementedException("7");
   public void ClearStorageDevice() { throw new NotImplementedException("7"); }
