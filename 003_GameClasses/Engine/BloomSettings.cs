@@ -16,6 +16,6 @@ public class BloomSettings
         BaseIntensity = baseIntensity;
         BloomSaturation = bloomSaturation;
         BaseSaturation = baseSaturation;
-        allowBloomPass = allowBloomPass;
+        this.allowBloomPass = allowBloomPass;
     }
 }

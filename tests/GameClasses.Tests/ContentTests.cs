@@ -31,7 +31,7 @@ public class ContentTests
     [Fact]
     public void FontsTexturesLoadThroughTheContentManager()
     {
-        using (Game game = new Game())
+        using (Microsoft.Xna.Framework.Game game = new Microsoft.Xna.Framework.Game())
         {
             new GraphicsDeviceManager(game);
             game.RunOneFrame();
