@@ -85,7 +85,7 @@ public class FileMan
     {
         game = newGame;
         filePathStart = startPath;
-        filePathStartAudio = startPath + "/audio/";
+        filePathStartAudio = startPath + "/";
     }
 
     public virtual void Destroy()

@@ -14,11 +14,13 @@ public class FilesTests : IDisposable
     // Relative to the program folder, as MonoGame opens .xnb files by relative path.
     private string rootName = "FilesTests_" + Guid.NewGuid().ToString("N");
     private string root;
+    // The readers fill the game's shared byte buffers.
+    private static LowGame game = new LowGame();
 
     public FilesTests()
     {
         root = Path.Combine(AppContext.BaseDirectory, rootName);
-        ObjScene.publicGame = TestGame.Game;
+        ObjScene.publicGame = game;
     }
 
     public void Dispose()
@@ -69,7 +71,7 @@ public class FilesTests : IDisposable
 
     private ContentManager NewContentManager()
     {
-        return new ContentManager(TestGame.Game.Services, rootName);
+        return new ContentManager(game.Services, rootName);
     }
 
     private static byte[] samGameplay = Lines("hero\\sam__2", "2", "hero\\run", "hero\\jump");
@@ -78,7 +80,7 @@ public class FilesTests : IDisposable
     public void GameplayDataLoadsFromFileAndThroughContentManager()
     {
         WriteFile("gameplay/hero/sam.gameplay", samGameplay);
-        GameFileMan fileMan = new GameFileMan(TestGame.Game, root, false);
+        GameFileMan fileMan = new GameFileMan(game, root, false);
 
         // Names in any case find the lower-case file; a second load is served from the cache
         // until the next level reset.
@@ -107,7 +109,7 @@ public class FilesTests : IDisposable
             writer.Write(FileMan.GameplayFolder + "hero\\sam");
             FileBytes(samGameplay)(writer);
         });
-        GameFileMan fileMan = new GameFileMan(TestGame.Game, root, true);
+        GameFileMan fileMan = new GameFileMan(game, root, true);
         ContentManager contentMan = NewContentManager();
         fileMan.LoadBigFiles(contentMan);
 
