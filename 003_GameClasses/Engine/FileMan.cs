@@ -77,15 +77,15 @@ public class FileMan
     private string filePathStart;
 
     /// <summary>
-    /// startPath is the folder holding the content folders, relative to the program's folder
-    /// (the audio engine opens its files by relative path). The load mode needs nothing here:
+    /// startPath is the folder holding the content folders and the audio files, ending in '/'; the
+    /// audio engine wants it relative to the program's folder. The load mode needs nothing here:
     /// the callers pick the content manager, a big file or the raw files themselves.
     /// </summary>
     public FileMan(LowGame newGame, string startPath, bool usesContentMan)
     {
         game = newGame;
         filePathStart = startPath;
-        filePathStartAudio = startPath + "/";
+        filePathStartAudio = startPath;
     }
 
     public virtual void Destroy()

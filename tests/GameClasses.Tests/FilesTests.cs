@@ -80,7 +80,7 @@ public class FilesTests : IDisposable
     public void GameplayDataLoadsFromFileAndThroughContentManager()
     {
         WriteFile("gameplay/hero/sam.gameplay", samGameplay);
-        GameFileMan fileMan = new GameFileMan(game, root, false);
+        GameFileMan fileMan = new GameFileMan(game, root + "/", false);
 
         // Names in any case find the lower-case file; a second load is served from the cache
         // until the next level reset.
@@ -109,7 +109,7 @@ public class FilesTests : IDisposable
             writer.Write(FileMan.GameplayFolder + "hero\\sam");
             FileBytes(samGameplay)(writer);
         });
-        GameFileMan fileMan = new GameFileMan(game, root, true);
+        GameFileMan fileMan = new GameFileMan(game, root + "/", true);
         ContentManager contentMan = NewContentManager();
         fileMan.LoadBigFiles(contentMan);
 
