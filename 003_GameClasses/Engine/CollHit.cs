@@ -1,15 +1,47 @@
 using System;
-using System; using System.IO; using System.Collections.Generic;
-using Microsoft.Xna.Framework; using Microsoft.Xna.Framework.Graphics; using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework;
 
-public class CollHit {
-    public enum GROUND_FLAGS { JUMPTHROUGH = 1, ENEMY = 2, COSMETIC = 4 }          // used as CollHitGame.GROUND_FLAGS
+/// <summary>
+/// Result of a collision query. Each node test writes it only when its hit is closer (smaller t)
+/// than the one already held: t is the fraction along the line for line queries, and the distance
+/// from the query centre to the hit point for rectangle and circle queries.
+/// </summary>
+public class CollHit
+{
+    // Bits of a node's HitFlags, read back from GroundInfo.groundHitFlags.
+    public enum GROUND_FLAGS
+    {
+        JUMPTHROUGH = CollNode.JUMP_THROUGH,
+        ENEMY = CollNode.ALL_ENEMY,
+        COSMETIC = CollNode.COSMETIC
+    }
+
     public bool hit;
     public GameObj gameObj;
-    public CollNode collNode, callerCollNode;
-    public Vector2 pos, normal;
-    public float t;
-    public bool startInside, allInside, allOutside;
-    public CollHit() { }
-    public void Reset() { throw new NotImplementedException("6"); }
+    public CollNode collNode;
+    public CollNode callerCollNode;
+    public Vector2 pos;
+    public Vector2 normal;
+    public float t = float.MaxValue;
+    public bool startInside;
+    public bool allInside;
+    public bool allOutside;
+
+    public CollHit()
+    {
+    }
+
+    public void Reset()
+    {
+        hit = false;
+        gameObj = null;
+        collNode = null;
+        callerCollNode = null;
+        pos = Vector2.Zero;
+        normal = Vector2.Zero;
+        t = float.MaxValue;
+        startInside = false;
+        allInside = false;
+        allOutside = false;
+    }
 }
