@@ -162,7 +162,7 @@ public class CollNode : AnimNode
     // Binds to the joint of that id in the node's scene (-1: free).
     private void BindTo(int jointId)
     {
-        throw new NotImplementedException("6");
+        if (jointId >= 0) throw new NotImplementedException("6");
     }
 
     internal void Rebind()
