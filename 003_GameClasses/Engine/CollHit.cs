@@ -8,14 +8,6 @@ using Microsoft.Xna.Framework;
 /// </summary>
 public class CollHit
 {
-    // Bits of a node's HitFlags, read back from GroundInfo.groundHitFlags.
-    public enum GROUND_FLAGS
-    {
-        JUMPTHROUGH = CollNode.JUMP_THROUGH,
-        ENEMY = CollNode.ALL_ENEMY,
-        COSMETIC = CollNode.COSMETIC
-    }
-
     public bool hit;
     public GameObj gameObj;
     public CollNode collNode;

@@ -24,43 +24,30 @@ public class CollNode : AnimNode
         STICKY = PLASTIC, GroundSticky = PLASTIC
     }
 
-    // HitFlags bits. The game also uses the literal bits 2 (camera), 4 (pickups) and 32 (hero side
-    // walls), and 64, 128, 512, 1024, 2048, 8192, 16384 below.
-    public const int NONE = 0;
+    // HitFlags bits, one definition each; the game also tests the literal bits 2 (camera),
+    // 4 (pickups), 32 (hero side walls) and these: 64, 128, 512, 1024, 2048, 8192, 16384.
     public const int ALL_HERO = 1;
     public const int ALL_ENEMY = 16;
     public const int SOLID = 64;                    // ground and walls
-    public const int JUMP_THROUGH = 128;            // one-way: solid only when met from outside, going down
+    public const int ONE_SIDED_PASSTHROUGH = 128;   // ground only when met from outside, going down
     public const int COSMETIC = 256;
-    public const int BLOCKED_SHOT_BIT = 512;        // stops shots without damage
     public const int HERO_MELEE_RECIEVE = 1024;     // hit by enemy shots besides the hero
-    public const int BOUNCE = 2048;                 // shots bounce off
-    public const int FLAME = 4096;                  // set alight by flame shots
-    public const int BULLET = 8192;                 // hit by hero shots only
+    public const int FENCE = 2048;                  // shots bounce off
+    public const int BULLET = 8192;                 // hit by the hero's shots only
     public const int COLL = 16384;                  // walls for enemies only
     public const int ALL_HIT_FLAGS = -1;
-    public const int HOT_ALL = ALL_HERO | ALL_ENEMY;
 
-    // The other spellings the game uses for the same bits.
-    public const int THE_HERO = ALL_HERO, HERO = ALL_HERO, COLL_SAM = ALL_HERO;
-    public const int TAKE_DAMAGE_FULL = ALL_ENEMY, COLL_ENEMY = ALL_ENEMY, COLL_GORILLA = ALL_ENEMY, ENEMY = ALL_ENEMY,
-                     VULNERABLE = ALL_ENEMY, Vulnerable = ALL_ENEMY, SPIKE = ALL_ENEMY;
-    public const int OBSTACLE = SOLID, DEFAULT_COLL = SOLID, NO_WALK = SOLID, HIT_LEFT = SOLID, WALKABLE = SOLID,
-                     GROUND = SOLID, COLL_FLAG_ENV = SOLID, FLOOR = SOLID, COLLISION = SOLID, TileCollision = SOLID,
-                     SRTAG_WALLS = SOLID, MOVE = SOLID, FRONT_BODY = SOLID;
-    public const int ONE_SIDED_PASSTHROUGH = JUMP_THROUGH, BARRIER = JUMP_THROUGH, NO_WALK_INSIDE = JUMP_THROUGH,
-                     HIT_GROUND = JUMP_THROUGH, FLY_WALKABLE = JUMP_THROUGH, HALF_GROUND = JUMP_THROUGH,
-                     MONSTER_COLL_ONLY = JUMP_THROUGH, OTHER = JUMP_THROUGH, PASS_THROUGH = JUMP_THROUGH,
-                     JUMPTHROUGH = JUMP_THROUGH;
-    public const int BOUNCE_SHOT_BIT = BOUNCE, BULLET_BOUNCE_ME_BIT = BOUNCE, FENCE = BOUNCE, DAMAGE_STOPPER = BOUNCE,
-                     ONE_WAY_NEG = BOUNCE, ENEMY_THROUGH_WALL = BOUNCE;
+    // Other spellings of the same bits.
+    public const int OBSTACLE = SOLID, MOVE = SOLID, FRONT_BODY = SOLID;
+    public const int BARRIER = ONE_SIDED_PASSTHROUGH;
+    public const int VULNERABLE = ALL_ENEMY, SPIKE = ALL_ENEMY;
     public const int RAY = BULLET, LIGHTNING = BULLET, PIERCE_DAMAGE = BULLET;
 
-    [Flags] public enum HitFlagsEnum { FLAME = CollNode.FLAME, TAKE_DAMAGE_FULL = CollNode.TAKE_DAMAGE_FULL, THE_HERO = CollNode.THE_HERO }
-    public enum HitFlag { JUMP_THROUGH = CollNode.JUMP_THROUGH }
-    public enum HitFlagEnum : uint { BLOCKED_SHOT_BIT = CollNode.BLOCKED_SHOT_BIT, BOUNCE_SHOT_BIT = CollNode.BOUNCE_SHOT_BIT }
-    public enum FlagEnum { BOUNCE = CollNode.BOUNCE }
-    public enum SURF_TYPES { FLOOR = CollNode.FLOOR, PASS_THROUGH = CollNode.PASS_THROUGH }
+    [Flags] public enum HitFlagsEnum { FLAME = 4096, TAKE_DAMAGE_FULL = ALL_ENEMY, THE_HERO = ALL_HERO }
+    public enum HitFlag { JUMP_THROUGH = ONE_SIDED_PASSTHROUGH }
+    public enum HitFlagEnum : uint { BLOCKED_SHOT_BIT = 512, BOUNCE_SHOT_BIT = FENCE }
+    public enum FlagEnum { BOUNCE = FENCE }
+    public enum SURF_TYPES { FLOOR = SOLID, PASS_THROUGH = ONE_SIDED_PASSTHROUGH }
 
     public static Vector3 defaultCollNodeColor = new Vector3(1, 0, 0);
     public static Vector3 collNodeColor = defaultCollNodeColor;
