@@ -1,13 +1,21 @@
 using System;
-using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Audio;
-using GameClasses;
-using GameClasses.Low;
 
-public class GameConsole {
-  public GameConsole(Vector2 pos, Vector3 color, BitmapFont font, BEffect colorSquare) {}
+/// <summary>
+/// The debug console's place, text color, font and background square, as SSMain sets it up.
+/// </summary>
+public class GameConsole
+{
+    public Vector2 pos;
+    public Vector3 color;
+    public BitmapFont font;
+    public BEffect colorSquare;
+
+    public GameConsole(Vector2 newPos, Vector3 newColor, BitmapFont newFont, BEffect newColorSquare)
+    {
+        pos = newPos;
+        color = newColor;
+        font = newFont;
+        colorSquare = newColorSquare;
+    }
 }

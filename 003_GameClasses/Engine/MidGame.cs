@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
@@ -7,225 +9,1418 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using GameClasses;
 using GameClasses.Low;
+using DALSATIX.SteamFacade;
 
-public class MidGame : LowGame {
-  public enum LOAD_STATE { LOAD_FIRST, FADE_IN_MIVENOR, MENU_LOAD_AND_PREP, LEVEL_LOAD_AND_PREP, FLAG_GAMEDATA_LOADED, LOAD_LAST, LOADING_GAME_DATA, LOADING_LEVEL, LEVEL_POST_LOADING, FADE_OUT_MUSIC, LOAD_COMPLETE }
-  public enum LEVEL_INDICES { FRONT_END_MENU_INDEX }
-  [Flags] public enum CAM_FLAGS { HERO_ONLY = 1, NORMAL_ALL = 2, SPECIAL_FOCUS = 4, NO_LOW_PRIORITY = HERO_ONLY | SPECIAL_FOCUS }
-  public enum BLOOD_TYPE { RED, GREEN, WHITE, DONUTS, OFF, NONE = OFF, SPARKS, NO_BLOOD }
-  public enum HUD_TYPE { BARS, NUMBERS, NONE }
-  public enum RETICULE_TYPE { STANDARD /*, <Off: name unknown> */ }
-  public enum LANGUAGE { ENGLISH /* placeholder: no member is named in the repo */ }
-  // ---------- static state
-  public static Random Rand;
-  public static HeroPersist heroPersist;
-  public static bool MoviePlaying { get; set; }
-  public static bool NonHeroMoviePlaying { get; set; }
-  public static bool MenuMoviePlaying { get; set; }
-  public static bool videoCaptureModeOn;
-  public static bool ChallengeMode { get { return challengeMode; } }
-  public static bool challengeMode;
-  public static Enemy BossCurrent { get; set; }
-  public static Enemy bossCurrent;
-  public static bool bossFight;
-  public static bool DrawHUD;
-  public static bool DrawHUDDebug;
-  public static BLOOD_TYPE bloodType;
-  public static HUD_TYPE hudType;
-  public static RETICULE_TYPE reticuleType;
-  public static LANGUAGE languageSet;
-  public static bool allowGoreChunks;
-  public static bool allowLevelCheckpoints;
-  public static bool gunStackTutorialNextTime;
-  public static bool showSecretHintTreasureBox;
-  public static bool oneHitKillMode;
-  public static bool oneHitKillsPossible;
-  public static bool getOneHitKillMode() => throw new NotImplementedException("7");
-  public static void setOneHitKillMode(bool value) { throw new NotImplementedException("7"); }
-  public static bool startFullScreen;
-  public static int startResolutionWidth, startResolutionHeight;
-  public static int debugArgResX, debugArgResY;
-  public static bool argForceStartWindowed;
-  public static bool vsynchEnabled;
-  public static int defaultResolutionHeight, defaultResolutionHeightHalf, defaultResolutionHeightHalfMax;
-  public const int CONTROLLER_MAX = 4;
-  public const int PLAYER_MAX = 4;
-  public const int ALL_DIFFICULTIES = 7;
-  public static int cameraFlags;
-  public static void SetCamNoLowPriority() { throw new NotImplementedException("7"); }
-  public static void SetCamAllPriority() { throw new NotImplementedException("7"); }
-  public static float camShakeDistMax;
-  public static bool[] levelsUnlocked;
-  public static int levelUnlockCount, challengesUnlockedCount, challengesCompleteCount, GunsCollected, connectorsCollected;
-  public static int totalGuns, totalSecrets, totalChallenges, totalConnectors, totalDeaths;
-  public static bool[] goldGunsUnlockPending, achievmentsPending;
-  public static int achievementCount;
-  public static bool pcDemo, showUpsell, LevelTransferDead, quickLoadActive;
-  public static float treasureAroundDist;
-  public static string gameSaveVersion, gameSaveVersionBetaRelease, checkSaveVersion, displayVersion;
-  public static int maxSaveIndex;
-  public static FxSparkLists fxSparkLists;
-  public static FxDecalLists fxDecalLists;
-  public static FxListSpecial fxSpecialLists;
-  public static bool debugMusicOn, debugUseThreading, debugDoColl, debugUpdateAnims, useContentManager;
-  public static int debugCollAllCount, debugCollCallCount, objLoadCount, objLoadMax;
-  public static Profiler animProfiler;
-  public static Vector2 GetPadMoveInput(MidGame game, int padIndex, bool controlsAllowed = true) => throw new NotImplementedException("7");
-  public static Vector2 GetPadMoveInputMenus(Controls pad, MidGame game, int padIndex, bool allowKeys) => throw new NotImplementedException("7");
-  public static bool IsKeyDown(Keys key, KeyboardState state) => throw new NotImplementedException("7");
-  public static DateTime ConvertFromUnixTimestamp(double timestamp) => throw new NotImplementedException("7");
-  public static void LoadContentCulture() { throw new NotImplementedException("7"); }
-  // ---------- instance: time, loading state
-  public virtual FrameTime FrameTimeAccess { get { throw new NotImplementedException("7"); } }
-  public FrameTime menuFrameTime;
-  public FrameTime MenuFrameTimeAccess { get { return menuFrameTime; } }
-  public GameTime gameTime;
-  public GameTime GameTimeAccess { get { return gameTime; } }
-  protected LOAD_STATE loadState;
-  public virtual LOAD_STATE LoadState { get { return loadState; } set { loadState = value; } }
-  protected float currentLoadStateTime, loadFadeInTime, loadStateBufferTime;
-  protected float volumeLoadTimer, volumeLoadTimeChange, musicVolumeMidLevel;
-  protected bool midLevelVolumeChange;
-  protected AudioCategory musicCategory;
-  protected Cue musicCue;
-  public CrashInfo crashInfo;
-  // ---------- instance: input
-  public Controls[] pads, oldPads;
-  public GamePadState[] currentGamePadStates, lastGamePadStates, currentGamePadStatesRaw, lastGamePadStatesRaw;
-  public KeyboardState currentKeyboardState, lastKeyboardState;
-  public Keys[] pressedKeys, oldPressedKeys;
-  public bool useKeyboardControls;
-  protected KeyboardState keyboardControls;
-  protected int playerControllerIndex;
-  public int PlayerControllerIndex { get; set; }
-  public bool NewKeyPressed(Keys key) => throw new NotImplementedException("7");
-  public bool IsKeyDown(Keys key) => throw new NotImplementedException("7");
-  public bool CheckPause() => throw new NotImplementedException("7");
-  public void FindPlayerControllerIndex() { throw new NotImplementedException("7"); }
-  public bool allowControllerVibration;
-  public void CamShakeAndControllerVibration(Random rand, float newSpeed, float newDist, float newShakeTime, float leftMotor, float rightMotor, float vibrateTime) { throw new NotImplementedException("7"); }
-  public void StopAllVibration() { throw new NotImplementedException("7"); }
-  // ---------- instance: graphics/debug
-  public DebugDraw debugDraw;
-  protected bool graphicsContentLoaded;
-  protected BEffect mivenorLogo;
-  public GameConsole gameConsole;
-  public BloomComponent BlurShader;
-  public bool blurShaderVisible, debugDrawShaders, recordScreenshot;
-  public int debugResolutionX, debugResolutionY;
-  protected bool isFullscreen, allowFullscreenChange;
-  public virtual void ResetGraphics() { throw new NotImplementedException("7"); }
-  public virtual void ToggleFullScreen() { throw new NotImplementedException("7"); }
-  public void FinalizeCommandLineSettings() { throw new NotImplementedException("7"); }
-  public bool drawDebugLines, debugDrawColl, debugDrawCollExtents, debugDrawSkel, debugDrawVertExtents, debugDrawLayerExtents, debugAlwaysUpdate, debugSoundOn;
-  protected bool debugMakeMenus, debugLoadAudio;
-  public ClockWatch updateAnimsClock;
-  public void DebugUpdate(FrameTime frameTime) { throw new NotImplementedException("7"); }
-  public void InGameActionPauseDebug() { throw new NotImplementedException("7"); }
-  public void InGameActionUnpauseDebug() { throw new NotImplementedException("7"); }
-  // ---------- instance: levels and flow
-  public ContentManager levelContentMan, menuContentMan;
-  public ContentManager LevelContentMan { get { return levelContentMan; } }
-  public GameFileMan FileManAccess { get { throw new NotImplementedException("7"); } }
-  public bool startedFromLevEditor;
-  public virtual void LevEditorInit(object[] args) { throw new NotImplementedException("7"); }
-  public void InitFileMan() { throw new NotImplementedException("7"); }
-  public void InitFileManForLevelStartedThroughEditor() { throw new NotImplementedException("7"); }
-  public Level levelLoaded;
-  public ActionLevel actionLevelLoaded;
-  public ActionLevel actionLevel;
-  public MenuLevel frontMenuLevel;
-  public Level activeMenu;
-  public bool actionLevelRunning;
-  public bool ActionLevelRunning() => throw new NotImplementedException("7");
-  public bool realGameActive;
-  public bool RealGameActive { get; set; }
-  public string currentLevelStr;
-  public string CurrentLevelStr { get; set; }
-  public LEVEL_INDICES currentLevelIndex;
-  public string loadedLevelStr;
-  public bool loadValid;
-  public int nextSavePoolId, currentAutoSaveIndex;
-  public bool requestExit;
-  public bool requestLevelRestart;
-  public bool RequestLevelRestart { get; set; }
-  public bool HeroLevelActive;
-  public HeroObj[] playerList;
-  public bool[] activePlayers;
-  public Vector2 avgPlayerPos;
-  public Vector2 HeroStartOverride;
-  public int SecretNumber;
-  public bool isSecretLoad;
-  public int Difficulty { get; set; }
-  public bool HardDifficulty() => throw new NotImplementedException("7");
-  public virtual void LoadLevel(string fname, LEVEL_INDICES newIndex, bool isActionLevel) { throw new NotImplementedException("7"); }
-  public void DisposeLastLevelContent() { throw new NotImplementedException("7"); }
-  public void PostMenuLoad() { throw new NotImplementedException("7"); }
-  public void ResetActivePlayers() { throw new NotImplementedException("7"); }
-  public void ResetLevelStatus() { throw new NotImplementedException("7"); }
-  public void StartFirstActionLevel() { throw new NotImplementedException("7"); }
-  public void TryActionLevelDestroy() { throw new NotImplementedException("7"); }
-  public void SetNextActionLevel(string levelName, int loadVolId, int fromVolId, int savePoolId) { throw new NotImplementedException("7"); }
-  public int FindLevelIndexByStr(string levelName) => throw new NotImplementedException("7");
-  public void CheckLevelUnlock(int levelIndex) { throw new NotImplementedException("7"); }
-  public void NewHeroSpawn(int playerIndex, ActionLevel level, HeroWarp warp, bool firstSpawn, bool doTimeWarp, int threadIndex) { throw new NotImplementedException("7"); }
-  public virtual void StartTestLevel(string newLevelName) { throw new NotImplementedException("7"); }
-  public virtual void StartNewGameReal(string useLevelStrName, bool isChallengeLevel) { throw new NotImplementedException("7"); }
-  public void StartNewGameReal(string useLevelStrName, bool isChallengeLevel, int secretNumber) { throw new NotImplementedException("7"); }
-  public virtual void StartLoadedGame() { throw new NotImplementedException("7"); }
-  public virtual void DebugRestartLevel() { throw new NotImplementedException("7"); }
-  public virtual void RestartE3Demo() { throw new NotImplementedException("7"); }
-  public virtual void ReturnToTitleMenu() { throw new NotImplementedException("7"); }
-  public virtual void ExitGame(int newThreadIndex) { throw new NotImplementedException("7"); }
-  public virtual void ExitGameCheck() { throw new NotImplementedException("7"); }
-  public void FullExit() { throw new NotImplementedException("7"); }
-  public void BeginBrandNewGame() { throw new NotImplementedException("7"); }
-  public virtual bool GunStackMenuTurnedOn() => throw new NotImplementedException("7");
-  public void GameUpdate(FrameTime frameTime) { throw new NotImplementedException("7"); }
-  public void GamePause(FrameTime frameTime) { throw new NotImplementedException("7"); }
-  public void GameUnpause(FrameTime frameTime) { throw new NotImplementedException("7"); }
-  public bool NewFxSpark(FxObj newFx) => throw new NotImplementedException("7");
-  public bool NewFxDecal(FxObj newFx) => throw new NotImplementedException("7");
-  public bool NewFxSpecial(FxObj newFx) => throw new NotImplementedException("7");
-  // ---------- instance: audio
-  public int MusicVolumeInt { get; set; }
-  public int SFXVolumeInt { get; set; }
-  public void PrepareGameAudio() { throw new NotImplementedException("7"); }
-  public void ResetGameAudio() { throw new NotImplementedException("7"); }
-  public void StartTitleMusic() { throw new NotImplementedException("7"); }
-  public string GetLocalizedAssetName(string assetName) => throw new NotImplementedException("7");
-  // ---------- instance: saves, persistence, storage
-  public void LoadGameData() { throw new NotImplementedException("7"); }
-  public void SaveGameData(int slot) { throw new NotImplementedException("7"); }
-  public bool QuickLoadGameData() => throw new NotImplementedException("7");
-  public bool QuickLoadGameData(int saveIndex) => throw new NotImplementedException("7");
-  public bool AutoLoadGameData(int saveIndex) => throw new NotImplementedException("7");
-  public void QuickSaveGameDataStart() { throw new NotImplementedException("7"); }
-  public void AutoSaveGameDataStart() { throw new NotImplementedException("7"); }
-  public void QuickSaveThreaded(bool doAutoSave) { throw new NotImplementedException("7"); }
-  public QuickSave LastQuickSave;
-  public QuickSave[] getListofQuickSaves() => throw new NotImplementedException("7");
-  public bool GameCanContinue { get { throw new NotImplementedException("7"); } }
-  public void checkForPersistanceFile() { throw new NotImplementedException("7"); }
-  public void loadPersistData() { throw new NotImplementedException("7"); }
-  public void SavePersistData() { throw new NotImplementedException("7"); }
-  public void resetPersistance() { throw new NotImplementedException("7"); }
-  public GamePlayTime totalGameplayTime;
-  public object StorageDeviceAccess;
-  public bool StorageDeviceSkipped, guideWasUp;
-  public bool StorageDeviceValid() => throw new NotImplementedException("7");
-  public void ClearStorageDevice() { throw new NotImplementedException("7"); }
-  // ---------- instance: achievements, challenges, secrets
-  public void unlockAchievement(DALSATIX.SteamFacade.ACH_INDEX achievement) { throw new NotImplementedException("7"); }
-  public void ClearAllAchievements() { throw new NotImplementedException("7"); }
-  public void PerfectlyPerfectAchievementCheck() { throw new NotImplementedException("7"); }
-  public ScoreBase[] challengeScores;
-  public bool[] challengesUnlocked, challengesCompleted, secretsUnlocked;
-  public int secretsUnlockCount;
-  public ChallengeVolumeBase CurrentChallenge { get { throw new NotImplementedException("7"); } }
-  public void setChallenge(ChallengeVolumeBase challenge) { throw new NotImplementedException("7"); }
-  public void unlockChallenge(int challengeIndex) { throw new NotImplementedException("7"); }
-  public void completeChallenge(int challengeId) { throw new NotImplementedException("7"); }
-  public void saveChallengeData() { throw new NotImplementedException("7"); }
-  public void unlockSecret(int secretIndex) { throw new NotImplementedException("7"); }
+/// <summary>
+/// The game's state between frames: players, levels and menus, options, loading states, audio,
+/// saves and unlocks. SSMain derives from it and drives it.
+/// Save files live in the program's folder, all in the engine's text-line format:
+/// Options.sav (version, OptionsSave, unlocked secrets), Persist.sav (version, level, save pool,
+/// HeroPersist long-term data, dialog repeater), Challenges.sav (per challenge: unlocked,
+/// completed, score), QuickSave{n}.sav and AutoSave{n}.sav (QuickSave header: version, unix time,
+/// level; then HeroPersist mid-level data and the level's objects in list order).
+/// </summary>
+public class MidGame : LowGame
+{
+    public enum LOAD_STATE { LOAD_FIRST, FADE_IN_MIVENOR, MENU_LOAD_AND_PREP, LEVEL_LOAD_AND_PREP, FLAG_GAMEDATA_LOADED, LOAD_LAST, LOADING_GAME_DATA, LOADING_LEVEL, LEVEL_POST_LOADING, FADE_OUT_MUSIC, LOAD_COMPLETE }
+    public enum LEVEL_INDICES { FRONT_END_MENU_INDEX, ACTION_LEVEL_INDEX }
+    [Flags] public enum CAM_FLAGS { HERO_ONLY = 1, NORMAL_ALL = 2, SPECIAL_FOCUS = 4, NO_LOW_PRIORITY = HERO_ONLY | SPECIAL_FOCUS, ALL = HERO_ONLY | NORMAL_ALL | SPECIAL_FOCUS }
+    public enum BLOOD_TYPE { RED, GREEN, WHITE, DONUTS, OFF, NONE = OFF, SPARKS, NO_BLOOD }
+    public enum HUD_TYPE { BARS, NUMBERS, NONE }
+    public enum RETICULE_TYPE { STANDARD, OFF }
+    public enum LANGUAGE { ENGLISH }
+
+    /// <summary>
+    /// The save folder (the program's folder) as the storage device the menus show.
+    /// </summary>
+    public class SaveFolder
+    {
+        public long FreeSpace
+        {
+            get { return new DriveInfo(Path.GetFullPath(".")).AvailableFreeSpace; }
+        }
+    }
+
+    // ---------- static state
+    public static Random Rand = new Random();
+    public static HeroPersist heroPersist;
+    public static bool MoviePlaying { get; set; }
+    public static bool NonHeroMoviePlaying { get; set; }
+    public static bool MenuMoviePlaying { get; set; }
+    public static bool videoCaptureModeOn;
+    public static bool challengeMode;
+    public static Enemy bossCurrent;
+    public static bool bossFight;
+    public static bool DrawHUD = true;
+    public static bool DrawHUDDebug;
+    public static BLOOD_TYPE bloodType = BLOOD_TYPE.RED;
+    public static HUD_TYPE hudType = HUD_TYPE.BARS;
+    public static RETICULE_TYPE reticuleType = RETICULE_TYPE.STANDARD;
+    public static LANGUAGE languageSet = LANGUAGE.ENGLISH;
+    public static string[] languageCultureNames = { "en" };
+    public static string[] languageAssetSuffixes = { "" };
+    public static bool allowGoreChunks = true;
+    public static bool allowLevelCheckpoints = true;
+    public static bool gunStackTutorialNextTime = true;
+    public static bool showSecretHintTreasureBox;
+    public static bool oneHitKillMode;
+    public static bool oneHitKillsPossible;
+    public static bool startFullScreen;
+    public static int startResolutionWidth = 1280;
+    public static int startResolutionHeight = 720;
+    public static int debugArgResX, debugArgResY;
+    public static bool argForceStartWindowed;
+    public static bool vsynchEnabled = true;
+    public static int defaultResolutionHeight = 720;
+    public static int defaultResolutionHeightHalf = defaultResolutionHeight / 2;
+    public static int defaultResolutionHeightHalfMax = 1080 / 2;
+    public const int CONTROLLER_MAX = 4;
+    public const int PLAYER_MAX = 4;
+    public const int ALL_DIFFICULTIES = 7;
+    public static int cameraFlags = (int)CAM_FLAGS.ALL;
+    public static float camShakeDistMax = 2000f;
+    public static bool[] levelsUnlocked = new bool[NewGameMenu.levelStrNames.Length];
+    public static int levelUnlockCount, challengesUnlockedCount, challengesCompleteCount, GunsCollected, connectorsCollected;
+    public static int totalGuns, totalSecrets, totalChallenges, totalConnectors, totalDeaths;
+    public static bool[] goldGunsUnlockPending = new bool[8];
+    public static int achievementCount = (int)ACH_INDEX.MAX;
+    public static bool[] achievmentsPending = new bool[achievementCount];
+    public static bool pcDemo, showUpsell, LevelTransferDead, quickLoadActive;
+    public static float treasureAroundDist;
+    public static string gameSaveVersion = "1.0";
+    public static string gameSaveVersionBetaRelease = "0.981";
+    public static string checkSaveVersion = gameSaveVersion;
+    public static string displayVersion = gameSaveVersion;
+    public static int maxSaveIndex = 10;
+    public static FxSparkLists fxSparkLists;
+    public static FxDecalLists fxDecalLists;
+    public static FxListSpecial fxSpecialLists;
+    public static bool debugMusicOn = true;
+    public static bool debugUseThreading;
+    public static bool debugDoColl = true;
+    public static bool debugUpdateAnims = true;
+    public static bool useContentManager;
+    public static int debugCollAllCount, debugCollCallCount, objLoadCount, objLoadMax;
+    public static Profiler animProfiler = new Profiler("Anim");
+
+    public static string optionsFileName = "Options.sav";
+    public static string persistFileName = "Persist.sav";
+    public static string challengeFileName = "Challenges.sav";
+    public static string quickSaveFileName = "QuickSave";
+    public static string autoSaveFileName = "AutoSave";
+    public static string saveFileExtension = ".sav";
+    public static string titleMusicCueName = "TitleMusic";
+    public static string musicCategoryName = "Music";
+    public static string sfxCategoryName = "Default";
+
+    public static bool ChallengeMode
+    {
+        get { return challengeMode; }
+    }
+
+    public static Enemy BossCurrent
+    {
+        get { return bossCurrent; }
+        set
+        {
+            bossCurrent = value;
+            bossFight = (value != null);
+        }
+    }
+
+    public static bool getOneHitKillMode()
+    {
+        return oneHitKillMode;
+    }
+
+    public static void setOneHitKillMode(bool value)
+    {
+        oneHitKillMode = value;
+    }
+
+    public static void SetCamNoLowPriority()
+    {
+        cameraFlags = (int)CAM_FLAGS.NO_LOW_PRIORITY;
+    }
+
+    public static void SetCamAllPriority()
+    {
+        cameraFlags = (int)CAM_FLAGS.ALL;
+    }
+
+    public static DateTime ConvertFromUnixTimestamp(double timestamp)
+    {
+        return DateTime.UnixEpoch.AddSeconds(timestamp);
+    }
+
+    /// <summary>
+    /// Points the string tables at the culture of the chosen language.
+    /// </summary>
+    public static void LoadContentCulture()
+    {
+        CultureInfo culture = CultureInfo.GetCultureInfo(languageCultureNames[(int)languageSet]);
+        StringsMore.Culture = culture;
+        ExtraStrings.Culture = culture;
+        FinalStrings.Culture = culture;
+        CutsceneString.Culture = culture;
+    }
+
+    public static bool IsKeyDown(Keys key, KeyboardState state)
+    {
+        return state.IsKeyDown(key);
+    }
+
+    /// <summary>
+    /// Movement of one player: the move stick chosen in the player's ControlConfig, the D-pad and
+    /// the movement keys, +Y up, each axis within -1..1.
+    /// </summary>
+    public static Vector2 GetPadMoveInput(MidGame game, int padIndex, bool controlsAllowed = true)
+    {
+        if (controlsAllowed == false)
+        {
+            return Vector2.Zero;
+        }
+
+        ControlConfig config = HeroObj.controlConfig[padIndex];
+        GamePadState state = game.currentGamePadStates[padIndex];
+        Vector2 move = (config.moveStickIndex == 0) ? state.ThumbSticks.Left : state.ThumbSticks.Right;
+        move += PadDPadDir(state);
+        move += KeysDir(game.currentKeyboardState, config.keyMoveLeft, config.keyMoveRight, Keys.None, config.keyMoveDown);
+        return Vector2.Clamp(move, -Vector2.One, Vector2.One);
+    }
+
+    /// <summary>
+    /// Menu navigation of one pad: its left stick and D-pad, and with allowKeys the arrow keys and
+    /// player one's movement keys (jump key for up).
+    /// </summary>
+    public static Vector2 GetPadMoveInputMenus(Controls pad, MidGame game, int padIndex, bool allowKeys)
+    {
+        GamePadState state = game.currentGamePadStatesRaw[padIndex];
+        Vector2 move = state.ThumbSticks.Left + pad.DPad.Dir;
+        if (allowKeys == true)
+        {
+            ControlConfig config = HeroObj.controlConfig[0];
+            KeyboardState keys = game.currentKeyboardState;
+            move += KeysDir(keys, Keys.Left, Keys.Right, Keys.Up, Keys.Down);
+            move += KeysDir(keys, config.keyMoveLeft, config.keyMoveRight, config.keyJump, config.keyMoveDown);
+        }
+        return Vector2.Clamp(move, -Vector2.One, Vector2.One);
+    }
+
+    private static Vector2 PadDPadDir(GamePadState state)
+    {
+        return new Vector2((state.DPad.Right == ButtonState.Pressed ? 1 : 0) - (state.DPad.Left == ButtonState.Pressed ? 1 : 0),
+                           (state.DPad.Up == ButtonState.Pressed ? 1 : 0) - (state.DPad.Down == ButtonState.Pressed ? 1 : 0));
+    }
+
+    private static Vector2 KeysDir(KeyboardState keys, Keys left, Keys right, Keys up, Keys down)
+    {
+        return new Vector2((keys.IsKeyDown(right) ? 1 : 0) - (keys.IsKeyDown(left) ? 1 : 0),
+                           (keys.IsKeyDown(up) ? 1 : 0) - (keys.IsKeyDown(down) ? 1 : 0));
+    }
+
+    // ---------- instance: time, loading state
+    public FrameTime menuFrameTime;
+    public GameTime gameTime;
+    protected LOAD_STATE loadState = LOAD_STATE.LOAD_FIRST;
+    protected float currentLoadStateTime;
+    protected float loadFadeInTime = 1000f;
+    protected float loadStateBufferTime = 250f;
+    protected float volumeLoadTimer;
+    protected float volumeLoadTimeChange = 50f;
+    protected float musicVolumeMidLevel;
+    protected bool midLevelVolumeChange;
+    protected AudioCategory musicCategory;
+    protected AudioCategory sfxCategory;
+    protected Cue musicCue;
+    public CrashInfo crashInfo = new CrashInfo();
+
+    private FrameTime gameFrameTime = new FrameTime();
+
+    public virtual FrameTime FrameTimeAccess
+    {
+        get { return gameFrameTime; }
+    }
+
+    public FrameTime MenuFrameTimeAccess
+    {
+        get { return menuFrameTime; }
+    }
+
+    public GameTime GameTimeAccess
+    {
+        get { return gameTime; }
+    }
+
+    public virtual LOAD_STATE LoadState
+    {
+        get { return loadState; }
+        set
+        {
+            loadState = value;
+            currentLoadStateTime = 0;
+        }
+    }
+
+    // ---------- instance: input
+    public Controls[] pads = NewControls();
+    public Controls[] oldPads = NewControls();
+    public GamePadState[] currentGamePadStates = new GamePadState[PLAYER_MAX];
+    public GamePadState[] lastGamePadStates = new GamePadState[PLAYER_MAX];
+    public GamePadState[] currentGamePadStatesRaw = new GamePadState[CONTROLLER_MAX];
+    public GamePadState[] lastGamePadStatesRaw = new GamePadState[CONTROLLER_MAX];
+    public KeyboardState currentKeyboardState, lastKeyboardState;
+    public Keys[] pressedKeys, oldPressedKeys;
+    public bool useKeyboardControls;
+    protected KeyboardState keyboardControls;
+    protected int playerControllerIndex = -1;
+    public bool allowControllerVibration = true;
+
+    private float vibrateTime;
+
+    private static Controls[] NewControls()
+    {
+        Controls[] newPads = new Controls[CONTROLLER_MAX];
+        for (int i = 0; i < newPads.Length; i++)
+        {
+            newPads[i] = new Controls();
+        }
+        return newPads;
+    }
+
+    public int PlayerControllerIndex
+    {
+        get { return playerControllerIndex; }
+        set { playerControllerIndex = value; }
+    }
+
+    public bool NewKeyPressed(Keys key)
+    {
+        return currentKeyboardState.IsKeyDown(key) && lastKeyboardState.IsKeyUp(key);
+    }
+
+    public bool IsKeyDown(Keys key)
+    {
+        return currentKeyboardState.IsKeyDown(key);
+    }
+
+    /// <summary>
+    /// Escape, or Start on any pad, pressed this frame.
+    /// </summary>
+    public bool CheckPause()
+    {
+        if (NewKeyPressed(Keys.Escape) == true)
+        {
+            return true;
+        }
+        for (int r = 0; r < CONTROLLER_MAX; r++)
+        {
+            if (Controls.PadButtonPressed(currentGamePadStatesRaw[r], lastGamePadStatesRaw[r], Buttons.Start) == true)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// The player's pad is the first one showing Start or A; until one does it stays -1.
+    /// </summary>
+    public void FindPlayerControllerIndex()
+    {
+        for (int r = 0; r < pads.Length; r++)
+        {
+            if (pads[r].ButtonStart == ButtonState.Pressed || pads[r].ButtonA == ButtonState.Pressed)
+            {
+                playerControllerIndex = r;
+                return;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Shakes the camera (speed in radians per 16 ms, distance in world units, time in ms) and runs
+    /// the player's pad motors (0..10 each) for vibrateTime ms.
+    /// </summary>
+    public void CamShakeAndControllerVibration(Random rand, float newSpeed, float newDist, float newShakeTime, float leftMotor, float rightMotor, float vibrateTime)
+    {
+        camInfo.Shake(rand, newSpeed, newDist, newShakeTime);
+        if (allowControllerVibration == true && vibrateTime > 0)
+        {
+            this.vibrateTime = vibrateTime;
+            GamePad.SetVibration(Math.Max(playerControllerIndex, 0), MathHelper.Clamp(leftMotor * 0.1f, 0, 1), MathHelper.Clamp(rightMotor * 0.1f, 0, 1));
+        }
+    }
+
+    public void StopAllVibration()
+    {
+        vibrateTime = 0;
+        for (int r = 0; r < CONTROLLER_MAX; r++)
+        {
+            GamePad.SetVibration(r, 0, 0);
+        }
+    }
+
+    // ---------- instance: graphics/debug
+    public DebugDraw debugDraw;
+    protected bool graphicsContentLoaded;
+    protected BEffect mivenorLogo;
+    public GameConsole gameConsole;
+    public BloomComponent BlurShader;
+    public bool blurShaderVisible, debugDrawShaders, recordScreenshot;
+    public int debugResolutionX = startResolutionWidth;
+    public int debugResolutionY = startResolutionHeight;
+    protected bool isFullscreen, allowFullscreenChange = true;
+    public bool drawDebugLines, debugDrawColl, debugDrawCollExtents, debugDrawSkel, debugDrawVertExtents, debugDrawLayerExtents, debugAlwaysUpdate;
+    public bool debugSoundOn = true;
+    protected bool debugMakeMenus = true;
+    protected bool debugLoadAudio = true;
+    public ClockWatch updateAnimsClock = new ClockWatch();
+
+    public virtual void ResetGraphics()
+    {
+        graphics.PreferredBackBufferWidth = debugResolutionX;
+        graphics.PreferredBackBufferHeight = debugResolutionY;
+        graphics.SynchronizeWithVerticalRetrace = vsynchEnabled;
+        graphics.ApplyChanges();
+    }
+
+    public virtual void ToggleFullScreen()
+    {
+        graphics.ToggleFullScreen();
+        ResetGraphics();
+    }
+
+    /// <summary>
+    /// Reads the options file (which takes the command-line window and resolution overrides) and
+    /// applies the start-up screen settings before the first ResetGraphics.
+    /// </summary>
+    public void FinalizeCommandLineSettings()
+    {
+        if (File.Exists(optionsFileName) == true)
+        {
+            LoadOptions();
+        }
+        else
+        {
+            if (argForceStartWindowed == true)
+            {
+                startFullScreen = false;
+                argForceStartWindowed = false;
+            }
+            if (debugArgResX > 0)
+            {
+                startResolutionWidth = debugArgResX;
+                debugArgResX = 0;
+            }
+            if (debugArgResY > 0)
+            {
+                startResolutionHeight = debugArgResY;
+                debugArgResY = 0;
+            }
+        }
+        debugResolutionX = startResolutionWidth;
+        debugResolutionY = startResolutionHeight;
+        graphics.IsFullScreen = startFullScreen;
+    }
+
+    /// <summary>
+    /// Keys that work all the time: music volume on ',' and '.', sound volume the same with right
+    /// shift held, and a screenshot on Print Screen. Also runs the pad vibration timer.
+    /// </summary>
+    public void DebugUpdate(FrameTime frameTime)
+    {
+        int volumeChange = (NewKeyPressed(Keys.OemPeriod) ? 1 : 0) - (NewKeyPressed(Keys.OemComma) ? 1 : 0);
+        if (volumeChange != 0)
+        {
+            if (IsKeyDown(Keys.RightShift) == true)
+            {
+                SFXVolumeInt = MathHelper.Clamp(SFXVolumeInt + volumeChange, 0, 10);
+            }
+            else
+            {
+                MusicVolumeInt = MathHelper.Clamp(MusicVolumeInt + volumeChange, 0, 10);
+            }
+        }
+        if (NewKeyPressed(Keys.PrintScreen) == true)
+        {
+            recordScreenshot = true;
+        }
+
+        if (vibrateTime > 0)
+        {
+            vibrateTime -= frameTime.GetStepNoMod();
+            if (vibrateTime <= 0)
+            {
+                StopAllVibration();
+            }
+        }
+    }
+
+    public void InGameActionPauseDebug()
+    {
+        FrameTimeAccess.Pause(true);
+    }
+
+    public void InGameActionUnpauseDebug()
+    {
+        FrameTimeAccess.Unpause();
+    }
+
+    // ---------- instance: levels and flow
+    public ContentManager levelContentMan, menuContentMan;
+    public bool startedFromLevEditor;
+    public object[] levEditorArgs;
+    public Level levelLoaded;
+    public ActionLevel actionLevelLoaded;
+    public ActionLevel actionLevel;
+    public MenuLevel frontMenuLevel;
+    public Level activeMenu;
+    public bool actionLevelRunning;
+    public bool realGameActive;
+    public string currentLevelStr;
+    public LEVEL_INDICES currentLevelIndex = LEVEL_INDICES.ACTION_LEVEL_INDEX;
+    public string loadedLevelStr;
+    public bool loadValid;
+    public int nextSavePoolId = -1, currentAutoSaveIndex;
+    public bool requestExit;
+    public bool requestLevelRestart;
+    public bool HeroLevelActive;
+    public HeroObj[] playerList = new HeroObj[PLAYER_MAX];
+    public bool[] activePlayers = new bool[PLAYER_MAX];
+    public Vector2 avgPlayerPos;
+    public Vector2 HeroStartOverride;
+    public int SecretNumber = -1;
+    public bool isSecretLoad;
+    public int Difficulty { get; set; }
+
+    // The level change asked for by SetNextActionLevel: level, load volume, volume that asked,
+    // save pool.
+    public string nextLevelStr;
+    public int nextLoadVolId = -1, nextFromVolId = -1;
+
+    public ContentManager LevelContentMan
+    {
+        get { return levelContentMan; }
+    }
+
+    public GameFileMan FileManAccess
+    {
+        get { return (GameFileMan)fileMan; }
+    }
+
+    public bool RealGameActive
+    {
+        get { return realGameActive; }
+        set { realGameActive = value; }
+    }
+
+    public string CurrentLevelStr
+    {
+        get { return currentLevelStr; }
+        set { currentLevelStr = value; }
+    }
+
+    public bool RequestLevelRestart
+    {
+        get { return requestLevelRestart; }
+        set { requestLevelRestart = value; }
+    }
+
+    public bool ActionLevelRunning()
+    {
+        return actionLevelRunning;
+    }
+
+    public bool HardDifficulty()
+    {
+        return (Difficulty & 2) != 0;
+    }
+
+    public virtual void LevEditorInit(object[] args)
+    {
+        levEditorArgs = args;
+        startedFromLevEditor = true;
+    }
+
+    public void InitFileMan()
+    {
+        fileMan = new GameFileMan(this, contentFolderName, useContentManager);
+    }
+
+    public void InitFileManForLevelStartedThroughEditor()
+    {
+        fileMan = new GameFileMan(this, Path.Combine(AppContext.BaseDirectory, contentFolderName), useContentManager);
+    }
+
+    /// <summary>
+    /// Loads a level file through the file manager's level folder.
+    /// </summary>
+    public virtual void LoadLevel(string fname, LEVEL_INDICES newIndex, bool isActionLevel)
+    {
+        Level.publicMidGame = this;
+        Level.publicLevelName = fname;
+        if (isActionLevel == true)
+        {
+            actionLevelLoaded = new ActionLevel();
+            levelLoaded = actionLevelLoaded;
+            DisposeLastLevelContent();
+        }
+        else
+        {
+            levelLoaded = new MenuLevel();
+        }
+        string pathName = fileMan.GetFullLevelFileName(fname);
+        using (BinaryReader inStream = new BinaryReader(new FileStream(pathName, FileMode.Open, FileAccess.Read, FileShare.Read)))
+        {
+            ByteCounter.ReadByteArray(GetLevelByteArray(), inStream, pathName);
+        }
+        levelLoaded.GameLoad(GetLevelByteArray());
+        levelLoaded.Name = fname;
+    }
+
+    /// <summary>
+    /// Drops the file manager's caches of the last level's draw nodes, gameplay data and anims.
+    /// </summary>
+    public void DisposeLastLevelContent()
+    {
+        FileManAccess.InterLevelReset();
+    }
+
+    /// <summary>
+    /// With the menus there, the totals the stats and achievements compare against are known.
+    /// </summary>
+    public void PostMenuLoad()
+    {
+        totalGuns = heroPersist.gunsCollected.Length;
+        totalConnectors = heroPersist.gunsQuickselect.Length * (GunStack.stackMax - 1);
+        totalChallenges = challengesUnlocked.Length;
+    }
+
+    public void ResetActivePlayers()
+    {
+        for (int i = 0; i < activePlayers.Length; i++)
+        {
+            activePlayers[i] = (i == 0);
+        }
+    }
+
+    /// <summary>
+    /// Clears what one run through the levels leaves behind.
+    /// </summary>
+    public void ResetLevelStatus()
+    {
+        BossCurrent = null;
+        HeroLevelActive = false;
+        challengeMode = false;
+        isSecretLoad = false;
+        SecretNumber = -1;
+        HeroStartOverride = Vector2.Zero;
+        nextLevelStr = null;
+        setChallenge(null);
+        for (int i = 0; i < playerList.Length; i++)
+        {
+            playerList[i] = null;
+        }
+    }
+
+    public void StartFirstActionLevel()
+    {
+        actionLevelRunning = true;
+        if (actionLevel.CurrentState == Level.STATES.OFF)
+        {
+            actionLevel.TurnOnShared();
+        }
+        actionLevel.SpawnStartHero();
+        if (FrameTimeAccess.Paused == true)
+        {
+            FrameTimeAccess.Unpause();
+        }
+    }
+
+    public void TryActionLevelDestroy()
+    {
+        if (actionLevel != null)
+        {
+            actionLevel.Destroy();
+            actionLevel = null;
+            actionLevelLoaded = null;
+            actionLevelRunning = false;
+            HeroLevelActive = false;
+            for (int i = 0; i < playerList.Length; i++)
+            {
+                playerList[i] = null;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Asks for a change of action level. The music fades (FADE_OUT_MUSIC), then GameUpdate loads
+    /// the level (LOADING_LEVEL, LEVEL_POST_LOADING) and starts it (LOAD_COMPLETE, then LOAD_LAST).
+    /// </summary>
+    public void SetNextActionLevel(string levelName, int loadVolId, int fromVolId, int savePoolId)
+    {
+        nextLevelStr = levelName;
+        nextLoadVolId = loadVolId;
+        nextFromVolId = fromVolId;
+        nextSavePoolId = savePoolId;
+        musicVolumeMidLevel = MusicVolumeInt * 0.1f;
+        midLevelVolumeChange = (musicCue != null);
+        LoadState = LOAD_STATE.FADE_OUT_MUSIC;
+    }
+
+    private void LevelTransitionUpdate()
+    {
+        switch (loadState)
+        {
+            case LOAD_STATE.LOADING_GAME_DATA:
+                LoadGameData();
+                LoadState = LOAD_STATE.LOAD_LAST;
+                break;
+            case LOAD_STATE.LEVEL_LOAD_AND_PREP:
+                LoadState = LOAD_STATE.LOAD_LAST;
+                break;
+            case LOAD_STATE.FADE_OUT_MUSIC:
+                if (midLevelVolumeChange == false || musicCue.IsStopped == true || musicVolumeMidLevel <= 0)
+                {
+                    ClearForNewLevel();
+                    LoadState = LOAD_STATE.LOADING_LEVEL;
+                    currentLevelStr = nextLevelStr;
+                    LoadLevel(currentLevelStr, currentLevelIndex, true);
+                    LoadState = LOAD_STATE.LEVEL_POST_LOADING;
+                    StartLoadedActionLevel();
+                    if (frontMenuLevel != null)
+                    {
+                        activeMenu = frontMenuLevel;
+                        frontMenuLevel.MenuTitleAccess.CurrentState = MenuBase.STATES.INACTIVE;
+                    }
+                    if (audioPrepared == true)
+                    {
+                        musicCategory.SetVolume(MusicVolumeInt * 0.1f);
+                    }
+                    if (challengeMode == false)
+                    {
+                        SavePersistData();
+                    }
+                    LoadState = LOAD_STATE.LOAD_COMPLETE;
+                }
+                break;
+            case LOAD_STATE.LOAD_COMPLETE:
+                LoadState = LOAD_STATE.LOAD_LAST;
+                break;
+        }
+    }
+
+    public int FindLevelIndexByStr(string levelName)
+    {
+        return NewGameMenu.findLevelNumByName(levelName);
+    }
+
+    public void CheckLevelUnlock(int levelIndex)
+    {
+        if (levelIndex >= 0 && levelIndex < levelsUnlocked.Length && levelsUnlocked[levelIndex] == false)
+        {
+            levelsUnlocked[levelIndex] = true;
+            SaveGameData(0);
+        }
+    }
+
+    public void NewHeroSpawn(int playerIndex, ActionLevel level, HeroWarp warp, bool firstSpawn, bool doTimeWarp, int threadIndex)
+    {
+        HeroObj hero = (HeroObj)GameObj.SpawnObj("HeroObj", null, warp.Layer, warp.Pos, 0f, Vector2.One, 1, 1,
+                                                 level, warp.Layer, GameObj.AddStyle.LIST_END, threadIndex);
+        hero.playerPadIndex = playerIndex;
+        playerList[playerIndex] = hero;
+        if (firstSpawn == true)
+        {
+            hero.NextLevelStart(doTimeWarp);
+        }
+    }
+
+    /// <summary>
+    /// Clears the last level before a new one is loaded and started.
+    /// </summary>
+    private void ClearForNewLevel()
+    {
+        TryActionLevelDestroy();
+        BossCurrent = null;
+        Level.specialCamOnly = false;
+        camInfo.Reset();
+        nextLevelStr = null;
+    }
+
+    /// <summary>
+    /// Runs the post-load of the action level LoadLevel made and starts it.
+    /// </summary>
+    private void StartLoadedActionLevel()
+    {
+        actionLevel = actionLevelLoaded;
+        actionLevel.GamePostLoad();
+        StartFirstActionLevel();
+    }
+
+    private void LoadAndStartActionLevel(string levelName)
+    {
+        CurrentLevelStr = levelName;
+        LoadLevel(currentLevelStr, currentLevelIndex, true);
+        StartLoadedActionLevel();
+    }
+
+    public virtual void StartTestLevel(string newLevelName)
+    {
+        ClearForNewLevel();
+    }
+
+    public virtual void StartNewGameReal(string useLevelStrName, bool isChallengeLevel)
+    {
+        challengeMode = isChallengeLevel;
+        ClearForNewLevel();
+        LoadAndStartActionLevel(useLevelStrName);
+    }
+
+    /// <summary>
+    /// A new game from a secret: the hero starts at the secret numbered secretNumber.
+    /// </summary>
+    public void StartNewGameReal(string useLevelStrName, bool isChallengeLevel, int secretNumber)
+    {
+        SecretNumber = secretNumber;
+        isSecretLoad = (secretNumber != -1);
+        StartNewGameReal(useLevelStrName, isChallengeLevel);
+    }
+
+    public virtual void StartLoadedGame()
+    {
+        LoadGameData();
+        if (loadValid == true)
+        {
+            SetNextActionLevel(loadedLevelStr, -1, -1, nextSavePoolId);
+        }
+        else
+        {
+            StartNewGameReal(NewGameMenu.levelStrNames[0], false);
+        }
+    }
+
+    public virtual void DebugRestartLevel()
+    {
+        RequestLevelRestart = false;
+        ClearForNewLevel();
+        LoadAndStartActionLevel(currentLevelStr);
+    }
+
+    /// <summary>
+    /// The demo starts over with fresh persistence and level status.
+    /// </summary>
+    public virtual void RestartE3Demo()
+    {
+        resetPersistance();
+        ResetLevelStatus();
+    }
+
+    public virtual void ReturnToTitleMenu()
+    {
+        TryActionLevelDestroy();
+        ResetGameAudio();
+        activeMenu = frontMenuLevel;
+        frontMenuLevel.MenuTitleAccess.TurnOn();
+        ResetActivePlayers();
+        ResetLevelStatus();
+    }
+
+    public virtual void ExitGame(int newThreadIndex)
+    {
+        requestExit = true;
+    }
+
+    public virtual void ExitGameCheck()
+    {
+        if (requestExit == true)
+        {
+            requestExit = false;
+            FullExit();
+        }
+    }
+
+    public void FullExit()
+    {
+        programExiting = true;
+        StopAllVibration();
+        Exit();
+    }
+
+    /// <summary>
+    /// A new game after the difficulty choice: no challenge, no secret start, persistence wiped,
+    /// hero data reset and the first level unlocked.
+    /// </summary>
+    public void BeginBrandNewGame()
+    {
+        ResetLevelStatus();
+        heroPersist.Reset(false);
+        CheckLevelUnlock(0);
+    }
+
+    public virtual bool GunStackMenuTurnedOn()
+    {
+        return false;
+    }
+
+    /// <summary>
+    /// The frame's game update: the exit and restart requests, level changes, the action level and
+    /// the active menu, then the values read back by the objects next frame.
+    /// </summary>
+    public void GameUpdate(FrameTime frameTime)
+    {
+        ExitGameCheck();
+        if (requestLevelRestart == true)
+        {
+            DebugRestartLevel();
+        }
+        LevelTransitionUpdate();
+
+        treasureAroundDist = 0;
+        if (actionLevel != null && (activeMenu == null || activeMenu.ActionLevelCanUpdate() == true))
+        {
+            actionLevel.GameUpdate(frameTime, false);
+        }
+        if (activeMenu != null)
+        {
+            activeMenu.GameUpdate(menuFrameTime, true);
+        }
+
+        UpdatePlayerAverage();
+        UpdateCounts();
+    }
+
+    private void UpdatePlayerAverage()
+    {
+        Vector2 sum = Vector2.Zero;
+        int count = 0;
+        for (int i = 0; i < playerList.Length; i++)
+        {
+            if (playerList[i] != null)
+            {
+                sum += playerList[i].Pos;
+                count++;
+            }
+        }
+        if (count > 0)
+        {
+            avgPlayerPos = sum / count;
+        }
+    }
+
+    private static int CountTrue(bool[] flags)
+    {
+        int count = 0;
+        for (int i = 0; i < flags.Length; i++)
+        {
+            if (flags[i] == true)
+            {
+                count++;
+            }
+        }
+        return count;
+    }
+
+    private void UpdateCounts()
+    {
+        levelUnlockCount = CountTrue(levelsUnlocked);
+        challengesUnlockedCount = CountTrue(challengesUnlocked);
+        challengesCompleteCount = CountTrue(challengesCompleted);
+        secretsUnlockCount = CountTrue(secretsUnlocked);
+        GunsCollected = heroPersist.gunsCollectedCount();
+        connectorsCollected = heroPersist.gunStackerConnecterCount;
+    }
+
+    public void GamePause(FrameTime frameTime)
+    {
+        frameTime.Pause(false);
+        if (audioPrepared == true)
+        {
+            sfxCategory.Pause();
+        }
+    }
+
+    public void GameUnpause(FrameTime frameTime)
+    {
+        frameTime.Unpause();
+        if (audioPrepared == true)
+        {
+            sfxCategory.Resume();
+        }
+    }
+
+    public bool NewFxSpark(FxObj newFx)
+    {
+        return fxSparkLists.NewFxSpark(newFx);
+    }
+
+    public bool NewFxDecal(FxObj newFx)
+    {
+        return fxDecalLists.NewFxDecal(newFx);
+    }
+
+    public bool NewFxSpecial(FxObj newFx)
+    {
+        return fxSpecialLists.NewFxSpecial(newFx);
+    }
+
+    // ---------- instance: audio
+    private int musicVolumeInt = 10;
+    private int sfxVolumeInt = 10;
+    private bool audioPrepared;
+
+    public int MusicVolumeInt
+    {
+        get { return musicVolumeInt; }
+        set
+        {
+            musicVolumeInt = value;
+            if (audioPrepared == true)
+            {
+                musicCategory.SetVolume(musicVolumeInt * 0.1f);
+            }
+        }
+    }
+
+    public int SFXVolumeInt
+    {
+        get { return sfxVolumeInt; }
+        set
+        {
+            sfxVolumeInt = value;
+            if (audioPrepared == true)
+            {
+                sfxCategory.SetVolume(sfxVolumeInt * 0.1f);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Takes the music and sound categories of the loaded XACT project and sets their volumes.
+    /// </summary>
+    public void PrepareGameAudio()
+    {
+        if (debugLoadAudio == true)
+        {
+            musicCategory = FileManAccess.audioEngine.GetCategory(musicCategoryName);
+            sfxCategory = FileManAccess.audioEngine.GetCategory(sfxCategoryName);
+            audioPrepared = true;
+            MusicVolumeInt = musicVolumeInt;
+            SFXVolumeInt = sfxVolumeInt;
+        }
+    }
+
+    public void ResetGameAudio()
+    {
+        if (audioPrepared == true)
+        {
+            sfxCategory.Stop(AudioStopOptions.Immediate);
+            sfxCategory.SetVolume(sfxVolumeInt * 0.1f);
+            musicCategory.SetVolume(musicVolumeInt * 0.1f);
+        }
+    }
+
+    public void StartTitleMusic()
+    {
+        if (audioPrepared == true && debugMusicOn == true && (musicCue == null || musicCue.IsPlaying == false))
+        {
+            musicCue = FileManAccess.soundBank.GetCue(titleMusicCueName);
+            musicCue.Play();
+        }
+    }
+
+    public string GetLocalizedAssetName(string assetName)
+    {
+        return assetName + languageAssetSuffixes[(int)languageSet];
+    }
+
+    // ---------- instance: saves, persistence, storage
+    public OptionsSave optionsSave = new OptionsSave();
+    public QuickSave LastQuickSave;
+    public GamePlayTime totalGameplayTime = new GamePlayTime();
+    public SaveFolder StorageDeviceAccess = new SaveFolder();
+    public bool StorageDeviceSkipped, guideWasUp;
+    private bool gameCanContinue;
+    private int nextQuickSaveIndex;
+
+    public bool GameCanContinue
+    {
+        get { return gameCanContinue; }
+    }
+
+    public static string QuickSaveName(int saveIndex)
+    {
+        return quickSaveFileName + saveIndex + saveFileExtension;
+    }
+
+    public static string AutoSaveName(int saveIndex)
+    {
+        return autoSaveFileName + saveIndex + saveFileExtension;
+    }
+
+    /// <summary>
+    /// Loads the options, the challenge data and the persistence header (the level to continue
+    /// at); loadValid tells whether there was one.
+    /// </summary>
+    public void LoadGameData()
+    {
+        if (File.Exists(optionsFileName) == true)
+        {
+            LoadOptions();
+        }
+        if (File.Exists(challengeFileName) == true)
+        {
+            LoadChallengeData();
+        }
+        loadValid = false;
+        if (File.Exists(persistFileName) == true)
+        {
+            using (BinaryReader sr = new BinaryReader(File.OpenRead(persistFileName)))
+            {
+                checkSaveVersion = AnimNode.ReadString(sr);
+                loadedLevelStr = AnimNode.ReadString(sr);
+                nextSavePoolId = AnimNode.ReadIntInternational(sr);
+            }
+            loadValid = true;
+        }
+        UpdateCounts();
+    }
+
+    private void LoadOptions()
+    {
+        using (BinaryReader sr = new BinaryReader(File.OpenRead(optionsFileName)))
+        {
+            checkSaveVersion = AnimNode.ReadString(sr);
+            optionsSave.LoadGameData(sr, this);
+            for (int i = 0; i < secretsUnlocked.Length; i++)
+            {
+                secretsUnlocked[i] = AnimNode.ReadBoolInternational(sr);
+            }
+        }
+        checkSaveVersion = gameSaveVersion;
+    }
+
+    /// <summary>
+    /// Slot 0 is the preferences file; any other slot is the persistence of the game in progress.
+    /// </summary>
+    public void SaveGameData(int slot)
+    {
+        if (slot != 0)
+        {
+            SavePersistData();
+            return;
+        }
+        using (FileStream fs = File.Create(optionsFileName))
+        {
+            AnimNode.AddTextLine(fs, gameSaveVersion);
+            optionsSave.SaveGameData(fs, this);
+            for (int i = 0; i < secretsUnlocked.Length; i++)
+            {
+                AnimNode.AddTextLine(fs, secretsUnlocked[i].ToString());
+            }
+        }
+    }
+
+    public bool QuickLoadGameData()
+    {
+        return QuickLoadGameData(LatestSave(quickSaveFileName));
+    }
+
+    public bool QuickLoadGameData(int saveIndex)
+    {
+        return LoadSaveFile(QuickSaveName(saveIndex));
+    }
+
+    public bool AutoLoadGameData(int saveIndex)
+    {
+        return LoadSaveFile(AutoSaveName(saveIndex));
+    }
+
+    public void QuickSaveGameDataStart()
+    {
+        MenuPause.staticPauseMenu.startQuickSave(false);
+    }
+
+    public void AutoSaveGameDataStart()
+    {
+        MenuPause.staticPauseMenu.startAutoSave(false);
+    }
+
+    /// <summary>
+    /// Writes a quick save into the next quick-save slot, or the auto save of the current level.
+    /// </summary>
+    public void QuickSaveThreaded(bool doAutoSave)
+    {
+        string fileName;
+        if (doAutoSave == true)
+        {
+            fileName = AutoSaveName(currentAutoSaveIndex);
+        }
+        else
+        {
+            fileName = QuickSaveName(nextQuickSaveIndex);
+            nextQuickSaveIndex = (nextQuickSaveIndex + 1) % maxSaveIndex;
+        }
+        using (BinaryWriter fs = new BinaryWriter(File.Create(fileName)))
+        {
+            AnimNode.AddTextLine(fs, Level.fullSaveVersion.ToString(CultureInfo.InvariantCulture));
+            AnimNode.AddTextLine(fs, DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture));
+            AnimNode.AddTextLine(fs, currentLevelStr);
+            heroPersist.SaveGameData(fs, this);
+            actionLevel.GameQuickSave(fs);
+        }
+    }
+
+    /// <summary>
+    /// Starts the save's level again and puts the hero's and the objects' saved state back.
+    /// </summary>
+    private bool LoadSaveFile(string fileName)
+    {
+        if (File.Exists(fileName) == false)
+        {
+            return false;
+        }
+        using (BinaryReader sr = new BinaryReader(File.OpenRead(fileName)))
+        {
+            AnimNode.ReadFloat(sr);
+            AnimNode.ReadString(sr);
+            string levelName = AnimNode.ReadString(sr);
+
+            quickLoadActive = true;
+            ClearForNewLevel();
+            LoadAndStartActionLevel(levelName);
+            heroPersist.LoadGameData(sr, this);
+            QuickLoadObjects(actionLevel.GameObjList.ObjStart, sr);
+            quickLoadActive = false;
+        }
+        return true;
+    }
+
+    // The same walk as GameObj.RecursiveQuickSave, so every object reads what it wrote.
+    private static void QuickLoadObjects(GameObj gameObj, BinaryReader sr)
+    {
+        if (gameObj != null)
+        {
+            gameObj.QuickLoad(sr);
+            QuickLoadObjects(gameObj.StartChild, sr);
+            QuickLoadObjects(gameObj.Next, sr);
+        }
+    }
+
+    private int LatestSave(string baseName)
+    {
+        int latest = 0;
+        DateTime latestTime = DateTime.MinValue;
+        for (int i = 0; i < maxSaveIndex; i++)
+        {
+            string name = baseName + i + saveFileExtension;
+            if (File.Exists(name) == true && File.GetLastWriteTimeUtc(name) > latestTime)
+            {
+                latestTime = File.GetLastWriteTimeUtc(name);
+                latest = i;
+            }
+        }
+        return latest;
+    }
+
+    /// <summary>
+    /// Every quick save and auto save on disk, newest first.
+    /// </summary>
+    public QuickSave[] getListofQuickSaves()
+    {
+        List<QuickSave> saves = new List<QuickSave>();
+        for (int i = 0; i < Math.Max(maxSaveIndex, levelsUnlocked.Length); i++)
+        {
+            if (i < maxSaveIndex && File.Exists(QuickSaveName(i)) == true)
+            {
+                using (FileStream fs = File.OpenRead(QuickSaveName(i)))
+                {
+                    saves.Add(new QuickSave(i, fs));
+                }
+            }
+            if (i < levelsUnlocked.Length && File.Exists(AutoSaveName(i)) == true)
+            {
+                using (FileStream fs = File.OpenRead(AutoSaveName(i)))
+                {
+                    QuickSave save = new QuickSave(i, fs);
+                    save.isAutoSave = true;
+                    saves.Add(save);
+                }
+            }
+        }
+        saves.Sort(QuickSave.compareQuickSaves);
+        return saves.ToArray();
+    }
+
+    public void checkForPersistanceFile()
+    {
+        gameCanContinue = File.Exists(persistFileName);
+    }
+
+    public void loadPersistData()
+    {
+        if (File.Exists(persistFileName) == true)
+        {
+            using (BinaryReader sr = new BinaryReader(File.OpenRead(persistFileName)))
+            {
+                checkSaveVersion = AnimNode.ReadString(sr);
+                AnimNode.ReadString(sr);
+                AnimNode.ReadIntInternational(sr);
+                heroPersist.loadPersistInternal(sr, this);
+                if (AnimNode.ReadBoolInternational(sr) == true && Enemy.dialogRepeater != null)
+                {
+                    Enemy.dialogRepeater.LoadGameData(sr, this);
+                }
+            }
+            checkSaveVersion = gameSaveVersion;
+        }
+    }
+
+    public void SavePersistData()
+    {
+        using (BinaryWriter fs = new BinaryWriter(File.Create(persistFileName)))
+        {
+            AnimNode.AddTextLine(fs, gameSaveVersion);
+            AnimNode.AddTextLine(fs, currentLevelStr);
+            AnimNode.AddTextLine(fs, nextSavePoolId.ToString());
+            heroPersist.savePersistInternal(fs, this);
+            AnimNode.AddTextLine(fs, (Enemy.dialogRepeater != null).ToString());
+            if (Enemy.dialogRepeater != null)
+            {
+                Enemy.dialogRepeater.SaveGameData(fs.BaseStream, this);
+            }
+        }
+        gameCanContinue = true;
+    }
+
+    public void resetPersistance()
+    {
+        File.Delete(persistFileName);
+        gameCanContinue = false;
+        heroPersist.Reset(false);
+    }
+
+    public bool StorageDeviceValid()
+    {
+        return StorageDeviceAccess != null;
+    }
+
+    /// <summary>
+    /// The PC has one storage place, the program's folder: clearing picks it again.
+    /// </summary>
+    public void ClearStorageDevice()
+    {
+        StorageDeviceAccess = new SaveFolder();
+    }
+
+    // ---------- instance: achievements, challenges, secrets
+    public ScoreBase[] challengeScores = new ScoreBase[ChallengeMenu.challengeStrNames.Length];
+    public bool[] challengesUnlocked = new bool[ChallengeMenu.challengeStrNames.Length];
+    public bool[] challengesCompleted = new bool[ChallengeMenu.challengeStrNames.Length];
+    public bool[] secretsUnlocked = new bool[SecretsMenu.secretStrNames.Length];
+    public int secretsUnlockCount;
+    private ChallengeVolumeBase currentChallenge;
+
+    public ChallengeVolumeBase CurrentChallenge
+    {
+        get { return currentChallenge; }
+    }
+
+    public void unlockAchievement(ACH_INDEX achievement)
+    {
+        int i = (int)achievement;
+        if (SteamStuff.achievements[i].achieved == false)
+        {
+            SteamStuff.achievements[i].achieved = true;
+            achievmentsPending[i] = true;
+            SaveGameData(0);
+        }
+    }
+
+    public void ClearAllAchievements()
+    {
+        for (int i = 0; i < SteamStuff.achievements.Length; i++)
+        {
+            SteamStuff.achievements[i].achieved = false;
+            achievmentsPending[i] = false;
+        }
+        SaveGameData(0);
+    }
+
+    /// <summary>
+    /// Every gun-stack connector collected and every challenge unlocked.
+    /// </summary>
+    public void PerfectlyPerfectAchievementCheck()
+    {
+        UpdateCounts();
+        if (connectorsCollected >= totalConnectors && challengesUnlockedCount == challengesUnlocked.Length)
+        {
+            unlockAchievement(ACH_INDEX.ACH_PERFECTLY_PERFECT);
+        }
+    }
+
+    public void setChallenge(ChallengeVolumeBase challenge)
+    {
+        currentChallenge = challenge;
+    }
+
+    public void unlockChallenge(int challengeIndex)
+    {
+        challengesUnlocked[challengeIndex] = true;
+        saveChallengeData();
+    }
+
+    public void completeChallenge(int challengeId)
+    {
+        challengesCompleted[challengeId] = true;
+        challengesCompleteCount = CountTrue(challengesCompleted);
+        saveChallengeData();
+    }
+
+    public void saveChallengeData()
+    {
+        using (BinaryWriter fs = new BinaryWriter(File.Create(challengeFileName)))
+        {
+            for (int i = 0; i < challengesUnlocked.Length; i++)
+            {
+                AnimNode.AddTextLine(fs, challengesUnlocked[i].ToString());
+                AnimNode.AddTextLine(fs, challengesCompleted[i].ToString());
+                AnimNode.AddTextLine(fs, (challengeScores[i] != null).ToString());
+                if (challengeScores[i] != null)
+                {
+                    challengeScores[i].saveState(fs);
+                }
+            }
+        }
+    }
+
+    private void LoadChallengeData()
+    {
+        using (BinaryReader sr = new BinaryReader(File.OpenRead(challengeFileName)))
+        {
+            for (int i = 0; i < challengesUnlocked.Length; i++)
+            {
+                challengesUnlocked[i] = AnimNode.ReadBoolInternational(sr);
+                challengesCompleted[i] = AnimNode.ReadBoolInternational(sr);
+                challengeScores[i] = AnimNode.ReadBoolInternational(sr) ? ScoreBase.factory(sr) : null;
+            }
+        }
+    }
+
+    public void unlockSecret(int secretIndex)
+    {
+        if (secretsUnlocked[secretIndex] == false)
+        {
+            secretsUnlocked[secretIndex] = true;
+            SaveGameData(0);
+        }
+    }
+
+    public MidGame()
+    {
+        Difficulty = 1;
+        HeroObj.StaticInit();
+        heroPersist = new HeroPersist();
+    }
 }
