@@ -624,14 +624,19 @@ public class MidGame : LowGame
         }
     }
 
+    /// <summary>
+    /// Spawns the players in the loaded action level and hands the screen to it; the title menu
+    /// stays the active menu (it holds the pause and death menus) but goes inactive.
+    /// </summary>
     public void StartFirstActionLevel()
     {
         actionLevelRunning = true;
-        if (actionLevel.CurrentState == Level.STATES.OFF)
-        {
-            actionLevel.TurnOnShared();
-        }
         actionLevel.SpawnStartHero();
+        if (frontMenuLevel != null)
+        {
+            activeMenu = frontMenuLevel;
+            frontMenuLevel.MenuTitleAccess.CurrentState = MenuBase.STATES.INACTIVE;
+        }
         if (FrameTimeAccess.Paused == true)
         {
             FrameTimeAccess.Unpause();
@@ -689,11 +694,6 @@ public class MidGame : LowGame
                     LoadLevel(currentLevelStr, currentLevelIndex, true);
                     LoadState = LOAD_STATE.LEVEL_POST_LOADING;
                     StartLoadedActionLevel();
-                    if (frontMenuLevel != null)
-                    {
-                        activeMenu = frontMenuLevel;
-                        frontMenuLevel.MenuTitleAccess.CurrentState = MenuBase.STATES.INACTIVE;
-                    }
                     if (audioPrepared == true)
                     {
                         musicCategory.SetVolume(MusicVolumeInt * 0.1f);
@@ -871,6 +871,12 @@ public class MidGame : LowGame
     public void GameUpdate(FrameTime frameTime)
     {
         ExitGameCheck();
+        if (pendingSaveFile != null)
+        {
+            string fileName = pendingSaveFile;
+            pendingSaveFile = null;
+            LoadSaveFile(fileName);
+        }
         if (requestLevelRestart == true)
         {
             DebugRestartLevel();
@@ -1042,7 +1048,7 @@ public class MidGame : LowGame
     public SaveFolder StorageDeviceAccess = new SaveFolder();
     public bool StorageDeviceSkipped, guideWasUp;
     private bool gameCanContinue;
-    private int nextQuickSaveIndex;
+    private string pendingSaveFile;
 
     public bool GameCanContinue
     {
@@ -1129,12 +1135,26 @@ public class MidGame : LowGame
 
     public bool QuickLoadGameData(int saveIndex)
     {
-        return LoadSaveFile(QuickSaveName(saveIndex));
+        return RequestSaveLoad(QuickSaveName(saveIndex));
     }
 
     public bool AutoLoadGameData(int saveIndex)
     {
-        return LoadSaveFile(AutoSaveName(saveIndex));
+        return RequestSaveLoad(AutoSaveName(saveIndex));
+    }
+
+    /// <summary>
+    /// Loads are asked for from inside the running level's update, so the save is loaded at the
+    /// start of the next GameUpdate; false when there is no such save.
+    /// </summary>
+    private bool RequestSaveLoad(string fileName)
+    {
+        if (File.Exists(fileName) == false)
+        {
+            return false;
+        }
+        pendingSaveFile = fileName;
+        return true;
     }
 
     public void QuickSaveGameDataStart()
@@ -1148,7 +1168,8 @@ public class MidGame : LowGame
     }
 
     /// <summary>
-    /// Writes a quick save into the next quick-save slot, or the auto save of the current level.
+    /// Writes a quick save into an empty quick-save slot (else over the oldest), or the auto save
+    /// of the current level.
     /// </summary>
     public void QuickSaveThreaded(bool doAutoSave)
     {
@@ -1159,8 +1180,7 @@ public class MidGame : LowGame
         }
         else
         {
-            fileName = QuickSaveName(nextQuickSaveIndex);
-            nextQuickSaveIndex = (nextQuickSaveIndex + 1) % maxSaveIndex;
+            fileName = QuickSaveName(FreeOrOldestQuickSave());
         }
         using (BinaryWriter fs = new BinaryWriter(File.Create(fileName)))
         {
@@ -1175,12 +1195,8 @@ public class MidGame : LowGame
     /// <summary>
     /// Starts the save's level again and puts the hero's and the objects' saved state back.
     /// </summary>
-    private bool LoadSaveFile(string fileName)
+    private void LoadSaveFile(string fileName)
     {
-        if (File.Exists(fileName) == false)
-        {
-            return false;
-        }
         using (BinaryReader sr = new BinaryReader(File.OpenRead(fileName)))
         {
             AnimNode.ReadFloat(sr);
@@ -1194,7 +1210,6 @@ public class MidGame : LowGame
             QuickLoadObjects(actionLevel.GameObjList.ObjStart, sr);
             quickLoadActive = false;
         }
-        return true;
     }
 
     // The same walk as GameObj.RecursiveQuickSave, so every object reads what it wrote.
@@ -1206,6 +1221,23 @@ public class MidGame : LowGame
             QuickLoadObjects(gameObj.StartChild, sr);
             QuickLoadObjects(gameObj.Next, sr);
         }
+    }
+
+    private static int FreeOrOldestQuickSave()
+    {
+        int oldest = 0;
+        for (int i = 0; i < maxSaveIndex; i++)
+        {
+            if (File.Exists(QuickSaveName(i)) == false)
+            {
+                return i;
+            }
+            if (File.GetLastWriteTimeUtc(QuickSaveName(i)) < File.GetLastWriteTimeUtc(QuickSaveName(oldest)))
+            {
+                oldest = i;
+            }
+        }
+        return oldest;
     }
 
     private int LatestSave(string baseName)
