@@ -1128,9 +1128,19 @@ public class MidGame : LowGame
         }
     }
 
+    /// <summary>
+    /// Loads the newest save (quick or auto) made in the current level; false when there is none.
+    /// </summary>
     public bool QuickLoadGameData()
     {
-        return QuickLoadGameData(LatestSave(quickSaveFileName));
+        foreach (QuickSave save in getListofQuickSaves())
+        {
+            if (save.LevelName == currentLevelStr)
+            {
+                return save.load(this);
+            }
+        }
+        return false;
     }
 
     public bool QuickLoadGameData(int saveIndex)
@@ -1238,22 +1248,6 @@ public class MidGame : LowGame
             }
         }
         return oldest;
-    }
-
-    private int LatestSave(string baseName)
-    {
-        int latest = 0;
-        DateTime latestTime = DateTime.MinValue;
-        for (int i = 0; i < maxSaveIndex; i++)
-        {
-            string name = baseName + i + saveFileExtension;
-            if (File.Exists(name) == true && File.GetLastWriteTimeUtc(name) > latestTime)
-            {
-                latestTime = File.GetLastWriteTimeUtc(name);
-                latest = i;
-            }
-        }
-        return latest;
     }
 
     /// <summary>
