@@ -1448,5 +1448,18 @@ public class MidGame : LowGame
         Difficulty = 1;
         HeroObj.StaticInit();
         heroPersist = new HeroPersist();
+        BlurShader = new BloomComponent(this);
+    }
+
+    /// <summary>
+    /// The blur post-process is drawn by BlurShaderObj, not as a game component, so it is set up
+    /// here with the other graphics content.
+    /// </summary>
+    protected override void LoadContent()
+    {
+        base.LoadContent();
+        BlurShader.Initialize();
+        BlurShader.Visible = debugDrawShaders;
+        GBShaderControl.Initialize(BlurShader);
     }
 }
