@@ -23,8 +23,8 @@ using DALSATIX.SteamFacade;
 public class MidGame : LowGame
 {
     public enum LOAD_STATE { LOAD_FIRST, FADE_IN_MIVENOR, MENU_LOAD_AND_PREP, LEVEL_LOAD_AND_PREP, FLAG_GAMEDATA_LOADED, LOAD_LAST, LOADING_GAME_DATA, LOADING_LEVEL, LEVEL_POST_LOADING, FADE_OUT_MUSIC, LOAD_COMPLETE }
-    public enum LEVEL_INDICES { FRONT_END_MENU_INDEX, ACTION_LEVEL_INDEX }
-    [Flags] public enum CAM_FLAGS { HERO_ONLY = 1, NORMAL_ALL = 2, SPECIAL_FOCUS = 4, NO_LOW_PRIORITY = HERO_ONLY | SPECIAL_FOCUS, ALL = HERO_ONLY | NORMAL_ALL | SPECIAL_FOCUS }
+    public enum LEVEL_INDICES { FRONT_END_MENU_INDEX }
+    [Flags] public enum CAM_FLAGS { HERO_ONLY = 1, NORMAL_ALL = 2, SPECIAL_FOCUS = 4, NO_LOW_PRIORITY = HERO_ONLY | SPECIAL_FOCUS }
     public enum BLOOD_TYPE { RED, GREEN, WHITE, DONUTS, OFF, NONE = OFF, SPARKS, NO_BLOOD }
     public enum HUD_TYPE { BARS, NUMBERS, NONE }
     public enum RETICULE_TYPE { STANDARD, OFF }
@@ -77,7 +77,8 @@ public class MidGame : LowGame
     public const int CONTROLLER_MAX = 4;
     public const int PLAYER_MAX = 4;
     public const int ALL_DIFFICULTIES = 7;
-    public static int cameraFlags = (int)CAM_FLAGS.ALL;
+    public const int CAM_ALL_PRIORITY = (int)(CAM_FLAGS.HERO_ONLY | CAM_FLAGS.NORMAL_ALL | CAM_FLAGS.SPECIAL_FOCUS);
+    public static int cameraFlags = CAM_ALL_PRIORITY;
     public static float camShakeDistMax = 2000f;
     public static bool[] levelsUnlocked = new bool[NewGameMenu.levelStrNames.Length];
     public static int levelUnlockCount, challengesUnlockedCount, challengesCompleteCount, GunsCollected, connectorsCollected;
@@ -145,7 +146,7 @@ public class MidGame : LowGame
 
     public static void SetCamAllPriority()
     {
-        cameraFlags = (int)CAM_FLAGS.ALL;
+        cameraFlags = CAM_ALL_PRIORITY;
     }
 
     public static DateTime ConvertFromUnixTimestamp(double timestamp)
@@ -479,7 +480,7 @@ public class MidGame : LowGame
     public bool actionLevelRunning;
     public bool realGameActive;
     public string currentLevelStr;
-    public LEVEL_INDICES currentLevelIndex = LEVEL_INDICES.ACTION_LEVEL_INDEX;
+    public LEVEL_INDICES currentLevelIndex;
     public string loadedLevelStr;
     public bool loadValid;
     public int nextSavePoolId = -1, currentAutoSaveIndex;
