@@ -1,3 +1,4 @@
+// Every file of GameClasses sees every class: the project's declared namespaces, imported once.
 global using GameClasses;
 global using GameClasses.Low;
 global using Game;
@@ -11,4 +12,4 @@ global using GameplayDefs;
 global using GameplayClasses;
 global using TaltaNex;
 global using LevelEditor;
-global using LevEditGameObjLinkAttributeAttribute = LevelEditor.LevEditGameObjLink;
+global using LevEditGameObjLinkAttributeAttribute = LevelEditor.LevEditGameObjLink; // for [LevEditGameObjLinkAttribute]

@@ -33,7 +33,7 @@ public class MidGame : LowGame
     /// <summary>
     /// The save folder (the program's folder) as the storage device the menus show.
     /// </summary>
-    public class SaveFolder
+    public class StorageDevice
     {
         public long FreeSpace
         {
@@ -1046,7 +1046,7 @@ public class MidGame : LowGame
     public OptionsSave optionsSave = new OptionsSave();
     public QuickSave LastQuickSave;
     public GamePlayTime totalGameplayTime = new GamePlayTime();
-    public SaveFolder StorageDeviceAccess = new SaveFolder();
+    public StorageDevice StorageDeviceAccess = new StorageDevice();
     public bool StorageDeviceSkipped, guideWasUp;
     private bool gameCanContinue;
     private string pendingSaveFile;
@@ -1338,7 +1338,7 @@ public class MidGame : LowGame
     /// </summary>
     public void ClearStorageDevice()
     {
-        StorageDeviceAccess = new SaveFolder();
+        StorageDeviceAccess = new StorageDevice();
     }
 
     // ---------- instance: achievements, challenges, secrets
