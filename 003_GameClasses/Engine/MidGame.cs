@@ -689,9 +689,10 @@ public class MidGame : LowGame
             case LOAD_STATE.FADE_OUT_MUSIC:
                 if (midLevelVolumeChange == false || musicCue.IsStopped == true || musicVolumeMidLevel <= 0)
                 {
+                    string levelName = nextLevelStr;
                     ClearForNewLevel();
                     LoadState = LOAD_STATE.LOADING_LEVEL;
-                    currentLevelStr = nextLevelStr;
+                    currentLevelStr = levelName;
                     LoadLevel(currentLevelStr, currentLevelIndex, true);
                     LoadState = LOAD_STATE.LEVEL_POST_LOADING;
                     StartLoadedActionLevel();
