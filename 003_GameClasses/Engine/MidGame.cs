@@ -1450,16 +1450,16 @@ public class MidGame : LowGame
         Difficulty = 1;
         HeroObj.StaticInit();
         heroPersist = new HeroPersist();
-        BlurShader = new BloomComponent(this);
     }
 
     /// <summary>
-    /// The blur post-process is drawn by BlurShaderObj, not as a game component, so it is set up
-    /// here with the other graphics content.
+    /// The blur post-process is drawn by BlurShaderObj, not as a game component, so it is made
+    /// and set up here with the other graphics content.
     /// </summary>
     protected override void LoadContent()
     {
         base.LoadContent();
+        BlurShader = new BloomComponent(this);
         BlurShader.Initialize();
         BlurShader.Visible = debugDrawShaders;
         GBShaderControl.Initialize(BlurShader);
