@@ -15,7 +15,7 @@ public class LowGame : Microsoft.Xna.Framework.Game
     // Indices into fonts, in the order SSMain adds them: A1, A8, T12, T14, M1, R1, K1, X1, N1.
     public enum FONT { HUD = 2 }
     public enum FONTS { COMIC_36 = 5 }
-    public enum FONT_INDEX { CASTLESCHRONICALS = 4, dialogFont = 4, FONT_LARGE = 5, FONT_MEDIUM = 4, Ariel_20_Bold = 4 }
+    public enum FONT_INDEX { CASTLESCHRONICALS = 4 }
     public enum TOOL_BOX { TOOL_BOX_JOINT, TOOL_BOX_QUAD, TOOL_BOX_COLLISION, TOOL_BOX_TEXT }
 
     public static LowGame staticGame;
