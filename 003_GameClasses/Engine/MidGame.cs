@@ -546,12 +546,12 @@ public class MidGame : LowGame
 
     public void InitFileMan()
     {
-        fileMan = new GameFileMan(this, contentFolderName, useContentManager);
+        fileMan = new GameFileMan(this, contentFolderName + "/", useContentManager);
     }
 
     public void InitFileManForLevelStartedThroughEditor()
     {
-        fileMan = new GameFileMan(this, Path.Combine(AppContext.BaseDirectory, contentFolderName), useContentManager);
+        fileMan = new GameFileMan(this, Path.Combine(AppContext.BaseDirectory, contentFolderName) + "/", useContentManager);
     }
 
     /// <summary>
