@@ -1,12 +1,52 @@
-using System;
-using System; using System.IO; using System.Collections.Generic;
-using Microsoft.Xna.Framework; using Microsoft.Xna.Framework.Graphics; using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework;
 
-public class AnimBlend {
-    public static float defaultBlendTime;
+/// <summary>
+/// A cross-fade from the pose the skeleton had when a new clip started to the new clip, over
+/// blendTime (ms). Skeleton.UpdateTree takes the starting pose on its first update after Setup.
+/// </summary>
+public class AnimBlend
+{
+    public static float defaultBlendTime = 100.0f;
     public bool finished = true;
-    public AnimBlend() { }
-    public void Setup(float blendTime, float frameNum) { throw new NotImplementedException("5"); }
-    public void SetFinished() { throw new NotImplementedException("5"); }
-    public bool Update(float timeStep) => throw new NotImplementedException("5");
+
+    internal bool poseTaken;
+    float blendTime;
+    float elapsed;
+
+    public AnimBlend()
+    {
+    }
+
+    /// <summary>
+    /// frameNum is where the old clip was; its pose is taken from the joints themselves.
+    /// </summary>
+    public void Setup(float newBlendTime, float frameNum)
+    {
+        blendTime = newBlendTime;
+        elapsed = 0.0f;
+        poseTaken = false;
+        finished = false;
+    }
+
+    public void SetFinished()
+    {
+        finished = true;
+    }
+
+    /// <summary>
+    /// How much of the new clip shows, from 0 to 1.
+    /// </summary>
+    internal float Weight
+    {
+        get { return blendTime > 0.0f ? MathHelper.Clamp(elapsed / blendTime, 0.0f, 1.0f) : 1.0f; }
+    }
+
+    /// <summary>
+    /// Advances the fade; false once it is over.
+    /// </summary>
+    public bool Update(float timeStep)
+    {
+        elapsed += timeStep;
+        return elapsed < blendTime;
+    }
 }

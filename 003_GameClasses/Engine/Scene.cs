@@ -1,15 +1,38 @@
 using System;
-using System; using System.IO; using System.Collections.Generic;
-using Microsoft.Xna.Framework; using Microsoft.Xna.Framework.Graphics; using Microsoft.Xna.Framework.Content;
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 
-public class Scene : AnimNode {
+/// <summary>
+/// Root of a draw node: its groups hang under it, and its position, angle and scale are the frame
+/// the skeleton is posed in. ObjScene supplies the file format.
+/// </summary>
+public abstract class Scene : AnimNode
+{
     public static float oldfileVersion;
     public float fileVersion;
     public LowGame editor;
     public List<TextureFileName> textureFileList = new List<TextureFileName>();
     public GameObj OwnerObj { get; set; }
-    public Scene(LowGame newEditor, string nodeName) : base(nodeName) { }
-    public virtual void Save(FileStream fs) { throw new NotImplementedException("5"); }
-    public virtual void Load(ByteArray sr, ContentManager contentMan) { throw new NotImplementedException("5"); }
-    public virtual void FindJoint(int id, ref AnimNode joint) { throw new NotImplementedException("5"); }
+
+    public Scene(LowGame newEditor, string nodeName) : base(nodeName)
+    {
+        editor = newEditor;
+    }
+
+    public abstract void Save(FileStream fs);
+
+    public abstract void Load(ByteArray sr, ContentManager contentMan);
+
+    public abstract void FindJoint(int id, ref AnimNode joint);
+
+    /// <summary>
+    /// Places the whole tree, so bound nodes follow the scene and their joints.
+    /// </summary>
+    public override void Update(GameMouse gameMouse, GraphicsDeviceManager graphics, FrameTime frameTime)
+    {
+        Place();
+        RecursivePlace(startChild);
+    }
 }

@@ -1,0 +1,39 @@
+using System;
+using Microsoft.Xna.Framework;
+
+/// <summary>
+/// A line of text in a draw node, drawn centred on its place with LowGame.fonts[fontIndex].
+/// </summary>
+public class TextNode : AnimNode
+{
+    internal string text = "";
+    internal int fontIndex;
+
+    public TextNode(string nodeName) : base(nodeName)
+    {
+    }
+
+    internal void CopyValues(TextNode source)
+    {
+        id = source.id;
+        pos = source.pos;
+        angle = source.angle;
+        scale = source.scale;
+        tint = source.tint;
+        alpha = source.alpha;
+        text = source.text;
+        fontIndex = source.fontIndex;
+    }
+
+    public override void Draw(GraphicsDeviceManager graphics, CamInfo camInfo)
+    {
+        Place();
+        Vector3 color = Vector3.Clamp(drawTint, Vector3.Zero, Vector3.One);
+        LowGame.fonts[fontIndex].DrawString(
+            text,
+            Quad.ScreenPos(drawPos, camInfo, graphics.GraphicsDevice.Viewport),
+            new Color(color.X, color.Y, color.Z, MathHelper.Clamp(drawAlpha, 0.0f, 1.0f)),
+            -drawAngle,
+            Math.Abs(drawScale.X) * camInfo.Zoom);
+    }
+}
