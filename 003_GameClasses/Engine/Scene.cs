@@ -28,6 +28,14 @@ public abstract class Scene : AnimNode
     public abstract void FindJoint(int id, ref AnimNode joint);
 
     /// <summary>
+    /// In game only the scene's own place is marked; the skeleton and collision draw their own.
+    /// </summary>
+    public override void DebugDrawGame(DebugDraw ddraw)
+    {
+        ddraw.DrawPoint(drawPos, 4.0f, colorWireframe);
+    }
+
+    /// <summary>
     /// Places the whole tree, so bound nodes follow the scene and their joints.
     /// </summary>
     public override void Update(GameMouse gameMouse, GraphicsDeviceManager graphics, FrameTime frameTime)
