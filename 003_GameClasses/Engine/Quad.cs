@@ -6,8 +6,9 @@ using Microsoft.Xna.Framework.Graphics;
 /// <summary>
 /// A textured rectangle of a Mesh, drawn into LowGame.spriteBatch (which the caller has begun).
 /// World Y points up; a point is drawn at the viewport centre plus (pos + the camera offset for
-/// staticDepth / staticDepthY) times the zoom, Y flipped. The quad's blend is the destination
-/// factor over a source-alpha source (InverseSourceAlpha: normal, One: additive).
+/// staticDepth / staticDepthY) times the zoom, Y flipped. Colours are premultiplied by alpha, as
+/// in the game's batch (BlendState.AlphaBlend); the quad's blend is the destination factor
+/// (InverseSourceAlpha: normal, One: additive).
 /// Level drawing runs between SetEffectPassOn and SetEffectPassOff: there the quads own the batch
 /// and restart it when the blend changes; PreDrawString / PostDrawString let other batches (text,
 /// lines) draw in between, in order.
@@ -62,8 +63,8 @@ public class Quad : AnimNode
             if (!blendStates.TryGetValue(destBlend, out state))
             {
                 state = new BlendState();
-                state.ColorSourceBlend = Blend.SourceAlpha;
-                state.AlphaSourceBlend = Blend.SourceAlpha;
+                state.ColorSourceBlend = Blend.One;
+                state.AlphaSourceBlend = Blend.One;
                 state.ColorDestinationBlend = destBlend;
                 state.AlphaDestinationBlend = destBlend;
                 blendStates[destBlend] = state;
@@ -124,6 +125,13 @@ public class Quad : AnimNode
         {
             blendStates.Clear();
         }
+    }
+
+    internal static Color DrawColor(Vector3 tint, float alpha)
+    {
+        Vector3 color = Vector3.Clamp(tint, Vector3.Zero, Vector3.One);
+        float clampedAlpha = MathHelper.Clamp(alpha, 0.0f, 1.0f);
+        return new Color(color.X * clampedAlpha, color.Y * clampedAlpha, color.Z * clampedAlpha, clampedAlpha);
     }
 
     internal static Vector2 ScreenPos(Vector2 worldPos, CamInfo camInfo, Viewport viewport)
@@ -196,14 +204,12 @@ public class Quad : AnimNode
         SpriteEffects effects = Vector2.Dot(v, down) < 0.0f ? SpriteEffects.FlipVertically : SpriteEffects.None;
 
         Vector2 size = new Vector2(2.0f * halfSize.X * u.Length(), 2.0f * halfSize.Y * v.Length());
-        Vector3 color = Vector3.Clamp(drawTint, Vector3.Zero, Vector3.One);
-        float drawAlphaClamped = MathHelper.Clamp(drawAlpha, 0.0f, 1.0f);
 
         batch.Draw(
             drawTexture,
             ScreenPos(drawPos, camInfo, batch.GraphicsDevice.Viewport),
             source,
-            new Color(color.X, color.Y, color.Z, drawAlphaClamped),
+            DrawColor(drawTint, drawAlpha),
             rotation,
             new Vector2(0.5f * source.Width, 0.5f * source.Height),
             new Vector2(size.X / source.Width, size.Y / source.Height),

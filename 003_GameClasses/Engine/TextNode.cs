@@ -28,11 +28,10 @@ public class TextNode : AnimNode
     public override void Draw(GraphicsDeviceManager graphics, CamInfo camInfo)
     {
         Place();
-        Vector3 color = Vector3.Clamp(drawTint, Vector3.Zero, Vector3.One);
         LowGame.fonts[fontIndex].DrawString(
             text,
             Quad.ScreenPos(drawPos, camInfo, graphics.GraphicsDevice.Viewport),
-            new Color(color.X, color.Y, color.Z, MathHelper.Clamp(drawAlpha, 0.0f, 1.0f)),
+            Quad.DrawColor(drawTint, drawAlpha),
             -drawAngle,
             Math.Abs(drawScale.X) * camInfo.Zoom);
     }
