@@ -587,14 +587,16 @@ public class Skeleton : AnimNode
         List<Joint> order = JointOrder(threadIndex);
         foreach (Joint joint in order)
         {
-            if (blending && !blend.poseTaken)
+            // Only joints a clip drives blend; the others keep whatever game code gave them.
+            bool blendJoint = blending && (joint.channel != null || joint.layeredChannel != null);
+            if (blendJoint && !blend.poseTaken)
             {
                 joint.blendPos = joint.LocalPos;
                 joint.blendAngle = joint.LocalAngle;
                 joint.blendScale = joint.LocalScale;
             }
             Sample(joint, frameNum, layeredFrameNum);
-            if (blending)
+            if (blendJoint)
             {
                 joint.SetPose(
                     Vector2.Lerp(joint.blendPos, joint.LocalPos, weight),
