@@ -34,52 +34,36 @@ public class CollGroup : AnimNode
 
     public void Load(ByteArray sr, float version, TBox.ONCallback onCollAdjust, ContentManager contentMan)
     {
+        ClearChildren();
         int count = ReadInt(sr);
         for (int i = 0; i < count; i++)
         {
-            CollNode node = new CollNode();
-            Child = node;
-            node.Load(sr);
-            if (node.nodeBox != null)
+            CollNode node = CollNode.Load(this, sr);
+            if (onCollAdjust != null)
             {
-                node.nodeBox.onCallback = onCollAdjust;
+                LinkEditorBox(this, node, onCollAdjust);
             }
         }
     }
 
     /// <summary>
-    /// Takes the source's nodes: nodes this group already has are overwritten in order, missing
-    /// ones are added.
+    /// Replaces the nodes by copies of the source's.
     /// </summary>
     public void Copy(CollGroup source)
     {
-        AnimNode mine = StartChild;
+        ClearChildren();
         for (AnimNode node = source.StartChild; node != null; node = node.Next)
         {
-            CollNode target = (CollNode)mine;
-            if (target == null)
-            {
-                target = new CollNode();
-                Child = target;
-            }
-            else
-            {
-                mine = mine.Next;
-            }
-            target.Copy((CollNode)node);
+            CollNode.Copy(this, (CollNode)node);
         }
     }
 
     /// <summary>
-    /// After a joint is deleted: binds every node again by its joint id, so nodes of the deleted
-    /// joint stay free where they are.
+    /// After a joint is deleted, its nodes stay free where they are.
     /// </summary>
     public void DeleteUnbind()
     {
-        for (AnimNode node = StartChild; node != null; node = node.Next)
-        {
-            ((CollNode)node).Rebind();
-        }
+        RecursiveDeleteUnbind(StartChild);
     }
 
     public void OverrideHitFlags(int newHitFlags)

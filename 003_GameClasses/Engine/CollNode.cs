@@ -59,11 +59,7 @@ public class CollNode : AnimNode
     private float radius;
     private Vector2 endOffset;      // line end from the node position, in node space
 
-    // World placement, refreshed by UpdateDraw.
-    private float drawAngle;
-    private Vector2 drawScale = Vector2.One;
-
-    internal CollNode() : base("CollNode")
+    internal CollNode(string nodeName) : base(nodeName)
     {
     }
 
@@ -71,9 +67,10 @@ public class CollNode : AnimNode
     public int HitFlags { get { return hitFlags; } }
     public HitMaterialEnum HitMaterial { get { return hitMaterial; } }
 
+    // A bound node reads back where its joint puts it; set, its values stay relative to the joint.
     public override Vector2 Pos
     {
-        get { return BindJoint == null ? pos : DrawPos; }
+        get { return BindJoint == null ? pos : drawPos; }
         set { pos = value; }
     }
 
@@ -83,38 +80,11 @@ public class CollNode : AnimNode
         set { angle = value; }
     }
 
-    public override Vector2 Scale
-    {
-        get { return scale; }
-        set { scale = value; }
-    }
-
-    public Vector2 EndPos { get { return DrawPos + CollHelp.Rotate(endOffset * drawScale, drawAngle); } }
+    public Vector2 EndPos { get { return drawPos + CollHelp.Rotate(endOffset * drawScale, drawAngle); } }
     public Vector2 HalfSize { get { return new Vector2(HalfSizeX, HalfSizeY); } }
     public float HalfSizeX { get { return halfSize.X * Math.Abs(drawScale.X); } }
     public float HalfSizeY { get { return halfSize.Y * Math.Abs(drawScale.Y); } }
     public float Radius { get { return radius * Math.Max(Math.Abs(drawScale.X), Math.Abs(drawScale.Y)); } }
-
-    /// <summary>
-    /// Places the node in the world from its joint (or from its own values when free).
-    /// </summary>
-    private void UpdateDraw()
-    {
-        Joint joint = BindJoint;
-        if (joint == null)
-        {
-            DrawPos = pos;
-            drawAngle = angle;
-            drawScale = scale;
-        }
-        else
-        {
-            Vector2 jointScale = joint.drawInfo.scale;
-            DrawPos = joint.DrawPos + CollHelp.Rotate(pos * jointScale, joint.drawInfo.angle);
-            drawAngle = joint.drawInfo.angle + angle;
-            drawScale = jointScale * scale;
-        }
-    }
 
     // Face normal of a line node: its direction turned a quarter to the left, kept on the same
     // side when the node is mirrored.
@@ -146,24 +116,14 @@ public class CollNode : AnimNode
         return true;
     }
 
-    // Binds to the joint of that id in the node's scene (-1: free).
-    private void BindTo(int jointId)
-    {
-        if (jointId >= 0) throw new NotImplementedException("6");
-    }
-
-    internal void Rebind()
-    {
-        BindTo(BindJointId);
-    }
-
     /// <summary>
-    /// One line each: id, bound joint id (-1 free), style, hit flags, material, position x and y,
-    /// angle, scale x and y, half size x and y, radius, line end x and y (from the position).
+    /// One line each: id, name, bound joint id (-1 free), style, hit flags, material, position x
+    /// and y, angle, scale x and y, half size x and y, radius, line end x and y (from the position).
     /// </summary>
     internal void Save(Stream fs)
     {
         AddTextLine(fs, id.ToString());
+        AddTextLine(fs, NodeName);
         AddTextLine(fs, BindJointId.ToString());
         AddTextLine(fs, ((int)collStyle).ToString());
         AddTextLine(fs, hitFlags.ToString());
@@ -176,86 +136,90 @@ public class CollNode : AnimNode
     }
 
     /// <summary>
-    /// Reads what Save writes; the node must already be in its group.
+    /// Reads a node as Save writes it, adds it to the group and binds it.
     /// </summary>
-    internal void Load(ByteArray sr)
+    internal static CollNode Load(CollGroup group, ByteArray sr)
     {
-        id = ReadInt(sr);
+        int nodeId = ReadInt(sr);
+        CollNode node = new CollNode(ReadString(sr));
+        node.id = nodeId;
         int jointId = ReadInt(sr);
-        collStyle = (Style)ReadInt(sr);
-        hitFlags = ReadInt(sr);
-        hitMaterial = (HitMaterialEnum)ReadInt(sr);
-        pos = new Vector2(ReadFloat(sr), ReadFloat(sr));
-        angle = ReadFloat(sr);
-        scale = new Vector2(ReadFloat(sr), ReadFloat(sr));
-        halfSize = new Vector2(ReadFloat(sr), ReadFloat(sr));
-        radius = ReadFloat(sr);
-        endOffset = new Vector2(ReadFloat(sr), ReadFloat(sr));
-        BindTo(jointId);
-        UpdateDraw();
+        node.collStyle = (Style)ReadInt(sr);
+        node.hitFlags = ReadInt(sr);
+        node.hitMaterial = (HitMaterialEnum)ReadInt(sr);
+        node.pos = new Vector2(ReadFloat(sr), ReadFloat(sr));
+        node.angle = ReadFloat(sr);
+        node.scale = new Vector2(ReadFloat(sr), ReadFloat(sr));
+        node.halfSize = new Vector2(ReadFloat(sr), ReadFloat(sr));
+        node.radius = ReadFloat(sr);
+        node.endOffset = new Vector2(ReadFloat(sr), ReadFloat(sr));
+        group.Child = node;
+        node.BindTo(jointId);
+        return node;
     }
 
     /// <summary>
-    /// Takes the source's shape, flags and placement; binds to the joint of the same id in this
-    /// node's own scene.
+    /// A copy of the source node added to the group, bound to the joint of the same id in the
+    /// group's own scene.
     /// </summary>
-    internal void Copy(CollNode source)
+    internal static void Copy(CollGroup group, CollNode source)
     {
-        id = source.id;
-        collStyle = source.collStyle;
-        hitFlags = source.hitFlags;
-        hitMaterial = source.hitMaterial;
-        pos = source.pos;
-        angle = source.angle;
-        scale = source.scale;
-        halfSize = source.halfSize;
-        radius = source.radius;
-        endOffset = source.endOffset;
-        BindTo(source.BindJointId);
-        UpdateDraw();
+        CollNode node = new CollNode(source.NodeName);
+        node.id = source.id;
+        node.collStyle = source.collStyle;
+        node.hitFlags = source.hitFlags;
+        node.hitMaterial = source.hitMaterial;
+        node.pos = source.pos;
+        node.angle = source.angle;
+        node.scale = source.scale;
+        node.halfSize = source.halfSize;
+        node.radius = source.radius;
+        node.endOffset = source.endOffset;
+        group.Child = node;
+        node.BindTo(source.BindJointId);
     }
 
     internal void DebugDrawShape(DebugDraw ddraw, Vector3 color)
     {
-        UpdateDraw();
+        Place();
         if (collStyle == Style.LINE)
         {
             Vector2 end = EndPos;
-            ddraw.DrawLine(DrawPos, end, color);
-            ddraw.DrawNormal((DrawPos + end) * 0.5f, LineNormal(DrawPos, end), 10, color);
+            ddraw.DrawLine(drawPos, end, color);
+            ddraw.DrawNormal((drawPos + end) * 0.5f, LineNormal(drawPos, end), 10, color);
         }
         else if (collStyle == Style.RECTANGLE)
         {
-            ddraw.DrawRect(DrawPos, HalfSizeX, HalfSizeY, drawAngle, color);
+            ddraw.DrawRect(drawPos, HalfSizeX, HalfSizeY, drawAngle, color);
         }
         else if (collStyle == Style.CIRCLE)
         {
-            ddraw.DrawCircle(DrawPos, Radius, color);
+            ddraw.DrawCircle(drawPos, Radius, color);
         }
     }
 
     public void GatherExtents(CollExtents extents, int threadIndex)
     {
-        UpdateDraw();
+        Place();
         if (collStyle == Style.LINE)
         {
-            extents.Add(DrawPos);
+            extents.Add(drawPos);
             extents.Add(EndPos);
         }
         else if (collStyle == Style.RECTANGLE)
         {
             Vector2 half = HalfSize;
-            extents.Add(DrawPos + CollHelp.Rotate(half, drawAngle));
-            extents.Add(DrawPos - CollHelp.Rotate(half, drawAngle));
+            extents.Add(drawPos + CollHelp.Rotate(half, drawAngle));
+            extents.Add(drawPos - CollHelp.Rotate(half, drawAngle));
             half.X = -half.X;
-            extents.Add(DrawPos + CollHelp.Rotate(half, drawAngle));
-            extents.Add(DrawPos - CollHelp.Rotate(half, drawAngle));
+            extents.Add(drawPos + CollHelp.Rotate(half, drawAngle));
+            extents.Add(drawPos - CollHelp.Rotate(half, drawAngle));
         }
         else if (collStyle == Style.CIRCLE)
         {
             Vector2 r = new Vector2(Radius);
-            extents.Add(DrawPos - r);
-            extents.Add(DrawPos + r);
+            extents.Add(drawPos - r);
+            extents.Add(drawPos + r);
         }
     }
 
@@ -268,13 +232,13 @@ public class CollNode : AnimNode
         {
             return false;
         }
-        UpdateDraw();
+        Place();
         float t;
         Vector2 hitPos, normal;
         bool startInside, endInside;
         if (collStyle == Style.LINE)
         {
-            Vector2 a = DrawPos;
+            Vector2 a = drawPos;
             Vector2 b = EndPos;
             if (!CollHelp.LineLine(startPos, endPos, a, b, out t, out hitPos))
             {
@@ -290,14 +254,14 @@ public class CollNode : AnimNode
         }
         else if (collStyle == Style.RECTANGLE)
         {
-            if (!CollHelp.LineBox(startPos, endPos, DrawPos, HalfSize, drawAngle, out t, out hitPos, out normal, out startInside, out endInside))
+            if (!CollHelp.LineBox(startPos, endPos, drawPos, HalfSize, drawAngle, out t, out hitPos, out normal, out startInside, out endInside))
             {
                 return false;
             }
         }
         else if (collStyle == Style.CIRCLE)
         {
-            if (!CollHelp.LineCircle(startPos, endPos, DrawPos, Radius, out t, out hitPos, out normal, out startInside, out endInside))
+            if (!CollHelp.LineCircle(startPos, endPos, drawPos, Radius, out t, out hitPos, out normal, out startInside, out endInside))
             {
                 return false;
             }
@@ -319,12 +283,12 @@ public class CollNode : AnimNode
         {
             return false;
         }
-        UpdateDraw();
+        Place();
         Vector2 hitPos, normal;
         bool centerInside, allInside;
         if (collStyle == Style.LINE)
         {
-            Vector2 a = DrawPos;
+            Vector2 a = drawPos;
             Vector2 b = EndPos;
             float t;
             bool startIn, endIn;
@@ -342,7 +306,7 @@ public class CollNode : AnimNode
         }
         else if (collStyle == Style.RECTANGLE)
         {
-            if (!CollHelp.BoxBox(rectPos, rectHalfSize, rectAngle, DrawPos, HalfSize, drawAngle, out hitPos, out normal, out centerInside, out allInside))
+            if (!CollHelp.BoxBox(rectPos, rectHalfSize, rectAngle, drawPos, HalfSize, drawAngle, out hitPos, out normal, out centerInside, out allInside))
             {
                 return false;
             }
@@ -352,15 +316,15 @@ public class CollNode : AnimNode
             Vector2 boxPoint, boxNormal;
             bool circInside, circAllInside;
             float r = Radius;
-            if (!CollHelp.CircleBox(DrawPos, r, rectPos, rectHalfSize, rectAngle, out boxPoint, out boxNormal, out circInside, out circAllInside))
+            if (!CollHelp.CircleBox(drawPos, r, rectPos, rectHalfSize, rectAngle, out boxPoint, out boxNormal, out circInside, out circAllInside))
             {
                 return false;
             }
-            Vector2 toward = boxPoint - DrawPos;
+            Vector2 toward = boxPoint - drawPos;
             float dist = toward.Length();
             normal = dist > 0 ? toward / dist : -boxNormal;
-            hitPos = DrawPos + normal * Math.Min(r, dist);
-            centerInside = Vector2.Distance(rectPos, DrawPos) <= r;
+            hitPos = drawPos + normal * Math.Min(r, dist);
+            centerInside = Vector2.Distance(rectPos, drawPos) <= r;
             allInside = false;
         }
         else
@@ -379,12 +343,12 @@ public class CollNode : AnimNode
         {
             return false;
         }
-        UpdateDraw();
+        Place();
         Vector2 hitPos, normal;
         bool centerInside, allInside;
         if (collStyle == Style.LINE)
         {
-            Vector2 a = DrawPos;
+            Vector2 a = drawPos;
             Vector2 b = EndPos;
             hitPos = CollHelp.NearestOnLine(circPos, a, b);
             if (Vector2.DistanceSquared(hitPos, circPos) > radius * radius)
@@ -401,7 +365,7 @@ public class CollNode : AnimNode
         }
         else if (collStyle == Style.RECTANGLE)
         {
-            if (!CollHelp.CircleBox(circPos, radius, DrawPos, HalfSize, drawAngle, out hitPos, out normal, out centerInside, out allInside))
+            if (!CollHelp.CircleBox(circPos, radius, drawPos, HalfSize, drawAngle, out hitPos, out normal, out centerInside, out allInside))
             {
                 return false;
             }
@@ -409,14 +373,14 @@ public class CollNode : AnimNode
         else if (collStyle == Style.CIRCLE)
         {
             float r = Radius;
-            Vector2 toward = circPos - DrawPos;
+            Vector2 toward = circPos - drawPos;
             float dist = toward.Length();
             if (dist > r + radius)
             {
                 return false;
             }
             normal = dist > 0 ? toward / dist : Vector2.UnitY;
-            hitPos = DrawPos + normal * Math.Min(r, dist);
+            hitPos = drawPos + normal * Math.Min(r, dist);
             centerInside = dist <= r;
             allInside = dist + radius <= r;
         }

@@ -1,49 +1,65 @@
+using System;
 using System.Globalization;
 using System.IO;
-using System.Text;
 using Microsoft.Xna.Framework;
 using Xunit;
 
-// Queries go through Level.LineCollFull / RectColl / CircleColl -> HitTestList -> GameObj.HitTest,
-// as the game calls them; the collision nodes are read from their draw-node block by CollGroup.Load.
+// Queries go the game's way: Level.LineCollFull / RectColl / ObjColl -> HitTestList ->
+// GameObj.HitTest -> CollNode. The nodes are read from their draw-node block by CollGroup.Load,
+// under a skeleton read by Skeleton.Load (root joint 1, joint 2 at (10,0)).
 public class CollisionTests
 {
     class Obj : GameObj
     {
-        public Obj(Level level, string collBlock)
+        public Obj(Level level, params object[][] nodes)
         {
             Initialize(level, Vector2.Zero, "CollTestObj");
             drawNode = new ObjScene(null, "CollTest");
-            if (collBlock != null)
+            drawNode.Skel.Load(Bytes(2, 1, -1, "root", 0, 0, 0, 1, 1, 0, 0, 0, 0, 2, 1, "arm", 10, 0, 0, 1, 1, 0, 0, 0, 0), 0.4f, null, null);
+            object[] block = { nodes.Length };
+            foreach (object[] node in nodes)
             {
-                drawNode.CollNodes.Load(Bytes(collBlock), 0.4f, null, null);
-                drawNode.Draw(null, null);
-                updated = true;
-                CollOn = true;
-                GatherCollExtents(0);
+                block = Concat(block, node);
             }
+            drawNode.CollNodes.Load(Bytes(block), 0.4f, null, null);
+            Place(Vector2.Zero);
         }
 
-        public ObjScene Scene { get { return drawNode; } }
-    }
-
-    // One node: id, bound joint, style, flags, material, pos, angle, scale, half size, radius, line end.
-    static string Node(CollNode.Style style, int flags, Vector2 pos, Vector2 half, float radius, Vector2 end, int joint = -1)
-    {
-        float[] values = { pos.X, pos.Y, 0, 1, 1, half.X, half.Y, radius, end.X, end.Y };
-        StringBuilder sb = new StringBuilder();
-        sb.Append("0\r\n" + joint + "\r\n" + (int)style + "\r\n" + flags + "\r\n" + (int)CollNode.HitMaterialEnum.DIRT + "\r\n");
-        foreach (float v in values)
+        public void Place(Vector2 newPos)
         {
-            sb.Append(v.ToString(CultureInfo.InvariantCulture) + "\r\n");
+            drawNode.Pos = newPos;
+            drawNode.Update(null, null, null);
+            updated = true;
+            CollOn = drawNode.CollNodes.CollStart != null;
+            GatherCollExtents(0);
         }
-        return sb.ToString();
     }
 
-    static ByteArray Bytes(string text)
+    static object[] Concat(object[] a, object[] b)
     {
+        object[] all = new object[a.Length + b.Length];
+        a.CopyTo(all, 0);
+        b.CopyTo(all, a.Length);
+        return all;
+    }
+
+    // id, name, bound joint, style, flags, material, pos x y, angle, scale x y, half size x y,
+    // radius, line end x y.
+    static object[] Node(CollNode.Style style, int flags, float x, float y, float halfX, float halfY, float radius, float endX, float endY, int joint = -1)
+    {
+        return new object[] { 3, "node", joint, (int)style, flags, (int)CollNode.HitMaterialEnum.DIRT, x, y, 0, 1, 1, halfX, halfY, radius, endX, endY };
+    }
+
+    static ByteArray Bytes(params object[] values)
+    {
+        MemoryStream ms = new MemoryStream();
+        foreach (object value in values)
+        {
+            AnimNode.AddTextLine(ms, Convert.ToString(value, CultureInfo.InvariantCulture));
+        }
+        ms.Position = 0;
         ByteArray bytes = new ByteArray();
-        ByteCounter.ReadByteArray(bytes, new BinaryReader(new MemoryStream(Encoding.UTF8.GetBytes(text))), "coll");
+        ByteCounter.ReadByteArray(bytes, new BinaryReader(ms), "coll");
         return bytes;
     }
 
@@ -65,21 +81,23 @@ public class CollisionTests
     public void LineAgainstEachShapeGivesPositionAndNormal()
     {
         Level level = NewLevel();
-        Obj caller = new Obj(level, null);
-        new Obj(level, "1\r\n" + Node(CollNode.Style.RECTANGLE, CollNode.SOLID, new Vector2(0, 0), new Vector2(50, 10), 0, Vector2.Zero));
-        new Obj(level, "1\r\n" + Node(CollNode.Style.CIRCLE, CollNode.SOLID, new Vector2(1000, 0), Vector2.Zero, 20, Vector2.Zero));
-        new Obj(level, "1\r\n" + Node(CollNode.Style.LINE, CollNode.SOLID, new Vector2(1950, 0), Vector2.Zero, 0, new Vector2(100, 0)));
+        Obj caller = new Obj(level);
+        new Obj(level, Node(CollNode.Style.RECTANGLE, CollNode.SOLID, 0, 0, 50, 10, 0, 0, 0));
+        new Obj(level, Node(CollNode.Style.CIRCLE, CollNode.SOLID, 1000, 0, 0, 0, 20, 0, 0));
+        new Obj(level, Node(CollNode.Style.LINE, CollNode.SOLID, 1950, 0, 0, 0, 0, 100, 0));
 
         CollHitGame hit = Hit();
         Assert.True(level.LineCollFull(caller, CollNode.SOLID, new Vector2(10, 50), new Vector2(10, -50), hit));
         Assert.Equal(new Vector2(10, 10), hit.pos);
         Assert.Equal(Vector2.UnitY, hit.normal);
+        Assert.Equal(0.4f, hit.t, 4);
 
         hit = Hit();
         Assert.True(level.LineCollFull(caller, CollNode.SOLID, new Vector2(1100, 0), new Vector2(900, 0), hit));
         Assert.Equal(new Vector2(1020, 0), hit.pos);
         Assert.Equal(Vector2.UnitX, hit.normal);
 
+        // A line node faces left of its direction: met from behind, the start counts as inside.
         hit = Hit();
         Assert.True(level.LineCollFull(caller, CollNode.SOLID, new Vector2(2000, -40), new Vector2(2000, 60), hit));
         Assert.Equal(new Vector2(2000, 0), hit.pos);
@@ -90,6 +108,7 @@ public class CollisionTests
         {
             hit = Hit();
             Assert.False(level.LineCollFull(caller, CollNode.SOLID, new Vector2(x, 50), new Vector2(x, -50), hit));
+            Assert.Null(hit.gameObj);
         }
     }
 
@@ -97,10 +116,10 @@ public class CollisionTests
     public void GroundUnderStandingObject()
     {
         Level level = NewLevel();
-        Obj hero = new Obj(level, null);
-        Obj ground = new Obj(level, "1\r\n" + Node(CollNode.Style.RECTANGLE, CollNode.SOLID, new Vector2(0, -100), new Vector2(500, 100), 0, Vector2.Zero));
+        Obj hero = new Obj(level);
+        Obj ground = new Obj(level, Node(CollNode.Style.RECTANGLE, CollNode.SOLID, 0, -100, 500, 100, 0, 0, 0));
 
-        // The hero's foot test: from where it stood down past its feet.
+        // HeroObj's foot test: from where it stands down past its feet.
         CollHitGame hit = Hit();
         Assert.True(level.LineCollFull(hero, HeroObj.downCollFlags, new Vector2(30, 1), new Vector2(30, -20), hit));
         Assert.Same(ground, hit.HitObj);
@@ -109,20 +128,21 @@ public class CollisionTests
         Assert.False(hit.startInside);
         Assert.NotEqual(0, hit.collNode.HitFlags & HeroObj.envCollFlags);
 
-        // Standing on an area test: a box around the feet finds the same ground.
+        // Sunk into the ground, the test starts inside it.
         hit = Hit();
-        Assert.True(level.RectColl(hero, CollNode.SOLID, new Vector2(30, 5), new Vector2(10, 10), 0, hit));
-        Assert.Same(ground, hit.HitObj);
+        Assert.True(level.LineCollFull(hero, HeroObj.downCollFlags, new Vector2(30, -5), new Vector2(30, -20), hit));
+        Assert.True(hit.startInside);
+        Assert.Equal(new Vector2(30, -5), hit.pos);
     }
 
     [Fact]
     public void FlagFilterSkipsNodeWithoutTheFlag()
     {
         Level level = NewLevel();
-        Obj caller = new Obj(level, null);
-        new Obj(level, "2\r\n"
-            + Node(CollNode.Style.LINE, CollNode.ONE_SIDED_PASSTHROUGH, new Vector2(-100, 50), Vector2.Zero, 0, new Vector2(200, 0))
-            + Node(CollNode.Style.LINE, CollNode.SOLID, new Vector2(-100, 0), Vector2.Zero, 0, new Vector2(200, 0)));
+        Obj caller = new Obj(level);
+        new Obj(level,
+            Node(CollNode.Style.LINE, CollNode.ONE_SIDED_PASSTHROUGH, -100, 50, 0, 0, 0, 200, 0),
+            Node(CollNode.Style.LINE, CollNode.SOLID, -100, 0, 0, 0, 0, 200, 0));
 
         CollHitGame hit = Hit();
         Assert.True(level.LineCollFull(caller, CollNode.SOLID | CollNode.ONE_SIDED_PASSTHROUGH, new Vector2(0, 100), new Vector2(0, -10), hit));
@@ -135,13 +155,55 @@ public class CollisionTests
     }
 
     [Fact]
-    public void CircleQueryAgainstRectangleAndSavedNodesReadBack()
+    public void ObjCollTestsEachCallerNodeWithTheCallerFlags()
     {
         Level level = NewLevel();
-        Obj caller = new Obj(level, null);
-        Obj box = new Obj(level, "1\r\n" + Node(CollNode.Style.RECTANGLE, CollNode.ALL_ENEMY, new Vector2(0, 0), new Vector2(10, 10), 0, Vector2.Zero));
+        Obj enemy = new Obj(level,
+            Node(CollNode.Style.CIRCLE, CollNode.SOLID, 40, 0, 0, 0, 5, 0, 0),
+            Node(CollNode.Style.RECTANGLE, CollNode.ALL_ENEMY, 0, 0, 10, 10, 0, 0, 0));
+        Obj hero = new Obj(level, Node(CollNode.Style.RECTANGLE, CollNode.ALL_HERO, 45, 0, 10, 10, 0, 0, 0));
 
-        MemoryStream saved = new MemoryStream();
-        box.Scene.CollNodes.Save(null, 0.4f);
+        // The enemy's rectangle is not on the hero; its circle is, but lacks the caller flag.
+        CollHitGame hit = Hit();
+        Assert.False(level.ObjColl(enemy, CollNode.ALL_HERO, CollNode.ALL_ENEMY, hit));
+
+        hero.Place(new Vector2(-30, 0));
+        hit = Hit();
+        Assert.True(level.ObjColl(enemy, CollNode.ALL_HERO, CollNode.ALL_ENEMY, hit));
+        Assert.Same(hero, hit.HitObj);
+        Assert.Equal(CollNode.ALL_ENEMY, hit.callerCollNode.HitFlags);
+        Assert.Equal(CollNode.ALL_HERO, hit.collNode.HitFlags);
+    }
+
+    [Fact]
+    public void NodeBoundToJointMovesWithItAndSavesBack()
+    {
+        Level level = NewLevel();
+        Obj caller = new Obj(level);
+        object[] node = Node(CollNode.Style.CIRCLE, CollNode.SOLID, 5, 0, 0, 0, 4, 0, 0, 2);
+        Obj arm = new Obj(level, node);
+
+        // Joint 2 is 10 along the root; the node 5 further: (15,0), then (115,50) once moved.
+        CollHitGame hit = Hit();
+        Assert.True(level.LineCollFull(caller, CollNode.SOLID, new Vector2(15, 20), new Vector2(15, -20), hit));
+        Assert.Equal(new Vector2(15, 4), hit.pos);
+        arm.Place(new Vector2(100, 50));
+        hit = Hit();
+        Assert.False(level.LineCollFull(caller, CollNode.SOLID, new Vector2(15, 20), new Vector2(15, -20), hit));
+        Assert.True(level.LineCollFull(caller, CollNode.SOLID, new Vector2(115, 70), new Vector2(115, 30), hit));
+        Assert.Equal(new Vector2(115, 54), hit.pos);
+        Assert.Equal(2, hit.collNode.BindJointId);
+
+        string path = Path.GetTempFileName();
+        using (FileStream fs = File.Create(path))
+        {
+            arm.DrawNode.CollNodes.Save(fs, 0.4f);
+        }
+        MemoryStream expected = new MemoryStream();
+        foreach (object value in Concat(new object[] { 1 }, node))
+        {
+            AnimNode.AddTextLine(expected, Convert.ToString(value, CultureInfo.InvariantCulture));
+        }
+        Assert.Equal(expected.ToArray(), File.ReadAllBytes(path));
     }
 }
