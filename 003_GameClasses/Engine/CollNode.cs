@@ -246,7 +246,7 @@ public class CollNode : AnimNode
             }
             normal = LineNormal(a, b);
             startInside = Vector2.Dot(startPos - a, normal) < 0;
-            endInside = !startInside;
+            endInside = false;
             if (startInside)
             {
                 normal = -normal;
