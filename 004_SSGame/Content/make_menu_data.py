@@ -13,14 +13,14 @@ def name_path(folder, name, ext):
 
 CAM = [0, 0, 1, 1]  # CamInfo block: x, y, zoom, zoomMin
 
-def joint(jid, parent, name):
-    # id, parent id, name, pos x, y, angle, scale x, y, tint r, g, b, alpha (offsets neutral)
-    return [jid, parent, name, 0, 0, 0, 1, 1, 0, 0, 0, 0]
+def joint(jid, parent, name, tint):
+    # id, parent id, name, pos x, y, angle, scale x, y, tint r, g, b, alpha
+    return [jid, parent, name, 0, 0, 0, 1, 1, tint, tint, tint, tint]
 
 def draw_node(name, extra_joints=()):
-    joints = joint(0, -1, "root")
+    joints = joint(0, -1, "root", 1)  # the root holds the object's tint and alpha, others offsets
     for jid in extra_joints:
-        joints += joint(jid, 0, "joint" + str(jid))
+        joints += joint(jid, 0, "joint" + str(jid), 0)
     # version, iteration, camera, skins, joints, quads, verlet, collision, text
     write(name_path("drawnodes", name, ".drawnode"),
           [0.4, 0] + CAM + [0, 1 + len(extra_joints)] + joints + [0, 0, 0, 0])
