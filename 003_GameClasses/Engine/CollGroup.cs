@@ -1,15 +1,115 @@
 using System;
-using System; using System.IO; using System.Collections.Generic;
-using Microsoft.Xna.Framework; using Microsoft.Xna.Framework.Graphics; using Microsoft.Xna.Framework.Content;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 
-public class CollGroup : AnimNode {
-    public CollGroup(string nodeName) : base(nodeName) { }
-    public CollNode CollStart { get { throw new NotImplementedException("6"); } }
-    public void Save(FileStream fs, float fileVersion) { throw new NotImplementedException("6"); }
-    public void Load(ByteArray sr, float version, TBox.ONCallback onCollAdjust, ContentManager contentMan) { throw new NotImplementedException("6"); }
-    public void Copy(CollGroup source) { throw new NotImplementedException("6"); }
-    public void DeleteUnbind() { throw new NotImplementedException("6"); }
-    public void OverrideHitFlags(int newHitFlags) { throw new NotImplementedException("6"); }
-    public void AddHitFlags(int newHitFlags) { throw new NotImplementedException("6"); }
-    public void RemoveHitFlags(int removeHitFlags) { throw new NotImplementedException("6"); }
+/// <summary>
+/// The collision group of a draw node: its children are the CollNodes, CollStart the first.
+/// File block: a line with the node count, then each node as CollNode.Save writes it.
+/// </summary>
+public class CollGroup : AnimNode
+{
+    public CollGroup(string nodeName) : base(nodeName)
+    {
+    }
+
+    public CollNode CollStart
+    {
+        get { return (CollNode)StartChild; }
+    }
+
+    public void Save(FileStream fs, float fileVersion)
+    {
+        int count = 0;
+        for (AnimNode node = StartChild; node != null; node = node.Next)
+        {
+            count++;
+        }
+        AddTextLine(fs, count.ToString());
+        for (AnimNode node = StartChild; node != null; node = node.Next)
+        {
+            ((CollNode)node).Save(fs);
+        }
+    }
+
+    public void Load(ByteArray sr, float version, TBox.ONCallback onCollAdjust, ContentManager contentMan)
+    {
+        ClearChildren();
+        int count = ReadInt(sr);
+        for (int i = 0; i < count; i++)
+        {
+            CollNode node = CollNode.Load(this, sr);
+            if (onCollAdjust != null)
+            {
+                LinkEditorBox(this, node, onCollAdjust);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Replaces the nodes by copies of the source's.
+    /// </summary>
+    public void Copy(CollGroup source)
+    {
+        ClearChildren();
+        for (AnimNode node = source.StartChild; node != null; node = node.Next)
+        {
+            CollNode.Copy(this, (CollNode)node);
+        }
+    }
+
+    /// <summary>
+    /// After a joint is deleted, its nodes stay free where they are.
+    /// </summary>
+    public void DeleteUnbind()
+    {
+        RecursiveDeleteUnbind(StartChild);
+    }
+
+    public void OverrideHitFlags(int newHitFlags)
+    {
+        for (AnimNode node = StartChild; node != null; node = node.Next)
+        {
+            ((CollNode)node).hitFlags = newHitFlags;
+        }
+    }
+
+    public void AddHitFlags(int newHitFlags)
+    {
+        for (AnimNode node = StartChild; node != null; node = node.Next)
+        {
+            ((CollNode)node).hitFlags |= newHitFlags;
+        }
+    }
+
+    public void RemoveHitFlags(int removeHitFlags)
+    {
+        for (AnimNode node = StartChild; node != null; node = node.Next)
+        {
+            ((CollNode)node).hitFlags &= ~removeHitFlags;
+        }
+    }
+
+    public override void DebugDraw(DebugDraw ddraw)
+    {
+        DrawNodes(ddraw);
+    }
+
+    public override void DebugDrawGame(DebugDraw ddraw)
+    {
+        DrawNodes(ddraw);
+    }
+
+    public override void DebugDrawLevEditor(DebugDraw ddraw)
+    {
+        DrawNodes(ddraw);
+    }
+
+    private void DrawNodes(DebugDraw ddraw)
+    {
+        for (AnimNode node = StartChild; node != null; node = node.Next)
+        {
+            ((CollNode)node).DebugDrawShape(ddraw, CollNode.collNodeColor);
+        }
+    }
 }
