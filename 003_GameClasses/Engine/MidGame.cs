@@ -427,7 +427,7 @@ public class MidGame : LowGame
 
     /// <summary>
     /// Keys that work all the time: music volume on ',' and '.', sound volume the same with right
-    /// shift held, and a screenshot on Print Screen. Also runs the pad vibration timer.
+    /// shift held, and a screenshot on Print Screen in a level. Also runs the pad vibration timer.
     /// </summary>
     public void DebugUpdate(FrameTime frameTime)
     {
@@ -443,7 +443,9 @@ public class MidGame : LowGame
                 MusicVolumeInt = MathHelper.Clamp(MusicVolumeInt + volumeChange, 0, 10);
             }
         }
-        if (NewKeyPressed(Keys.PrintScreen) == true)
+        // SSMain's Draw takes the capture right after the action level, so the key works only
+        // while an action level is drawn.
+        if (NewKeyPressed(Keys.PrintScreen) == true && actionLevel != null && (activeMenu == null || activeMenu.ActionLevelCanDraw() == true))
         {
             recordScreenshot = true;
         }
