@@ -239,7 +239,7 @@ public class OptionsSave
 
         // Achievement flags read from the file are followed by a refresh from Steam, which may
         // change them again.
-        SteamStuff.UpdateAchievementsFromSteam();
+        SteamLinkHook.SH.UpdateAchievementsFromSteam();
     }
 }
 

@@ -21,14 +21,6 @@ namespace DALSATIX.SteamFacade
             }
         }
 
-        /// <summary>
-        /// Called after the achievement flags are loaded from the save file. The facade has no Steam
-        /// connection to refresh them from, so the loaded flags stand.
-        /// </summary>
-        public static void UpdateAchievementsFromSteam()
-        {
-        }
-
         private AchievementSprite[] sprites = null;
         /// <summary>
         /// Static, so its contents outlive any one SteamStuff instance. The size of 30 must match
