@@ -632,7 +632,10 @@ public class MidGame : LowGame
     public void StartFirstActionLevel()
     {
         actionLevelRunning = true;
+        // The hero spawns as part of the level's post load: SpawnObj only works while it runs.
+        GameObj.postLoading = true;
         actionLevel.SpawnStartHero();
+        GameObj.postLoading = false;
         if (frontMenuLevel != null)
         {
             activeMenu = frontMenuLevel;
@@ -730,7 +733,7 @@ public class MidGame : LowGame
     public void NewHeroSpawn(int playerIndex, ActionLevel level, HeroWarp warp, bool firstSpawn, bool doTimeWarp, int threadIndex)
     {
         HeroObj hero = (HeroObj)GameObj.SpawnObj("HeroObj", null, warp.Layer, warp.Pos, 0f, Vector2.One, 1, 1,
-                                                 level, warp.Layer, GameObj.AddStyle.LIST_END, threadIndex);
+                                                 level, warp.Layer, GameObj.AddStyle.IN_SPECIFIC_LAYER, threadIndex);
         hero.playerPadIndex = playerIndex;
         playerList[playerIndex] = hero;
         if (firstSpawn == true)

@@ -35,7 +35,7 @@ def gameplay(name, ref_pose, anims):
 draw_node("menus\\ingame_title", [4])   # MenuTitle.startJointId
 for node in ["menus\\dead_menu", "menus\\gunstackmenu", "menus\\headtalknet", "menus\\movieframe",
              "menus\\backdisc", "menus\\backcord", "menus\\demo_upsell", "hero\\reticule",
-             "hero\\piepickup", "Selector", "rectVol", "DefaultAnimObj"]:
+             "hero\\piepickup", "Selector", "DefaultAnimObj"]:
     draw_node(node)
 
 # Gameplay data: one clip per animation index the classes play.

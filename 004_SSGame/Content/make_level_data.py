@@ -1,0 +1,87 @@
+#!/usr/bin/env python3
+"""Writes the first action level `level1` and the data its hero, guns, shots and HUD load (art
+blank), in the same formats as make_menu_data.py. Run from this folder."""
+from make_menu_data import write, name_path, joint, CAM
+
+def coll_rect(cid, flags, x, y, half_x, half_y):
+    # id, name, bound joint, style (1 rect), flags, material (3 dirt), pos x y, angle, scale x y,
+    # half size x y, radius, line end x y
+    return [cid, "coll" + str(cid), -1, 1, flags, 3, x, y, 0, 1, 1, half_x, half_y, 0, 0, 0]
+
+def draw_node(name, joints=(), colls=()):
+    """joints: (id, parent id, x, y) besides the root joint 0; colls: coll node line lists."""
+    lines = joint(0, -1, "root", 1)
+    for jid, parent, x, y in joints:
+        j = joint(jid, parent, "joint" + str(jid), 0)
+        j[3], j[4] = x, y
+        lines += j
+    coll_lines = [len(colls)]
+    for c in colls:
+        coll_lines += c
+    write(name_path("drawnodes", name, ".drawnode"),
+          [0.4, 0] + CAM + [0, 1 + len(joints)] + lines + [0, 0] + coll_lines + [0])
+
+def gameplay(name, ref_pose, count):
+    anims = [name + "_" + str(i) for i in range(count)]
+    write(name_path("gameplay", name, ".gameplay"), [ref_pose, count] + anims)
+    for anim in anims:
+        write(name_path("anims", anim, ".anim"), [0, 1, True, 0])
+
+def obj(type_name, oid, node, gameplay_name, x, y, props=()):
+    # type, two empty byte blocks, blend not set, id, draw node, has gameplay, gameplay,
+    # placeholder, load mask, pos x, pos y, property count (name and value lines), properties
+    lines = [type_name, 0, 0, -1, oid, node, gameplay_name != ""]
+    if gameplay_name != "":
+        lines.append(gameplay_name)
+    lines += [False, 0, x, y, 2 * len(props)]
+    for prop_name, value in props:
+        lines += [prop_name, value]
+    return lines
+
+SOLID = 64
+
+# Volumes (and MenuBase) use `rectVol`: one rectangle, sized by the object's scale.
+draw_node("rectVol", [], [coll_rect(0, 0, 0, 0, 50, 50)])
+
+# The hero (HeroObj spawns SamSkelObj `hero\sam__2` with gameplay `hero\sam`): joints the hero
+# indexes: right shoulder 14 -> right gun exit 16, left shoulder 18, neck 21.
+draw_node("hero\\sam__2", [(14, 0, 0, 40), (16, 14, 30, 0), (18, 0, 0, 40), (21, 0, 0, 50)])
+gameplay("hero\\sam", "hero\\sam__2", 23)        # HeroObj.ANIMS_RUN_SHOOT
+
+draw_node("hero\\reticulefar")                 # gameplay hero\reticule (menu data)
+draw_node("hero\\gunstacker")
+gameplay("hero\\gunstacker", "hero\\gunstacker", 1)
+
+# Guns (HeroGun.ANIMS: 6 clips), with the joints each indexes: tip 2 (laser also 15), stacker.
+for gun, stacker in [("MachinePistol", 36), ("shotgun", 24), ("lasergun", 36),
+                     ("rocketlaunchergun", 20), ("chainsawgun", 20),
+                     ("grenadelaunchergun", 20), ("flamethrowergun", 20)]:
+    extra = [(15, 0, 0, 0)] if gun == "lasergun" else []
+    draw_node("hero\\" + gun, [(2, 0, 30, 0)] + extra + [(stacker, 0, 0, 0)])
+    gameplay("hero\\" + gun, "hero\\" + gun, 6)
+
+# Shot lists the guns and the hero fill at post load: gameplay (ANIMS count), draw node = ref pose.
+for shot, count in [("shots\\pistolshot", 2), ("shots\\lasershot", 2), ("shots\\hero_rocket", 2),
+                    ("shots\\hero_grenade", 2), ("shots\\flameshot", 2), ("hero\\jumppad", 5),
+                    ("EFFECTS\\explosioncloud", 1)]:
+    draw_node(shot)
+    gameplay(shot, shot, count)
+draw_node("shots\\shotgunshot")                # ShotgunShot, gameplay shots\pistolshot
+
+# The HUD (HudObj plays clip 0; its talking heads the 7 moods of menus\\headtalknet).
+draw_node("menus\\hud_ingame")
+gameplay("menus\\hud_ingame", "menus\\hud_ingame", 1)
+for head in ["menus\\headtalksam", "menus\\headtalkGeneral"]:
+    draw_node(head)
+    gameplay(head, head, 7)
+
+# Level geometry: a solid floor whose top is at y 0.
+draw_node("level1\\ground", [], [coll_rect(0, SOLID, 0, -50, 4000, 50)])
+
+objects = [obj("GameObj", 1, "level1\\ground", "", 0, 0, [("CollOn", True)]),
+           obj("HeroWarp", 2, "rectVol", "", 0, 100, [("HeroStart", True)])]
+write(name_path("levels", "level1", ".level"),
+      [0.15, 0] + CAM +
+      [3, 1, 1,                                    # object id counter, layer id counter, layers
+       "EditLayer", 0, "Layer0", True, 0, 0, 0, 1, 0, len(objects)] +
+      sum(objects, []))
