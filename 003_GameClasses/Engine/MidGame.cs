@@ -1452,6 +1452,7 @@ public class MidGame : LowGame
     {
         Difficulty = 1;
         HeroObj.StaticInit();
+        CollSharedInfo.InitStatics();
         heroPersist = new HeroPersist();
     }
 

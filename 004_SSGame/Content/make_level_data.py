@@ -78,10 +78,17 @@ for head in ["menus\\headtalksam", "menus\\headtalkGeneral"]:
 # Level geometry: a solid floor whose top is at y 0.
 draw_node("level1\\ground", [], [coll_rect(0, SOLID, 0, -50, 4000, 50)])
 
+# The effect lists every action level holds (sparks, special effects, decals).
+draw_node("fxsparklist")
+draw_node("fxdecallist")
+
 objects = [obj("GameObj", 1, "level1\\ground", "", 0, 0, [("CollOn", True)]),
-           obj("HeroWarp", 2, "rectVol", "", 0, 100, [("HeroStart", True)])]
+           obj("HeroWarp", 2, "rectVol", "", 0, 100, [("HeroStart", True)]),
+           obj("GameClasses.FxSparkLists", 3, "fxsparklist", "", 0, 0),
+           obj("GameClasses.FxListSpecial", 4, "fxsparklist", "", 0, 0),
+           obj("GameClasses.FxDecalLists", 5, "fxdecallist", "", 0, 0)]
 write(name_path("levels", "level1", ".level"),
       [0.15, 0] + CAM +
-      [3, 1, 1,                                    # object id counter, layer id counter, layers
+      [6, 1, 1,                                    # object id counter, layer id counter, layers
        "EditLayer", 0, "Layer0", True, 0, 0, 0, 1, 0, len(objects)] +
       sum(objects, []))
