@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using GameClasses;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using SSGame;
 using Xunit;
 
@@ -52,15 +53,66 @@ public class LevelTests : IDisposable
         Directory.Delete(folder, true);
     }
 
-    [Fact]
-    public void HeroStandsOnTheGround()
+    private static void Step(GameObj obj, Keys key)
     {
-        for (int i = 0; i < 120; i++)
+        game.lastKeyboardState = new KeyboardState();
+        game.currentKeyboardState = new KeyboardState(key);
+        obj.Update(NewFrameTime(), 0);
+        game.currentKeyboardState = new KeyboardState();
+    }
+
+    private static FrameTime NewFrameTime()
+    {
+        FrameTime frameTime = new FrameTime();
+        frameTime.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+        return frameTime;
+    }
+
+    // The action level's frame as MidGame.GameUpdate and SSMain.PostUpdate run it, with the given
+    // keys held.
+    private static Vector2 LevelFrames(int count, params Keys[] keys)
+    {
+        for (int i = 0; i < count; i++)
         {
-            game.Frame();
+            game.lastKeyboardState = game.currentKeyboardState;
+            game.currentKeyboardState = new KeyboardState(keys);
+            FrameTime frameTime = NewFrameTime();
+            game.actionLevel.GameUpdate(frameTime, false);
+            game.actionLevel.GamePostUpdate(frameTime, false);
+            game.actionLevel.GameUpdateReset();
         }
-        HeroObj hero = game.playerList[0];
-        Assert.NotNull(hero);
-        Assert.Equal(0f, hero.PosSam.Y, 1);
+        game.currentKeyboardState = new KeyboardState();
+        return game.playerList[0].PosSam;
+    }
+
+    [Fact]
+    public void HeroFallsOntoTheGroundAndStays()
+    {
+        Vector2 start = game.playerList[0].PosSam;
+        Vector2 landed = LevelFrames(120);
+        Assert.InRange(landed.Y, 0f, start.Y - 1);
+        Assert.Equal(landed, LevelFrames(60));
+    }
+
+    [Fact]
+    public void JumpKeyJumpsAndMoveKeyRuns()
+    {
+        Vector2 landed = LevelFrames(120);
+        Assert.True(LevelFrames(10, HeroObj.controlConfig[0].keyJump).Y > landed.Y + 1);
+        landed = LevelFrames(120);
+        Assert.True(LevelFrames(5, HeroObj.controlConfig[0].keyMoveRight).X > landed.X + 1);
+    }
+
+    [Fact]
+    public void EscapePausesAndResumes()
+    {
+        MenuPause pause = game.frontMenuLevel.MenuTitleAccess.pauseMenu;
+        Step(pause, Keys.Escape);
+        Assert.True(game.FrameTimeAccess.Paused);
+        Assert.Equal(MenuBase.STATES.ACTIVE, pause.CurrentState);
+        Step(pause, Keys.None);
+        Step(pause, Keys.Escape);
+        Assert.False(game.FrameTimeAccess.Paused);
+        Assert.Equal(MenuBase.STATES.INACTIVE, pause.CurrentState);
     }
 }
