@@ -28,13 +28,15 @@ public class LevelTests : IDisposable
 
     private static LevelGame game;
     private string folder = Path.Combine(Path.GetTempPath(), "LevelTests_" + Guid.NewGuid().ToString("N"));
-    private string[] oldNames = { MidGame.optionsFileName, MidGame.persistFileName };
+    private string[] oldNames = { MidGame.optionsFileName, MidGame.persistFileName, MidGame.quickSaveFileName, MidGame.autoSaveFileName };
 
     public LevelTests()
     {
         Directory.CreateDirectory(folder);
         MidGame.optionsFileName = Path.Combine(folder, "Options.sav");
         MidGame.persistFileName = Path.Combine(folder, "Persist.sav");
+        MidGame.quickSaveFileName = Path.Combine(folder, "QuickSave");
+        MidGame.autoSaveFileName = Path.Combine(folder, "AutoSave");
         if (game == null)
         {
             game = new LevelGame();
@@ -50,6 +52,8 @@ public class LevelTests : IDisposable
     {
         MidGame.optionsFileName = oldNames[0];
         MidGame.persistFileName = oldNames[1];
+        MidGame.quickSaveFileName = oldNames[2];
+        MidGame.autoSaveFileName = oldNames[3];
         Directory.Delete(folder, true);
     }
 
