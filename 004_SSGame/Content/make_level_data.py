@@ -75,14 +75,14 @@ for head in ["menus\\headtalksam", "menus\\headtalkGeneral"]:
     draw_node(head)
     gameplay(head, head, 7)
 
-# Level geometry: a solid floor whose top is at y 0.
+# Level geometry (EnvObj, static scenery): a solid floor whose top is at y 0.
 draw_node("level1\\ground", [], [coll_rect(0, SOLID, 0, -50, 4000, 50)])
 
 # The effect lists every action level holds (sparks, special effects, decals).
 draw_node("fxsparklist")
 draw_node("fxdecallist")
 
-objects = [obj("GameObj", 1, "level1\\ground", "", 0, 0, [("CollOn", True)]),
+objects = [obj("GameClasses.EnvObj", 1, "level1\\ground", "", 0, 0, [("CollOn", True)]),
            obj("HeroWarp", 2, "rectVol", "", 0, 100, [("HeroStart", True)]),
            obj("GameClasses.FxSparkLists", 3, "fxsparklist", "", 0, 0),
            obj("GameClasses.FxListSpecial", 4, "fxsparklist", "", 0, 0),

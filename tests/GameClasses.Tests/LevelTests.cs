@@ -99,12 +99,13 @@ public class LevelTests : IDisposable
     }
 
     [Fact]
-    public void JumpKeyJumpsAndMoveKeyRuns()
+    public void MoveKeyRunsOnTheGroundAndJumpKeyJumps()
     {
         Vector2 landed = LevelFrames(120);
+        Vector2 ran = LevelFrames(60, HeroObj.controlConfig[0].keyMoveRight);
+        Assert.True(ran.X > landed.X + 1);
+        Assert.Equal(landed.Y, ran.Y, 1);
         Assert.True(LevelFrames(10, HeroObj.controlConfig[0].keyJump).Y > landed.Y + 1);
-        landed = LevelFrames(120);
-        Assert.True(LevelFrames(5, HeroObj.controlConfig[0].keyMoveRight).X > landed.X + 1);
     }
 
     [Fact]
