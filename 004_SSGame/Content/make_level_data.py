@@ -21,11 +21,12 @@ def draw_node(name, joints=(), colls=()):
     write(name_path("drawnodes", name, ".drawnode"),
           [0.4, 0] + CAM + [0, 1 + len(joints)] + lines + [0, 0] + coll_lines + [0])
 
-def gameplay(name, ref_pose, count):
+def gameplay(name, ref_pose, count, frame_end=1):
     anims = [name + "_" + str(i) for i in range(count)]
     write(name_path("gameplay", name, ".gameplay"), [ref_pose, count] + anims)
     for anim in anims:
-        write(name_path("anims", anim, ".anim"), [0, 1, True, 0])
+        # FrameStart, FrameEnd, Looping, keyed channels
+        write(name_path("anims", anim, ".anim"), [0, frame_end, True, 0])
 
 def obj(type_name, oid, node, gameplay_name, x, y, props=()):
     # type, two empty byte blocks, blend not set, id, draw node, has gameplay, gameplay,
@@ -61,11 +62,12 @@ for gun, stacker in [("MachinePistol", 36), ("shotgun", 24), ("lasergun", 36),
     gameplay("hero\\" + gun, "hero\\" + gun, 6)
 
 # Shot lists the guns and the hero fill at post load: gameplay (ANIMS count), draw node = ref pose.
+# Shots start flying on a random inner frame (1 .. FrameEnd - 2): their clips have frames 0..2.
 for shot, count in [("shots\\pistolshot", 2), ("shots\\lasershot", 2), ("shots\\hero_rocket", 2),
                     ("shots\\hero_grenade", 2), ("shots\\flameshot", 2), ("hero\\jumppad", 5),
                     ("EFFECTS\\explosioncloud", 1)]:
     draw_node(shot)
-    gameplay(shot, shot, count)
+    gameplay(shot, shot, count, 3 if shot.startswith("shots") else 1)
 draw_node("shots\\shotgunshot")                # ShotgunShot, gameplay shots\pistolshot
 
 # The HUD (HudObj plays clip 0; its talking heads the 7 moods of menus\\headtalknet).

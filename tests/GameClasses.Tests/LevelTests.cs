@@ -109,9 +109,21 @@ public class LevelTests : IDisposable
     }
 
     [Fact]
+    public void ShootButtonFiresTheMachinePistol()
+    {
+        LevelFrames(120);
+        Assert.Equal(0, GameClasses.MPistolShot.shotList.CurrentLiving);
+        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+        LevelFrames(10);
+        game.currentGamePadStates[0] = new GamePadState();
+        Assert.True(GameClasses.MPistolShot.shotList.CurrentLiving > 0);
+    }
+
+    [Fact]
     public void EscapePausesAndResumes()
     {
         MenuPause pause = game.frontMenuLevel.MenuTitleAccess.pauseMenu;
+        Step(pause, Keys.None);
         Step(pause, Keys.Escape);
         Assert.True(game.FrameTimeAccess.Paused);
         Assert.Equal(MenuBase.STATES.ACTIVE, pause.CurrentState);
