@@ -19,11 +19,6 @@ public class LevelTests : IDisposable
             debugLoadAudio = false;
             debugSoundOn = false;
         }
-
-        public void Frame()
-        {
-            Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
-        }
     }
 
     private static LevelGame game;
