@@ -3,10 +3,11 @@
 blank), in the same formats as make_menu_data.py. Run from this folder."""
 from make_menu_data import write, name_path, joint, CAM
 
-def coll_rect(cid, flags, x, y, half_x, half_y):
-    # id, name, bound joint, style (1 rect), flags, material (3 dirt), pos x y, angle, scale x y,
-    # half size x y, radius, line end x y
-    return [cid, "coll" + str(cid), -1, 1, flags, 3, x, y, 0, 1, 1, half_x, half_y, 0, 0, 0]
+def coll_rect(cid, flags, x, y, half_x, half_y, bind=-1):
+    # id, name, bound joint (-1: placed where the file puts it; 0: on the root, moving with the
+    # object), style (1 rect), flags, material (3 dirt), pos x y, angle, scale x y, half size x y,
+    # radius, line end x y
+    return [cid, "coll" + str(cid), bind, 1, flags, 3, x, y, 0, 1, 1, half_x, half_y, 0, 0, 0]
 
 def draw_node(name, joints=(), colls=()):
     """joints: (id, parent id, x, y) besides the root joint 0; colls: coll node line lists."""
@@ -46,7 +47,9 @@ draw_node("rectVol", [], [coll_rect(0, 0, 0, 0, 50, 50)])
 
 # The hero (HeroObj spawns SamSkelObj `hero\sam__2` with gameplay `hero\sam`): joints the hero
 # indexes: right shoulder 14 -> right gun exit 16, left shoulder 18, neck 21.
-draw_node("hero\\sam__2", [(14, 0, 0, 40), (16, 14, 30, 0), (18, 0, 0, 40), (21, 0, 0, 50)])
+# Its body is one rectangle on the root, hit as the hero (ALL_HERO).
+draw_node("hero\\sam__2", [(14, 0, 0, 40), (16, 14, 30, 0), (18, 0, 0, 40), (21, 0, 0, 50)],
+          [coll_rect(0, 1, 0, 0, 100, 300, 0)])
 gameplay("hero\\sam", "hero\\sam__2", 23)        # HeroObj.ANIMS_RUN_SHOOT
 
 draw_node("hero\\reticulefar")                 # gameplay hero\reticule (menu data)
@@ -84,13 +87,17 @@ draw_node("level1\\ground", [], [coll_rect(0, SOLID, 0, -50, 4000, 50)])
 draw_node("fxsparklist")
 draw_node("fxdecallist")
 
+# A damage volume on the floor left of the start (its node tests with any flag: BULLET here).
+draw_node("level1\\damagevol", [], [coll_rect(0, 8192, 0, 0, 50, 50, 0)])
+
 objects = [obj("GameClasses.EnvObj", 1, "level1\\ground", "", 0, 0, [("CollOn", True)]),
            obj("HeroWarp", 2, "rectVol", "", 0, 100, [("HeroStart", True)]),
+           obj("DamageVolume", 6, "level1\\damagevol", "", -600, 50),
            obj("GameClasses.FxSparkLists", 3, "fxsparklist", "", 0, 0),
            obj("GameClasses.FxListSpecial", 4, "fxsparklist", "", 0, 0),
            obj("GameClasses.FxDecalLists", 5, "fxdecallist", "", 0, 0)]
 write(name_path("levels", "level1", ".level"),
       [0.15, 0] + CAM +
-      [6, 1, 1,                                    # object id counter, layer id counter, layers
+      [7, 1, 1,                                    # object id counter, layer id counter, layers
        "EditLayer", 0, "Layer0", True, 0, 0, 0, 1, 0, len(objects)] +
       sum(objects, []))

@@ -115,6 +115,16 @@ public class LevelTests : IDisposable
     }
 
     [Fact]
+    public void WalkingIntoTheDamageVolumeKillsAndShowsTheDeathCover()
+    {
+        LevelFrames(120);
+        LevelFrames(200, HeroObj.controlConfig[0].keyMoveLeft);
+        Assert.True(game.playerList[0].IsDead());
+        LevelFrames(200);
+        Assert.Equal(MenuBase.STATES.ACTIVE, HudObj.staticHud.deathCover.CurrentState);
+    }
+
+    [Fact]
     public void EscapePausesAndResumes()
     {
         MenuPause pause = game.frontMenuLevel.MenuTitleAccess.pauseMenu;
