@@ -1222,19 +1222,23 @@ public class MidGame : LowGame
             ClearForNewLevel();
             LoadAndStartActionLevel(levelName);
             heroPersist.LoadGameData(sr, this);
-            QuickLoadObjects(actionLevel.GameObjList.ObjStart, sr);
+            QuickLoadObjects(sr);
             quickLoadActive = false;
         }
     }
 
-    // The same walk as GameObj.RecursiveQuickSave, so every object reads what it wrote.
-    private static void QuickLoadObjects(GameObj gameObj, BinaryReader sr)
+    // Only objects with saved state write (GameObj.saveId first: id, type), so each entry names
+    // the object that reads the rest.
+    private void QuickLoadObjects(BinaryReader sr)
     {
-        if (gameObj != null)
+        while (sr.BaseStream.Position < sr.BaseStream.Length)
         {
+            int id = -1;
+            string typeStr = null;
+            GameObj.loadId(sr, ref id, ref typeStr);
+            GameObj gameObj = null;
+            actionLevel.FindGameObjQuickSave(id, ref gameObj);
             gameObj.QuickLoad(sr);
-            QuickLoadObjects(gameObj.StartChild, sr);
-            QuickLoadObjects(gameObj.Next, sr);
         }
     }
 

@@ -125,6 +125,19 @@ public class LevelTests : IDisposable
     }
 
     [Fact]
+    public void AfterDeathTheLevelRestartsFromItsAutoSave()
+    {
+        Vector2 landed = LevelFrames(120);
+        LevelFrames(200, HeroObj.controlConfig[0].keyMoveLeft);
+        Assert.True(game.playerList[0].IsDead());
+        // What the death cover does on the shoot button, then the next frame's update.
+        Assert.True(game.QuickLoadGameData());
+        game.GameUpdate(NewFrameTime());
+        Assert.False(game.playerList[0].IsDead());
+        Assert.Equal(landed.X, game.playerList[0].PosSam.X);
+    }
+
+    [Fact]
     public void EscapePausesAndResumes()
     {
         MenuPause pause = game.frontMenuLevel.MenuTitleAccess.pauseMenu;
