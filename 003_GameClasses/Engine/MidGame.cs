@@ -634,7 +634,10 @@ public class MidGame : LowGame
     public void StartFirstActionLevel()
     {
         actionLevelRunning = true;
+        // The hero spawns as part of the level's post load: SpawnObj only works while it runs.
+        GameObj.postLoading = true;
         actionLevel.SpawnStartHero();
+        GameObj.postLoading = false;
         if (frontMenuLevel != null)
         {
             activeMenu = frontMenuLevel;
@@ -732,7 +735,7 @@ public class MidGame : LowGame
     public void NewHeroSpawn(int playerIndex, ActionLevel level, HeroWarp warp, bool firstSpawn, bool doTimeWarp, int threadIndex)
     {
         HeroObj hero = (HeroObj)GameObj.SpawnObj("HeroObj", null, warp.Layer, warp.Pos, 0f, Vector2.One, 1, 1,
-                                                 level, warp.Layer, GameObj.AddStyle.LIST_END, threadIndex);
+                                                 level, warp.Layer, GameObj.AddStyle.IN_SPECIFIC_LAYER, threadIndex);
         hero.playerPadIndex = playerIndex;
         playerList[playerIndex] = hero;
         if (firstSpawn == true)
@@ -1221,19 +1224,23 @@ public class MidGame : LowGame
             ClearForNewLevel();
             LoadAndStartActionLevel(levelName);
             heroPersist.LoadGameData(sr, this);
-            QuickLoadObjects(actionLevel.GameObjList.ObjStart, sr);
+            QuickLoadObjects(sr);
             quickLoadActive = false;
         }
     }
 
-    // The same walk as GameObj.RecursiveQuickSave, so every object reads what it wrote.
-    private static void QuickLoadObjects(GameObj gameObj, BinaryReader sr)
+    // Only objects with saved state write (GameObj.saveId first: id, type), so each entry names
+    // the object that reads the rest.
+    private void QuickLoadObjects(BinaryReader sr)
     {
-        if (gameObj != null)
+        while (sr.BaseStream.Position < sr.BaseStream.Length)
         {
+            int id = -1;
+            string typeStr = null;
+            GameObj.loadId(sr, ref id, ref typeStr);
+            GameObj gameObj = null;
+            actionLevel.FindGameObjQuickSave(id, ref gameObj);
             gameObj.QuickLoad(sr);
-            QuickLoadObjects(gameObj.StartChild, sr);
-            QuickLoadObjects(gameObj.Next, sr);
         }
     }
 
@@ -1451,6 +1458,7 @@ public class MidGame : LowGame
     {
         Difficulty = 1;
         HeroObj.StaticInit();
+        CollSharedInfo.InitStatics();
         heroPersist = new HeroPersist();
     }
 

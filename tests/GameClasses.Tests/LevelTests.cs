@@ -1,0 +1,153 @@
+using System;
+using System.IO;
+using GameClasses;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SSGame;
+using Xunit;
+
+/// <summary>
+/// The first action level, started as New game starts it, from the shipped `level1` files.
+/// Needs a display.
+/// </summary>
+public class LevelTests : IDisposable
+{
+    private class LevelGame : SSMain
+    {
+        public LevelGame() : base(new object[0])
+        {
+            debugLoadAudio = false;
+            debugSoundOn = false;
+        }
+    }
+
+    private static LevelGame game;
+    private string folder = Path.Combine(Path.GetTempPath(), "LevelTests_" + Guid.NewGuid().ToString("N"));
+    private string[] oldNames = { MidGame.optionsFileName, MidGame.persistFileName, MidGame.quickSaveFileName, MidGame.autoSaveFileName };
+
+    public LevelTests()
+    {
+        Directory.CreateDirectory(folder);
+        MidGame.optionsFileName = Path.Combine(folder, "Options.sav");
+        MidGame.persistFileName = Path.Combine(folder, "Persist.sav");
+        MidGame.quickSaveFileName = Path.Combine(folder, "QuickSave");
+        MidGame.autoSaveFileName = Path.Combine(folder, "AutoSave");
+        if (game == null)
+        {
+            game = new LevelGame();
+            game.RunOneFrame();
+            game.LoadState = MidGame.LOAD_STATE.FADE_IN_MIVENOR;
+            game.LoadState = MidGame.LOAD_STATE.MENU_LOAD_AND_PREP;
+        }
+        LowGame.staticGame = game;
+        game.StartNewGameReal(ChooseLevelMenu.levelStrNames[0], false);
+    }
+
+    public void Dispose()
+    {
+        MidGame.optionsFileName = oldNames[0];
+        MidGame.persistFileName = oldNames[1];
+        MidGame.quickSaveFileName = oldNames[2];
+        MidGame.autoSaveFileName = oldNames[3];
+        Directory.Delete(folder, true);
+    }
+
+    private static void Step(GameObj obj, Keys key)
+    {
+        game.lastKeyboardState = new KeyboardState();
+        game.currentKeyboardState = new KeyboardState(key);
+        obj.Update(NewFrameTime(), 0);
+        game.currentKeyboardState = new KeyboardState();
+    }
+
+    private static FrameTime NewFrameTime()
+    {
+        FrameTime frameTime = new FrameTime();
+        frameTime.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+        return frameTime;
+    }
+
+    // The action level's frame as MidGame.GameUpdate and SSMain.PostUpdate run it, with the given
+    // keys held.
+    private static Vector2 LevelFrames(int count, params Keys[] keys)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            game.lastKeyboardState = game.currentKeyboardState;
+            game.currentKeyboardState = new KeyboardState(keys);
+            FrameTime frameTime = NewFrameTime();
+            game.actionLevel.GameUpdate(frameTime, false);
+            game.actionLevel.GamePostUpdate(frameTime, false);
+            game.actionLevel.GameUpdateReset();
+        }
+        game.currentKeyboardState = new KeyboardState();
+        return game.playerList[0].PosSam;
+    }
+
+    [Fact]
+    public void HeroFallsOntoTheGroundAndStays()
+    {
+        Vector2 start = game.playerList[0].PosSam;
+        Vector2 landed = LevelFrames(120);
+        Assert.InRange(landed.Y, 0f, start.Y - 1);
+        Assert.Equal(landed, LevelFrames(60));
+    }
+
+    [Fact]
+    public void MoveKeyRunsOnTheGroundAndJumpKeyJumps()
+    {
+        Vector2 landed = LevelFrames(120);
+        Vector2 ran = LevelFrames(60, HeroObj.controlConfig[0].keyMoveRight);
+        Assert.True(ran.X > landed.X + 1);
+        Assert.Equal(landed.Y, ran.Y, 1);
+        Assert.True(LevelFrames(10, HeroObj.controlConfig[0].keyJump).Y > landed.Y + 1);
+    }
+
+    [Fact]
+    public void ShootButtonFiresTheMachinePistol()
+    {
+        LevelFrames(120);
+        Assert.Equal(0, GameClasses.MPistolShot.shotList.CurrentLiving);
+        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+        LevelFrames(10);
+        game.currentGamePadStates[0] = new GamePadState();
+        Assert.True(GameClasses.MPistolShot.shotList.CurrentLiving > 0);
+    }
+
+    [Fact]
+    public void WalkingIntoTheDamageVolumeKillsAndShowsTheDeathCover()
+    {
+        LevelFrames(120);
+        LevelFrames(200, HeroObj.controlConfig[0].keyMoveLeft);
+        Assert.True(game.playerList[0].IsDead());
+        LevelFrames(200);
+        Assert.Equal(MenuBase.STATES.ACTIVE, HudObj.staticHud.deathCover.CurrentState);
+    }
+
+    [Fact]
+    public void AfterDeathTheLevelRestartsFromItsAutoSave()
+    {
+        Vector2 landed = LevelFrames(120);
+        LevelFrames(200, HeroObj.controlConfig[0].keyMoveLeft);
+        Assert.True(game.playerList[0].IsDead());
+        // What the death cover does on the shoot button, then the next frame's update.
+        Assert.True(game.QuickLoadGameData());
+        game.GameUpdate(NewFrameTime());
+        Assert.False(game.playerList[0].IsDead());
+        Assert.Equal(landed.X, game.playerList[0].PosSam.X);
+    }
+
+    [Fact]
+    public void EscapePausesAndResumes()
+    {
+        MenuPause pause = game.frontMenuLevel.MenuTitleAccess.pauseMenu;
+        Step(pause, Keys.None);
+        Step(pause, Keys.Escape);
+        Assert.True(game.FrameTimeAccess.Paused);
+        Assert.Equal(MenuBase.STATES.ACTIVE, pause.CurrentState);
+        Step(pause, Keys.None);
+        Step(pause, Keys.Escape);
+        Assert.False(game.FrameTimeAccess.Paused);
+        Assert.Equal(MenuBase.STATES.INACTIVE, pause.CurrentState);
+    }
+}
