@@ -90,14 +90,45 @@ draw_node("fxdecallist")
 # A damage volume on the floor left of the start (its node tests with any flag: BULLET here).
 draw_node("level1\\damagevol", [], [coll_rect(0, 8192, 0, 0, 50, 50, 0)])
 
+# Weapons and pickups right of the start, one of each kind (ids from 100). All play gameplay
+# hero\healthpup1 (menu data: float, picked up, no grab), equipment hero\shotgunpup; the hero touches
+# their root-bound rectangle with HeroObj.pickupCollFlags (4).
+PICKUPS = [("GameClasses.GunPupShotgun", "hero\\shotgunpup"), ("GameClasses.GunPupTommygun", "hero\\tommygunpup"),
+           ("GameClasses.GunPupLasergun", "hero\\lasergunpup"), ("GunPupRocketgun", "hero\\rocketlauncherpup"),
+           ("GunPupGrenadeGun", "hero\\grenadelauncherpup"), ("GameClasses.GunPupFlamethrower", "hero\\flamethrowerpup"),
+           ("GameClasses.GunPupChainsaw", "hero\\chainsawpup"), ("MGunAmmoPup", "hero\\mgunammopup"),
+           ("ShotgunAmmoPup", "hero\\shotgunammopup"), ("GameClasses.LaserAmmoPup", "hero\\laserammopup"),
+           ("RocketAmmoPup", "hero\\rocketammopup"), ("GameClasses.GrenadeAmmoPup", "hero\\grenadeammopup"),
+           ("GameClasses.FlameAmmoPup", "hero\\flameammopup"), ("HealthPill", "hero\\healthpup1"),
+           ("GameClasses.HealthVial", "hero\\healthpup2"), ("GameClasses.HealthFlask", "hero\\healthpup3"),
+           ("GameClasses.HealthBox", "hero\\healthpup4"), ("HealthMaxCannoli", "hero\\Cannoli"),
+           ("ArmorShard", "hero\\armorpup1"), ("GameClasses.ArmorHelmet", "hero\\armorpup2"),
+           ("ArmorYellowVest", "hero\\armorpup3"), ("GameClasses.ArmorGreenVest", "hero\\armorpup4"),
+           ("ArmorBlueVest", "hero\\armorpup5"), ("GameClasses.ArmorBigVest", "hero\\armorpup6"),
+           ("BackpackSmall", "hero\\backpackpup1"), ("GameClasses.BackpackBig", "hero\\backpackpup2"),
+           ("GameClasses.InvincPup", "hero\\invincpup"), ("SuperSpeedPup", "hero\\superSpeedpup"),
+           ("GameClasses.JumppadPup", "hero\\jumppadpup"), ("GunstackerPup", "hero\\Gunstackerpup"),
+           ("PiePup", "hero\\piepickup")]
+
+def pickup_objects():
+    gameplay("hero\\shotgunpup", "hero\\shotgunpup", 3)
+    placed = []
+    for i, (type_name, node) in enumerate(PICKUPS):
+        draw_node(node, [], [coll_rect(0, 4, 0, 0, 40, 100, 0)])
+        # The pie unlocks the challenge its property names (it indexes the challenge arrays).
+        props = [("ChallengeUnlocked", 0)] if type_name == "PiePup" else []
+        placed.append(obj(type_name, 100 + i, node, "", 300 + 55 * i, 40, props))
+    return placed
+
 objects = [obj("GameClasses.EnvObj", 1, "level1\\ground", "", 0, 0, [("CollOn", True)]),
            obj("HeroWarp", 2, "rectVol", "", 0, 100, [("HeroStart", True)]),
            obj("DamageVolume", 6, "level1\\damagevol", "", -600, 50),
            obj("GameClasses.FxSparkLists", 3, "fxsparklist", "", 0, 0),
            obj("GameClasses.FxListSpecial", 4, "fxsparklist", "", 0, 0),
            obj("GameClasses.FxDecalLists", 5, "fxdecallist", "", 0, 0)]
+objects += pickup_objects()
 write(name_path("levels", "level1", ".level"),
       [0.15, 0] + CAM +
-      [7, 1, 1,                                    # object id counter, layer id counter, layers
+      [100 + len(PICKUPS), 1, 1,                                   # object id counter, layer id counter, layers
        "EditLayer", 0, "Layer0", True, 0, 0, 0, 1, 0, len(objects)] +
       sum(objects, []))
