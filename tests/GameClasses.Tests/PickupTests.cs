@@ -1,6 +1,7 @@
 using System;
 using GameClasses;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 /// <summary>
@@ -30,13 +31,49 @@ public class PickupTests : IDisposable
         }
     }
 
+    private static void Shoot(int frames)
+    {
+        LevelTests.game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+        LevelTests.LevelFrames(frames);
+        LevelTests.game.currentGamePadStates[0] = new GamePadState();
+    }
+
     [Fact]
-    public void WalkingOverTheShotgunPickupGivesTheShotgun()
+    public void WalkingOverTheShotgunPickupGivesTheShotgunAndItFires()
     {
         int index = Hero.GetGunPossibleIndex(HeroPersist.WEAPON_SHOTGUN);
         Assert.False(Hero.HeroPersistAccess.gunsCollected[index]);
         WalkRightTo(310);
-        Console.WriteLine("pos " + Hero.PosSam);
         Assert.True(Hero.HeroPersistAccess.gunsCollected[index]);
+        LevelTests.LevelFrames(1, Keys.D2);
+        LevelTests.LevelFrames(30);
+        Assert.IsType<ShotGun>(Hero.RightGun);
+        int ammo = Hero.RightGun.Ammo.Amount;
+        Shoot(10);
+        Assert.True(Hero.RightGun.Ammo.Amount < ammo);
+    }
+
+    [Fact]
+    public void HealthAndArmorPickupsRaiseHealthAndArmor()
+    {
+        Hero.HeroPersistAccess.health = 50;
+        WalkRightTo(1350);
+        Assert.True(Hero.HeroPersistAccess.health > 50);
+        Assert.True(Hero.HeroPersistAccess.armor > 0);
+    }
+
+    [Fact]
+    public void SwapKeySwitchesToTheNextGunAndShowGunsKeyOpensTheGunStacker()
+    {
+        WalkRightTo(310);
+        LevelTests.LevelFrames(1, Keys.D1);
+        LevelTests.LevelFrames(30);
+        Assert.IsType<MachinePistol>(Hero.RightGun);
+        LevelTests.LevelFrames(1, HeroObj.controlConfig[0].keySwapGuns);
+        LevelTests.LevelFrames(30);
+        Assert.IsType<ShotGun>(Hero.RightGun);
+        LevelTests.LevelFrames(1, HeroObj.controlConfig[0].keyShowGuns);
+        Assert.True(LevelTests.game.FrameTimeAccess.Paused);
+        Assert.Equal(MenuBase.STATES.IN_SUB_MENU, LevelTests.game.frontMenuLevel.MenuTitleAccess.pauseMenu.CurrentState);
     }
 }
