@@ -76,4 +76,38 @@ public class PickupTests : IDisposable
         Assert.True(LevelTests.game.FrameTimeAccess.Paused);
         Assert.Equal(MenuBase.STATES.IN_SUB_MENU, LevelTests.game.frontMenuLevel.MenuTitleAccess.pauseMenu.CurrentState);
     }
+
+    // The pause menu's frame while the game is paused, with the given keys held.
+    private static void MenuFrame(params Keys[] keys)
+    {
+        LevelTests.game.lastKeyboardState = LevelTests.game.currentKeyboardState;
+        LevelTests.game.currentKeyboardState = new KeyboardState(keys);
+        FrameTime frameTime = new FrameTime();
+        frameTime.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+        LevelTests.game.frontMenuLevel.MenuTitleAccess.pauseMenu.Update(frameTime, 0);
+    }
+
+    [Fact]
+    public void HoldingSwapOpensQuickSelectAndReleasingTakesTheChosenGun()
+    {
+        Keys swap = HeroObj.controlConfig[0].keySwapGuns;
+        WalkRightTo(400);
+        LevelTests.LevelFrames(1, Keys.D1);
+        MenuBase.menuPlayerIndex = 0;
+        try
+        {
+            LevelTests.LevelFrames(30, swap);
+            Assert.True(LevelTests.game.FrameTimeAccess.Paused);
+            Assert.Equal(1, Hero.CurrentGunIndex);
+            MenuFrame(swap);
+            MenuFrame(swap, HeroObj.controlConfig[0].keyMoveRight);
+            MenuFrame();
+        }
+        finally
+        {
+            MenuBase.menuPlayerIndex = -1;
+        }
+        Assert.False(LevelTests.game.FrameTimeAccess.Paused);
+        Assert.Equal(2, Hero.CurrentGunIndex);
+    }
 }
