@@ -39,7 +39,7 @@ public class PickupTests : IDisposable
     }
 
     [Fact]
-    public void WalkingOverTheShotgunPickupGivesTheShotgunAndItFires()
+    public void WalkingOverTheShotgunPickupGivesTheShotgunAndItFiresAndItsAmmoPickupRefillsIt()
     {
         int index = Hero.GetGunPossibleIndex(HeroPersist.WEAPON_SHOTGUN);
         Assert.False(Hero.HeroPersistAccess.gunsCollected[index]);
@@ -50,7 +50,10 @@ public class PickupTests : IDisposable
         Assert.IsType<ShotGun>(Hero.RightGun);
         int ammo = Hero.RightGun.Ammo.Amount;
         Shoot(10);
-        Assert.True(Hero.RightGun.Ammo.Amount < ammo);
+        int fired = Hero.RightGun.Ammo.Amount;
+        Assert.True(fired < ammo);
+        WalkRightTo(770);
+        Assert.True(Hero.gunsPossible[index].Ammo.Amount > fired);
     }
 
     [Fact]
