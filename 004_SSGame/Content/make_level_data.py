@@ -90,14 +90,30 @@ draw_node("fxdecallist")
 # A damage volume on the floor left of the start (its node tests with any flag: BULLET here).
 draw_node("level1\\damagevol", [], [coll_rect(0, 8192, 0, 0, 50, 50, 0)])
 
+
+def enemy_objects():
+    """Enemies far right of the start (x > 2500): a firecracker soldier (SoldierBase, uniform
+    scale 0.22, rocket joint 12) and a marshhopper spawner; their bodies are hit as enemies."""
+    body = [coll_rect(0, 16, 0, 400, 150, 400, 0)]          # CollNode.ALL_ENEMY
+    draw_node("monsters\\Firecracker", [(12, 0, 0, 500)], body)
+    gameplay("monsters\\Firecracker", "monsters\\Firecracker", 11, 10)   # SoldierBase.ANIMS
+    draw_node("shots\\Rocketer_shot")
+    gameplay("shots\\Rocketer_shot", "shots\\Rocketer_shot", 1, 3)
+    draw_node("monsters\\Marshhopper", [], body)
+    gameplay("monsters\\Marshhopper", "monsters\\Marshhopper", 3, 10)     # Marshhopper.ANIMS
+    draw_node("monsters\\spawner_marshhopper", [], [coll_rect(0, 0, 0, 0, 50, 50)])   # a volume
+    return [obj("FirecrackerSoldier", 7, "monsters\\Firecracker", "", 3000, 100),
+            obj("GameClasses.SpawnerMarsh", 8, "monsters\\spawner_marshhopper", "", 3400, 100,
+                [("TimeBetweenSpawns", 2.0), ("MaxAlive", 2)])]
+
 objects = [obj("GameClasses.EnvObj", 1, "level1\\ground", "", 0, 0, [("CollOn", True)]),
            obj("HeroWarp", 2, "rectVol", "", 0, 100, [("HeroStart", True)]),
            obj("DamageVolume", 6, "level1\\damagevol", "", -600, 50),
            obj("GameClasses.FxSparkLists", 3, "fxsparklist", "", 0, 0),
            obj("GameClasses.FxListSpecial", 4, "fxsparklist", "", 0, 0),
-           obj("GameClasses.FxDecalLists", 5, "fxdecallist", "", 0, 0)]
+           obj("GameClasses.FxDecalLists", 5, "fxdecallist", "", 0, 0)] + enemy_objects()
 write(name_path("levels", "level1", ".level"),
       [0.15, 0] + CAM +
-      [7, 1, 1,                                    # object id counter, layer id counter, layers
+      [9, 1, 1,                                    # object id counter, layer id counter, layers
        "EditLayer", 0, "Layer0", True, 0, 0, 0, 1, 0, len(objects)] +
       sum(objects, []))
