@@ -94,7 +94,7 @@ draw_node("level1\\damagevol", [], [coll_rect(0, 8192, 0, 0, 50, 50, 0)])
 def enemy_objects():
     """Enemies far right of the start (x > 2500): a firecracker soldier (SoldierBase, uniform
     scale 0.22, rocket joint 12) and a marshhopper spawner; their bodies are hit as enemies."""
-    body = [coll_rect(0, 16, 0, 400, 150, 400, 0)]          # CollNode.ALL_ENEMY
+    body = [coll_rect(0, 16, 0, 300, 150, 400, 0)]          # CollNode.ALL_ENEMY
     draw_node("monsters\\Firecracker", [(12, 0, 0, 500)], body)
     gameplay("monsters\\Firecracker", "monsters\\Firecracker", 11, 10)   # SoldierBase.ANIMS
     draw_node("shots\\Rocketer_shot")

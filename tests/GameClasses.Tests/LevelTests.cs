@@ -12,7 +12,7 @@ using Xunit;
 /// </summary>
 public class LevelTests : IDisposable
 {
-    private class LevelGame : SSMain
+    internal class LevelGame : SSMain
     {
         public LevelGame() : base(new object[0])
         {
@@ -21,7 +21,7 @@ public class LevelTests : IDisposable
         }
     }
 
-    private static LevelGame game;
+    internal static LevelGame game;
     private string folder = Path.Combine(Path.GetTempPath(), "LevelTests_" + Guid.NewGuid().ToString("N"));
     private string[] oldNames = { MidGame.optionsFileName, MidGame.persistFileName, MidGame.quickSaveFileName, MidGame.autoSaveFileName };
 
@@ -40,6 +40,7 @@ public class LevelTests : IDisposable
             game.LoadState = MidGame.LOAD_STATE.MENU_LOAD_AND_PREP;
         }
         LowGame.staticGame = game;
+        ObjScene.publicGame = game;
         game.StartNewGameReal(ChooseLevelMenu.levelStrNames[0], false);
     }
 
@@ -69,7 +70,7 @@ public class LevelTests : IDisposable
 
     // The action level's frame as MidGame.GameUpdate and SSMain.PostUpdate run it, with the given
     // keys held.
-    private static Vector2 LevelFrames(int count, params Keys[] keys)
+    internal static Vector2 LevelFrames(int count, params Keys[] keys)
     {
         for (int i = 0; i < count; i++)
         {
