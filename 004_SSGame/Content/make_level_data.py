@@ -93,7 +93,8 @@ draw_node("level1\\damagevol", [], [coll_rect(0, 8192, 0, 0, 50, 50, 0)])
 
 def enemy_objects():
     """Enemies far right of the start (x > 2500): a firecracker soldier (SoldierBase, uniform
-    scale 0.22, rocket joint 12) and a marshhopper spawner; their bodies are hit as enemies."""
+    scale 0.22, rocket joint 12), a small biomech and a marshhopper spawner; their bodies are hit
+    as enemies."""
     body = [coll_rect(0, 16, 0, 300, 150, 400, 0)]          # CollNode.ALL_ENEMY
     draw_node("monsters\\Firecracker", [(12, 0, 0, 500)], body)
     gameplay("monsters\\Firecracker", "monsters\\Firecracker", 11, 10)   # SoldierBase.ANIMS
@@ -102,7 +103,17 @@ def enemy_objects():
     draw_node("monsters\\Marshhopper", [], body)
     gameplay("monsters\\Marshhopper", "monsters\\Marshhopper", 3, 10)     # Marshhopper.ANIMS
     draw_node("monsters\\spawner_marshhopper", [], [coll_rect(0, 0, 0, 0, 50, 50)])   # a volume
-    return [obj("FirecrackerSoldier", 7, "monsters\\Firecracker", "", 3000, 100),
+    # BiomechSmall: arm joints 23 -> 71, laser limb 24; its laser flies with shots\\lasershot clips.
+    # Its root is at the hip, 580 above its feet (BiomechBase.footDownTestLenBase).
+    draw_node("monsters\\biomechsmall", [(23, 0, 0, 0), (71, 23, 200, 0), (24, 0, 200, 0)],
+              [coll_rect(0, 16, 0, -200, 150, 400, 0)])
+    gameplay("monsters\\biomechsmall", "monsters\\biomechsmall", 9, 10)  # BiomechBase.ANIMS
+    draw_node("shots\\biomech_laser")
+    # The floor near x 0 stops colliding once the camera is beyond its update range: a second
+    # piece of it lies under the enemies.
+    return [obj("GameClasses.EnvObj", 10, "level1\\ground", "", 3000, 0, [("CollOn", True)]),
+            obj("FirecrackerSoldier", 7, "monsters\\Firecracker", "", 3000, 100),
+            obj("GameClasses.BiomechSmall", 9, "monsters\\biomechsmall", "", 3200, 100),
             obj("GameClasses.SpawnerMarsh", 8, "monsters\\spawner_marshhopper", "", 3400, 100,
                 [("TimeBetweenSpawns", 2.0), ("MaxAlive", 2)])]
 
@@ -114,6 +125,6 @@ objects = [obj("GameClasses.EnvObj", 1, "level1\\ground", "", 0, 0, [("CollOn", 
            obj("GameClasses.FxDecalLists", 5, "fxdecallist", "", 0, 0)] + enemy_objects()
 write(name_path("levels", "level1", ".level"),
       [0.15, 0] + CAM +
-      [9, 1, 1,                                    # object id counter, layer id counter, layers
+      [11, 1, 1,                                   # object id counter, layer id counter, layers
        "EditLayer", 0, "Layer0", True, 0, 0, 0, 1, 0, len(objects)] +
       sum(objects, []))
