@@ -120,12 +120,38 @@ def pickup_objects():
         placed.append(obj(type_name, 100 + i, node, "", 300 + 55 * i, 40, props))
     return placed
 
+def enemy_objects():
+    """Enemies far right of the start (x > 2500): a firecracker soldier (SoldierBase, uniform
+    scale 0.22, rocket joint 12), a small biomech and a marshhopper spawner; their bodies are hit
+    as enemies."""
+    body = [coll_rect(0, 16, 0, 300, 150, 400, 0)]          # CollNode.ALL_ENEMY
+    draw_node("monsters\\Firecracker", [(12, 0, 0, 500)], body)
+    gameplay("monsters\\Firecracker", "monsters\\Firecracker", 11, 10)   # SoldierBase.ANIMS
+    draw_node("shots\\Rocketer_shot")
+    gameplay("shots\\Rocketer_shot", "shots\\Rocketer_shot", 1, 3)
+    draw_node("monsters\\Marshhopper", [], body)
+    gameplay("monsters\\Marshhopper", "monsters\\Marshhopper", 3, 10)     # Marshhopper.ANIMS
+    draw_node("monsters\\spawner_marshhopper", [], [coll_rect(0, 0, 0, 0, 50, 50)])   # a volume
+    # BiomechSmall: arm joints 23 -> 71, laser limb 24; its laser flies with shots\\lasershot clips.
+    # Its root is at the hip, 580 above its feet (BiomechBase.footDownTestLenBase).
+    draw_node("monsters\\biomechsmall", [(23, 0, 0, 0), (71, 23, 200, 0), (24, 0, 200, 0)],
+              [coll_rect(0, 16, 0, -200, 150, 400, 0)])
+    gameplay("monsters\\biomechsmall", "monsters\\biomechsmall", 9, 10)  # BiomechBase.ANIMS
+    draw_node("shots\\biomech_laser")
+    # The floor near x 0 stops colliding once the camera is beyond its update range: a second
+    # piece of it lies under the enemies.
+    return [obj("GameClasses.EnvObj", 10, "level1\\ground", "", 3000, 0, [("CollOn", True)]),
+            obj("FirecrackerSoldier", 7, "monsters\\Firecracker", "", 3000, 100),
+            obj("GameClasses.BiomechSmall", 9, "monsters\\biomechsmall", "", 3200, 100),
+            obj("GameClasses.SpawnerMarsh", 8, "monsters\\spawner_marshhopper", "", 3400, 100,
+                [("TimeBetweenSpawns", 2.0), ("MaxAlive", 2)])]
+
 objects = [obj("GameClasses.EnvObj", 1, "level1\\ground", "", 0, 0, [("CollOn", True)]),
            obj("HeroWarp", 2, "rectVol", "", 0, 100, [("HeroStart", True)]),
            obj("DamageVolume", 6, "level1\\damagevol", "", -600, 50),
            obj("GameClasses.FxSparkLists", 3, "fxsparklist", "", 0, 0),
            obj("GameClasses.FxListSpecial", 4, "fxsparklist", "", 0, 0),
-           obj("GameClasses.FxDecalLists", 5, "fxdecallist", "", 0, 0)]
+           obj("GameClasses.FxDecalLists", 5, "fxdecallist", "", 0, 0)] + enemy_objects()
 objects += pickup_objects()
 write(name_path("levels", "level1", ".level"),
       [0.15, 0] + CAM +

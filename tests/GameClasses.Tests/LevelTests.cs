@@ -40,6 +40,7 @@ public class LevelTests : IDisposable
             game.LoadState = MidGame.LOAD_STATE.MENU_LOAD_AND_PREP;
         }
         LowGame.staticGame = game;
+        ObjScene.publicGame = game;
         game.StartNewGameReal(ChooseLevelMenu.levelStrNames[0], false);
     }
 
