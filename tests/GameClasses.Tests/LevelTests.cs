@@ -37,10 +37,12 @@ public class LevelTests : IDisposable
             game = new LevelGame();
             game.RunOneFrame();
             game.LoadState = MidGame.LOAD_STATE.FADE_IN_MIVENOR;
-            game.LoadState = MidGame.LOAD_STATE.MENU_LOAD_AND_PREP;
         }
         LowGame.staticGame = game;
         ObjScene.publicGame = game;
+        // The menus keep static links (pause menu, gun stacker) to the game that loaded them last;
+        // another test class's game may have loaded its own front menu since.
+        game.LoadState = MidGame.LOAD_STATE.MENU_LOAD_AND_PREP;
         game.StartNewGameReal(ChooseLevelMenu.levelStrNames[0], false);
     }
 
