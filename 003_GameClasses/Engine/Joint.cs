@@ -50,16 +50,6 @@ public class Joint : AnimNode
         }
     }
 
-    internal void CopyValues(Joint source)
-    {
-        id = source.id;
-        pos = source.pos;
-        angle = source.angle;
-        scale = source.scale;
-        tint = source.tint;
-        alpha = source.alpha;
-    }
-
     internal void SetPose(Vector2 newPos, float newAngle, Vector2 newScale)
     {
         pos = newPos;

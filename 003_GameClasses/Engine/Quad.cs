@@ -41,12 +41,7 @@ public class Quad : AnimNode
 
     internal void CopyValues(Quad source)
     {
-        id = source.id;
-        pos = source.pos;
-        angle = source.angle;
-        scale = source.scale;
-        tint = source.tint;
-        alpha = source.alpha;
+        base.CopyValues(source);
         textureIndex = source.textureIndex;
         texture = source.texture;
         blend = source.blend;

@@ -15,12 +15,7 @@ public class TextNode : AnimNode
 
     internal void CopyValues(TextNode source)
     {
-        id = source.id;
-        pos = source.pos;
-        angle = source.angle;
-        scale = source.scale;
-        tint = source.tint;
-        alpha = source.alpha;
+        base.CopyValues(source);
         text = source.text;
         fontIndex = source.fontIndex;
     }
