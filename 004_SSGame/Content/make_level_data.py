@@ -29,13 +29,15 @@ def gameplay(name, ref_pose, count, frame_end=1):
         # FrameStart, FrameEnd, Looping, keyed channels
         write(name_path("anims", anim, ".anim"), [0, frame_end, True, 0])
 
-def obj(type_name, oid, node, gameplay_name, x, y, props=()):
+def obj(type_name, oid, node, gameplay_name, x, y, props=(), scale=None):
     # type, two empty byte blocks, blend not set, id, draw node, has gameplay, gameplay,
-    # placeholder, load mask, pos x, pos y, property count (name and value lines), properties
+    # placeholder, load mask, pos x, pos y, [scale x, y: mask bits 2, 4], property count (name and
+    # value lines), properties
     lines = [type_name, 0, 0, -1, oid, node, gameplay_name != ""]
     if gameplay_name != "":
         lines.append(gameplay_name)
-    lines += [False, 0, x, y, 2 * len(props)]
+    lines += [False, 0, x, y] if scale is None else [False, 6, x, y, scale[0], scale[1]]
+    lines += [2 * len(props)]
     for prop_name, value in props:
         lines += [prop_name, value]
     return lines
@@ -146,15 +148,109 @@ def enemy_objects():
             obj("GameClasses.SpawnerMarsh", 8, "monsters\\spawner_marshhopper", "", 3400, 100,
                 [("TimeBetweenSpawns", 2.0), ("MaxAlive", 2)])]
 
-objects = [obj("GameClasses.EnvObj", 1, "level1\\ground", "", 0, 0, [("CollOn", True)]),
-           obj("HeroWarp", 2, "rectVol", "", 0, 100, [("HeroStart", True)]),
-           obj("DamageVolume", 6, "level1\\damagevol", "", -600, 50),
-           obj("GameClasses.FxSparkLists", 3, "fxsparklist", "", 0, 0),
-           obj("GameClasses.FxListSpecial", 4, "fxsparklist", "", 0, 0),
-           obj("GameClasses.FxDecalLists", 5, "fxdecallist", "", 0, 0)] + enemy_objects()
-objects += pickup_objects()
-write(name_path("levels", "level1", ".level"),
-      [0.15, 0] + CAM +
-      [100 + len(PICKUPS), 1, 1,                                   # object id counter, layer id counter, layers
-       "EditLayer", 0, "Layer0", True, 0, 0, 0, 1, 0, len(objects)] +
-      sum(objects, []))
+# ---------------------------------------------------------------------------------------------
+# Levels. Each level is a list of objects; `place` gives each the next free id of its level and
+# returns it (for links). Every story level has a floor, the hero start (x 0), and its exit at
+# EXIT_X; what the level holds in between is placed by the sections below, each in its own
+# x band: dialog, movies, music 200..1500; level objects 1500..4000; enemies 4000..6000;
+# bosses 6000..7800.
+STORY_LEVELS = ["level1", "level2", "level2more", "level3", "level4", "egyptboss", "level5",
+                "level6", "level7", "level8", "level9", "hamsterboss", "level10", "level11",
+                "level12", "level13", "level14", "finalboss"]     # NewGameMenu.levelStrNames
+CHALLENGE_LEVELS = ["challenge" + str(i) for i in range(1, 13)]  # ChallengeMenu.challengeStrNames
+EXIT_X = 8000
+levels = {}
+next_ids = {}
+exits = {}        # level -> id of its exit (LoadLevelVolume)
+
+def place(level, type_name, node, gameplay_name, x, y, props=(), scale=None):
+    oid = next_ids[level]
+    next_ids[level] += 1
+    levels[level].append(obj(type_name, oid, node, gameplay_name, x, y, props, scale))
+    return oid
+
+def new_level(level, first_id=1):
+    """A level with the effect lists every action level holds."""
+    levels[level] = []
+    next_ids[level] = first_id
+    for type_name, node in [("GameClasses.FxSparkLists", "fxsparklist"),
+                            ("GameClasses.FxListSpecial", "fxsparklist"),
+                            ("GameClasses.FxDecalLists", "fxdecallist")]:
+        place(level, type_name, node, "", 0, 0)
+
+def write_level(level):
+    objects = levels[level]
+    write(name_path("levels", level, ".level"),
+          [0.15, 0] + CAM +
+          [next_ids[level], 1, 1,                                   # object id counter, layer id counter, layers
+           "EditLayer", 0, "Layer0", True, 0, 0, 0, 1, 0, len(objects)] +
+          sum(objects, []))
+
+# level1: the first level's own objects (ids as they were), then the chain gives it its exit.
+levels["level1"] = [obj("GameClasses.EnvObj", 1, "level1\\ground", "", 0, 0, [("CollOn", True)]),
+                    obj("HeroWarp", 2, "rectVol", "", 0, 100, [("HeroStart", True)]),
+                    obj("DamageVolume", 6, "level1\\damagevol", "", -600, 50),
+                    obj("GameClasses.FxSparkLists", 3, "fxsparklist", "", 0, 0),
+                    obj("GameClasses.FxListSpecial", 4, "fxsparklist", "", 0, 0),
+                    obj("GameClasses.FxDecalLists", 5, "fxdecallist", "", 0, 0)] + enemy_objects()
+levels["level1"] += pickup_objects()
+next_ids["level1"] = 100 + len(PICKUPS)
+
+
+def story_levels():
+    """Story levels (NewGameMenu.levelStrNames): floor pieces, the hero start, and the exit that
+    loads the next level."""
+    for level in STORY_LEVELS[1:]:
+        new_level(level)
+        for x in range(0, EXIT_X + 1, 8000):
+            place(level, "GameClasses.EnvObj", "level1\\ground", "", x, 0, [("CollOn", True)])
+        place(level, "HeroWarp", "rectVol", "", 0, 100, [("HeroStart", True)])
+    for i, level in enumerate(STORY_LEVELS[:-1]):
+        x = 4500 if level == "level1" else EXIT_X
+        exit_id = next_ids[level]
+        exits[level] = place(level, "LoadLevelVolume", "rectVol", "", x, 200,
+                             [("NewLevelName", STORY_LEVELS[i + 1]), ("ChangeLevelLink", exit_id)],
+                             (2, 4))
+
+
+def challenge_levels():
+    """Challenge levels (ChallengeMenu.challengeStrNames)."""
+    pass
+
+
+def enemies_part1():
+    """Soldiers, biomechs, gnarrs, dinos, chimputees, gollems, horses, worms and their spawners
+    (band x 4000..5000 of a story level)."""
+    pass
+
+
+def enemies_part2():
+    """Fleas, vuvus, kamikazes, scarabs, caterfighters, spiders, fireballs and their spawners
+    (band x 5000..6000 of a story level)."""
+    pass
+
+
+def bosses():
+    """Bosses, their beacons and boss volumes (band x 6000..7800)."""
+    pass
+
+
+def level_objects():
+    """Scenery, machinery and volumes (band x 1500..4000)."""
+    pass
+
+
+def dialog_movies_music():
+    """Dialog, movies, subtitles and music volumes (band x 200..1500)."""
+    pass
+
+
+story_levels()
+challenge_levels()
+enemies_part1()
+enemies_part2()
+bosses()
+level_objects()
+dialog_movies_music()
+for level in levels:
+    write_level(level)
