@@ -149,30 +149,36 @@ def enemy_objects():
                 [("TimeBetweenSpawns", 2.0), ("MaxAlive", 2)])]
 
 # ---------------------------------------------------------------------------------------------
-# Levels. Each level is a list of objects; `place` gives each the next free id of its level and
-# returns it (for links). Every story level has a floor, the hero start (x 0), and its exit at
+# Levels. Each level is a list of objects; `place` gives each the next free id of its section in its
+# level and returns it (for links). Every story level has a floor, the hero start (x 0), and its exit at
 # EXIT_X; what the level holds in between is placed by the sections below, each in its own
 # x band: dialog, movies, music 200..1500; level objects 1500..4000; enemies 4000..6000;
-# bosses 6000..7800.
+# bosses 6000..7800. Each section numbers its objects from its own base (begin_section below).
 STORY_LEVELS = ["level1", "level2", "level2more", "level3", "level4", "egyptboss", "level5",
                 "level6", "level7", "level8", "level9", "hamsterboss", "level10", "level11",
                 "level12", "level13", "level14", "finalboss"]     # NewGameMenu.levelStrNames
 CHALLENGE_LEVELS = ["challenge" + str(i) for i in range(1, 13)]  # ChallengeMenu.challengeStrNames
 EXIT_X = 8000
 levels = {}
-next_ids = {}
+next_ids = {}     # (level, section's first id) -> next free id
+section_base = 1  # each section numbers its objects from its own base: ids stay put when
+                  # another section places more
 exits = {}        # level -> id of its exit (LoadLevelVolume)
 
+def begin_section(base):
+    global section_base
+    section_base = base
+
 def place(level, type_name, node, gameplay_name, x, y, props=(), scale=None):
-    oid = next_ids[level]
-    next_ids[level] += 1
+    key = (level, section_base)
+    oid = next_ids.get(key, section_base)
+    next_ids[key] = oid + 1
     levels[level].append(obj(type_name, oid, node, gameplay_name, x, y, props, scale))
     return oid
 
-def new_level(level, first_id=1):
+def new_level(level):
     """A level with the effect lists every action level holds."""
     levels[level] = []
-    next_ids[level] = first_id
     for type_name, node in [("GameClasses.FxSparkLists", "fxsparklist"),
                             ("GameClasses.FxListSpecial", "fxsparklist"),
                             ("GameClasses.FxDecalLists", "fxdecallist")]:
@@ -182,7 +188,8 @@ def write_level(level):
     objects = levels[level]
     write(name_path("levels", level, ".level"),
           [0.15, 0] + CAM +
-          [next_ids[level], 1, 1,                                   # object id counter, layer id counter, layers
+          # object id counter, layer id counter, layers
+          [max(n for (l, _), n in next_ids.items() if l == level), 1, 1,
            "EditLayer", 0, "Layer0", True, 0, 0, 0, 1, 0, len(objects)] +
           sum(objects, []))
 
@@ -194,7 +201,7 @@ levels["level1"] = [obj("GameClasses.EnvObj", 1, "level1\\ground", "", 0, 0, [("
                     obj("GameClasses.FxListSpecial", 4, "fxsparklist", "", 0, 0),
                     obj("GameClasses.FxDecalLists", 5, "fxdecallist", "", 0, 0)] + enemy_objects()
 levels["level1"] += pickup_objects()
-next_ids["level1"] = 100 + len(PICKUPS)
+next_ids[("level1", 1)] = 100 + len(PICKUPS)
 
 
 def story_levels():
@@ -207,7 +214,7 @@ def story_levels():
         place(level, "HeroWarp", "rectVol", "", 0, 100, [("HeroStart", True)])
     for i, level in enumerate(STORY_LEVELS[:-1]):
         x = 4500 if level == "level1" else EXIT_X
-        exit_id = next_ids[level]
+        exit_id = next_ids[(level, 1)]
         exits[level] = place(level, "LoadLevelVolume", "rectVol", "", x, 200,
                              [("NewLevelName", STORY_LEVELS[i + 1]), ("ChangeLevelLink", exit_id)],
                              (2, 4))
@@ -246,11 +253,17 @@ def dialog_movies_music():
 
 
 story_levels()
+begin_section(1)
 challenge_levels()
+begin_section(1000)
 enemies_part1()
+begin_section(2000)
 enemies_part2()
+begin_section(3000)
 bosses()
+begin_section(4000)
 level_objects()
+begin_section(5000)
 dialog_movies_music()
 for level in levels:
     write_level(level)

@@ -46,6 +46,21 @@ public class LevelTests : IDisposable
         game.StartNewGameReal(ChooseLevelMenu.levelStrNames[0], false);
     }
 
+    // Starts the named level as Choose level starts it (in place of level1).
+    internal static void StartLevel(string name)
+    {
+        game.LoadState = MidGame.LOAD_STATE.MENU_LOAD_AND_PREP;
+        game.StartNewGameReal(name, false);
+    }
+
+    // The first object of the running action level that is a T, or null.
+    internal static T FindFirst<T>() where T : GameObj
+    {
+        T found = null;
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (found == null && o is T) found = (T)o; });
+        return found;
+    }
+
     public void Dispose()
     {
         MidGame.optionsFileName = oldNames[0];
