@@ -247,9 +247,65 @@ def level_objects():
     pass
 
 
+def music_cue(level):
+    return level[0].upper() + level[1:] + "Music"      # in cues.txt with the category Music
+
+
+def talk(level, x, talking_index, infos, link=-1, actors=(), force_fade=False):
+    """A MovieDirectorVolume (the hero walks into it: scale 2, 4) running the HUD's talk
+    `talking_index` (HudObj.talkingParts) along a chain of MovieInfoVolumes (x offset, travel,
+    wait, drive ms), with its actors in slots 1.. and the exit it hands on to; a DialogVolume marks
+    the same place."""
+    next_id = next_ids.get((level, section_base), section_base)
+    ids = list(range(next_id, next_id + len(infos)))
+    for i, (dx, travel, wait, drive) in enumerate(infos):
+        place(level, "GameClasses.MovieInfoVolume", "rectVol", "", x + dx, 200,
+              [("NextMovieInfoLink", ids[i + 1] if i + 1 < len(ids) else -1), ("TravelTime", travel),
+               ("WaitTime", wait), ("DriveTime", drive)])
+    props = [("StartMovieInfoLink", ids[0]), ("TalkingIndex", talking_index),
+             ("LoadLevelVolumeLink", link), ("DoForceFadeOut", force_fade)]
+    props += [("MovieActorLink" + str(i + 1), a) for i, a in enumerate(actors)]
+    place(level, "GameClasses.DialogVolume", "rectVol", "", x, 200, scale=(2, 4))
+    return place(level, "GameClasses.MovieDirectorVolume", "rectVol", "", x, 200, props, (2, 4))
+
+
+def movie_actors(level, x):
+    """The General (slot 1) and three others, cheering on clip 1 (clips 0 idle, 1 cheer, 2 big
+    cheer); the kamikazes spark from their hair joints."""
+    return [place(level, type_name, node, node, x + 80 * i, 100)
+            for i, (type_name, node) in enumerate([
+                ("GameClasses.MovieActor", "movies\\general"), ("MovieActorKami", "movies\\kami"),
+                ("GameClasses.MovieActorFemi", "movies\\femi"), ("GameClasses.MovieActor", "movies\\general")])]
+
+
 def dialog_movies_music():
     """Dialog, movies, subtitles and music volumes (band x 200..1500)."""
-    pass
+    draw_node("movies\\general")
+    draw_node("movies\\kami", [(340, 0, 0, 100), (341, 0, 0, 100)])
+    draw_node("movies\\femi", [(460, 0, 0, 100), (461, 0, 0, 100)])
+    for node in ["movies\\general", "movies\\kami", "movies\\femi"]:
+        gameplay(node, node, 3)
+    for level in STORY_LEVELS:
+        # The level's music: a sound volume playing its music cue once (not faded by distance),
+        # and a music volume turning the action music on.
+        place(level, "GameClasses.SoundVolume", "rectVol", "", 200, 100,
+              [("SoundName", music_cue(level)), ("DoLoop", False)])
+        place(level, "GameClasses.MusicObjVolume", "rectVol", "", 200, 100, [("TurnOnAction", True)],
+              (2, 4))
+    # The level intros of the string tables (talks 0, 8 and 9): the camera pans to the info volume
+    # and back while the heads talk; the level goes on after the last line.
+    talk("level1", 1300, 0, [(0, 500, 1000, 0)])
+    talk("level2", 400, 8, [(0, 500, 1000, 0)])
+    talk("level3", 400, 9, [(0, 500, 1000, 0)])
+    # The General's first talk (10) in level2: the hero is driven on, the camera pans over the
+    # actors, and the level goes on.
+    talk("level2", 1000, 10, [(200, 1000, 1000, 1000), (-200, 1000, 1000, 0)],
+         actors=movie_actors("level2", 1100))
+    place("level2", "SubtitlesMovieDraw", "fxsparklist", "", 1000, 100)
+    # "General6, level 3 crushed" (15) ends level3: after its last line the screen fades and the
+    # level's exit loads the next level.
+    talk("level3", 1400, 15, [(0, 1000, 600000, 0)], exits["level3"],
+         movie_actors("level3", 1200), True)
 
 
 story_levels()

@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using System.Text;
+using GameClasses;
+using Microsoft.Xna.Framework;
+using SSGame;
+using Xunit;
+
+/// <summary>
+/// The story levels' talks (MovieDirectorVolume with a HUD talk), movies with actors and the
+/// levels' music volumes. Needs a display.
+/// </summary>
+public class DialogMovieMusicTests : IDisposable
+{
+    private LevelTests levelTests = new LevelTests();
+    private static SSMain game { get { return LevelTests.game; } }
+
+    // The player who pressed start at the title (the HUD reads that pad's buttons to advance a talk).
+    public DialogMovieMusicTests()
+    {
+        MenuBase.menuPlayerIndex = 0;
+    }
+
+    public void Dispose()
+    {
+        MenuBase.menuPlayerIndex = -1;
+        levelTests.Dispose();
+    }
+
+    // Puts the hero at x (the camera on it) and lets the volume there start its talk.
+    private static HeroObj HeroAt(float x)
+    {
+        HeroObj hero = game.playerList[0];
+        hero.PosSam = new Vector2(x, 100);
+        game.camInfo.Pos = -hero.PosSam;
+        LevelTests.LevelFrames(30);
+        return hero;
+    }
+
+    // Waits for the line to be shown (frames slide in 500 ms, text fades in 800 ms), then presses
+    // the menus key once.
+    private static void NextLine()
+    {
+        LevelTests.LevelFrames(90);
+        LevelTests.LevelFrames(1, HeroObj.controlConfig[0].keyMenus);
+    }
+
+    private static MovieActor Actor(MovieDirectorVolume director, int slot)
+    {
+        return director.movieActors[slot];
+    }
+
+    [Fact]
+    public void WalkingIntoTheTalkShowsItsLinesOneByOneAndGivesTheHeroBack()
+    {
+        HeroAt(1300);
+        HudObj hud = HudObj.staticHud;
+        Assert.True(MidGame.MoviePlaying);
+        Assert.True(hud.TalkingWholeActive);
+        Assert.Equal(0, hud.TalkingWholeIndex);
+        for (int line = 1; line < 7; line++)
+        {
+            NextLine();
+            Assert.Equal(line, hud.TalkingBitIndex);
+        }
+        NextLine();
+        Assert.False(hud.TalkingWholeActive);
+        LevelTests.LevelFrames(200);
+        Assert.False(MidGame.MoviePlaying);
+        Vector2 at = game.playerList[0].PosSam;
+        Assert.True(LevelTests.LevelFrames(30, HeroObj.controlConfig[0].keyMoveRight).X > at.X + 1);
+    }
+
+    [Fact]
+    public void PressesWhileALineFadesInDoNotSkipIt()
+    {
+        HeroAt(1300);
+        LevelTests.LevelFrames(35);                  // frames in, the first line fading in
+        LevelTests.LevelFrames(1, HeroObj.controlConfig[0].keyMenus);
+        Assert.Equal(0, HudObj.staticHud.TalkingBitIndex);
+        NextLine();
+        Assert.Equal(1, HudObj.staticHud.TalkingBitIndex);
+    }
+
+    [Fact]
+    public void MovieDrivesTheHeroAndItsActorsAndTheLevelGoesOn()
+    {
+        LevelTests.StartLevel("level2");
+        HeroObj hero = HeroAt(1000);
+        MovieDirectorVolume director = null;
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is MovieDirectorVolume d && d.InUse()) director = d; });
+        Assert.True(MidGame.MoviePlaying);
+        Assert.Equal(1, Actor(director, 1).CurrentAnimIndex());       // the General talks
+        Assert.Equal(0, Actor(director, 2).CurrentAnimIndex());
+        NextLine();                                                   // all the others cheer
+        Assert.Equal(0, Actor(director, 1).CurrentAnimIndex());
+        Assert.Equal(1, Actor(director, 3).CurrentAnimIndex());
+        Assert.True(hero.PosSam.X > 1100);                           // driven to the first stop
+        for (int line = 2; line < 14; line++)
+            NextLine();
+        LevelTests.LevelFrames(300);
+        Assert.False(MidGame.MoviePlaying);
+        Assert.Null(game.nextLevelStr);
+    }
+
+    [Fact]
+    public void MovieEndsIntoTheExitItLinks()
+    {
+        LevelTests.StartLevel("level3");
+        HeroAt(1400);
+        Assert.Equal(15, HudObj.staticHud.TalkingWholeIndex);
+        for (int line = 0; line < 5; line++)
+            NextLine();
+        Assert.Null(game.nextLevelStr);
+        LevelTests.LevelFrames(80);                                   // the screen fades 1000 ms
+        Assert.Equal("level4", game.nextLevelStr);
+    }
+
+    [Fact]
+    public void EachLevelsMusicVolumeStartsItsMusicCue()
+    {
+        game.FileManAccess.LoadAudio("Kitty.xgs", "Wave Bank.xwb", "Sound Bank.xsb");
+        game.debugSoundOn = true;
+        try
+        {
+            LevelTests.StartLevel("level2more");
+            LevelTests.LevelFrames(2);
+            SoundVolume music = LevelTests.FindFirst<SoundVolume>();
+            Assert.Equal("Level2moreMusic", music.SoundName);
+            MemoryStream saved = new MemoryStream();
+            music.QuickSave(new BinaryWriter(saved));
+            Assert.EndsWith("True\r\n", Encoding.ASCII.GetString(saved.ToArray()));   // played
+        }
+        finally
+        {
+            game.debugSoundOn = false;
+        }
+    }
+}
