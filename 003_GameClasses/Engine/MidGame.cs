@@ -751,6 +751,11 @@ public class MidGame : LowGame
     {
         TryActionLevelDestroy();
         BossCurrent = null;
+        // A movie that hands on to a level exit ends in the old level: the new one starts with
+        // the hero's controls (as ReturnToTitleMenu clears them).
+        MoviePlaying = false;
+        NonHeroMoviePlaying = false;
+        MenuMoviePlaying = false;
         Level.specialCamOnly = false;
         camInfo.Reset();
         nextLevelStr = null;

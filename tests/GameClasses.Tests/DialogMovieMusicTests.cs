@@ -114,6 +114,9 @@ public class DialogMovieMusicTests : IDisposable
         Assert.Null(game.nextLevelStr);
         LevelTests.LevelFrames(80);                                   // the screen fades 1000 ms
         Assert.Equal("level4", game.nextLevelStr);
+        game.RunOneFrame();                                           // the next level loads
+        Assert.Equal("level4", game.actionLevel.Name);
+        Assert.False(MidGame.MoviePlaying);                           // with the hero's controls
     }
 
     [Fact]
