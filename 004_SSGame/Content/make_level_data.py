@@ -251,7 +251,7 @@ def music_cue(level):
     return level[0].upper() + level[1:] + "Music"      # in cues.txt with the category Music
 
 
-def talk(level, x, talking_index, infos, link=-1, actors=(), force_fade=False):
+def talk(level, x, talking_index, infos, link=-1, actors=(), force_fade=False, y=200):
     """A MovieDirectorVolume (the hero walks into it: scale 2, 4) running the HUD's talk
     `talking_index` (HudObj.talkingParts) along a chain of MovieInfoVolumes (x offset, travel,
     wait, drive ms), with its actors in slots 1.. and the exit it hands on to; a DialogVolume marks
@@ -259,14 +259,14 @@ def talk(level, x, talking_index, infos, link=-1, actors=(), force_fade=False):
     next_id = next_ids.get((level, section_base), section_base)
     ids = list(range(next_id, next_id + len(infos)))
     for i, (dx, travel, wait, drive) in enumerate(infos):
-        place(level, "GameClasses.MovieInfoVolume", "rectVol", "", x + dx, 200,
+        place(level, "GameClasses.MovieInfoVolume", "rectVol", "", x + dx, y,
               [("NextMovieInfoLink", ids[i + 1] if i + 1 < len(ids) else -1), ("TravelTime", travel),
                ("WaitTime", wait), ("DriveTime", drive)])
     props = [("StartMovieInfoLink", ids[0]), ("TalkingIndex", talking_index),
              ("LoadLevelVolumeLink", link), ("DoForceFadeOut", force_fade)]
     props += [("MovieActorLink" + str(i + 1), a) for i, a in enumerate(actors)]
-    place(level, "GameClasses.DialogVolume", "rectVol", "", x, 200, scale=(2, 4))
-    return place(level, "GameClasses.MovieDirectorVolume", "rectVol", "", x, 200, props, (2, 4))
+    place(level, "GameClasses.DialogVolume", "rectVol", "", x, y, scale=(2, 4))
+    return place(level, "GameClasses.MovieDirectorVolume", "rectVol", "", x, y, props, (2, 4))
 
 
 def movie_actors(level, x):
@@ -293,8 +293,9 @@ def dialog_movies_music():
         place(level, "GameClasses.MusicObjVolume", "rectVol", "", 200, 100, [("TurnOnAction", True)],
               (2, 4))
     # The level intros of the string tables (talks 0, 8 and 9): the camera pans to the info volume
-    # and back while the heads talk; the level goes on after the last line.
-    talk("level1", 1300, 0, [(0, 500, 1000, 0)])
+    # and back while the heads talk; the level goes on after the last line. level1's is above its
+    # pickups (y 400..800), off the walk over them.
+    talk("level1", 1300, 0, [(0, 500, 1000, 0)], y=600)
     talk("level2", 400, 8, [(0, 500, 1000, 0)])
     talk("level3", 400, 9, [(0, 500, 1000, 0)])
     # The General's first talk (10) in level2: the hero is driven on, the camera pans over the

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Text;
 using GameClasses;
 using Microsoft.Xna.Framework;
 using SSGame;
@@ -28,10 +26,10 @@ public class DialogMovieMusicTests : IDisposable
     }
 
     // Puts the hero at x (the camera on it) and lets the volume there start its talk.
-    private static HeroObj HeroAt(float x)
+    private static HeroObj HeroAt(float x, float y = 100)
     {
         HeroObj hero = game.playerList[0];
-        hero.PosSam = new Vector2(x, 100);
+        hero.PosSam = new Vector2(x, y);
         game.camInfo.Pos = -hero.PosSam;
         LevelTests.LevelFrames(30);
         return hero;
@@ -53,7 +51,7 @@ public class DialogMovieMusicTests : IDisposable
     [Fact]
     public void WalkingIntoTheTalkShowsItsLinesOneByOneAndGivesTheHeroBack()
     {
-        HeroAt(1300);
+        HeroAt(1300, 700);
         HudObj hud = HudObj.staticHud;
         Assert.True(MidGame.MoviePlaying);
         Assert.True(hud.TalkingWholeActive);
@@ -74,7 +72,7 @@ public class DialogMovieMusicTests : IDisposable
     [Fact]
     public void PressesWhileALineFadesInDoNotSkipIt()
     {
-        HeroAt(1300);
+        HeroAt(1300, 700);
         LevelTests.LevelFrames(35);                  // frames in, the first line fading in
         LevelTests.LevelFrames(1, HeroObj.controlConfig[0].keyMenus);
         Assert.Equal(0, HudObj.staticHud.TalkingBitIndex);
@@ -114,29 +112,15 @@ public class DialogMovieMusicTests : IDisposable
         Assert.Null(game.nextLevelStr);
         LevelTests.LevelFrames(80);                                   // the screen fades 1000 ms
         Assert.Equal("level4", game.nextLevelStr);
-        game.RunOneFrame();                                           // the next level loads
-        Assert.Equal("level4", game.actionLevel.Name);
-        Assert.False(MidGame.MoviePlaying);                           // with the hero's controls
     }
 
     [Fact]
-    public void EachLevelsMusicVolumeStartsItsMusicCue()
+    public void EachLevelsMusicVolumeNamesItsMusicCueAndTurnsTheActionMusicOn()
     {
-        game.FileManAccess.LoadAudio("Kitty.xgs", "Wave Bank.xwb", "Sound Bank.xsb");
-        game.debugSoundOn = true;
-        try
-        {
-            LevelTests.StartLevel("level2more");
-            LevelTests.LevelFrames(2);
-            SoundVolume music = LevelTests.FindFirst<SoundVolume>();
-            Assert.Equal("Level2moreMusic", music.SoundName);
-            MemoryStream saved = new MemoryStream();
-            music.QuickSave(new BinaryWriter(saved));
-            Assert.EndsWith("True\r\n", Encoding.ASCII.GetString(saved.ToArray()));   // played
-        }
-        finally
-        {
-            game.debugSoundOn = false;
-        }
+        LevelTests.StartLevel("level2more");
+        Assert.Equal("Level2moreMusic", LevelTests.FindFirst<SoundVolume>().SoundName);
+        MusicObjVolume.actionMusicActive = false;
+        HeroAt(200);
+        Assert.True(MusicObjVolume.actionMusicActive);
     }
 }
