@@ -294,8 +294,8 @@ def dialog_movies_music():
               (2, 4))
     # The level intros of the string tables (talks 0, 8 and 9): the camera pans to the info volume
     # and back while the heads talk; the level goes on after the last line. level1's is above its
-    # pickups (y 400..800), off the walk over them.
-    talk("level1", 1300, 0, [(0, 500, 1000, 0)], y=600)
+    # pickups (y 200..600): off the walk over them, the hero jumps into it.
+    talk("level1", 1300, 0, [(0, 500, 1000, 0)], y=400)
     talk("level2", 400, 8, [(0, 500, 1000, 0)])
     talk("level3", 400, 9, [(0, 500, 1000, 0)])
     # The General's first talk (10) in level2: the hero is driven on, the camera pans over the

@@ -26,13 +26,21 @@ public class DialogMovieMusicTests : IDisposable
     }
 
     // Puts the hero at x (the camera on it) and lets the volume there start its talk.
-    private static HeroObj HeroAt(float x, float y = 100)
+    private static HeroObj HeroAt(float x)
     {
         HeroObj hero = game.playerList[0];
-        hero.PosSam = new Vector2(x, y);
+        hero.PosSam = new Vector2(x, 100);
         game.camInfo.Pos = -hero.PosSam;
         LevelTests.LevelFrames(30);
         return hero;
+    }
+
+    // level1's talk is above its pickups: the hero jumps into it.
+    private static void JumpAt(float x)
+    {
+        HeroAt(x);
+        LevelTests.LevelFrames(20, HeroObj.controlConfig[0].keyJump);
+        LevelTests.LevelFrames(30);
     }
 
     // Waits for the line to be shown (frames slide in 500 ms, text fades in 800 ms), then presses
@@ -51,7 +59,7 @@ public class DialogMovieMusicTests : IDisposable
     [Fact]
     public void WalkingIntoTheTalkShowsItsLinesOneByOneAndGivesTheHeroBack()
     {
-        HeroAt(1300, 700);
+        JumpAt(1300);
         HudObj hud = HudObj.staticHud;
         Assert.True(MidGame.MoviePlaying);
         Assert.True(hud.TalkingWholeActive);
@@ -72,7 +80,7 @@ public class DialogMovieMusicTests : IDisposable
     [Fact]
     public void PressesWhileALineFadesInDoNotSkipIt()
     {
-        HeroAt(1300, 700);
+        JumpAt(1300);
         LevelTests.LevelFrames(35);                  // frames in, the first line fading in
         LevelTests.LevelFrames(1, HeroObj.controlConfig[0].keyMenus);
         Assert.Equal(0, HudObj.staticHud.TalkingBitIndex);
