@@ -303,6 +303,17 @@ def dialog_movies_music():
     talk("level2", 1000, 10, [(200, 1000, 1000, 1000), (-200, 1000, 1000, 0)],
          actors=movie_actors("level2", 1100))
     place("level2", "SubtitlesMovieDraw", "fxsparklist", "", 1000, 100)
+    # The General's Gnaar talk (13) in level2more, started by a gnarr (GnarrMovie: red blood joints
+    # 252, 253; body hit as an enemy; GnarrBase.ANIMS) running into its trigger volume on its way to
+    # the hero; after the trigger it runs on to its disappear volume and vanishes.
+    draw_node("movies\\gnarr", [(252, 0, 0, 100), (253, 0, 0, 100)],
+              [coll_rect(0, 16, 0, 150, 100, 150, 0)])
+    gameplay("movies\\gnarr", "movies\\gnarr", 12, 10)
+    director = talk("level2more", 700, 13, [(300, 1000, 1000, 0)], actors=movie_actors("level2more", 800))
+    trigger = place("level2more", "GameClasses.Volume", "rectVol", "", 1100, 100, scale=(2, 4))
+    gone = place("level2more", "GameClasses.Volume", "rectVol", "", 1450, 100, scale=(2, 4))
+    place("level2more", "GnarrMovie", "movies\\gnarr", "movies\\gnarr", 1300, 100,
+          [("SpecTriggerLink", director), ("SpecTriggerVolLink", trigger), ("DisappearVolLink", gone)])
     # "General6, level 3 crushed" (15) ends level3: after its last line the screen fades and the
     # level's exit loads the next level.
     talk("level3", 1400, 15, [(0, 1000, 600000, 0)], exits["level3"],

@@ -123,6 +123,23 @@ public class DialogMovieMusicTests : IDisposable
     }
 
     [Fact]
+    public void GnarrRunningIntoItsTriggerStartsTheMovieAndVanishesInItsDisappearVolume()
+    {
+        LevelTests.StartLevel("level2more");
+        GnarrMovie gnarr = LevelTests.FindFirst<GnarrMovie>();
+        game.playerList[0].PosSam = new Vector2(300, 100);                // left of the talk
+        game.camInfo.Pos = -new Vector2(800, 100);
+        LevelTests.LevelFrames(50);                                       // it runs at the hero
+        Assert.False(MidGame.MoviePlaying);
+        LevelTests.LevelFrames(20);
+        Assert.True(MidGame.MoviePlaying);
+        Assert.Equal(13, HudObj.staticHud.TalkingWholeIndex);
+        Assert.False(gnarr.Deleted);
+        LevelTests.LevelFrames(60);                                       // and runs off
+        Assert.True(gnarr.Deleted);
+    }
+
+    [Fact]
     public void EachLevelsMusicVolumeNamesItsMusicCueAndTurnsTheActionMusicOn()
     {
         LevelTests.StartLevel("level2more");
