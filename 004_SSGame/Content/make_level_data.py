@@ -204,20 +204,34 @@ levels["level1"] += pickup_objects()
 next_ids[("level1", 1)] = 100 + len(PICKUPS)
 
 
+# Secrets per story level (SecretsMenu.levelSecrets): level N owns the numbers N*10 and up.
+SECRET_COUNTS = [9, 4, 3, 4, 5, 1, 4, 4, 5, 4, 5, 1, 4, 3, 4, 3, 2, 1]
+
 def story_levels():
-    """Story levels (NewGameMenu.levelStrNames): floor pieces, the hero start, and the exit that
-    loads the next level."""
+    """Story levels (NewGameMenu.levelStrNames): floor pieces, the hero start, the exit that
+    loads the next level (finalboss: the GameEndingVolume), and left of the start the level's
+    secrets: MessageVolumes with a SecretIndex (finding one unlocks it; a start from the Secrets
+    menu puts the hero there)."""
+    warps = {"level1": 2}
     for level in STORY_LEVELS[1:]:
         new_level(level)
         for x in range(0, EXIT_X + 1, 8000):
             place(level, "GameClasses.EnvObj", "level1\\ground", "", x, 0, [("CollOn", True)])
-        place(level, "HeroWarp", "rectVol", "", 0, 100, [("HeroStart", True)])
+        warps[level] = place(level, "HeroWarp", "rectVol", "", 0, 100, [("HeroStart", True)])
     for i, level in enumerate(STORY_LEVELS[:-1]):
         x = 4500 if level == "level1" else EXIT_X
         exit_id = next_ids[(level, 1)]
+        # The player must be inside this volume and the ChangeLevelVol (itself); the hero of the
+        # next level starts at its HeroStart warp, as no load volume there is its arrival (-1).
         exits[level] = place(level, "LoadLevelVolume", "rectVol", "", x, 200,
-                             [("NewLevelName", STORY_LEVELS[i + 1]), ("ChangeLevelLink", exit_id)],
+                             [("NewLevelName", STORY_LEVELS[i + 1]), ("ChangeLevelLink", exit_id),
+                              ("StartHeroWarpLink", warps[level]), ("NewLoadVolId", -1)],
                              (2, 4))
+    place("finalboss", "GameClasses.GameEndingVolume", "rectVol", "", EXIT_X, 200, (), (2, 4))
+    for n, level in enumerate(STORY_LEVELS):
+        for k in range(SECRET_COUNTS[n]):
+            place(level, "GameClasses.MessageVolume", "rectVol", "", -2000 + 150 * k, 200,
+                  [("SecretIndex", n * 10 + k)], (1, 4))
 
 
 def challenge_levels():
