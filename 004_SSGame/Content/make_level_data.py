@@ -206,6 +206,7 @@ next_ids[("level1", 1)] = 100 + len(PICKUPS)
 
 # Secrets per story level (SecretsMenu.levelSecrets): level N owns the numbers N*10 and up.
 SECRET_COUNTS = [9, 4, 3, 4, 5, 1, 4, 4, 5, 4, 5, 1, 4, 3, 4, 3, 2, 1]
+game_ending = {}  # finalboss -> id of its GameEndingVolume (a trigger: links may wait on it)
 
 def story_levels():
     """Story levels (NewGameMenu.levelStrNames): floor pieces, the hero start, the exit that
@@ -227,7 +228,7 @@ def story_levels():
                              [("NewLevelName", STORY_LEVELS[i + 1]), ("ChangeLevelLink", exit_id),
                               ("StartHeroWarpLink", warps[level]), ("NewLoadVolId", -1)],
                              (2, 4))
-    place("finalboss", "GameClasses.GameEndingVolume", "rectVol", "", EXIT_X, 200, (), (2, 4))
+    game_ending["finalboss"] = place("finalboss", "GameClasses.GameEndingVolume", "rectVol", "", EXIT_X, 200, (), (2, 4))
     for n, level in enumerate(STORY_LEVELS):
         for k in range(SECRET_COUNTS[n]):
             place(level, "GameClasses.MessageVolume", "rectVol", "", -2000 + 150 * k, 200,

@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using Game;
+using GameClasses;
+using Microsoft.Xna.Framework;
+using SSGame;
+using Xunit;
+
+/// <summary>
+/// The 18 story levels: each exit loads the next level, unlocks it and saves it; the secrets left
+/// of each start. Needs a display.
+/// </summary>
+public class StoryLevelTests : IDisposable
+{
+    private LevelTests levelTests = new LevelTests();
+    private static SSMain game { get { return LevelTests.game; } }
+
+    public void Dispose()
+    {
+        levelTests.Dispose();
+    }
+
+    // Puts the hero at pos with the camera on it (objects update near the camera).
+    private static void HeroAt(Vector2 pos)
+    {
+        game.playerList[0].PosSam = pos;
+        game.camInfo.Pos = -pos;
+    }
+
+    private static MessageVolume SecretVolume(int secretIndex)
+    {
+        MessageVolume found = null;
+        GameObj.RecursiveCall(game.actionLevel.GameObjList,
+                              o => { if (o is MessageVolume m && m.SecretIndex == secretIndex) found = m; });
+        return found;
+    }
+
+    [Fact]
+    public void ExitVolumeLoadsTheNextLevelAndSavesItsUnlockAndTheContinueLevel()
+    {
+        MidGame.levelsUnlocked[1] = false;
+        LoadLevelVolume exit = LevelTests.FindFirst<LoadLevelVolume>();
+        HeroAt(exit.Pos);
+        LevelTests.LevelFrames(10);
+        Assert.Equal("level2", game.nextLevelStr);
+
+        // The game's own frame runs the queued level change.
+        FrameTime frameTime = new FrameTime();
+        frameTime.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+        game.GameUpdate(frameTime);
+        Assert.Equal("level2", game.currentLevelStr);
+        Assert.Equal("level2more", LevelTests.FindFirst<LoadLevelVolume>().NewLevelName);
+        Assert.NotNull(game.playerList[0]);
+
+        // Read back as the next start reads it: the unlock from Options.sav, Continue's level
+        // from Persist.sav.
+        MidGame.levelsUnlocked[1] = false;
+        game.LoadGameData();
+        Assert.True(MidGame.levelsUnlocked[1]);
+        Assert.True(game.loadValid);
+        Assert.Equal("level2", game.loadedLevelStr);
+    }
+
+    [Fact]
+    public void EveryStoryLevelStartsTheHeroAndChainsToTheNextOrEndsTheGame()
+    {
+        string[] names = ChooseLevelMenu.levelStrNames;
+        for (int i = 0; i < names.Length; i++)
+        {
+            LevelTests.StartLevel(names[i]);
+            Assert.Equal(names[i], game.currentLevelStr);
+            Assert.True(game.HeroLevelActive, names[i]);
+            LevelTests.LevelFrames(5);
+            LoadLevelVolume exit = LevelTests.FindFirst<LoadLevelVolume>();
+            if (i < names.Length - 1)
+            {
+                Assert.Equal(names[i + 1], exit.NewLevelName);
+            }
+            else
+            {
+                Assert.Null(exit);
+                GameEndingVolume ending = LevelTests.FindFirst<GameEndingVolume>();
+                HeroAt(ending.Pos);
+                LevelTests.LevelFrames(2);
+                Assert.True(ending.isActive());
+            }
+        }
+    }
+
+    [Fact]
+    public void FoundSecretIsSavedAndStartsItsLevelAtTheSecret()
+    {
+        LevelTests.StartLevel("level2");
+        int secret = (int)SecretsMenu.SECRETS.GUN_STASH;
+        game.secretsUnlocked[secret] = false;
+        MessageVolume volume = SecretVolume(secret);
+        HeroAt(volume.Pos);
+        LevelTests.LevelFrames(3);
+        game.secretsUnlocked[secret] = false;
+        game.LoadGameData();
+        Assert.True(game.secretsUnlocked[secret]);
+
+        // As SecretDetailMenu starts it: the level, with the hero at that secret.
+        game.StartNewGameReal("level2", false, secret);
+        Assert.True(game.isSecretLoad);
+        Assert.Equal(SecretVolume(secret).Pos, game.playerList[0].PosSam);
+    }
+}
