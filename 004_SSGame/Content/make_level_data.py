@@ -230,6 +230,9 @@ def story_levels():
                              (2, 4))
     game_ending["finalboss"] = place("finalboss", "GameClasses.GameEndingVolume", "rectVol", "", EXIT_X, 200, (), (2, 4))
     for n, level in enumerate(STORY_LEVELS):
+        # The floor at x 0 stops colliding once the camera is beyond its update range: a piece
+        # of it lies under the secrets.
+        place(level, "GameClasses.EnvObj", "level1\\ground", "", -1400, 0, [("CollOn", True)])
         for k in range(SECRET_COUNTS[n]):
             place(level, "GameClasses.MessageVolume", "rectVol", "", -2000 + 150 * k, 200,
                   [("SecretIndex", n * 10 + k)], (1, 4))

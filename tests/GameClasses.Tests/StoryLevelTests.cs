@@ -3,6 +3,7 @@ using System.IO;
 using Game;
 using GameClasses;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using SSGame;
 using Xunit;
 
@@ -93,9 +94,10 @@ public class StoryLevelTests : IDisposable
         LevelTests.StartLevel("level2");
         int secret = (int)SecretsMenu.SECRETS.GUN_STASH;
         game.secretsUnlocked[secret] = false;
+        // Walked into from the right, on the floor left of the start.
         MessageVolume volume = SecretVolume(secret);
-        HeroAt(volume.Pos);
-        LevelTests.LevelFrames(3);
+        HeroAt(volume.Pos + new Vector2(400, 0));
+        LevelTests.LevelFrames(150, Keys.A);
         game.secretsUnlocked[secret] = false;
         game.LoadGameData();
         Assert.True(game.secretsUnlocked[secret]);
