@@ -216,9 +216,12 @@ def story_levels():
     warps = {"level1": 2}
     for level in STORY_LEVELS[1:]:
         new_level(level)
-        for x in range(0, EXIT_X + 1, 8000):
+        # A floor piece collides only while the camera is within its update range (1300): one
+        # every 2000.
+        for x in range(0, EXIT_X + 1, 2000):
             place(level, "GameClasses.EnvObj", "level1\\ground", "", x, 0, [("CollOn", True)])
         warps[level] = place(level, "HeroWarp", "rectVol", "", 0, 100, [("HeroStart", True)])
+    place("level1", "GameClasses.EnvObj", "level1\\ground", "", 4500, 0, [("CollOn", True)])
     for i, level in enumerate(STORY_LEVELS[:-1]):
         x = 4500 if level == "level1" else EXIT_X
         exit_id = next_ids[(level, 1)]

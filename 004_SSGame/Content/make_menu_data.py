@@ -57,11 +57,13 @@ gameplay("hero\\reticule", "hero\\reticule", clips("hero\\reticule", ["down", "u
 gameplay("hero\\healthpup1", "hero\\piepickup", clips("hero\\healthpup1", ["float", "pickedup", "no_grab"]))
 gameplay("Selector", "Selector", clips("Selector", ["spin"]))
 
-# The front level: one layer holding the MenuTitle.
+# The front level: one layer holding the MenuTitle, always updated (A_U) wherever the game's
+# camera is, so the pause and death menus it holds answer in every part of an action level.
 write(name_path("levels", "front", ".level"),
       [0.15, 0] + CAM +
       [1, 1, 1,                                   # object id counter, layer id counter, layers
-       "EditLayer", 0, "Layer0", True, 0, 0, 0, 1, 0, 1,  # layer: id, name, updated, x, y, depth, depthY, props, children
+       "EditLayer", 0, "Layer0", True, 0, 0, 0, 1,  # layer: id, name, updated, x, y, depth, depthY,
+       2, "A_U", True, 1,                         # props (name and value lines), children
        "MenuTitle", 0, 0, -1,                     # type, two empty byte blocks, blend not set
        0, "menus\\ingame_title", True, "menus\\ingame_title", False,  # id, draw node, gameplay, placeholder
        0, 0, 0, 0])                               # load mask, pos x, pos y, props

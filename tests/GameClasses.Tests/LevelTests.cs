@@ -78,7 +78,7 @@ public class LevelTests : IDisposable
         game.currentKeyboardState = new KeyboardState();
     }
 
-    private static FrameTime NewFrameTime()
+    internal static FrameTime NewFrameTime()
     {
         FrameTime frameTime = new FrameTime();
         frameTime.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));

@@ -89,6 +89,29 @@ public class StoryLevelTests : IDisposable
     }
 
     [Fact]
+    public void HeroStandsOnTheFloorAndEscapePausesFarFromTheStart()
+    {
+        LevelTests.StartLevel("level2");
+        HeroAt(new Vector2(6900, 100));
+        Assert.InRange(LevelTests.LevelFrames(120).Y, 0f, 99f);
+        MenuPause pause = game.frontMenuLevel.MenuTitleAccess.pauseMenu;
+        // The menu's frames as SSMain runs them, then with Escape newly pressed.
+        foreach (Keys key in new[] { Keys.None, Keys.Escape })
+        {
+            game.lastKeyboardState = new KeyboardState();
+            game.currentKeyboardState = new KeyboardState(key);
+            FrameTime frameTime = LevelTests.NewFrameTime();
+            game.frontMenuLevel.GameUpdate(frameTime, true);
+            game.frontMenuLevel.GamePostUpdate(frameTime, true);
+            game.frontMenuLevel.GameUpdateReset();
+        }
+        Assert.True(game.FrameTimeAccess.Paused);
+        game.currentKeyboardState = new KeyboardState();
+        pause.CurrentState = MenuBase.STATES.INACTIVE;
+        game.FrameTimeAccess.Unpause();
+    }
+
+    [Fact]
     public void FoundSecretIsSavedAndStartsItsLevelAtTheSecret()
     {
         LevelTests.StartLevel("level2");
