@@ -322,8 +322,10 @@ public class Level : LowObj
 
         midGame.StopAllVibration();
         // All objects get LevelDestroy before any are deleted, so destroy hooks can still reach
-        // their neighbours; deletion then runs in reverse order.
-        GameObj.RecursiveCall(this.GameObjList, RecursiveLevelDestroyCallback);
+        // their neighbours; deletion then runs in reverse order. Dead (deleted) objects get it too:
+        // a killed enemy's LevelDestroy frees the static pools it made, which the rebuilt level
+        // must make again so its objects get the same ids.
+        RecursiveLevelDestroyAll(this.GameObjList);
         GameObj.RecursiveCallReverseOrder(this.GameObjList, RecursiveLevelDeleteCallback);
         gameObjList = null;
 
@@ -332,9 +334,13 @@ public class Level : LowObj
         ContentMan = null;
     }
 
-    private void RecursiveLevelDestroyCallback(GameObj gameObj)
+    private static void RecursiveLevelDestroyAll(GameObj gameObj)
     {
-        gameObj.LevelDestroyWrap();
+        for (; gameObj != null; gameObj = gameObj.Next)
+        {
+            gameObj.LevelDestroyWrap();
+            RecursiveLevelDestroyAll(gameObj.StartChild);
+        }
     }
 
     private void RecursiveLevelDeleteCallback(GameObj gameObj)
