@@ -1136,13 +1136,15 @@ public class MidGame : LowGame
     }
 
     /// <summary>
-    /// Loads the newest save (quick or auto) made in the current level; false when there is none.
+    /// Loads the newest save (quick or auto) made in the current level, or from the title (Continue)
+    /// in the level of the game being continued (loadPersistData reads it); false when there is none.
     /// </summary>
     public bool QuickLoadGameData()
     {
+        string levelName = actionLevelRunning ? currentLevelStr : loadedLevelStr;
         foreach (QuickSave save in getListofQuickSaves())
         {
-            if (save.LevelName == currentLevelStr)
+            if (save.LevelName == levelName)
             {
                 return save.load(this);
             }
@@ -1302,7 +1304,7 @@ public class MidGame : LowGame
             using (BinaryReader sr = new BinaryReader(File.OpenRead(persistFileName)))
             {
                 checkSaveVersion = AnimNode.ReadString(sr);
-                AnimNode.ReadString(sr);
+                loadedLevelStr = AnimNode.ReadString(sr);
                 AnimNode.ReadIntInternational(sr);
                 heroPersist.loadPersistInternal(sr, this);
                 if (AnimNode.ReadBoolInternational(sr) == true && Enemy.dialogRepeater != null)

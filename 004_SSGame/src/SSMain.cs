@@ -1289,6 +1289,9 @@ namespace SSGame
                         }
                     }
                 }
+                // Each frame starts from a cleared back buffer, so nothing of a closed menu or
+                // message stays on screen.
+                graphics.GraphicsDevice.Clear(Color.Black);
                 HudObj.UpdateViewAdd( graphics );
                 LowGame.SpriteBatchBegin();
                 if (actionLevel != null && (activeMenu == null || activeMenu.ActionLevelCanDraw() == true))

@@ -227,6 +227,7 @@ namespace Game
         {
             base.resetMenu();
             ChooseLevelMenu.updateNameList();
+            NewGameMenu.updateNameList();
             NewGameButton i;
             Color j, n;
             int p, t;

@@ -64,6 +64,7 @@ namespace GameClasses
             base.resetMenu();
             resetButtons();
             menuTitle = GameClasses.StringsMore.MenuQuicksaves;
+            NewGameMenu.updateNameList();
             Vector2 smallSpacing = new Vector2(0, 40);
             Vector2 bufferSpacing = new Vector2(0, 20);
             Vector2 offset = Vector2.Zero;
