@@ -673,7 +673,7 @@ public class HeroObj : GameObj
 
         for (int i = 0; i < maxGunsPerType; ++i)
         {
-            AllocateWeapon(i + gunIndex, "GameClasses.MachinePistol",
+            AllocateWeapon(i + gunIndex, "TommyGun",
                 heroPersist.gunAmmos[HeroPersist.WEAPON_TOMMYGUN]);
         }
         gunIndex += maxGunsPerType;

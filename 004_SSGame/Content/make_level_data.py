@@ -59,7 +59,7 @@ draw_node("hero\\gunstacker")
 gameplay("hero\\gunstacker", "hero\\gunstacker", 1)
 
 # Guns (HeroGun.ANIMS: 6 clips), with the joints each indexes: tip 2 (laser also 15), stacker.
-for gun, stacker in [("MachinePistol", 36), ("shotgun", 24), ("lasergun", 36),
+for gun, stacker in [("MachinePistol", 36), ("shotgun", 24), ("tommygun", 36), ("lasergun", 36),
                      ("rocketlaunchergun", 20), ("chainsawgun", 20),
                      ("grenadelaunchergun", 20), ("flamethrowergun", 20)]:
     extra = [(15, 0, 0, 0)] if gun == "lasergun" else []

@@ -156,6 +156,77 @@ public class LevelTests : IDisposable
     }
 
     [Fact]
+    public void AQuickSaveStillReachesItsObjectsAfterAnEnemyDiedAndTheLevelWasRebuilt()
+    {
+        Vector2 saved = LevelFrames(120);
+        int heroId = game.playerList[0].id;
+        game.QuickSaveThreaded(false);
+        LevelFrames(30, HeroObj.controlConfig[0].keyMoveRight);
+        // A killed enemy is deleted, so the level's destroy reaches it only as a dead object.
+        FindFirst<FirecrackerSoldier>().Die();
+        Assert.True(game.QuickLoadGameData(0));
+        game.GameUpdate(NewFrameTime());
+        Assert.Equal(heroId, game.playerList[0].id);
+        Assert.Equal(saved, game.playerList[0].PosSam);
+    }
+
+    // The buttons of a menu, in their linked order.
+    private static System.Collections.Generic.List<ButtonBase> Buttons(MenuBase menu)
+    {
+        System.Collections.Generic.List<ButtonBase> list = new System.Collections.Generic.List<ButtonBase>();
+        for (ButtonBase b = menu.StartButton; !list.Contains(b); b = b.getNext(1))
+        {
+            list.Add(b);
+        }
+        return list;
+    }
+
+    private static MenuBase Open(MenuBase menu, Type subMenuType)
+    {
+        MenuChangeButton button = (MenuChangeButton)Buttons(menu).Find(b => b is MenuChangeButton && subMenuType.IsInstanceOfType(((MenuChangeButton)b).changeToMenu));
+        button.onClick();
+        return button.changeToMenu;
+    }
+
+    [Fact]
+    public void PauseLoadGameListsAQuickSaveUnderItsLevelNameAndLoadsIt()
+    {
+        Vector2 saved = LevelFrames(120);
+        game.QuickSaveThreaded(false);
+        LevelFrames(30, HeroObj.controlConfig[0].keyMoveRight);
+        NewGameMenu.cosmeticNames = null;   // as at the program's start
+        MenuPause pause = game.frontMenuLevel.MenuTitleAccess.pauseMenu;
+        Step(pause, Keys.None);
+        Step(pause, Keys.Escape);
+        QuickSaveButton listed = (QuickSaveButton)Open(pause, typeof(LoadQuickSaveMenu)).StartButton;
+        game.RunOneFrame();                 // draws the listed save with its level's name
+        Assert.True(listed.loadQuickSave());
+        game.GameUpdate(NewFrameTime());
+        Assert.Equal(saved, game.playerList[0].PosSam);
+    }
+
+    [Fact]
+    public void ContinueLoadLastQuickSaveLoadsTheNewestSaveOfTheContinuedLevel()
+    {
+        Vector2 saved = LevelFrames(120);
+        game.QuickSaveThreaded(false);
+        game.SavePersistData();
+        game.ReturnToTitleMenu();
+        game.CurrentLevelStr = "";          // as on the title after the program's start
+        MenuTitle title = game.frontMenuLevel.MenuTitleAccess;
+        Step(title, Keys.None);
+        title.frontMenu.resetMenu();
+        MenuBase continueMenu = Open(title.frontMenu, typeof(ContinueMenu));
+        continueMenu.StartButton.onClick();
+        FrameTime wait = new FrameTime();
+        wait.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(300)));
+        continueMenu.Update(wait, 0);
+        game.GameUpdate(NewFrameTime());
+        Assert.Equal(ChooseLevelMenu.levelStrNames[0], game.CurrentLevelStr);
+        Assert.Equal(saved, game.playerList[0].PosSam);
+    }
+
+    [Fact]
     public void EscapePausesAndResumes()
     {
         MenuPause pause = game.frontMenuLevel.MenuTitleAccess.pauseMenu;

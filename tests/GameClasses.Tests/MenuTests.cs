@@ -171,6 +171,18 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
+    public void ALevelsButtonInSecretsOpensItsSecrets()
+    {
+        NewGameMenu.cosmeticNames = null;   // as at the program's start
+        bool wasUnlocked = MidGame.levelsUnlocked[0];
+        MidGame.levelsUnlocked[0] = true;   // as once the first level was played
+        MenuBase secrets = Open(Title.frontMenu, typeof(Game.SecretsMenu));
+        Buttons(secrets).OfType<NewGameButton>().First().onClick();
+        MidGame.levelsUnlocked[0] = wasUnlocked;
+        Assert.Equal(MenuBase.STATES.IN_SUB_MENU, secrets.CurrentState);
+    }
+
+    [Fact]
     public void ExitFromTheFrontMenuQuits()
     {
         MenuBase exit = Open(Title.frontMenu, typeof(ExitMenu));

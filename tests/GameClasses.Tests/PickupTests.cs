@@ -57,6 +57,24 @@ public class PickupTests : IDisposable
     }
 
     [Fact]
+    public void WalkingOverTheTommyGunPickupGivesTheTommyGunWhichFiresItsShotsFromItsAmmoAndItsAmmoPickupRefillsIt()
+    {
+        int index = Hero.GetGunPossibleIndex(HeroPersist.WEAPON_TOMMYGUN);
+        WalkRightTo(365);
+        Assert.True(Hero.HeroPersistAccess.gunsCollected[index]);
+        LevelTests.LevelFrames(1, Keys.D3);
+        LevelTests.LevelFrames(30);
+        Assert.IsType<TommyGun>(Hero.RightGun);
+        int ammo = Hero.RightGun.Ammo.Amount;
+        Shoot(10);
+        Assert.True(MgunShot.shotList.CurrentLiving > 0);
+        int fired = Hero.RightGun.Ammo.Amount;
+        Assert.True(fired < ammo);
+        WalkRightTo(700);
+        Assert.True(Hero.gunsPossible[index].Ammo.Amount > fired);
+    }
+
+    [Fact]
     public void HealthAndArmorPickupsRaiseHealthAndArmor()
     {
         Hero.HeroPersistAccess.health = 50;
