@@ -199,7 +199,12 @@ public class LevelTests : IDisposable
         Step(pause, Keys.None);
         Step(pause, Keys.Escape);
         QuickSaveButton listed = (QuickSaveButton)Open(pause, typeof(LoadQuickSaveMenu)).StartButton;
-        game.RunOneFrame();                 // draws the listed save with its level's name
+        // The list draws each save with its level's name (through this game's sprite batch: another
+        // test class may have put its own in the shared one).
+        LowGame.spriteBatch = new Microsoft.Xna.Framework.Graphics.SpriteBatch(game.GraphicsDevice);
+        LowGame.SpriteBatchBegin();
+        listed.Draw(game.graphics, game.debugDraw, game.camInfo);
+        LowGame.spriteBatch.End();
         Assert.True(listed.loadQuickSave());
         game.GameUpdate(NewFrameTime());
         Assert.Equal(saved, game.playerList[0].PosSam);
