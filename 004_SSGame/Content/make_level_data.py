@@ -220,9 +220,50 @@ def story_levels():
                              (2, 4))
 
 
+# Challenge i (ChallengeMenu index: its button, unlock flag, score slot and the guns HeroObj gives)
+# loads level challengeStrNames[i]: its kind and the ammo of the gun HeroObj gives it (-1: none).
+# Index 1 is the chainsaw one (cheat joystiq), 4 the flamethrower one (cheat cgr), 8 has only the
+# pistol and the jump pad: a race.
+CHALLENGES = [("challenge3", "quota", "ShotgunAmmoPup"), ("challenge1", "quota", None),
+              ("challenge2", "time", "RocketAmmoPup"), ("challenge4", "killtime", "GameClasses.LaserAmmoPup"),
+              ("challenge5", "quota", "GameClasses.FlameAmmoPup"), ("challenge6", "time", "GameClasses.GrenadeAmmoPup"),
+              ("challenge7", "killtime", "MGunAmmoPup"), ("challenge8", "quota", "MGunAmmoPup"),
+              ("challenge9", "race", None), ("challenge10", "time", "ShotgunAmmoPup"),
+              ("challenge11", "race", "GameClasses.LaserAmmoPup"), ("challenge12", "killtime", "RocketAmmoPup")]
+
+
 def challenge_levels():
-    """Challenge levels (ChallengeMenu.challengeStrNames)."""
-    pass
+    """Challenge levels (ChallengeMenu.challengeStrNames): floor, the hero start, the challenge
+    volume at the start (ChallengeId = the menu index) and what its kind needs: kill kinds count
+    the kills of marshhopper spawners linked to a kill tracker; the race ends in a trigger volume
+    at x 3000; the time kind is survived among spawners and soldiers."""
+    for cid, (level, kind, ammo) in enumerate(CHALLENGES):
+        new_level(level)
+        for x in range(-3000, 6001, 3000):
+            place(level, "GameClasses.EnvObj", "level1\\ground", "", x, 0, [("CollOn", True)])
+        place(level, "HeroWarp", "rectVol", "", 0, 100, [("HeroStart", True)])
+        if ammo:
+            place(level, ammo, dict(PICKUPS)[ammo], "", 200, 40)
+        props = [("ChallengeId", cid)]
+        if kind == "race":
+            goal = place(level, "GameClasses.TriggerVolume", "rectVol", "", 3000, 200, [], (2, 4))
+            props += [("RaceTimeLimit", 20000.0), ("GoalVolume", goal)]
+            place(level, "FirecrackerSoldier", "monsters\\Firecracker", "", 1800, 100)
+        else:
+            tracker = place(level, "GameClasses.KillTrackerVolume", "rectVol", "", 0, 200)
+            for x in (-900, 900):
+                place(level, "GameClasses.SpawnerMarsh", "monsters\\spawner_marshhopper", "", x, 100,
+                      [("TimeBetweenSpawns", 2.0), ("MaxAlive", 3), ("KillTracker", tracker)])
+            if kind == "time":
+                props += [("TimeLimit", 30000.0)]
+                place(level, "FirecrackerSoldier", "monsters\\Firecracker", "", 1500, 100)
+            else:
+                props += [("KillQuota", 10)] + ([("KillTimeLimit", 60000.0)] if kind == "killtime" else [])
+            if cid == 4:
+                place(level, "GameClasses.BiomechSmall", "monsters\\biomechsmall", "", 1500, 100)
+        kind_class = {"quota": "GameClasses.ChallengeKillQuota", "killtime": "GameClasses.ChallengeKillTime",
+                      "race": "GameClasses.ChallengeRace", "time": "GameClasses.ChallengeTime"}[kind]
+        place(level, kind_class, "rectVol", "", 0, 200, props)
 
 
 def enemies_part1():
