@@ -239,9 +239,10 @@ def challenge_levels():
     at x 3000; the time kind is survived among spawners and soldiers."""
     for cid, (level, kind, ammo) in enumerate(CHALLENGES):
         new_level(level)
-        for x in range(-3000, 6001, 3000):
-            place(level, "GameClasses.EnvObj", "level1\\ground", "", x, 0, [("CollOn", True)])
+        place(level, "GameClasses.EnvObj", "level1\\ground", "", 0, 0, [("CollOn", True)])
         place(level, "HeroWarp", "rectVol", "", 0, 100, [("HeroStart", True)])
+        for x in (-3000, 3000, 6000):
+            place(level, "GameClasses.EnvObj", "level1\\ground", "", x, 0, [("CollOn", True)])
         if ammo:
             place(level, ammo, dict(PICKUPS)[ammo], "", 200, 40)
         props = [("ChallengeId", cid)]
@@ -264,6 +265,10 @@ def challenge_levels():
         kind_class = {"quota": "GameClasses.ChallengeKillQuota", "killtime": "GameClasses.ChallengeKillTime",
                       "race": "GameClasses.ChallengeRace", "time": "GameClasses.ChallengeTime"}[kind]
         place(level, kind_class, "rectVol", "", 0, 200, props)
+        # As in level1, the floor under the start and the start load first: the hero then lands
+        # on the first frame, whose step also holds the load time.
+        first = levels[level][3:5]
+        levels[level] = first + [o for o in levels[level] if o not in first]
 
 
 def enemies_part1():

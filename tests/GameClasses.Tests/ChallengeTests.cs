@@ -42,6 +42,12 @@ public class ChallengeTests : IDisposable
         ChallengeMenu.levelIndex = index;
         game.LoadState = MidGame.LOAD_STATE.MENU_LOAD_AND_PREP;
         game.StartNewGameReal(ChallengeMenu.challengeStrNames[index], true);
+        // The program's first frame after a load: its step holds the load time (at most 500 ms).
+        FrameTime frameTime = new FrameTime();
+        frameTime.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(500)));
+        game.actionLevel.GameUpdate(frameTime, false);
+        game.actionLevel.GamePostUpdate(frameTime, false);
+        game.actionLevel.GameUpdateReset();
         LevelTests.LevelFrames(2);
         return (T)game.CurrentChallenge;
     }
@@ -55,7 +61,8 @@ public class ChallengeTests : IDisposable
         {
             ChallengeVolumeBase challenge = StartChallenge<ChallengeVolumeBase>(i);
             Assert.Equal(i, challenge.ChallengeId);
-            LevelTests.LevelFrames(60);
+            // The hero lands on the floor (top at y 0) and stays alive.
+            Assert.InRange(LevelTests.LevelFrames(60).Y, 0f, 100f);
             Assert.False(Hero.IsDead());
         }
     }
