@@ -236,7 +236,7 @@ def challenge_levels():
     """Challenge levels (ChallengeMenu.challengeStrNames): floor, the hero start, the challenge
     volume at the start (ChallengeId = the menu index) and what its kind needs: kill kinds count
     the kills of marshhopper spawners linked to a kill tracker; the race ends in a trigger volume
-    at x 3000; the time kind is survived among spawners and soldiers."""
+    at x 3000; the time kind is survived among the spawners."""
     for cid, (level, kind, ammo) in enumerate(CHALLENGES):
         new_level(level)
         place(level, "GameClasses.EnvObj", "level1\\ground", "", 0, 0, [("CollOn", True)])
@@ -248,7 +248,7 @@ def challenge_levels():
         props = [("ChallengeId", cid)]
         if kind == "race":
             goal = place(level, "GameClasses.TriggerVolume", "rectVol", "", 3000, 200, [], (2, 4))
-            props += [("RaceTimeLimit", 20000.0), ("GoalVolume", goal)]
+            props += [("RaceTimeLimit", 30000.0), ("GoalVolume", goal)]
             place(level, "FirecrackerSoldier", "monsters\\Firecracker", "", 1800, 100)
         else:
             tracker = place(level, "GameClasses.KillTrackerVolume", "rectVol", "", 0, 200)
@@ -256,8 +256,7 @@ def challenge_levels():
                 place(level, "GameClasses.SpawnerMarsh", "monsters\\spawner_marshhopper", "", x, 100,
                       [("TimeBetweenSpawns", 2.0), ("MaxAlive", 3), ("KillTracker", tracker)])
             if kind == "time":
-                props += [("TimeLimit", 30000.0)]
-                place(level, "FirecrackerSoldier", "monsters\\Firecracker", "", 1500, 100)
+                props += [("TimeLimit", 20000.0)]
             else:
                 props += [("KillQuota", 10)] + ([("KillTimeLimit", 60000.0)] if kind == "killtime" else [])
             if cid == 4:
