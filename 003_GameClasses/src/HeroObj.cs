@@ -2394,6 +2394,11 @@ public class HeroObj : GameObj
 
                                 SetAttachInfo(cInfo.generalCollHit);
                                 NewGround(cInfo.generalCollHit.HitObj, true);
+                                if (cInfo.generalCollHit.HitObj is Trampoline && !IsDead())
+                                {
+                                    ((Trampoline)cInfo.generalCollHit.HitObj).JumpedOn();
+                                    StartTrampoline();
+                                }
                             }
                         }
                         else if (cInfo.generalCollHit.HitObj != groundInfo.groundObj)

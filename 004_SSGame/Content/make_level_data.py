@@ -242,9 +242,110 @@ def bosses():
     pass
 
 
+def coll_mat(cid, flags, material, x, y, half_x, half_y, bind=0):
+    rect = coll_rect(cid, flags, x, y, half_x, half_y, bind)
+    rect[5] = material
+    return rect
+
+def clip_file(name, frame_end, looping, keys=()):
+    """A clip keying joint 1's Y offset: keys are (frame, y)."""
+    channels = [1, 1, len(keys)] if keys else [0]
+    for frame, y in keys:
+        channels += [frame, 0, y, 0, 1, 1]
+    write(name_path("anims", name, ".anim"), [0, frame_end, looping] + channels)
+
 def level_objects():
-    """Scenery, machinery and volumes (band x 1500..4000)."""
-    pass
+    """Scenery, machinery and volumes (band x 1500..4000): level2 switches, doors, trigger objects
+    and a moving platform; level3 tar, syrup, lava, sliding ground, trampoline and a volcano;
+    level4 camera, checkpoint, message, controls, sound, effect and plain volumes with the ambient
+    animations; level5 a kill tracker that opens a door, a purge volume and a jump pad door."""
+    PLASTIC, LAVA = 10, 11
+    # Doors: a wall on joint 1, which the slide clips lift 900 (SlidingDoor.ANIMS, 5 clips).
+    draw_node("environment\\door", [(1, 0, 0, 0)], [coll_rect(0, SOLID, 0, 450, 40, 450, 1)])
+    door = ["environment\\door_" + str(i) for i in range(5)]
+    write(name_path("gameplay", "environment\\door", ".gameplay"), ["environment\\door", 5] + door)
+    for i, keys in enumerate([[], [(0, 0), (30, 900)], [(0, 900)], [(0, 0), (30, -900)], [(0, -900)]]):
+        clip_file(door[i], 30 if len(keys) == 2 else 1, len(keys) != 2, keys)
+    # Solid objects stood on: their rectangle's top 20 above their position.
+    for node, flags, material in [("environment\\FloorSwitch", SOLID, 3), ("tempground", SOLID, 3),
+                                  ("ground\\movingplatform", SOLID, 3), ("environment\\slidingGround", SOLID, 3),
+                                  ("ground\\trampoline", SOLID, 3), ("environment\\tar", SOLID, PLASTIC),
+                                  ("environment\\Syrup", SOLID, PLASTIC), ("environment\\lava", SOLID, LAVA)]:
+        draw_node(node, [], [coll_mat(0, flags, material, 0, 10, 150, 10)])
+    draw_node("environment\\triggerwall", [], [coll_rect(0, SOLID, 0, 450, 40, 450, 0)])
+    draw_node("environment\\shootswitchmain", [], [coll_rect(0, 16, 0, 300, 40, 300, 0)])
+    for node in ["obstacles\\platform1cap", "Environment\\volcano_explode", "environment\\sand_sun",
+                 "environment\\phoenix", "effects\\checkpointglow", "menus\\subtitleback"]:
+        draw_node(node)
+    for name, count in [("environment\\FloorSwitch", 3), ("environment\\shootswitchmain", 2),
+                        ("ground\\trampoline", 2), ("Environment\\volcano_explode", 2),
+                        ("environment\\tar", 1), ("environment\\Syrup", 1), ("environment\\lava", 1),
+                        ("environment\\sand_sun", 1), ("environment\\phoenix", 2),
+                        ("effects\\checkpointglow", 1), ("menus\\subtitleback", 3)]:
+        gameplay(name, name, count, 30)
+
+    def floor(level):
+        # The story floor stops colliding beyond its update range: a piece under this band.
+        place(level, "GameClasses.EnvObj", "level1\\ground", "", 2750, 0, [("CollOn", True)])
+
+    level = "level2"
+    floor(level)
+    switch = place(level, "FloorSwitch", "environment\\FloorSwitch", "", 1600, 0)
+    place(level, "SlidingDoor", "environment\\door", "", 1800, 0, [("OpenLink1", switch)])
+    shoot = place(level, "CloudberryKingdom.ShootSwitch", "environment\\shootswitchmain", "", 2000, 0)
+    place(level, "SlidingDoor", "environment\\door", "", 2300, 0, [("OpenLink1", shoot)])
+    trigger = place(level, "GameClasses.TriggerVolume", "rectVol", "", 2500, 300, (), (1, 6))
+    place(level, "GameClasses.EnvTriggerMaxilla", "environment\\triggerwall", "", 2700, 0,
+          [("TriggerLink", trigger), ("StartOn", True), ("CollOn", True)])
+    place(level, "GameClasses.EnvTriggerObj", "tempground", "", 2900, 200,
+          [("TriggerLink", trigger), ("CollOn", True)])
+    # The platform loads after its link volumes, which lie behind it (they link up first).
+    first = place(level, "GameClasses.MovingPlatform", "ground\\movingplatform", "", 3150, -10,
+                  [("StartLinkVolLink", next_ids[(level, section_base)] + 1), ("CollOn", True)])
+    place(level, "GameClasses.Low.LinkVolume", "rectVol", "", 3150, -10, [("NextLinkVolumeLink", first + 2)])
+    place(level, "GameClasses.Low.LinkVolume", "rectVol", "", 3750, -10, [("PrevLinkVolumeLink", first + 1)])
+
+    level = "level3"
+    floor(level)
+    for type_name, x in [("GameClasses.Tar", 1700), ("GameClasses.Syrup", 2100), ("GameClasses.Lava", 2500)]:
+        place(level, type_name, "", "", x, 0, [("CollOn", True)])
+    place(level, "GameClasses.SlidingGround", "environment\\slidingGround", "", 2900, 0, [("CollOn", True)])
+    place(level, "GameClasses.Trampoline", "ground\\trampoline", "", 3300, 0)
+    place(level, "GameClasses.Volcano", "Environment\\volcano_explode", "", 3700, 0)
+
+    level = "level4"
+    floor(level)
+    place(level, "CloudberryKingdom.EnvScroll", "DefaultAnimObj", "", 1550, 300)
+    place(level, "GameClasses.EnvAnim", "", "", 1600, 300)
+    plain = place(level, "VolumeSimple", "rectVol", "", 3900, 300, (), (2, 2))
+    place(level, "GameClasses.EnvAnimRange", "", "", 3900, 300, [("RangeVolLink", plain)])
+    place(level, "GameClasses.CamVolume", "rectVol", "", 1800, 300, [("Zoom", 0.5), ("LockToY", True)], (3, 6))
+    checkpoint = place(level, "CloudberryKingdom.CheckpointGlow", "rectVol", "", 2100, 300, (), (1, 6))
+    place(level, "PhoenixSecret", "", "", 2150, 500, [("TriggerLink", checkpoint)])
+    place(level, "GameClasses.MessageVolume", "rectVol", "", 2400, 300, [("MessageIndex", 0)], (1, 6))
+    place(level, "ShowControlsVolume", "rectVol", "", 2700, 300, [("MenuIndex", 6)], (2, 6))
+    place(level, "GameClasses.UpdateModVolume", "rectVol", "", 3000, 300, [("UpdateModifier", 2.0)], (1, 6))
+    place(level, "GameClasses.SoundVolume", "rectVol", "", 3200, 300, [("SoundName", "Switch")], (1, 6))
+    place(level, "FxEmitter", "rectVol", "", 3400, 600, [("TimeBetweenSpawnsMS", 300.0)], (2, 1))
+    place(level, "GameClasses.BugCarpetStart", "rectVol", "", 3600, 50,
+          [("TargetLink", plain), ("TimeBetweenSpawnsMS", 300.0), ("ParticleSpeedStart", 0.2)])
+    place(level, "GameClasses.BuggyControlVolume", "rectVol", "", 3750, 300, (), (1, 6))
+    # Objects load after those placed behind them (Level.GamePostLoad): the carpet fills its path
+    # at load into the special effect list, so one such list lies behind it.
+    place(level, "GameClasses.FxListSpecial", "fxsparklist", "", 0, 0)
+
+    level = "level5"
+    floor(level)
+    tracker = next_ids[(level, section_base)]
+    place(level, "GameClasses.KillTrackerVolume", "rectVol", "", 1700, 300)
+    place(level, "GameClasses.SpawnerMarsh", "monsters\\spawner_marshhopper", "", 1600, 100,
+          [("TimeBetweenSpawns", 1.0), ("MaxAlive", 2), ("MaxSpawned", 2), ("KillTracker", tracker)])
+    place(level, "SlidingDoor", "environment\\door", "", 2000, 0, [("OpenLink1", tracker)])
+    place(level, "GameClasses.SpawnerMarsh", "monsters\\spawner_marshhopper", "", 2300, 100,
+          [("TimeBetweenSpawns", 1.0), ("MaxAlive", 2), ("MaxSpawned", 2)])
+    place(level, "GameClasses.PurgeVolume", "rectVol", "", 3300, 300, (), (1, 6))
+    place(level, "GameClasses.JumppadPup", "hero\\jumppadpup", "", 3500, 40)
+    place(level, "GameClasses.SlidingDoorJumppad", "environment\\door", "", 3800, 0)
 
 
 def dialog_movies_music():
