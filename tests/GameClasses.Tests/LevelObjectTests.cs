@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Reflection;
 using CloudberryKingdom;
 using GameClasses;
 using Microsoft.Xna.Framework;
@@ -97,6 +99,134 @@ public class LevelObjectTests : IDisposable
         Assert.Equal(platform.Pos.X - platformStart, rode - start, 0);
     }
 
+    // The hero's walk speed and health loss over 60 frames walking right from x.
+    private static Vector2 WalkOver(float x)
+    {
+        HeroObj hero = HeroAt(x);
+        float health = hero.Health;
+        float start = hero.PosSam.X;
+        return new Vector2(Walk(60, Right).X - start, health - hero.Health);
+    }
+
+    [Fact]
+    public void TarAndSyrupSlowTheHeroTarAndLavaHurtIt()
+    {
+        LevelTests.StartLevel("level3");
+        Vector2 tar = WalkOver(LevelTests.FindFirst<Tar>().Pos.X - 100);
+        Vector2 syrup = WalkOver(LevelTests.FindFirst<Syrup>().Pos.X - 100);
+        Vector2 lava = WalkOver(LevelTests.FindFirst<Lava>().Pos.X - 100);
+        Vector2 floor = WalkOver(1200);
+        Assert.True(tar.X < floor.X * 0.6f && syrup.X < floor.X * 0.6f);
+        Assert.True(tar.Y > 0 && lava.Y > 0);
+        Assert.Equal(0, syrup.Y);
+        Assert.Equal(0, floor.Y);
+    }
+
+    [Fact]
+    public void SlidingGroundCarriesTheHero()
+    {
+        LevelTests.StartLevel("level3");
+        HeroObj hero = HeroAt(LevelTests.FindFirst<SlidingGround>().Pos.X - 100);
+        float start = hero.PosSam.X;
+        Assert.True(LevelTests.LevelFrames(30).X > start + 50);
+    }
+
+    [Fact]
+    public void TrampolineBouncesTheHero()
+    {
+        LevelTests.StartLevel("level3");
+        Trampoline trampoline = LevelTests.FindFirst<Trampoline>();
+        HeroObj hero = HeroAt(trampoline.Pos.X);
+        float top = hero.PosSam.Y;
+        for (int i = 0; i < 60; i++)
+            top = Math.Max(top, LevelTests.LevelFrames(1).Y);
+        Assert.True(top > 300);
+    }
+
+    // Frames with the camera's per-frame preparation and follow, as SSMain runs them.
+    private static void CamFrames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            game.camInfo.PrepView();
+            LevelTests.LevelFrames(1);
+            FrameTime frameTime = new FrameTime();
+            frameTime.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+            game.camInfo.PostUpdate(frameTime);
+        }
+    }
+
+    [Fact]
+    public void CamVolumeZoomsTheCameraWhileTheHeroIsInside()
+    {
+        LevelTests.StartLevel("level4");
+        CamVolume volume = LevelTests.FindFirst<CamVolume>();
+        HeroAt(volume.Pos.X);
+        CamFrames(120);
+        Assert.Equal(volume.Zoom, game.camInfo.Zoom, 2);
+        Assert.Equal(-volume.Pos.Y, game.camInfo.Pos.Y, 0);
+        HeroAt(volume.Pos.X + 500);
+        CamFrames(120);
+        Assert.True(game.camInfo.Zoom > volume.Zoom + 0.05f);
+    }
+
+    [Fact]
+    public void CheckpointSavesAndDeathRestartsThere()
+    {
+        LevelTests.StartLevel("level4");
+        CheckpointGlow checkpoint = LevelTests.FindFirst<CheckpointGlow>();
+        PhoenixSecret phoenix = LevelTests.FindFirst<PhoenixSecret>();
+        Assert.False(phoenix.DrawOn);
+        float left = checkpoint.Left, right = checkpoint.Right;
+        HeroAt(checkpoint.Pos.X - 200);
+        Walk(40, Right);
+        Assert.True(checkpoint.isActive());
+        Assert.True(File.Exists(MidGame.quickSaveFileName + "0.sav"));
+        game.frontMenuLevel.MenuTitleAccess.pauseMenu.exitPauseSubMenu();
+        LevelTests.LevelFrames(2);
+        Assert.True(phoenix.DrawOn);
+        Walk(60, Right);
+        HeroObj hero = game.playerList[0];
+        DamageInfo damage = new DamageInfo();
+        damage.Setup(1000, hero.Pos, Vector2.UnitY, hero.DrawNode.CollNodes.CollStart, DamageInfo.Style.STATIC, hero);
+        hero.DamageHit(damage);
+        LevelTests.LevelFrames(2);
+        Assert.True(game.playerList[0].IsDead());
+        Assert.True(game.QuickLoadGameData());
+        game.GameUpdate(new FrameTime());
+        // The hero starts again where it entered the checkpoint.
+        Assert.InRange(game.playerList[0].PosSam.X, left, right);
+    }
+
+    [Fact]
+    public void MessageVolumeShowsItsText()
+    {
+        LevelTests.StartLevel("level4");
+        MessageVolume volume = LevelTests.FindFirst<MessageVolume>();
+        FieldInfo text = typeof(HudObj).GetField("hudString", BindingFlags.NonPublic | BindingFlags.Instance);
+        HeroAt(volume.Pos.X - 200);
+        Assert.Equal("", text.GetValue(HudObj.staticHud));
+        Walk(40, Right);
+        Assert.NotEqual("", text.GetValue(HudObj.staticHud));
+    }
+
+    [Fact]
+    public void KillTrackerOpensItsDoorWhenTheSpawnedAreDead()
+    {
+        LevelTests.StartLevel("level5");
+        KillTrackerVolume tracker = LevelTests.FindFirst<KillTrackerVolume>();
+        HeroObj hero = HeroAt(tracker.Pos.X - 200);
+        HeroObj.Invincible = true;
+        LevelTests.LevelFrames(60);
+        Assert.False(tracker.isActive());
+        Assert.True(Walk(100, Right).X < 2000);
+        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+        LevelTests.LevelFrames(600);
+        game.currentGamePadStates[0] = new GamePadState();
+        HeroObj.Invincible = false;
+        Assert.True(tracker.isActive());
+        Assert.True(Walk(100, Right).X > 2100);
+    }
     [Theory]
     [InlineData("level2")]
     [InlineData("level3")]
