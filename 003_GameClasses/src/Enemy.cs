@@ -244,6 +244,8 @@ public class Enemy : GameObj
             float dist = 0f;
             while (link != null)
             {
+                // Dying moves the node to the dead list: the next living one is taken first.
+                GameObjLinkNode next = link.next;
                 if (link.obj != null)
                 {
                     dist = Vector2.Distance(firstHero.Pos, link.obj.Pos);
@@ -253,7 +255,7 @@ public class Enemy : GameObj
                         enemy.DieByPurge();
                     }
                 }
-                link = link.next;
+                link = next;
             }
             link = objList.Dead.head;
             dist = 0f;

@@ -227,6 +227,35 @@ public class LevelObjectTests : IDisposable
         Assert.True(tracker.isActive());
         Assert.True(Walk(100, Right).X > 2100);
     }
+    [Fact]
+    public void PurgeVolumeKillsTheEnemiesLeftBehind()
+    {
+        LevelTests.StartLevel("level5");
+        PurgeVolume purge = LevelTests.FindFirst<PurgeVolume>();
+        HeroObj.Invincible = true;
+        HeroAt(2100);
+        LevelTests.LevelFrames(150);
+        HeroObj.Invincible = false;
+        Assert.True(Marshhopper.ObjListAccess.CurrentLiving > 0);
+        HeroAt(purge.Pos.X);
+        Assert.True(purge.isActive());
+        Assert.Equal(0, Marshhopper.ObjListAccess.CurrentLiving);
+    }
+
+    [Fact]
+    public void JumppadDoorOpensOnceTheHeroHoldsTheJumppad()
+    {
+        LevelTests.StartLevel("level5");
+        SlidingDoorJumppad door = LevelTests.FindFirst<SlidingDoorJumppad>();
+        HeroObj hero = HeroAt(door.Pos.X - 150);
+        Assert.False(hero.HeroPersistAccess.jumppadAvailable);
+        Assert.True(Walk(60, Right).X < door.Pos.X);
+        HeroAt(LevelTests.FindFirst<JumppadPup>().Pos.X - 100);
+        Walk(30, Right);
+        Assert.True(hero.HeroPersistAccess.jumppadAvailable);
+        Assert.True(Walk(100, Right).X > door.Pos.X + 100);
+    }
+
     [Theory]
     [InlineData("level2")]
     [InlineData("level3")]
