@@ -290,14 +290,16 @@ def level_objects():
 
     level = "level2"
     floor(level)
-    switch = place(level, "FloorSwitch", "environment\\FloorSwitch", "", 1600, 0)
-    place(level, "SlidingDoor", "environment\\door", "", 1800, 0, [("OpenLink1", switch)])
-    shoot = place(level, "CloudberryKingdom.ShootSwitch", "environment\\shootswitchmain", "", 2000, 0)
+    # A target ahead of the hero (shot on the way: its door is the second), a floor switch and
+    # the two doors.
+    shoot = place(level, "CloudberryKingdom.ShootSwitch", "environment\\shootswitchmain", "", 1550, 0)
+    switch = place(level, "FloorSwitch", "environment\\FloorSwitch", "", 1800, 0)
+    place(level, "SlidingDoor", "environment\\door", "", 2000, 0, [("OpenLink1", switch)])
     place(level, "SlidingDoor", "environment\\door", "", 2300, 0, [("OpenLink1", shoot)])
     trigger = place(level, "GameClasses.TriggerVolume", "rectVol", "", 2500, 300, (), (1, 6))
     place(level, "GameClasses.EnvTriggerMaxilla", "environment\\triggerwall", "", 2700, 0,
           [("TriggerLink", trigger), ("StartOn", True), ("CollOn", True)])
-    place(level, "GameClasses.EnvTriggerObj", "tempground", "", 2900, 200,
+    place(level, "GameClasses.EnvTriggerObj", "tempground", "", 2900, 400,
           [("TriggerLink", trigger), ("CollOn", True)])
     # The platform loads after its link volumes, which lie behind it (they link up first).
     first = place(level, "GameClasses.MovingPlatform", "ground\\movingplatform", "", 3150, -10,

@@ -59,18 +59,18 @@ public class LevelObjectTests : IDisposable
     public void FloorSwitchOpensItsDoorAndTheShotSwitchOpensTheNext()
     {
         LevelTests.StartLevel("level2");
+        // The floor switch's door lets the hero by; the next door holds until the target the hero
+        // passed on the way is shot.
         HeroAt(1300);
-        // The floor switch's door lets the hero by; the next door holds until the switch it passed is
-        // shot.
         float stopped = Walk(200, Right).X;
         Assert.True(LevelTests.FindFirst<FloorSwitch>().isActive());
-        Assert.InRange(stopped, 1900, 2260);
-        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, -Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+        Assert.InRange(stopped, 2100, 2260);
+        HeroAt(1300);
+        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
         LevelTests.LevelFrames(150);
         game.currentGamePadStates[0] = new GamePadState();
         Assert.True(LevelTests.FindFirst<ShootSwitch>().isActive());
-        LevelTests.LevelFrames(60);
-        Assert.True(Walk(100, Right).X > 2400);
+        Assert.True(Walk(250, Right).X > 2400);
     }
 
     [Fact]
@@ -269,7 +269,10 @@ public class LevelObjectTests : IDisposable
     {
         LevelTests.StartLevel(level);
         HeroObj hero = HeroAt(1400);
-        for (int i = 0; i < 16; i++)
+        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+        LevelTests.LevelFrames(150);
+        game.currentGamePadStates[0] = new GamePadState();
+        for (int i = 0; i < 30; i++)
         {
             LevelTests.LevelFrames(30, HeroObj.controlConfig[0].keyMoveRight);
             Console.WriteLine(level + " x " + hero.PosSam + " health " + hero.Health);
