@@ -255,27 +255,4 @@ public class LevelObjectTests : IDisposable
         Assert.True(hero.HeroPersistAccess.jumppadAvailable);
         Assert.True(Walk(100, Right).X > door.Pos.X + 100);
     }
-
-    [Theory]
-    [InlineData("level2")]
-    [InlineData("level3")]
-    [InlineData("level4")]
-    [InlineData("level5")]
-    [InlineData("level2")]
-    [InlineData("level3")]
-    [InlineData("level4")]
-    [InlineData("level5")]
-    public void Explore(string level)
-    {
-        LevelTests.StartLevel(level);
-        HeroObj hero = HeroAt(1400);
-        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 1, HeroObj.controlConfig[0].buttonShoot);
-        LevelTests.LevelFrames(150);
-        game.currentGamePadStates[0] = new GamePadState();
-        for (int i = 0; i < 30; i++)
-        {
-            LevelTests.LevelFrames(30, HeroObj.controlConfig[0].keyMoveRight);
-            Console.WriteLine(level + " x " + hero.PosSam + " health " + hero.Health);
-        }
-    }
 }
