@@ -286,8 +286,9 @@ public class SlidingDoor : GameObj
             StopSound(ref moveSound);
             moveSound = PlaySoundFull("DoorStoneSmall");
             // Volume starts at zero and is set by SetVolume on the next sliding frame, which stops
-            // a full-volume blip when the door is far away.
-            moveSound.SetVariable("setVolume", 0f);
+            // a full-volume blip when the door is far away. With sound off there is no cue.
+            if (moveSound != null)
+                moveSound.SetVariable("setVolume", 0f);
             this.CurrentState = SlidingDoor.STATES.SLIDE_OPEN;
         }
     }
@@ -299,7 +300,8 @@ public class SlidingDoor : GameObj
         {
             StopSound(ref moveSound);
             moveSound = PlaySoundFull("DoorStoneSmall");
-            moveSound.SetVariable("setVolume", 0f);
+            if (moveSound != null)
+                moveSound.SetVariable("setVolume", 0f);
             this.CurrentState = SlidingDoor.STATES.SLIDE_CLOSED;
         }
     }

@@ -327,7 +327,8 @@ def level_objects():
     place(level, "GameClasses.MessageVolume", "rectVol", "", 2400, 300, [("MessageIndex", 0)], (1, 6))
     place(level, "ShowControlsVolume", "rectVol", "", 2700, 300, [("MenuIndex", 6)], (2, 6))
     place(level, "GameClasses.UpdateModVolume", "rectVol", "", 3000, 300, [("UpdateModifier", 2.0)], (1, 6))
-    place(level, "GameClasses.SoundVolume", "rectVol", "", 3200, 300, [("SoundName", "Switch")], (1, 6))
+    place(level, "GameClasses.SoundVolume", "rectVol", "", 3200, 300,
+          [("SoundName", "Switch"), ("DoLoop", False)], (1, 6))
     place(level, "FxEmitter", "rectVol", "", 3400, 600, [("TimeBetweenSpawnsMS", 300.0)], (2, 1))
     place(level, "GameClasses.BugCarpetStart", "rectVol", "", 3600, 50,
           [("TargetLink", plain), ("TimeBetweenSpawnsMS", 300.0), ("ParticleSpeedStart", 0.2)])

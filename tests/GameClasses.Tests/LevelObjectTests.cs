@@ -17,25 +17,18 @@ public class LevelObjectTests : IDisposable
     private LevelTests levelTests = new LevelTests();
     private static SSMain game { get { return LevelTests.game; } }
 
-    // Doors and volumes play their cues as the program does, with its sound bank.
+    private CamInfo oldCamInfo = CamInfo.thisCamInfo;
+
+    // The volumes drive the camera of the game they run in.
     public LevelObjectTests()
     {
-        if (game.FileManAccess.soundBank == null)
-            game.FileManAccess.LoadAudio("Kitty.xgs", "Wave Bank.xwb", "Sound Bank.xsb");
-        game.debugSoundOn = true;
+        CamInfo.thisCamInfo = game.camInfo;
     }
 
     public void Dispose()
     {
-        game.debugSoundOn = false;
+        CamInfo.thisCamInfo = oldCamInfo;
         levelTests.Dispose();
-    }
-
-    private static GameObj Find(int id)
-    {
-        GameObj found = null;
-        game.actionLevel.FindGameObj(id, ref found);
-        return found;
     }
 
     // Puts the hero at x, the camera on it, and lets the hero land.
