@@ -1,0 +1,251 @@
+using System;
+using System.IO;
+using System.Reflection;
+using CloudberryKingdom;
+using GameClasses;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SSGame;
+using Xunit;
+
+/// <summary>
+/// The level objects and volumes of the story levels (x 1500..4000 of level2..level5).
+/// Needs a display.
+/// </summary>
+public class LevelObjectTests : IDisposable
+{
+    private LevelTests levelTests = new LevelTests();
+    private static SSMain game { get { return LevelTests.game; } }
+
+    private CamInfo oldCamInfo = CamInfo.thisCamInfo;
+
+    // The volumes drive the camera of the game they run in.
+    public LevelObjectTests()
+    {
+        CamInfo.thisCamInfo = game.camInfo;
+    }
+
+    public void Dispose()
+    {
+        CamInfo.thisCamInfo = oldCamInfo;
+        levelTests.Dispose();
+    }
+
+    // Puts the hero at x, the camera on it, and lets the hero land.
+    private static HeroObj HeroAt(float x)
+    {
+        HeroObj hero = game.playerList[0];
+        hero.PosSam = new Vector2(x, 100);
+        game.camInfo.Pos = -hero.PosSam;
+        LevelTests.LevelFrames(30);
+        return hero;
+    }
+
+    private static Vector2 Walk(int frames, Keys key)
+    {
+        return LevelTests.LevelFrames(frames, key);
+    }
+
+    private static Keys Right { get { return HeroObj.controlConfig[0].keyMoveRight; } }
+
+    [Fact]
+    public void FloorSwitchOpensItsDoorAndTheShotSwitchOpensTheNext()
+    {
+        LevelTests.StartLevel("level2");
+        // The floor switch's door lets the hero by; the next door holds until the target the hero
+        // passed on the way is shot.
+        HeroAt(1300);
+        float stopped = Walk(200, Right).X;
+        Assert.True(LevelTests.FindFirst<FloorSwitch>().isActive());
+        Assert.InRange(stopped, 2100, 2260);
+        HeroAt(1300);
+        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+        LevelTests.LevelFrames(150);
+        game.currentGamePadStates[0] = new GamePadState();
+        Assert.True(LevelTests.FindFirst<ShootSwitch>().isActive());
+        Assert.True(Walk(250, Right).X > 2400);
+    }
+
+    [Fact]
+    public void TriggerVolumeHidesTheWallAndShowsThePlatform()
+    {
+        LevelTests.StartLevel("level2");
+        EnvTriggerObj platform = LevelTests.FindFirst<EnvTriggerMaxilla>();
+        HeroAt(2350);
+        Assert.False(LevelTests.FindFirst<TriggerVolume>().isActive());
+        Walk(100, Right);
+        Assert.True(LevelTests.FindFirst<TriggerVolume>().isActive());
+        Assert.False(platform.DrawOn);
+        Assert.True(Walk(60, Right).X > 2800);
+    }
+
+    [Fact]
+    public void HeroRidesTheMovingPlatform()
+    {
+        LevelTests.StartLevel("level2");
+        MovingPlatform platform = LevelTests.FindFirst<MovingPlatform>();
+        HeroObj hero = HeroAt(platform.Pos.X);
+        float start = hero.PosSam.X;
+        float platformStart = platform.Pos.X;
+        float rode = LevelTests.LevelFrames(60).X;
+        Assert.True(rode - start > 100);
+        Assert.Equal(platform.Pos.X - platformStart, rode - start, 0);
+    }
+
+    // The hero's walk speed and health loss over 60 frames walking right from x.
+    private static Vector2 WalkOver(float x)
+    {
+        HeroObj hero = HeroAt(x);
+        float health = hero.Health;
+        float start = hero.PosSam.X;
+        return new Vector2(Walk(60, Right).X - start, health - hero.Health);
+    }
+
+    [Fact]
+    public void TarAndSyrupSlowTheHeroTarAndLavaHurtIt()
+    {
+        LevelTests.StartLevel("level3");
+        Vector2 tar = WalkOver(LevelTests.FindFirst<Tar>().Pos.X - 100);
+        Vector2 syrup = WalkOver(LevelTests.FindFirst<Syrup>().Pos.X - 100);
+        Vector2 lava = WalkOver(LevelTests.FindFirst<Lava>().Pos.X - 100);
+        Vector2 floor = WalkOver(1200);
+        Assert.True(tar.X < floor.X * 0.6f && syrup.X < floor.X * 0.6f);
+        Assert.True(tar.Y > 0 && lava.Y > 0);
+        Assert.Equal(0, syrup.Y);
+        Assert.Equal(0, floor.Y);
+    }
+
+    [Fact]
+    public void SlidingGroundCarriesTheHero()
+    {
+        LevelTests.StartLevel("level3");
+        HeroObj hero = HeroAt(LevelTests.FindFirst<SlidingGround>().Pos.X - 100);
+        float start = hero.PosSam.X;
+        Assert.True(LevelTests.LevelFrames(30).X > start + 50);
+    }
+
+    [Fact]
+    public void TrampolineBouncesTheHero()
+    {
+        LevelTests.StartLevel("level3");
+        Trampoline trampoline = LevelTests.FindFirst<Trampoline>();
+        HeroObj hero = HeroAt(trampoline.Pos.X);
+        float top = hero.PosSam.Y;
+        for (int i = 0; i < 60; i++)
+            top = Math.Max(top, LevelTests.LevelFrames(1).Y);
+        Assert.True(top > 300);
+    }
+
+    // Frames with the camera's per-frame preparation and follow, as SSMain runs them.
+    private static void CamFrames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            game.camInfo.PrepView();
+            LevelTests.LevelFrames(1);
+            FrameTime frameTime = new FrameTime();
+            frameTime.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+            game.camInfo.PostUpdate(frameTime);
+        }
+    }
+
+    [Fact]
+    public void CamVolumeZoomsTheCameraWhileTheHeroIsInside()
+    {
+        LevelTests.StartLevel("level4");
+        CamVolume volume = LevelTests.FindFirst<CamVolume>();
+        HeroAt(volume.Pos.X);
+        CamFrames(120);
+        Assert.Equal(volume.Zoom, game.camInfo.Zoom, 2);
+        Assert.Equal(-volume.Pos.Y, game.camInfo.Pos.Y, 0);
+        HeroAt(volume.Pos.X + 500);
+        CamFrames(120);
+        Assert.True(game.camInfo.Zoom > volume.Zoom + 0.05f);
+    }
+
+    [Fact]
+    public void CheckpointSavesAndDeathRestartsThere()
+    {
+        LevelTests.StartLevel("level4");
+        CheckpointGlow checkpoint = LevelTests.FindFirst<CheckpointGlow>();
+        PhoenixSecret phoenix = LevelTests.FindFirst<PhoenixSecret>();
+        Assert.False(phoenix.DrawOn);
+        float left = checkpoint.Left, right = checkpoint.Right;
+        HeroAt(checkpoint.Pos.X - 200);
+        Walk(40, Right);
+        Assert.True(checkpoint.isActive());
+        Assert.True(File.Exists(MidGame.quickSaveFileName + "0.sav"));
+        game.frontMenuLevel.MenuTitleAccess.pauseMenu.exitPauseSubMenu();
+        LevelTests.LevelFrames(2);
+        Assert.True(phoenix.DrawOn);
+        Walk(60, Right);
+        HeroObj hero = game.playerList[0];
+        DamageInfo damage = new DamageInfo();
+        damage.Setup(1000, hero.Pos, Vector2.UnitY, hero.DrawNode.CollNodes.CollStart, DamageInfo.Style.STATIC, hero);
+        hero.DamageHit(damage);
+        LevelTests.LevelFrames(2);
+        Assert.True(game.playerList[0].IsDead());
+        Assert.True(game.QuickLoadGameData());
+        game.GameUpdate(new FrameTime());
+        // The hero starts again where it entered the checkpoint.
+        Assert.InRange(game.playerList[0].PosSam.X, left, right);
+    }
+
+    [Fact]
+    public void MessageVolumeShowsItsText()
+    {
+        LevelTests.StartLevel("level4");
+        MessageVolume volume = LevelTests.FindFirst<MessageVolume>();
+        FieldInfo text = typeof(HudObj).GetField("hudString", BindingFlags.NonPublic | BindingFlags.Instance);
+        HeroAt(volume.Pos.X - 200);
+        Assert.Equal("", text.GetValue(HudObj.staticHud));
+        Walk(40, Right);
+        Assert.NotEqual("", text.GetValue(HudObj.staticHud));
+    }
+
+    [Fact]
+    public void KillTrackerOpensItsDoorWhenTheSpawnedAreDead()
+    {
+        LevelTests.StartLevel("level5");
+        KillTrackerVolume tracker = LevelTests.FindFirst<KillTrackerVolume>();
+        HeroObj hero = HeroAt(tracker.Pos.X - 200);
+        HeroObj.Invincible = true;
+        LevelTests.LevelFrames(60);
+        Assert.False(tracker.isActive());
+        Assert.True(Walk(100, Right).X < 2000);
+        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+        LevelTests.LevelFrames(600);
+        game.currentGamePadStates[0] = new GamePadState();
+        HeroObj.Invincible = false;
+        Assert.True(tracker.isActive());
+        Assert.True(Walk(100, Right).X > 2100);
+    }
+    [Fact]
+    public void PurgeVolumeKillsTheEnemiesLeftBehind()
+    {
+        LevelTests.StartLevel("level5");
+        PurgeVolume purge = LevelTests.FindFirst<PurgeVolume>();
+        HeroObj.Invincible = true;
+        HeroAt(2100);
+        LevelTests.LevelFrames(150);
+        HeroObj.Invincible = false;
+        Assert.True(Marshhopper.ObjListAccess.CurrentLiving > 0);
+        HeroAt(purge.Pos.X);
+        Assert.True(purge.isActive());
+        Assert.Equal(0, Marshhopper.ObjListAccess.CurrentLiving);
+    }
+
+    [Fact]
+    public void JumppadDoorOpensOnceTheHeroHoldsTheJumppad()
+    {
+        LevelTests.StartLevel("level5");
+        SlidingDoorJumppad door = LevelTests.FindFirst<SlidingDoorJumppad>();
+        HeroObj hero = HeroAt(door.Pos.X - 150);
+        Assert.False(hero.HeroPersistAccess.jumppadAvailable);
+        Assert.True(Walk(60, Right).X < door.Pos.X);
+        HeroAt(LevelTests.FindFirst<JumppadPup>().Pos.X - 100);
+        Walk(30, Right);
+        Assert.True(hero.HeroPersistAccess.jumppadAvailable);
+        Assert.True(Walk(100, Right).X > door.Pos.X + 100);
+    }
+}
