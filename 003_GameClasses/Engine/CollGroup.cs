@@ -66,11 +66,14 @@ public class CollGroup : AnimNode
         RecursiveDeleteUnbind(StartChild);
     }
 
+    /// <summary>
+    /// Sets every node's flags; 0 gives each node its own flags back.
+    /// </summary>
     public void OverrideHitFlags(int newHitFlags)
     {
         for (AnimNode node = StartChild; node != null; node = node.Next)
         {
-            ((CollNode)node).hitFlags = newHitFlags;
+            ((CollNode)node).hitFlags = newHitFlags != 0 ? newHitFlags : ((CollNode)node).ownHitFlags;
         }
     }
 

@@ -54,6 +54,7 @@ public class CollNode : AnimNode
 
     private Style collStyle;
     internal int hitFlags;
+    internal int ownHitFlags;       // the node's own flags, which an override of 0 gives back
     private HitMaterialEnum hitMaterial;
     private Vector2 halfSize;
     private float radius;
@@ -145,7 +146,7 @@ public class CollNode : AnimNode
         node.id = nodeId;
         int jointId = ReadInt(sr);
         node.collStyle = (Style)ReadInt(sr);
-        node.hitFlags = ReadInt(sr);
+        node.hitFlags = node.ownHitFlags = ReadInt(sr);
         node.hitMaterial = (HitMaterialEnum)ReadInt(sr);
         node.pos = new Vector2(ReadFloat(sr), ReadFloat(sr));
         node.angle = ReadFloat(sr);
@@ -168,6 +169,7 @@ public class CollNode : AnimNode
         node.id = source.id;
         node.collStyle = source.collStyle;
         node.hitFlags = source.hitFlags;
+        node.ownHitFlags = source.ownHitFlags;
         node.hitMaterial = source.hitMaterial;
         node.pos = source.pos;
         node.angle = source.angle;

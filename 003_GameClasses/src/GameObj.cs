@@ -663,10 +663,8 @@ public class GameObj : LowObj {
         get { return hitFlagsOverride; }
         set {
             hitFlagsOverride = value;
-            if (hitFlagsOverride != 0) {
-                if (drawNode != null) {
-                    drawNode.OverrideHitFlags(hitFlagsOverride);
-                }
+            if (drawNode != null) {
+                drawNode.OverrideHitFlags(hitFlagsOverride);
             }
         }
     }

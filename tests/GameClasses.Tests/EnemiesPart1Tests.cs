@@ -1,0 +1,51 @@
+using System;
+using GameClasses;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SSGame;
+using Xunit;
+using Xunit.Abstractions;
+
+public class EnemiesPart1Tests : IDisposable
+{
+    private LevelTests levelTests = new LevelTests();
+    private static SSMain game { get { return LevelTests.game; } }
+    private readonly ITestOutputHelper output;
+    public EnemiesPart1Tests(ITestOutputHelper o) { output = o; }
+
+    public void Dispose()
+    {
+        levelTests.Dispose();
+    }
+
+    [Theory]
+    [InlineData("level2")]
+    [InlineData("level2more")]
+    [InlineData("level3")]
+    [InlineData("level4")]
+    [InlineData("egyptboss")]
+    [InlineData("level5")]
+    [InlineData("level6")]
+    public void Probe(string level)
+    {
+        LevelTests.StartLevel(level);
+        HeroObj hero = game.playerList[0];
+        hero.PosSam = new Vector2(3900, 100);
+        game.camInfo.Pos = -hero.PosSam;
+        Action dump = () => GameObj.RecursiveCall(game.actionLevel.GameObjList, o => {
+            if (o is Enemy || o is Spawner || o.GetType().Name.EndsWith("Helmet") || o.GetType().Name == "UselessMachine")
+                if (!o.UpdateDead || o is Spawner)
+                output.WriteLine($"{o.GetType().Name} id {o.id} pos {o.Pos} dead {o.IsDead()} upd {!o.UpdateDead} health {(o is Enemy ? ((Enemy)o).Health : 0)} state {(o is Enemy ? ((Enemy)o).CurrentState.ToString() : "")} {(o is Spawner ? ((Spawner)o).LastSpawned?.GetType().Name : "")}");
+        });
+        dump();
+        for (int k = 0; k < 6; k++)
+        {
+            game.camInfo.Pos = -hero.PosSam;
+            LevelTests.LevelFrames(100);
+            output.WriteLine($"--- hero {hero.PosSam} health {hero.Health} dead {hero.IsDead()}");
+            dump();
+            game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+        }
+        game.currentGamePadStates[0] = new GamePadState();
+    }
+}
