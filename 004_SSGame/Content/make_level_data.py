@@ -232,11 +232,14 @@ def enemy_body(feet, scale, half_x=150):
     return [coll_rect(0, 16, 0, (top - feet) / 2, half_x, (top + feet) / 2, 0)]   # ALL_ENEMY
 
 
-def enemy_data(name, joints, feet, scale, clips, half_x=150):
+def enemy_data(name, joints, feet, scale, clips, once=(), half_x=150):
     """Draw node and gameplay of an enemy; its clips have frames 0..30 (the latest frame the
-    enemies act on is 20)."""
+    enemies act on is 20). The clips in `once` play once (the code waits for the end of a layered
+    clip; a death or jump clip would repeat its frame's effect on each loop)."""
     draw_node(name, joints, enemy_body(feet, scale, half_x))
     gameplay(name, name, clips, 30)
+    for i in once:
+        write(name_path("anims", name + "_" + str(i), ".anim"), [0, 30, False, 0])
 
 
 def enemy_shot(name, joints=()):
@@ -261,10 +264,10 @@ def enemies_part1():
     # Laboratory (level2): a large biomech (rockets from limb 24; arm joints 23 -> 71 as the small
     # one), a spawner of large biomechs, the useless machine. The spawner also fills the small
     # biomech and shemech pools.
-    enemy_data("monsters\\biomechbig", [(23, 0, 0, 0), (71, 23, 200, 0), (24, 0, 200, 0)], 580, 0.875, 9)
+    enemy_data("monsters\\biomechbig", [(23, 0, 0, 0), (71, 23, 200, 0), (24, 0, 200, 0)], 580, 0.875, 9, [6, 7])
     enemy_shot("shots\\mech_rocket")
     enemy_data("monsters\\shemech", [(23, 0, 0, 0), (71, 23, 200, 0), (24, 0, 200, 0), (513, 0, 200, 0)],
-               225, 1.0, 9)
+               225, 1.0, 9, [6, 7])
     enemy_shot("shots\\biomech_kiss")
     draw_node("environment\\useless", [], [coll_rect(0, 16, 0, 50, 60, 50, 0)])
     gameplay("environment\\useless", "environment\\useless", 3, 30)
@@ -276,30 +279,30 @@ def enemies_part1():
     # Rooftops (level2more): a bomber (grenade hand 11, fuse sparks 245), a rocketer (shoulder 9 ->
     # launcher 270, gun 12), a soldier spawner (rocketers). Soldiers are scaled 0.22.
     # The spawner also fills the firecracker, kamikaze and femikaze pools.
-    enemy_data("monsters\\bomber", [(11, 0, 0, 400), (245, 0, 0, 500)], 200, 0.22, 11)
+    enemy_data("monsters\\bomber", [(11, 0, 0, 400), (245, 0, 0, 500)], 200, 0.22, 11, [5, 7, 9, 10])
     enemy_shot("shots\\Bomber_shot", [(1, 0, 0, 0)])     # sparks joint 1
-    enemy_data("monsters\\rocketer", [(9, 0, 0, 450), (270, 9, 100, 0), (12, 9, 50, 0)], 200, 0.22, 11)
-    enemy_data("monsters\\kamikaze", [(340, 0, 0, 400), (341, 0, 0, 400)], 250, 0.22, 7)
-    enemy_data("monsters\\femikaze", [(460, 0, 0, 400), (461, 0, 0, 400)], 250, 0.45, 7)
+    enemy_data("monsters\\rocketer", [(9, 0, 0, 450), (270, 9, 100, 0), (12, 9, 50, 0)], 200, 0.22, 11, [5, 7, 9, 10])
+    enemy_data("monsters\\kamikaze", [(340, 0, 0, 400), (341, 0, 0, 400)], 250, 0.22, 7, [4, 6])
+    enemy_data("monsters\\femikaze", [(460, 0, 0, 400), (461, 0, 0, 400)], 250, 0.45, 7, [4, 6])
     place("level2more", "BomberSoldier", "monsters\\bomber", "", 4200, 100)
     place("level2more", "GameClasses.RocketerSoldier", "monsters\\rocketer", "", 4500, 100)
     place("level2more", "CloudberryKingdom.SpawnerSoldier", "monsters\\spawner_soldier", "", 4800, 100, spawn)
 
     # Sewers (level3): worms (small, big, a spawner of big ones) and gnarrs (male, female, a
     # spawner; blood joints 252, 253).
-    enemy_data("monsters\\meatworm", [], 55, 0.4, 12)
-    enemy_data("monsters\\meatwormbaby", [], 55, 0.3, 12)
+    enemy_data("monsters\\meatworm", [], 55, 0.4, 12, [6, 9, 11])
+    enemy_data("monsters\\meatwormbaby", [], 55, 0.3, 12, [6, 9, 11])
     place("level3", "GameClasses.WormSmall", "monsters\\meatwormbaby", "", 4100, 100)
     place("level3", "GameClasses.Low.WormBig", "monsters\\meatworm", "", 4250, 100)
     place("level3", "GameClasses.WormSpawner", "monsters\\spawner_worm", "", 4400, 100,
           spawn + [("SizeType", 1)])
-    enemy_data("monsters\\gnarr_female", [(252, 0, 0, 0), (253, 0, 0, 0)], 180, 0.3, 12)
+    enemy_data("monsters\\gnarr_female", [(252, 0, 0, 0), (253, 0, 0, 0)], 180, 0.3, 12, [6, 7, 8, 9, 10, 11])
     place("level3", "GameClasses.GnarrMale", "monsters\\gnarr_female", "", 4600, 100)
     place("level3", "GameClasses.GnarrFemale", "monsters\\gnarr_female", "", 4750, 100)
     place("level3", "SpawnerGnarr", "monsters\\spawner_gnarr", "", 4900, 100, spawn)
 
     # City (level4): a chimputee (ground test joint 1, banana hand 9) and a chimputee spawner.
-    enemy_data("monsters\\Chimputee", [(1, 0, 0, -100), (9, 0, 100, 0)], 100, 0.3, 8)
+    enemy_data("monsters\\Chimputee", [(1, 0, 0, -100), (9, 0, 100, 0)], 100, 0.3, 8, [3, 6])
     enemy_shot("shots\\banana")
     place("level4", "CloudberryKingdom.Chimputee", "monsters\\Chimputee", "", 4300, 200)
     place("level4", "CloudberryKingdom.SpawnerChimputee", "monsters\\spawner_chimputee", "", 4700, 200, spawn)
@@ -307,14 +310,14 @@ def enemies_part1():
     # Dino chase (egyptboss): a longi, a spino (ankle 5, mouth 17), an armored theriz (helmet on
     # joint 5, armor 189, lights 222 223, gun 190 -> barrel 191, neck 609) and a dino spawner
     # (spinos). The spawner also fills the thalas pool.
-    enemy_data("monsters\\longi", [], 40, 0.25, 5)
-    enemy_data("monsters\\spino", [(5, 0, 0, -200), (17, 0, 200, 100), (189, 0, 0, 0)], 280, 0.6, 12, 300)
+    enemy_data("monsters\\longi", [], 40, 0.25, 5, [4])
+    enemy_data("monsters\\spino", [(5, 0, 0, -200), (17, 0, 200, 100), (189, 0, 0, 0)], 280, 0.6, 12, [6], 300)
     enemy_data("monsters\\theriz", [(5, 0, 0, 100), (189, 0, 0, 100), (222, 0, 0, 0), (223, 0, 0, 0),
-                                   (190, 0, 100, 0), (191, 190, 50, 0), (609, 0, 0, 100)], 230, 0.8, 19, 200)
+                                   (190, 0, 100, 0), (191, 190, 50, 0), (609, 0, 0, 100)], 230, 0.8, 19, [4, 5, 6, 16], 200)
     draw_node("monsters\\theriz_mask", [], [coll_rect(0, 16, 0, 0, 80, 80, 0)])
     gameplay("monsters\\theriz_mask", "monsters\\theriz_mask", 3, 30)
     enemy_shot("shots\\theriz_shot")
-    enemy_data("monsters\\thalas", [(11, 0, 0, 0), (78, 0, 0, 0), (79, 0, 100, 0)], 250, 0.6, 8)
+    enemy_data("monsters\\thalas", [(11, 0, 0, 0), (78, 0, 0, 0), (79, 0, 100, 0)], 250, 0.6, 8, [4, 5, 6, 7])
     draw_node("monsters\\Thalas_mask", [], [coll_rect(0, 16, 0, 0, 80, 80, 0)])
     gameplay("monsters\\Thalas_mask", "monsters\\Thalas_mask", 3, 30)
     place("egyptboss", "Longi", "monsters\\longi", "", 4100, 100)
@@ -324,13 +327,15 @@ def enemies_part1():
           spawn + [("DinoType", 2)])
 
     # Caves (level5): a lava gollem (lava drops) and a gollem spawner.
-    enemy_data("Monsters\\lavagolem", [], 350, 0.4, 9)
+    enemy_data("Monsters\\lavagolem", [], 350, 0.4, 9, [3, 4, 8])
     enemy_shot("shots\\lava_shot")
+    # The cave's ceiling stops the gollem's big jump (its foot test reaches along its travel).
+    place("level5", "GameClasses.EnvObj", "level1\\ground", "", 4500, 900, [("CollOn", True)])
     place("level5", "Boxer2dTest.LavaGollem", "Monsters\\lavagolem", "", 4300, 200)
     place("level5", "CloudberryKingdom.SpawnerGollem", "monsters\\spawner_chimputee", "", 4700, 200, spawn)
 
     # Devil's lair (level6): an obbedex horse and a horse spawner.
-    enemy_data("monsters\\obbedex_skel", [], 100, 0.45, 9)
+    enemy_data("monsters\\obbedex_skel", [], 100, 0.45, 9, [5, 8])
     place("level6", "ObbedexHorse", "monsters\\obbedex_skel", "", 4300, 100)
     place("level6", "SpawnerHorse", "monsters\\spawner_horse", "", 4700, 100, spawn)
 
