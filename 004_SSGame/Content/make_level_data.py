@@ -299,7 +299,8 @@ def enemies_part1():
     enemy_data("monsters\\gnarr_female", [(252, 0, 0, 0), (253, 0, 0, 0)], 180, 0.3, 12, [6, 7, 8, 9, 10, 11])
     place("level3", "GameClasses.GnarrMale", "monsters\\gnarr_female", "", 4600, 100)
     place("level3", "GameClasses.GnarrFemale", "monsters\\gnarr_female", "", 4750, 100)
-    place("level3", "SpawnerGnarr", "monsters\\spawner_gnarr", "", 4900, 100, spawn)
+    # Females come from a pool of one: each respawn brings back the same gnarr.
+    place("level3", "SpawnerGnarr", "monsters\\spawner_gnarr", "", 4900, 100, spawn + [("Gender", 1)])
 
     # City (level4): a chimputee (ground test joint 1, banana hand 9) and a chimputee spawner.
     enemy_data("monsters\\Chimputee", [(1, 0, 0, -100), (9, 0, 100, 0)], 100, 0.3, 8, [3, 6])

@@ -1,17 +1,25 @@
 using System;
+using CloudberryKingdom;
 using GameClasses;
+using GameClasses.Low;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SSGame;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>
+/// The enemies of part 1 in the story levels (band x 4000..5000): soldiers on the rooftops
+/// (level2more), biomechs in the laboratory (level2), worms and gnarrs in the sewers (level3),
+/// chimputees in the city (level4), dinos (egyptboss), gollems in the caves (level5) and horses
+/// (level6). Sound is on: the worms and horses hold a looping cue while they run. Needs a display.
+/// </summary>
 public class EnemiesPart1Tests : IDisposable
 {
     private LevelTests levelTests = new LevelTests();
     private static SSMain game { get { return LevelTests.game; } }
-    private readonly ITestOutputHelper output;
-    public EnemiesPart1Tests(ITestOutputHelper o) { output = o;
+
+    public EnemiesPart1Tests()
+    {
         ((GameFileMan)game.FileManAccess).LoadAudio("Kitty.xgs", "Wave Bank.xwb", "Sound Bank.xsb");
         game.debugSoundOn = true;
     }
@@ -19,32 +27,64 @@ public class EnemiesPart1Tests : IDisposable
     public void Dispose()
     {
         game.debugSoundOn = false;
+        HeroObj.Invincible = false;
+        game.currentGamePadStates[0] = new GamePadState();
         levelTests.Dispose();
     }
 
-    static string F(object o, string n) { var f = o.GetType().GetField(n, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.FlattenHierarchy); return f == null ? "" : n + "=" + f.GetValue(o); }
-    [Theory]
-                [InlineData("level2")][InlineData("level2more")][InlineData("level3")][InlineData("level4")][InlineData("egyptboss")][InlineData("level5")][InlineData("level6")]
-                public void Probe(string level)
+    // Starts the level with the hero at x (the camera on it: objects update near the camera).
+    private static HeroObj Start(string level, float x)
     {
         LevelTests.StartLevel(level);
         HeroObj hero = game.playerList[0];
-        hero.PosSam = new Vector2(3900, 100);
+        hero.PosSam = new Vector2(x, 100);
         game.camInfo.Pos = -hero.PosSam;
-        Action dump = () => GameObj.RecursiveCall(game.actionLevel.GameObjList, o => {
-            if (o is Enemy || o is Spawner || o.GetType().Name.EndsWith("Helmet") || o.GetType().Name == "UselessMachine")
-                if (!o.UpdateDead || o is Spawner)
-                output.WriteLine($"{o.GetType().Name} id {o.id} pos {o.Pos} dead {o.IsDead()} upd {!o.UpdateDead} health {(o is Enemy ? ((Enemy)o).Health : 0)} state {(o is Enemy ? ((Enemy)o).CurrentState.ToString() : "")} {(o is Spawner ? ((Spawner)o).LastSpawned?.GetType().Name : "")} {F(o, "hasSight")} {F(o, "doAttack")} {F(o, "travelTime")} {F(o, "stateTime")} {F(o, "objToAttack")}");
-        });
-        dump();
-        for (int k = 0; k < 6; k++)
+        return hero;
+    }
+
+    // Runs frames until the condition holds (at most count); true if it did.
+    private static bool Until(Func<bool> done, int count)
+    {
+        for (int i = 0; i < count && !done(); i++)
         {
-            game.camInfo.Pos = -hero.PosSam;
-            LevelTests.LevelFrames(100);
-            output.WriteLine($"--- hero {hero.PosSam} health {hero.Health} dead {hero.IsDead()}");
-            dump();
-            game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+            LevelTests.LevelFrames(1);
         }
+        return done();
+    }
+
+    // Shoots at the target with the hero's gun (the shoot button held, the right stick aimed at
+    // it) until the condition holds (at most count frames); true if it did.
+    private static bool ShootUntil(GameObj target, Func<bool> done, int count)
+    {
+        bool result = Until(() =>
+        {
+            Vector2 aim = target.Pos - game.playerList[0].PosSam;
+            aim.Normalize();
+            game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, aim, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+            return done();
+        }, count);
         game.currentGamePadStates[0] = new GamePadState();
+        return result;
+    }
+
+    [Fact]
+    public void GnarrBackFromItsPoolIsHitAgain()
+    {
+        // The female gnarr spawner's pool holds one gnarr: each spawn brings back the same one.
+        HeroObj.Invincible = true;
+        Start("level3", 4650);
+        SpawnerGnarr spawner = LevelTests.FindFirst<SpawnerGnarr>();
+        Assert.True(Until(() => spawner.LastSpawned is GnarrFemale, 300));
+        GnarrFemale gnarr = (GnarrFemale)spawner.LastSpawned;
+        Assert.True(ShootUntil(gnarr, () => gnarr.IsDead(), 1000));
+        // Its corpse is only ground now: shots pass it.
+        Assert.True(Until(() => gnarr.DrawNode.CollNodes.CollStart.HitFlags == CollNode.ONE_SIDED_PASSTHROUGH, 100));
+        // A purge volume hands the corpse back to the pool; the spawner brings it back.
+        gnarr.DieByPurge();
+        Assert.True(Until(() => !gnarr.IsDead(), 600));
+        Assert.Same(gnarr, spawner.LastSpawned);
+        Assert.Equal(CollNode.ALL_ENEMY, gnarr.DrawNode.CollNodes.CollStart.HitFlags);
+        float health = gnarr.Health;
+        Assert.True(ShootUntil(gnarr, () => gnarr.Health < health, 600));
     }
 }
