@@ -232,14 +232,14 @@ def enemy_body(feet, scale, half_x=150):
     return [coll_rect(0, 16, 0, (top - feet) / 2, half_x, (top + feet) / 2, 0)]   # ALL_ENEMY
 
 
-def enemy_data(name, joints, feet, scale, clips, once=(), half_x=150):
+def enemy_data(name, joints, feet, scale, clips, once=(), half_x=150, frames=30):
     """Draw node and gameplay of an enemy; its clips have frames 0..30 (the latest frame the
     enemies act on is 20). The clips in `once` play once (the code waits for the end of a layered
     clip; a death or jump clip would repeat its frame's effect on each loop)."""
     draw_node(name, joints, enemy_body(feet, scale, half_x))
-    gameplay(name, name, clips, 30)
+    gameplay(name, name, clips, frames)
     for i in once:
-        write(name_path("anims", name + "_" + str(i), ".anim"), [0, 30, False, 0])
+        write(name_path("anims", name + "_" + str(i), ".anim"), [0, frames, False, 0])
 
 
 def enemy_shot(name, joints=()):
@@ -308,11 +308,12 @@ def enemies_part1():
     place("level4", "CloudberryKingdom.Chimputee", "monsters\\Chimputee", "", 4300, 200)
     place("level4", "CloudberryKingdom.SpawnerChimputee", "monsters\\spawner_chimputee", "", 4700, 200, spawn)
 
-    # Dino chase (egyptboss): a longi, a spino (ankle 5, mouth 17), an armored theriz (helmet on
+    # Dino chase (egyptboss): a longi, a spino (ankle 5 and mouth 17 reach the hero from 225 and
+    # 400 away, where it kicks and bites), an armored theriz (helmet on
     # joint 5, armor 189, lights 222 223, gun 190 -> barrel 191, neck 609) and a dino spawner
     # (spinos). The spawner also fills the thalas pool.
     enemy_data("monsters\\longi", [], 40, 0.25, 5, [4])
-    enemy_data("monsters\\spino", [(5, 0, 0, -200), (17, 0, 200, 100), (189, 0, 0, 0)], 280, 0.6, 12, [6], 300)
+    enemy_data("monsters\\spino", [(5, 0, 300, -250), (17, 0, 600, -100), (189, 0, 0, 0)], 280, 0.6, 12, [6], 300)
     enemy_data("monsters\\theriz", [(5, 0, 0, 100), (189, 0, 0, 100), (222, 0, 0, 0), (223, 0, 0, 0),
                                    (190, 0, 100, 0), (191, 190, 50, 0), (609, 0, 0, 100)], 230, 0.8, 19, [4, 5, 6, 16], 200)
     draw_node("monsters\\theriz_mask", [], [coll_rect(0, 16, 0, 0, 80, 80, 0)])
@@ -328,7 +329,8 @@ def enemies_part1():
           spawn + [("DinoType", 2)])
 
     # Caves (level5): a lava gollem (lava drops) and a gollem spawner.
-    enemy_data("Monsters\\lavagolem", [], 350, 0.4, 9, [3, 4, 8])
+    # Its hops are in the air about 0.9 s: its bounce clips (frames 0..60) outlast them.
+    enemy_data("Monsters\\lavagolem", [], 350, 0.4, 9, [3, 4, 8], frames=60)
     enemy_shot("shots\\lava_shot")
     # The cave's ceiling stops the gollem's big jump (its foot test reaches along its travel).
     place("level5", "GameClasses.EnvObj", "level1\\ground", "", 4500, 900, [("CollOn", True)])

@@ -36,6 +36,11 @@ public class EnemiesPart1Tests : IDisposable
     private static HeroObj Start(string level, float x)
     {
         LevelTests.StartLevel(level);
+        return HeroAt(x);
+    }
+
+    private static HeroObj HeroAt(float x)
+    {
         HeroObj hero = game.playerList[0];
         hero.PosSam = new Vector2(x, 100);
         game.camInfo.Pos = -hero.PosSam;
@@ -86,5 +91,47 @@ public class EnemiesPart1Tests : IDisposable
         Assert.Equal(CollNode.ALL_ENEMY, gnarr.DrawNode.CollNodes.CollStart.HitFlags);
         float health = gnarr.Health;
         Assert.True(ShootUntil(gnarr, () => gnarr.Health < health, 600));
+    }
+
+    // The first object of the running level whose class is exactly the type.
+    private static GameObj FindType(Type type)
+    {
+        GameObj found = null;
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (found == null && o.GetType() == type) found = o; });
+        return found;
+    }
+
+    [Theory]
+    [InlineData("level2", typeof(SpawnerBiomech), typeof(BiomechLarge))]
+    [InlineData("level2more", typeof(SpawnerSoldier), typeof(RocketerSoldier))]
+    [InlineData("level3", typeof(WormSpawner), typeof(WormBig))]
+    [InlineData("level4", typeof(SpawnerChimputee), typeof(Chimputee))]
+    [InlineData("egyptboss", typeof(SpawnerDino), typeof(Spino))]
+    [InlineData("level5", typeof(SpawnerGollem), typeof(Boxer2dTest.LavaGollem))]
+    [InlineData("level6", typeof(SpawnerHorse), typeof(ObbedexHorse))]
+    public void SpawnerSendsItsKindWhichHurtsTheHero(string level, Type spawnerType, Type kind)
+    {
+        LevelTests.StartLevel(level);
+        // The placed enemies stay still: only what the spawner sends attacks.
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is Enemy) o.UpdateDead = true; });
+        Spawner spawner = (Spawner)FindType(spawnerType);
+        HeroObj hero = HeroAt(spawner.Pos.X - 300);
+        float health = hero.Health;
+        Assert.True(Until(() => spawner.LastSpawned != null, 300));
+        Assert.IsType(kind, spawner.LastSpawned);
+        Assert.True(Until(() => hero.Health < health, 1500));
+    }
+
+    [Fact]
+    public void SoldierSpawnerSendsAnotherAfterTheHeroKillsOne()
+    {
+        HeroObj.Invincible = true;
+        Start("level2more", 4500);
+        Spawner spawner = LevelTests.FindFirst<SpawnerSoldier>();
+        Assert.True(Until(() => spawner.LastSpawned != null, 300));
+        GameObj first = spawner.LastSpawned;
+        Assert.True(ShootUntil(first, () => first.IsDead(), 1000));
+        Assert.True(Until(() => spawner.LastSpawned != first && !spawner.LastSpawned.IsDead(), 600));
+        Assert.IsType<RocketerSoldier>(spawner.LastSpawned);
     }
 }
