@@ -302,16 +302,16 @@ def enemies_part1():
     # Females come from a pool of one: each respawn brings back the same gnarr.
     place("level3", "SpawnerGnarr", "monsters\\spawner_gnarr", "", 4900, 100, spawn + [("Gender", 1)])
 
-    # City (level4): a chimputee (ground test joint 1, banana hand 9) and a chimputee spawner.
+    # City (level4): a chimputee spawner (chimputee: ground test joint 1, banana hand 9). A placed
+    # chimputee would find no hero at its post load (it targets only the hero it found then).
     enemy_data("monsters\\Chimputee", [(1, 0, 0, -100), (9, 0, 100, 0)], 100, 0.3, 8, [3, 6])
     enemy_shot("shots\\banana")
-    place("level4", "CloudberryKingdom.Chimputee", "monsters\\Chimputee", "", 4300, 200)
     place("level4", "CloudberryKingdom.SpawnerChimputee", "monsters\\spawner_chimputee", "", 4700, 200, spawn)
 
-    # Dino chase (egyptboss): a longi, a spino (ankle 5 and mouth 17 reach the hero from 225 and
-    # 400 away, where it kicks and bites), an armored theriz (helmet on
-    # joint 5, armor 189, lights 222 223, gun 190 -> barrel 191, neck 609) and a dino spawner
-    # (spinos). The spawner also fills the thalas pool.
+    # Dino chase (egyptboss): a spino (ankle 5 and mouth 17 reach the hero from 225 and 400 away,
+    # where it kicks and bites), an armored theriz (helmet on joint 5, armor 189, lights 222 223,
+    # gun 190 -> barrel 191, neck 609), a dino spawner (spinos; it also fills the thalas pool) and
+    # right of them a longi (its body stays where it dies).
     enemy_data("monsters\\longi", [], 40, 0.25, 5, [4])
     enemy_data("monsters\\spino", [(5, 0, 300, -250), (17, 0, 600, -100), (189, 0, 0, 0)], 280, 0.6, 12, [6], 300)
     enemy_data("monsters\\theriz", [(5, 0, 0, 100), (189, 0, 0, 100), (222, 0, 0, 0), (223, 0, 0, 0),
@@ -322,7 +322,7 @@ def enemies_part1():
     enemy_data("monsters\\thalas", [(11, 0, 0, 0), (78, 0, 0, 0), (79, 0, 100, 0)], 250, 0.6, 8, [4, 5, 6, 7])
     draw_node("monsters\\Thalas_mask", [], [coll_rect(0, 16, 0, 0, 80, 80, 0)])
     gameplay("monsters\\Thalas_mask", "monsters\\Thalas_mask", 3, 30)
-    place("egyptboss", "Longi", "monsters\\longi", "", 4100, 100)
+    place("egyptboss", "Longi", "monsters\\longi", "", 4950, 100)
     place("egyptboss", "Spino", "monsters\\spino", "", 4300, 200)
     place("egyptboss", "GameClasses.Theriz", "monsters\\theriz", "", 4600, 200, [("HasArmor", True)])
     place("egyptboss", "GameClasses.SpawnerDino", "monsters\\spawner_gnarr", "", 4900, 200,

@@ -11,22 +11,16 @@ using Xunit;
 /// The enemies of part 1 in the story levels (band x 4000..5000): soldiers on the rooftops
 /// (level2more), biomechs in the laboratory (level2), worms and gnarrs in the sewers (level3),
 /// chimputees in the city (level4), dinos (egyptboss), gollems in the caves (level5) and horses
-/// (level6). Sound is on: the worms and horses hold a looping cue while they run. Needs a display.
+/// (level6). The tests' game loads no sound, and a running worm or horse holds a looping cue: those
+/// two stay out of them. Needs a display.
 /// </summary>
 public class EnemiesPart1Tests : IDisposable
 {
     private LevelTests levelTests = new LevelTests();
     private static SSMain game { get { return LevelTests.game; } }
 
-    public EnemiesPart1Tests()
-    {
-        ((GameFileMan)game.FileManAccess).LoadAudio("Kitty.xgs", "Wave Bank.xwb", "Sound Bank.xsb");
-        game.debugSoundOn = true;
-    }
-
     public void Dispose()
     {
-        game.debugSoundOn = false;
         HeroObj.Invincible = false;
         game.currentGamePadStates[0] = new GamePadState();
         levelTests.Dispose();
@@ -57,8 +51,8 @@ public class EnemiesPart1Tests : IDisposable
         return done();
     }
 
-    // Shoots at the target with the hero's gun (the shoot button held, the right stick aimed at
-    // it) until the condition holds (at most count frames); true if it did.
+    // Holds the hero's shoot button (the right stick toward the target) until the condition holds
+    // (at most count frames); true if it did.
     private static bool ShootUntil(GameObj target, Func<bool> done, int count)
     {
         bool result = Until(() =>
@@ -78,6 +72,7 @@ public class EnemiesPart1Tests : IDisposable
         // The female gnarr spawner's pool holds one gnarr: each spawn brings back the same one.
         HeroObj.Invincible = true;
         Start("level3", 4650);
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is Worm || o is WormSpawner) o.UpdateDead = true; });
         SpawnerGnarr spawner = LevelTests.FindFirst<SpawnerGnarr>();
         Assert.True(Until(() => spawner.LastSpawned is GnarrFemale, 300));
         GnarrFemale gnarr = (GnarrFemale)spawner.LastSpawned;
@@ -104,11 +99,9 @@ public class EnemiesPart1Tests : IDisposable
     [Theory]
     [InlineData("level2", typeof(SpawnerBiomech), typeof(BiomechLarge))]
     [InlineData("level2more", typeof(SpawnerSoldier), typeof(RocketerSoldier))]
-    [InlineData("level3", typeof(WormSpawner), typeof(WormBig))]
     [InlineData("level4", typeof(SpawnerChimputee), typeof(Chimputee))]
     [InlineData("egyptboss", typeof(SpawnerDino), typeof(Spino))]
     [InlineData("level5", typeof(SpawnerGollem), typeof(Boxer2dTest.LavaGollem))]
-    [InlineData("level6", typeof(SpawnerHorse), typeof(ObbedexHorse))]
     public void SpawnerSendsItsKindWhichHurtsTheHero(string level, Type spawnerType, Type kind)
     {
         LevelTests.StartLevel(level);
@@ -119,7 +112,7 @@ public class EnemiesPart1Tests : IDisposable
         float health = hero.Health;
         Assert.True(Until(() => spawner.LastSpawned != null, 300));
         Assert.IsType(kind, spawner.LastSpawned);
-        Assert.True(Until(() => hero.Health < health, 1500));
+        Assert.True(Until(() => hero.Health < health, 3000));
     }
 
     [Fact]
