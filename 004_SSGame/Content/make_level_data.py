@@ -263,12 +263,9 @@ def enemies_part1():
 
     # Laboratory (level2): a large biomech (rockets from limb 24; arm joints 23 -> 71 as the small
     # one), a spawner of large biomechs, the useless machine. The spawner also fills the small
-    # biomech and shemech pools.
+    # biomech pools (its shemech pool holds small biomechs).
     enemy_data("monsters\\biomechbig", [(23, 0, 0, 0), (71, 23, 200, 0), (24, 0, 200, 0)], 580, 0.875, 9, [6, 7])
     enemy_shot("shots\\mech_rocket")
-    enemy_data("monsters\\shemech", [(23, 0, 0, 0), (71, 23, 200, 0), (24, 0, 200, 0), (513, 0, 200, 0)],
-               225, 1.0, 9, [6, 7])
-    enemy_shot("shots\\biomech_kiss")
     draw_node("environment\\useless", [], [coll_rect(0, 16, 0, 50, 60, 50, 0)])
     gameplay("environment\\useless", "environment\\useless", 3, 30)
     place("level2", "GameClasses.UselessMachine", "environment\\useless", "", 4100, 0)
