@@ -233,8 +233,8 @@ def enemy_body(feet, scale, half_x=150):
 
 
 def enemy_data(name, joints, feet, scale, clips, once=(), half_x=150, frames=30):
-    """Draw node and gameplay of an enemy; its clips have frames 0..30 (the latest frame the
-    enemies act on is 20). The clips in `once` play once (the code waits for the end of a layered
+    """Draw node and gameplay of an enemy; its clips have frames 0..30 unless given (the latest
+    frame most enemies act on is 20). The clips in `once` play once (the code waits for the end of a layered
     clip; a death or jump clip would repeat its frame's effect on each loop)."""
     draw_node(name, joints, enemy_body(feet, scale, half_x))
     gameplay(name, name, clips, frames)
@@ -329,8 +329,9 @@ def enemies_part1():
     # Its hops are in the air about 0.9 s: its bounce clips (frames 0..60) outlast them.
     enemy_data("Monsters\\lavagolem", [], 350, 0.4, 9, [3, 4, 8], frames=60)
     enemy_shot("shots\\lava_shot")
-    # The cave's ceiling stops the gollem's big jump (its foot test reaches along its travel).
-    place("level5", "GameClasses.EnvObj", "level1\\ground", "", 4500, 900, [("CollOn", True)])
+    # The cave's ceiling (x 3900..5100) stops the gollem's big jump (its foot test reaches along
+    # its travel).
+    place("level5", "GameClasses.EnvObj", "level1\\ground", "", 4500, 900, [("CollOn", True)], (0.15, 1))
     place("level5", "Boxer2dTest.LavaGollem", "Monsters\\lavagolem", "", 4300, 200)
     place("level5", "CloudberryKingdom.SpawnerGollem", "monsters\\spawner_chimputee", "", 4700, 200, spawn)
 
