@@ -2,6 +2,7 @@
 """Writes the first action level `level1` and the data its hero, guns, shots and HUD load (art
 blank), in the same formats as make_menu_data.py. Run from this folder."""
 from make_menu_data import write, name_path, joint, CAM
+import os, time
 
 def coll_rect(cid, flags, x, y, half_x, half_y, bind=-1):
     # id, name, bound joint (-1: placed where the file puts it; 0: on the root, moving with the
@@ -231,10 +232,104 @@ def enemies_part1():
     pass
 
 
+def enemy_body(scale):
+    """A root-bound body hit as an enemy (CollNode.ALL_ENEMY), about 250 wide and 500 high in the
+    level at the object's uniform scale."""
+    return [coll_rect(0, 16, 0, 0, 125 / scale, 250 / scale, 0)]
+
+
+RUN_START = time.time()
+
+
+def defined_this_run(folder, name, ext):
+    """Whether an earlier section of this run wrote the named file already."""
+    path = name_path(folder, name, ext)
+    return os.path.exists(path) and os.path.getmtime(path) >= RUN_START
+
+
+def spawner_node(name):
+    draw_node(name, [], [coll_rect(0, 0, 0, 0, 50, 50)])             # a volume
+
+
 def enemies_part2():
     """Fleas, vuvus, kamikazes, scarabs, caterfighters, spiders, fireballs and their spawners
     (band x 5000..6000 of a story level)."""
-    pass
+    # The story levels' floor pieces (x 0, 8000) stop colliding beyond the camera's update range:
+    # one more lies under this band.
+    for level in ["level2", "level3", "level4", "level5", "level7", "level9", "level12"]:
+        place(level, "GameClasses.EnvObj", "level1\\ground", "", 5500, 0, [("CollOn", True)])
+    for node in ["monsters\\spawner_gnarr", "monsters\\spawner_horse", "monsters\\spawner_scarab",
+                 "monsters\\spawner_biomech", "monsters\\spawner_soldier"]:
+        spawner_node(node)
+    # Kamikaze (spark joints 340, 341) and Femikaze (460, 461): ANIMS 7 clips; both blow up as a
+    # KamikazeExplosion (EFFECTS\\explosioncloud, hero data).
+    draw_node("monsters\\kamikaze", [(340, 0, 0, 200), (341, 0, 0, 200)], enemy_body(0.22))
+    gameplay("monsters\\kamikaze", "monsters\\kamikaze", 7, 10)
+    draw_node("monsters\\femikaze", [(460, 0, 0, 200), (461, 0, 0, 200)], enemy_body(0.45))
+    gameplay("monsters\\femikaze", "monsters\\femikaze", 7, 10)
+    # SpawnerSoldier fills the pools of every soldier kind: the rocketer and bomber soldiers (enemies
+    # part 1) get the firecracker's data unless that section defined theirs.
+    for soldier in ["monsters\\rocketer", "monsters\\bomber"]:
+        if not defined_this_run("gameplay", soldier, ".gameplay"):
+            draw_node(soldier, [(12, 0, 0, 500)], [coll_rect(0, 16, 0, 300, 150, 400, 0)])
+            gameplay(soldier, soldier, 11, 10)                      # SoldierBase.ANIMS
+    if not defined_this_run("gameplay", "shots\\Bomber_shot", ".gameplay"):
+        draw_node("shots\\Bomber_shot")                              # the bomber's grenade
+        gameplay("shots\\Bomber_shot", "shots\\Bomber_shot", 1, 3)
+    for soldier_type, x in [(3, 5300), (4, 5700)]:        # SpawnerSoldier.SOLDIER_TYPE
+        place("level2", "CloudberryKingdom.SpawnerSoldier", "monsters\\spawner_soldier", "", x, 200,
+              [("SoldierType", soldier_type), ("TimeBetweenSpawns", 4.0)])
+    # Vuvu (ANIMS 7; the swipe hits on frames 2, 13, 24 and loops at 28), from its spawner.
+    draw_node("monsters\\vuvuzelator", [], enemy_body(0.3))
+    gameplay("monsters\\VUVUZELATOR", "monsters\\vuvuzelator", 7, 30)
+    place("level3", "GameClasses.SpawnerVuvu", "monsters\\spawner_horse", "", 5500, 200,
+          [("TimeBetweenSpawns", 2.0), ("MaxAlive", 2)])
+    # Scarab (ANIMS 21; fire joint 3, joint 106) and its flame shot.
+    draw_node("monsters\\scarab", [(3, 0, 200, 100), (106, 0, 0, 0)], enemy_body(0.7))
+    gameplay("monsters\\scarab", "monsters\\scarab", 21, 30)
+    draw_node("shots\\scarabshot")
+    gameplay("shots\\scarabshot", "shots\\scarabshot", 1, 3)
+    place("level4", "CloudberryKingdom.SpawnerScarab", "monsters\\spawner_scarab", "", 5500, 200,
+          [("TimeBetweenSpawns", 2.0), ("MaxAlive", 1)])
+    # Giant flea (ANIMS 5; gore joints 2, 4, 5, 14, 9; it bursts on DIE frame 16): the spawner hands
+    # each flea a trigger volume (the hero walks in) and a target volume it walks to.
+    draw_node("monsters\\giantflea", [(2, 0, 0, 100), (4, 0, 0, 100), (5, 0, 0, 100), (14, 0, 0, 100),
+                                      (9, 0, 0, 100)], enemy_body(1))
+    gameplay("monsters\\giantflea", "monsters\\giantflea", 5, 30)
+    trigger = place("level5", "GameClasses.TriggerVolume", "rectVol", "", 5000, 200, (), (4, 4))
+    target = place("level5", "GameClasses.TriggerVolume", "rectVol", "", 5100, 200, (), (1, 1))
+    place("level5", "GameClasses.SpawnerFlea", "monsters\\spawner_gnarr", "", 5800, 200,
+          [("TimeBetweenSpawns", 2.0), ("MaxAlive", 1), ("FleaTriggerVolumeLink", trigger),
+           ("TargetVolumeLink", target)])
+    place("level5", "GameClasses.FleaDrawMarker", "rectVol", "", 5800, 200)
+    # Big spider (SpiderBase ANIMS 7; back missile joints, laser limb 24) and its rocket (fire
+    # limb 4).
+    draw_node("monsters\\spiderbig", [(j, 0, 0, 200) for j in [74, 116, 77, 67, 72, 75, 68, 73, 76, 79, 78, 24]],
+              enemy_body(0.6))
+    gameplay("monsters\\spiderbig", "monsters\\spiderbig", 7, 10)
+    draw_node("shots\\spider_rocket", [(4, 0, 0, 0)])
+    gameplay("shots\\spider_rocket", "shots\\spider_rocket", 1, 3)
+    place("level7", "SpawnerSpider", "monsters\\spawner_biomech", "", 5500, 200,
+          [("TimeBetweenSpawns", 2.0), ("MaxAlive", 1)])
+    # Caterfighter (ANIMS 12; body sections 18, 17, 16, head 19, bomb 236, laser 237, flame 238),
+    # its head (ANIMS 4) and shots.
+    draw_node("monsters\\caterpillar", [(18, 0, 0, 100), (17, 0, 0, 100), (16, 0, 0, 100), (19, 0, 300, 200),
+                                        (236, 0, 100, 300), (237, 0, 300, 200), (238, 0, 300, 200)],
+              enemy_body(0.5))
+    gameplay("monsters\\caterpillar", "monsters\\caterpillar", 12, 30)
+    draw_node("monsters\\caterpillarhead", [], enemy_body(0.5))
+    gameplay("monsters\\caterpillarhead", "monsters\\caterpillarhead", 4, 10)
+    draw_node("shots\\catshot_laser")
+    gameplay("shots\\catshot_laser", "shots\\catshot_laser", 1, 3)
+    draw_node("shots\\catshot_bomb", [(1, 0, 0, 0)])
+    gameplay("shots\\catshot_bomb", "shots\\catshot_bomb", 2, 3)
+    place("level9", "SpawnerCaterpillar", "monsters\\spawner_biomech", "", 5500, 200,
+          [("TimeBetweenSpawns", 2.0), ("MaxAlive", 1)])
+    # Fireballs rain around the hero from a scaled spawner volume.
+    draw_node("shots\\fireball")
+    gameplay("shots\\fireball", "shots\\fireball", 1, 3)
+    place("level12", "GameClasses.SpawnerFireBall", "monsters\\spawner_horse", "", 5500, 200,
+          [("TimeBetweenSpawns", 1.0)], (2, 2))
 
 
 def bosses():

@@ -311,12 +311,11 @@ namespace GameClasses
                 }
 
                 touchingSticky = false;
-                // Hero-type nodes always count as ground; enemy-type nodes count only when not
-                // started inside and not moving upward, so enemies can stack without catching
-                // mid-jump.
+                // Solid nodes always count as ground; one-way nodes count only when not started
+                // inside and not moving upward, so the enemy jumps up through them.
                 if (hitInfo.collNode != null
-                    && ((hitInfo.collNode.HitFlags & CollNode.ALL_HERO) != 0
-                        || (((hitInfo.collNode.HitFlags & CollNode.ALL_ENEMY) != 0)
+                    && ((hitInfo.collNode.HitFlags & CollNode.SOLID) != 0
+                        || (((hitInfo.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0)
                             && hitInfo.startInside == false
                             && vel.Y <= 0)))
                 {
