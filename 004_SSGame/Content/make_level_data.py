@@ -247,6 +247,20 @@ def defined_this_run(folder, name, ext):
     return os.path.exists(path) and os.path.getmtime(path) >= RUN_START
 
 
+def draw_node_quads(name, joints, colls, quad_joints):
+    """draw_node with one blank quad (no texture, size 0, alpha 0) bound to each of quad_joints,
+    for code that reads a joint's quad (Joint.DrawNode)."""
+    draw_node(name, joints, colls)
+    path = name_path("drawnodes", name, ".drawnode")
+    lines = open(path, newline="").read().split("\r\n")[:-1]
+    at = 8 + 12 * (1 + len(joints))            # version, iteration, camera, skins, joint count, joints
+    quads = [len(quad_joints)]
+    for jid in quad_joints:
+        # id, name, joint, texture, blend, pos, angle, scale, half size, uv, tint, alpha
+        quads += [jid, "quad" + str(jid), jid, -1, 0, 0, 0, 0, 1, 1, 0, 0, 0, 0, 1, 1, 1, 1, 1, 0]
+    write(path, lines[:at] + quads + lines[at + 1:])
+
+
 def spawner_node(name):
     draw_node(name, [], [coll_rect(0, 0, 0, 0, 50, 50)])             # a volume
 
@@ -304,9 +318,10 @@ def enemies_part2():
     place("level5", "GameClasses.FleaDrawMarker", "rectVol", "", 5800, 200)
     # Big spider (SpiderBase ANIMS 7; back missile joints, laser limb 24) and its rocket (fire
     # limb 4).
-    draw_node("monsters\\spiderbig", [(j, 0, 0, 200) for j in [74, 116, 77, 67, 72, 75, 68, 73, 76, 79, 78, 24]],
-              enemy_body(0.6))
-    gameplay("monsters\\spiderbig", "monsters\\spiderbig", 7, 10)
+    missiles = [74, 116, 77, 67, 72, 75, 68, 73, 76, 79, 78]
+    draw_node_quads("monsters\\spiderbig", [(j, 0, 0, 200) for j in missiles + [24]], enemy_body(0.6),
+                    missiles)
+    gameplay("monsters\\spiderbig", "monsters\\spiderbig", 7, 30)     # rockets on SHOOT frames 10..22
     draw_node("shots\\spider_rocket", [(4, 0, 0, 0)])
     gameplay("shots\\spider_rocket", "shots\\spider_rocket", 1, 3)
     place("level7", "SpawnerSpider", "monsters\\spawner_biomech", "", 5500, 200,
@@ -328,8 +343,11 @@ def enemies_part2():
     # Fireballs rain around the hero from a scaled spawner volume.
     draw_node("shots\\fireball")
     gameplay("shots\\fireball", "shots\\fireball", 1, 3)
+    # They fall once the hero has walked into the trigger volume (without a trigger the spawner
+    # waits for itself to be activated).
+    trigger = place("level12", "GameClasses.TriggerVolume", "rectVol", "", 5000, 200, (), (4, 4))
     place("level12", "GameClasses.SpawnerFireBall", "monsters\\spawner_horse", "", 5500, 200,
-          [("TimeBetweenSpawns", 1.0)], (2, 2))
+          [("TimeBetweenSpawns", 1.0), ("TriggerLink", trigger)], (2, 2))
 
 
 def bosses():
