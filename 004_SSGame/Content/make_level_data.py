@@ -347,7 +347,7 @@ def enemies_part2():
     # waits for itself to be activated).
     trigger = place("level12", "GameClasses.TriggerVolume", "rectVol", "", 5000, 200, (), (4, 4))
     place("level12", "GameClasses.SpawnerFireBall", "monsters\\spawner_horse", "", 5500, 200,
-          [("TimeBetweenSpawns", 1.0), ("TriggerLink", trigger)], (2, 2))
+          [("TimeBetweenSpawns", 0.5), ("TriggerLink", trigger)], (2, 2))
 
 
 def bosses():

@@ -41,18 +41,48 @@ public class EnemiesPart2Tests : IDisposable
         return hero;
     }
 
-    // Makes the hero invincible and shoots right (the right stick aims) from 600 left of the
-    // enemy, stepping back there every second.
-    private static void ShootAt(GameObj enemy, int seconds)
+    // The enemy the level's (first) spawner spawned last, once it has spawned.
+    private static Enemy Spawned(int frames)
     {
+        LevelTests.LevelFrames(frames);
+        return (Enemy)LevelTests.FindFirst<Spawner>().LastSpawned;
+    }
+
+    // Makes the hero invincible and shoots the rocket launcher (the cheat's guns) right at the
+    // enemy from 600 left of it, stepping back there every second, until it dies.
+    private static void ShootDead(Enemy enemy, int seconds)
+    {
+        HeroObj hero = game.playerList[0];
         HeroObj.Invincible = true;
+        hero.TurnOnCheats();
+        hero.SetWeapon(HeroPersist.WEAPON_ROCKETLAUNCHER, true);
         game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
-        for (int i = 0; i < seconds; i++)
+        for (int i = 0; i < seconds && !enemy.IsDead(); i++)
         {
-            game.playerList[0].PosSam = new Vector2(enemy.Pos.X - 600, 100);
+            hero.PosSam = new Vector2(enemy.Pos.X - 600, 100);
             LevelTests.LevelFrames(60);
         }
         game.currentGamePadStates[0] = new GamePadState();
+        Assert.True(enemy.IsDead());
+    }
+
+    // Runs the level until the hero's health falls (or the frames run out).
+    private static void UntilHurt(HeroObj hero, int frames)
+    {
+        float health = hero.Health;
+        for (int i = 0; i < frames && hero.Health >= health; i += 30)
+        {
+            LevelTests.LevelFrames(30);
+        }
+        Assert.True(hero.Health < health);
+    }
+
+    // The spawner spawns another of its kind once the last one is dead.
+    private static void SpawnsAgain(Enemy dead)
+    {
+        LevelTests.LevelFrames(300);
+        Assert.NotSame(dead, LevelTests.FindFirst<Spawner>().LastSpawned);
+        Assert.IsType(dead.GetType(), LevelTests.FindFirst<Spawner>().LastSpawned);
     }
 
     [Fact]
@@ -60,8 +90,7 @@ public class EnemiesPart2Tests : IDisposable
     {
         HeroObj hero = HeroAt("level2", 5000);
         float health = hero.Health;
-        LevelTests.LevelFrames(260);
-        GameObj kamikaze = LevelTests.FindFirst<Spawner>().LastSpawned;
+        Enemy kamikaze = Spawned(260);
         Assert.IsType<GameplayClasses.Kamikaze>(kamikaze);
         LevelTests.LevelFrames(100);
         Assert.True(kamikaze.UpdateDead);
@@ -69,68 +98,69 @@ public class EnemiesPart2Tests : IDisposable
     }
 
     [Fact]
-    public void VuvusLandOnTheFloorSwipeTheHeroAndTakeItsShots()
+    public void VuvusLandOnTheFloorSwipeTheHeroDieAndComeAgain()
     {
         HeroObj hero = HeroAt("level3", 5000);
         float health = hero.Health;
-        LevelTests.LevelFrames(300);
-        Spawner spawner = LevelTests.FindFirst<Spawner>();
-        Vuvu vuvu = (Vuvu)spawner.LastSpawned;
+        Enemy vuvu = Spawned(300);
         Assert.InRange(vuvu.Pos.Y, 0f, 100f);       // stands on the floor (top at y 0)
         Assert.True(hero.Health < health);
-        ShootAt(vuvu, 5);
-        Assert.True(vuvu.Health < vuvu.HealthMax);
+        ShootDead(vuvu, 10);
+        LevelTests.LevelFrames(150);
+        Assert.True(vuvu.UpdateDead);               // blown up
+        SpawnsAgain(vuvu);
     }
 
     [Fact]
-    public void ScarabChargesTheHeroAndTakesItsShots()
+    public void ScarabChargesTheHeroDiesAndComesAgain()
     {
         HeroObj hero = HeroAt("level4", 5000);
-        float health = hero.Health;
-        LevelTests.LevelFrames(400);
-        Assert.True(hero.Health < health);
-        Scarab scarab = (Scarab)LevelTests.FindFirst<Spawner>().LastSpawned;
-        ShootAt(scarab, 5);
-        Assert.True(scarab.Health < scarab.HealthMax);
+        UntilHurt(hero, 600);
+        Enemy scarab = Spawned(0);
+        ShootDead(scarab, 20);
+        SpawnsAgain(scarab);
     }
 
     [Fact]
-    public void FleaWalksToItsTargetOnceTheHeroIsInItsTrigger()
+    public void FleaWalksToItsTargetOnceTheHeroIsInItsTriggerDiesAndComesAgain()
     {
         HeroAt("level5", 5000);
-        LevelTests.LevelFrames(150);
-        Flea flea = (Flea)LevelTests.FindFirst<Spawner>().LastSpawned;
+        Enemy flea = Spawned(150);
         Assert.Equal(Enemy.STATES.RUN, flea.CurrentState);
         float x = flea.Pos.X;
         LevelTests.LevelFrames(60);
         Assert.True(flea.Pos.X < x);
+        ShootDead(flea, 60);
+        SpawnsAgain(flea);
     }
 
     [Fact]
-    public void SpiderRocketsHurtTheHero()
+    public void SpiderDiesComesAgainAndItsRocketsHurtTheHero()
     {
         HeroObj hero = HeroAt("level7", 5000);
-        float health = hero.Health;
-        LevelTests.LevelFrames(600);
+        Enemy spider = Spawned(120);
+        ShootDead(spider, 60);
+        SpawnsAgain(spider);
+        // A volley takes the whole health: the rockets are let loose last.
+        HeroObj.Invincible = false;
+        UntilHurt(hero, 900);
         Assert.True(SpiderRocket.ObjListAccess.CurrentLiving > 0);
-        Assert.True(hero.Health < health);
     }
 
     [Fact]
-    public void CaterfighterShootsTheHero()
+    public void CaterfighterShootsTheHeroDiesAndComesAgain()
     {
         HeroObj hero = HeroAt("level9", 5000);
-        float health = hero.Health;
-        LevelTests.LevelFrames(700);
-        Assert.True(hero.Health < health);
+        UntilHurt(hero, 900);
+        Enemy caterfighter = Spawned(0);
+        ShootDead(caterfighter, 60);
+        SpawnsAgain(caterfighter);
     }
 
     [Fact]
     public void FireballsFallOnTheHeroInTheTrigger()
     {
-        HeroObj hero = HeroAt("level12", 5000);
-        float health = hero.Health;
-        LevelTests.LevelFrames(600);
-        Assert.True(hero.Health < health);
+        UntilHurt(HeroAt("level12", 5000), 1200);
+        Assert.True(Boxer2dTest.FireBall.ObjListAccess.CurrentLiving > 0);
     }
 }
