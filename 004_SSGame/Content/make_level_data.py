@@ -2,7 +2,6 @@
 """Writes the first action level `level1` and the data its hero, guns, shots and HUD load (art
 blank), in the same formats as make_menu_data.py. Run from this folder."""
 from make_menu_data import write, name_path, joint, CAM
-import os, time
 
 def coll_rect(cid, flags, x, y, half_x, half_y, bind=-1):
     # id, name, bound joint (-1: placed where the file puts it; 0: on the root, moving with the
@@ -238,6 +237,7 @@ def enemy_body(scale):
     return [coll_rect(0, 16, 0, 0, 125 / scale, 250 / scale, 0)]
 
 
+import os, time
 RUN_START = time.time()
 
 
@@ -262,7 +262,8 @@ def draw_node_quads(name, joints, colls, quad_joints):
 
 
 def spawner_node(name):
-    draw_node(name, [], [coll_rect(0, 0, 0, 0, 50, 50)])             # a volume
+    if not defined_this_run("drawnodes", name, ".drawnode"):        # other sections' spawners
+        draw_node(name, [], [coll_rect(0, 0, 0, 0, 50, 50)])         # a volume
 
 
 def enemies_part2():
