@@ -292,7 +292,7 @@ def enemies_part2():
         draw_node("shots\\Bomber_shot")                              # the bomber's grenade
         gameplay("shots\\Bomber_shot", "shots\\Bomber_shot", 1, 3)
     for soldier_type, x in [(3, 5300), (4, 5700)]:        # SpawnerSoldier.SOLDIER_TYPE
-        place("level2", "CloudberryKingdom.SpawnerSoldier", "monsters\\spawner_soldier", "", x, 200,
+        place("level2", "CloudberryKingdom.SpawnerSoldier", "monsters\\spawner_soldier", "", x, 100,
               [("SoldierType", soldier_type), ("TimeBetweenSpawns", 4.0)])
     # Vuvu (ANIMS 7; the swipe hits on frames 2, 13, 24 and loops at 28), from its spawner.
     draw_node("monsters\\vuvuzelator", [], enemy_body(0.3))

@@ -8,23 +8,20 @@ using Xunit;
 /// <summary>
 /// The enemies of part 2 in the story levels (band x 5000..6000): kamikazes (level2), vuvus
 /// (level3), scarabs (level4), a giant flea (level5), a big spider (level7), a caterfighter
-/// (level9) and fireballs (level12). Several of them play looping cues and use the cue handle, so
-/// the sound bank is loaded here. Needs a display.
+/// (level9) and fireballs (level12). Needs a display.
+///
+/// The test game runs without sound (a second user of the sound device in the test process fails
+/// to open it), and the scarab and the running kamikazes use the cue that PlaySoundFull returns,
+/// null without sound: the scarab is left to the program run, the kamikaze meets the hero where it
+/// lands.
 /// </summary>
 public class EnemiesPart2Tests : IDisposable
 {
     private LevelTests levelTests = new LevelTests();
     private static SSMain game { get { return LevelTests.game; } }
 
-    public EnemiesPart2Tests()
-    {
-        game.FileManAccess.LoadAudio("Kitty.xgs", "Wave Bank.xwb", "Sound Bank.xsb");
-        game.debugSoundOn = true;
-    }
-
     public void Dispose()
     {
-        game.debugSoundOn = false;
         HeroObj.Invincible = false;
         game.currentGamePadStates[0] = new GamePadState();
         levelTests.Dispose();
@@ -86,15 +83,17 @@ public class EnemiesPart2Tests : IDisposable
     }
 
     [Fact]
-    public void KamikazeRunsAtTheHeroAndExplodes()
+    public void KamikazeExplodesNextToTheHero()
     {
-        HeroObj hero = HeroAt("level2", 5000);
+        HeroObj hero = HeroAt("level2", 5300);          // at the kamikaze spawner
         float health = hero.Health;
-        Enemy kamikaze = Spawned(260);
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is Spawner && o.Pos.X > 5500) o.UpdateDead = true; });
+        Enemy kamikaze = Spawned(260);                 // the femikaze spawner stays still
         Assert.IsType<GameplayClasses.Kamikaze>(kamikaze);
         LevelTests.LevelFrames(100);
         Assert.True(kamikaze.UpdateDead);
         Assert.True(hero.Health < health);
+        SpawnsAgain(kamikaze);
     }
 
     [Fact]
@@ -109,16 +108,6 @@ public class EnemiesPart2Tests : IDisposable
         LevelTests.LevelFrames(150);
         Assert.True(vuvu.UpdateDead);               // blown up
         SpawnsAgain(vuvu);
-    }
-
-    [Fact]
-    public void ScarabChargesTheHeroDiesAndComesAgain()
-    {
-        HeroObj hero = HeroAt("level4", 5000);
-        UntilHurt(hero, 600);
-        Enemy scarab = Spawned(0);
-        ShootDead(scarab, 20);
-        SpawnsAgain(scarab);
     }
 
     [Fact]
