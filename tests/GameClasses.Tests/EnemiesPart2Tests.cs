@@ -1,0 +1,155 @@
+using System;
+using GameClasses;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SSGame;
+using Xunit;
+
+/// <summary>
+/// The enemies of part 2 in the story levels (band x 5000..6000): kamikazes (level2), vuvus
+/// (level3), scarabs (level4), a giant flea (level5), a big spider (level7), a caterfighter
+/// (level9) and fireballs (level12). Needs a display.
+///
+/// The test game runs without sound (a second user of the sound device in the test process fails
+/// to open it), and the scarab and the running kamikazes use the cue that PlaySoundFull returns,
+/// null without sound: the scarab is left to the program run, the kamikaze meets the hero where it
+/// lands.
+/// </summary>
+public class EnemiesPart2Tests : IDisposable
+{
+    private LevelTests levelTests = new LevelTests();
+    private static SSMain game { get { return LevelTests.game; } }
+
+    public void Dispose()
+    {
+        HeroObj.Invincible = false;
+        game.currentGamePadStates[0] = new GamePadState();
+        levelTests.Dispose();
+    }
+
+    // Starts the level, puts the hero at x with the camera on it and lets it land.
+    private static HeroObj HeroAt(string level, float x)
+    {
+        LevelTests.StartLevel(level);
+        HeroObj hero = game.playerList[0];
+        hero.PosSam = new Vector2(x, 100);
+        game.camInfo.Pos = -hero.PosSam;
+        LevelTests.LevelFrames(30);
+        return hero;
+    }
+
+    // The enemy the level's (first) spawner spawned last, once it has spawned.
+    private static Enemy Spawned(int frames)
+    {
+        LevelTests.LevelFrames(frames);
+        return (Enemy)LevelTests.FindFirst<Spawner>().LastSpawned;
+    }
+
+    // Makes the hero invincible and shoots the rocket launcher (the cheat's guns) right at the
+    // enemy from 600 left of it, stepping back there every second, until it dies.
+    private static void ShootDead(Enemy enemy, int seconds)
+    {
+        HeroObj hero = game.playerList[0];
+        HeroObj.Invincible = true;
+        hero.TurnOnCheats();
+        hero.SetWeapon(HeroPersist.WEAPON_ROCKETLAUNCHER, true);
+        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+        for (int i = 0; i < seconds && !enemy.IsDead(); i++)
+        {
+            hero.PosSam = new Vector2(enemy.Pos.X - 600, 100);
+            LevelTests.LevelFrames(60);
+        }
+        game.currentGamePadStates[0] = new GamePadState();
+        Assert.True(enemy.IsDead());
+    }
+
+    // Runs the level until the hero's health falls (or the frames run out).
+    private static void UntilHurt(HeroObj hero, int frames)
+    {
+        float health = hero.Health;
+        for (int i = 0; i < frames && hero.Health >= health; i += 30)
+        {
+            LevelTests.LevelFrames(30);
+        }
+        Assert.True(hero.Health < health);
+    }
+
+    // The spawner spawns another of its kind once the last one is dead.
+    private static void SpawnsAgain(Enemy dead)
+    {
+        LevelTests.LevelFrames(300);
+        Assert.NotSame(dead, LevelTests.FindFirst<Spawner>().LastSpawned);
+        Assert.IsType(dead.GetType(), LevelTests.FindFirst<Spawner>().LastSpawned);
+    }
+
+    [Fact]
+    public void KamikazeExplodesNextToTheHero()
+    {
+        HeroObj hero = HeroAt("level2", 5300);          // at the kamikaze spawner
+        float health = hero.Health;
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is Spawner && o.Pos.X > 5500) o.UpdateDead = true; });
+        Enemy kamikaze = Spawned(260);                 // the femikaze spawner stays still
+        Assert.IsType<GameplayClasses.Kamikaze>(kamikaze);
+        LevelTests.LevelFrames(100);
+        Assert.True(kamikaze.UpdateDead);
+        Assert.True(hero.Health < health);
+        SpawnsAgain(kamikaze);
+    }
+
+    [Fact]
+    public void VuvusLandOnTheFloorSwipeTheHeroDieAndComeAgain()
+    {
+        HeroObj hero = HeroAt("level3", 5000);
+        float health = hero.Health;
+        Enemy vuvu = Spawned(300);
+        Assert.InRange(vuvu.Pos.Y, 0f, 100f);       // stands on the floor (top at y 0)
+        Assert.True(hero.Health < health);
+        ShootDead(vuvu, 10);
+        LevelTests.LevelFrames(150);
+        Assert.True(vuvu.UpdateDead);               // blown up
+        SpawnsAgain(vuvu);
+    }
+
+    [Fact]
+    public void FleaWalksToItsTargetOnceTheHeroIsInItsTriggerDiesAndComesAgain()
+    {
+        HeroAt("level5", 5000);
+        Enemy flea = Spawned(150);
+        Assert.Equal(Enemy.STATES.RUN, flea.CurrentState);
+        float x = flea.Pos.X;
+        LevelTests.LevelFrames(60);
+        Assert.True(flea.Pos.X < x);
+        ShootDead(flea, 60);
+        SpawnsAgain(flea);
+    }
+
+    [Fact]
+    public void SpiderDiesComesAgainAndItsRocketsHurtTheHero()
+    {
+        HeroObj hero = HeroAt("level7", 5000);
+        Enemy spider = Spawned(120);
+        ShootDead(spider, 60);
+        SpawnsAgain(spider);
+        // A volley takes the whole health: the rockets are let loose last.
+        HeroObj.Invincible = false;
+        UntilHurt(hero, 900);
+        Assert.True(SpiderRocket.ObjListAccess.CurrentLiving > 0);
+    }
+
+    [Fact]
+    public void CaterfighterShootsTheHeroDiesAndComesAgain()
+    {
+        HeroObj hero = HeroAt("level9", 5000);
+        UntilHurt(hero, 900);
+        Enemy caterfighter = Spawned(0);
+        ShootDead(caterfighter, 60);
+        SpawnsAgain(caterfighter);
+    }
+
+    [Fact]
+    public void FireballsFallOnTheHeroInTheTrigger()
+    {
+        UntilHurt(HeroAt("level12", 5000), 1200);
+        Assert.True(Boxer2dTest.FireBall.ObjListAccess.CurrentLiving > 0);
+    }
+}
