@@ -341,12 +341,11 @@ def enemies_part1():
 
     # Rooftops (level2more): a bomber (grenade hand 11, fuse sparks 245), a rocketer (shoulder 9 ->
     # launcher 270, gun 12), a soldier spawner (rocketers). Soldiers are scaled 0.22.
-    # The spawner also fills the firecracker, kamikaze and femikaze pools.
+    # The spawner also fills the firecracker, kamikaze and femikaze pools (the last two:
+    # enemies_part2).
     enemy_data("monsters\\bomber", [(11, 0, 0, 400), (245, 0, 0, 500)], 200, 0.22, 11, [5, 7, 9, 10])
     enemy_shot("shots\\Bomber_shot", [(1, 0, 0, 0)])     # sparks joint 1
     enemy_data("monsters\\rocketer", [(9, 0, 0, 450), (270, 9, 100, 0), (12, 9, 50, 0)], 200, 0.22, 11, [5, 7, 9, 10])
-    enemy_data("monsters\\kamikaze", [(340, 0, 0, 400), (341, 0, 0, 400)], 250, 0.22, 7, [4, 6])
-    enemy_data("monsters\\femikaze", [(460, 0, 0, 400), (461, 0, 0, 400)], 250, 0.45, 7, [4, 6])
     place("level2more", "BomberSoldier", "monsters\\bomber", "", 4200, 100)
     place("level2more", "GameClasses.RocketerSoldier", "monsters\\rocketer", "", 4500, 100)
     place("level2more", "CloudberryKingdom.SpawnerSoldier", "monsters\\spawner_soldier", "", 4800, 100, spawn)
@@ -407,20 +406,10 @@ def enemies_part1():
     place("level6", "SpawnerHorse", "monsters\\spawner_horse", "", 4700, 100, spawn)
 
 
-def enemy_body(scale):
+def scaled_enemy_body(scale):
     """A root-bound body hit as an enemy (CollNode.ALL_ENEMY), about 250 wide and 500 high in the
     level at the object's uniform scale."""
     return [coll_rect(0, 16, 0, 0, 125 / scale, 250 / scale, 0)]
-
-
-import os, time
-RUN_START = time.time()
-
-
-def defined_this_run(folder, name, ext):
-    """Whether an earlier section of this run wrote the named file already."""
-    path = name_path(folder, name, ext)
-    return os.path.exists(path) and os.path.getmtime(path) >= RUN_START
 
 
 def draw_node_quads(name, joints, colls, quad_joints):
@@ -437,66 +426,52 @@ def draw_node_quads(name, joints, colls, quad_joints):
     write(path, lines[:at] + quads + lines[at + 1:])
 
 
-def spawner_node(name):
-    if not defined_this_run("drawnodes", name, ".drawnode"):        # other sections' spawners
-        draw_node(name, [], [coll_rect(0, 0, 0, 0, 50, 50)])         # a volume
-
-
 def enemies_part2():
     """Fleas, vuvus, kamikazes, scarabs, caterfighters, spiders, fireballs and their spawners
     (band x 5000..6000 of a story level)."""
     # The story levels' floor pieces (x 0, 8000) stop colliding beyond the camera's update range:
     # one more lies under this band.
-    for level in ["level2", "level3", "level4", "level5", "level7", "level9", "level12"]:
+    for level in ["level7", "level8", "level9", "level10", "level11", "level12", "level13"]:
         place(level, "GameClasses.EnvObj", "level1\\ground", "", 5500, 0, [("CollOn", True)])
-    for node in ["monsters\\spawner_gnarr", "monsters\\spawner_horse", "monsters\\spawner_scarab",
-                 "monsters\\spawner_biomech", "monsters\\spawner_soldier"]:
-        spawner_node(node)
+    draw_node("monsters\\spawner_scarab", [], [coll_rect(0, 0, 0, 0, 50, 50)])   # a volume
     # Kamikaze (spark joints 340, 341) and Femikaze (460, 461): ANIMS 7 clips; both blow up as a
     # KamikazeExplosion (EFFECTS\\explosioncloud, hero data).
-    draw_node("monsters\\kamikaze", [(340, 0, 0, 200), (341, 0, 0, 200)], enemy_body(0.22))
+    draw_node("monsters\\kamikaze", [(340, 0, 0, 200), (341, 0, 0, 200)], scaled_enemy_body(0.22))
     gameplay("monsters\\kamikaze", "monsters\\kamikaze", 7, 10)
-    draw_node("monsters\\femikaze", [(460, 0, 0, 200), (461, 0, 0, 200)], enemy_body(0.45))
+    draw_node("monsters\\femikaze", [(460, 0, 0, 200), (461, 0, 0, 200)], scaled_enemy_body(0.45))
     gameplay("monsters\\femikaze", "monsters\\femikaze", 7, 10)
-    # SpawnerSoldier fills the pools of every soldier kind: the rocketer and bomber soldiers (enemies
-    # part 1) get the firecracker's data unless that section defined theirs.
-    for soldier in ["monsters\\rocketer", "monsters\\bomber"]:
-        if not defined_this_run("gameplay", soldier, ".gameplay"):
-            draw_node(soldier, [(12, 0, 0, 500)], [coll_rect(0, 16, 0, 300, 150, 400, 0)])
-            gameplay(soldier, soldier, 11, 10)                      # SoldierBase.ANIMS
-    if not defined_this_run("gameplay", "shots\\Bomber_shot", ".gameplay"):
-        draw_node("shots\\Bomber_shot")                              # the bomber's grenade
-        gameplay("shots\\Bomber_shot", "shots\\Bomber_shot", 1, 3)
+    # SpawnerSoldier fills the pools of every soldier kind (the rocketer's and bomber's data:
+    # enemies_part1).
     for soldier_type, x in [(3, 5300), (4, 5700)]:        # SpawnerSoldier.SOLDIER_TYPE
-        place("level2", "CloudberryKingdom.SpawnerSoldier", "monsters\\spawner_soldier", "", x, 100,
+        place("level8", "CloudberryKingdom.SpawnerSoldier", "monsters\\spawner_soldier", "", x, 100,
               [("SoldierType", soldier_type), ("TimeBetweenSpawns", 4.0)])
     # Vuvu (ANIMS 7; the swipe hits on frames 2, 13, 24 and loops at 28), from its spawner.
-    draw_node("monsters\\vuvuzelator", [], enemy_body(0.3))
+    draw_node("monsters\\vuvuzelator", [], scaled_enemy_body(0.3))
     gameplay("monsters\\VUVUZELATOR", "monsters\\vuvuzelator", 7, 30)
-    place("level3", "GameClasses.SpawnerVuvu", "monsters\\spawner_horse", "", 5500, 200,
+    place("level10", "GameClasses.SpawnerVuvu", "monsters\\spawner_horse", "", 5500, 200,
           [("TimeBetweenSpawns", 2.0), ("MaxAlive", 2)])
     # Scarab (ANIMS 21; fire joint 3, joint 106) and its flame shot.
-    draw_node("monsters\\scarab", [(3, 0, 200, 100), (106, 0, 0, 0)], enemy_body(0.7))
+    draw_node("monsters\\scarab", [(3, 0, 200, 100), (106, 0, 0, 0)], scaled_enemy_body(0.7))
     gameplay("monsters\\scarab", "monsters\\scarab", 21, 30)
     draw_node("shots\\scarabshot")
     gameplay("shots\\scarabshot", "shots\\scarabshot", 1, 3)
-    place("level4", "CloudberryKingdom.SpawnerScarab", "monsters\\spawner_scarab", "", 5500, 200,
+    place("level11", "CloudberryKingdom.SpawnerScarab", "monsters\\spawner_scarab", "", 5500, 200,
           [("TimeBetweenSpawns", 2.0), ("MaxAlive", 1)])
     # Giant flea (ANIMS 5; gore joints 2, 4, 5, 14, 9; it bursts on DIE frame 16): the spawner hands
     # each flea a trigger volume (the hero walks in) and a target volume it walks to.
     draw_node("monsters\\giantflea", [(2, 0, 0, 100), (4, 0, 0, 100), (5, 0, 0, 100), (14, 0, 0, 100),
-                                      (9, 0, 0, 100)], enemy_body(1))
+                                      (9, 0, 0, 100)], scaled_enemy_body(1))
     gameplay("monsters\\giantflea", "monsters\\giantflea", 5, 30)
-    trigger = place("level5", "GameClasses.TriggerVolume", "rectVol", "", 5000, 200, (), (4, 4))
-    target = place("level5", "GameClasses.TriggerVolume", "rectVol", "", 5100, 200, (), (1, 1))
-    place("level5", "GameClasses.SpawnerFlea", "monsters\\spawner_gnarr", "", 5800, 200,
+    trigger = place("level13", "GameClasses.TriggerVolume", "rectVol", "", 5000, 200, (), (4, 4))
+    target = place("level13", "GameClasses.TriggerVolume", "rectVol", "", 5100, 200, (), (1, 1))
+    place("level13", "GameClasses.SpawnerFlea", "monsters\\spawner_gnarr", "", 5800, 200,
           [("TimeBetweenSpawns", 2.0), ("MaxAlive", 1), ("FleaTriggerVolumeLink", trigger),
            ("TargetVolumeLink", target)])
-    place("level5", "GameClasses.FleaDrawMarker", "rectVol", "", 5800, 200)
+    place("level13", "GameClasses.FleaDrawMarker", "rectVol", "", 5800, 200)
     # Big spider (SpiderBase ANIMS 7; back missile joints, laser limb 24) and its rocket (fire
     # limb 4).
     missiles = [74, 116, 77, 67, 72, 75, 68, 73, 76, 79, 78]
-    draw_node_quads("monsters\\spiderbig", [(j, 0, 0, 200) for j in missiles + [24]], enemy_body(0.6),
+    draw_node_quads("monsters\\spiderbig", [(j, 0, 0, 200) for j in missiles + [24]], scaled_enemy_body(0.6),
                     missiles)
     gameplay("monsters\\spiderbig", "monsters\\spiderbig", 7, 30)     # rockets on SHOOT frames 10..22
     draw_node("shots\\spider_rocket", [(4, 0, 0, 0)])
@@ -507,9 +482,9 @@ def enemies_part2():
     # its head (ANIMS 4) and shots.
     draw_node("monsters\\caterpillar", [(18, 0, 0, 100), (17, 0, 0, 100), (16, 0, 0, 100), (19, 0, 300, 200),
                                         (236, 0, 100, 300), (237, 0, 300, 200), (238, 0, 300, 200)],
-              enemy_body(0.5))
+              scaled_enemy_body(0.5))
     gameplay("monsters\\caterpillar", "monsters\\caterpillar", 12, 30)
-    draw_node("monsters\\caterpillarhead", [], enemy_body(0.5))
+    draw_node("monsters\\caterpillarhead", [], scaled_enemy_body(0.5))
     gameplay("monsters\\caterpillarhead", "monsters\\caterpillarhead", 4, 10)
     draw_node("shots\\catshot_laser")
     gameplay("shots\\catshot_laser", "shots\\catshot_laser", 1, 3)

@@ -6,8 +6,8 @@ using SSGame;
 using Xunit;
 
 /// <summary>
-/// The enemies of part 2 in the story levels (band x 5000..6000): kamikazes (level2), vuvus
-/// (level3), scarabs (level4), a giant flea (level5), a big spider (level7), a caterfighter
+/// The enemies of part 2 in the story levels (band x 5000..6000): kamikazes (level8), vuvus
+/// (level10), scarabs (level11), a giant flea (level13), a big spider (level7), a caterfighter
 /// (level9) and fireballs (level12). Needs a display.
 ///
 /// The test game runs without sound (a second user of the sound device in the test process fails
@@ -38,11 +38,24 @@ public class EnemiesPart2Tests : IDisposable
         return hero;
     }
 
-    // The enemy the level's (first) spawner spawned last, once it has spawned.
+    // The spawner nearest the hero (other sections place their own in the same levels).
+    private static Spawner NearSpawner()
+    {
+        Spawner near = null;
+        float x = game.playerList[0].PosSam.X;
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o =>
+        {
+            if (o is Spawner s && (near == null || Math.Abs(s.Pos.X - x) < Math.Abs(near.Pos.X - x)))
+                near = s;
+        });
+        return near;
+    }
+
+    // The enemy the spawner nearest the hero spawned last, once it has spawned.
     private static Enemy Spawned(int frames)
     {
         LevelTests.LevelFrames(frames);
-        return (Enemy)LevelTests.FindFirst<Spawner>().LastSpawned;
+        return (Enemy)NearSpawner().LastSpawned;
     }
 
     // Makes the hero invincible and shoots the rocket launcher (the cheat's guns) right at the
@@ -78,14 +91,14 @@ public class EnemiesPart2Tests : IDisposable
     private static void SpawnsAgain(Enemy dead)
     {
         LevelTests.LevelFrames(300);
-        Assert.NotSame(dead, LevelTests.FindFirst<Spawner>().LastSpawned);
-        Assert.IsType(dead.GetType(), LevelTests.FindFirst<Spawner>().LastSpawned);
+        Assert.NotSame(dead, NearSpawner().LastSpawned);
+        Assert.IsType(dead.GetType(), NearSpawner().LastSpawned);
     }
 
     [Fact]
     public void KamikazeExplodesNextToTheHero()
     {
-        HeroObj hero = HeroAt("level2", 5300);          // at the kamikaze spawner
+        HeroObj hero = HeroAt("level8", 5300);          // at the kamikaze spawner
         float health = hero.Health;
         GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is Spawner && o.Pos.X > 5500) o.UpdateDead = true; });
         Enemy kamikaze = Spawned(260);                 // the femikaze spawner stays still
@@ -99,7 +112,7 @@ public class EnemiesPart2Tests : IDisposable
     [Fact]
     public void VuvusLandOnTheFloorSwipeTheHeroDieAndComeAgain()
     {
-        HeroObj hero = HeroAt("level3", 5000);
+        HeroObj hero = HeroAt("level10", 5000);
         float health = hero.Health;
         Enemy vuvu = Spawned(300);
         Assert.InRange(vuvu.Pos.Y, 0f, 100f);       // stands on the floor (top at y 0)
@@ -113,7 +126,7 @@ public class EnemiesPart2Tests : IDisposable
     [Fact]
     public void FleaWalksToItsTargetOnceTheHeroIsInItsTriggerDiesAndComesAgain()
     {
-        HeroAt("level5", 5000);
+        HeroAt("level13", 5000);
         Enemy flea = Spawned(150);
         Assert.Equal(Enemy.STATES.RUN, flea.CurrentState);
         float x = flea.Pos.X;

@@ -48,6 +48,14 @@ public class LevelObjectTests : IDisposable
 
     private static Keys Right { get { return HeroObj.controlConfig[0].keyMoveRight; } }
 
+    // level3 without its worms: a worm running at the hero starts a looping cue, which the tests'
+    // soundless game has none of.
+    private static void StartLevel3()
+    {
+        LevelTests.StartLevel("level3");
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is Worm) o.Delete(); });
+    }
+
     [Fact]
     public void FloorSwitchOpensItsDoorAndTheShotSwitchOpensTheNext()
     {
@@ -104,11 +112,11 @@ public class LevelObjectTests : IDisposable
     [Fact]
     public void TarAndSyrupSlowTheHeroTarAndLavaHurtIt()
     {
-        LevelTests.StartLevel("level3");
+        StartLevel3();
         Vector2 tar = WalkOver(LevelTests.FindFirst<Tar>().Pos.X - 100);
         Vector2 syrup = WalkOver(LevelTests.FindFirst<Syrup>().Pos.X - 100);
         Vector2 lava = WalkOver(LevelTests.FindFirst<Lava>().Pos.X - 100);
-        Vector2 floor = WalkOver(1200);
+        Vector2 floor = WalkOver(550);       // between the level's talk (x 400) and its movie (x 1400)
         Assert.True(tar.X < floor.X * 0.6f && syrup.X < floor.X * 0.6f);
         Assert.True(tar.Y > 0 && lava.Y > 0);
         Assert.Equal(0, syrup.Y);
@@ -118,7 +126,7 @@ public class LevelObjectTests : IDisposable
     [Fact]
     public void SlidingGroundCarriesTheHero()
     {
-        LevelTests.StartLevel("level3");
+        StartLevel3();
         HeroObj hero = HeroAt(LevelTests.FindFirst<SlidingGround>().Pos.X - 100);
         float start = hero.PosSam.X;
         Assert.True(LevelTests.LevelFrames(30).X > start + 50);
@@ -127,7 +135,7 @@ public class LevelObjectTests : IDisposable
     [Fact]
     public void TrampolineBouncesTheHero()
     {
-        LevelTests.StartLevel("level3");
+        StartLevel3();
         Trampoline trampoline = LevelTests.FindFirst<Trampoline>();
         HeroObj hero = HeroAt(trampoline.Pos.X);
         float top = hero.PosSam.Y;

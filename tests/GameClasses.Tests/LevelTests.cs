@@ -43,6 +43,8 @@ public class LevelTests : IDisposable
         // The menus keep static links (pause menu, gun stacker) to the game that loaded them last;
         // another test class's game may have loaded its own front menu since.
         game.LoadState = MidGame.LOAD_STATE.MENU_LOAD_AND_PREP;
+        // The player who pressed start on the title (the HUD's talks read their buttons).
+        MenuBase.menuPlayerIndex = 0;
         game.StartNewGameReal(ChooseLevelMenu.levelStrNames[0], false);
     }
 
