@@ -752,12 +752,13 @@ public class MidGame : LowGame
         TryActionLevelDestroy();
         BossCurrent = null;
         // A movie that hands on to a level exit ends in the old level: the new one starts with
-        // the hero's controls (as ReturnToTitleMenu clears them).
+        // the hero's controls and the camera's priorities (as ReturnToTitleMenu clears them).
         MoviePlaying = false;
         NonHeroMoviePlaying = false;
         MenuMoviePlaying = false;
         Level.specialCamOnly = false;
         camInfo.Reset();
+        SetCamAllPriority();
         nextLevelStr = null;
     }
 
