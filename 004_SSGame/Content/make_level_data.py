@@ -237,8 +237,118 @@ def enemies_part2():
     pass
 
 
+def boss_data():
+    """Draw nodes, gameplay data and clips the bosses, their shots and minions load: the joints
+    their code indexes, a body hit as an enemy (bound to the root), one clip per ANIMS entry.
+    Clips run 30 frames (the frame events the code waits for lie below that)."""
+    def body(half_x, half_y, y=0, cid=0):
+        return coll_rect(cid, 16, 0, y, half_x, half_y, 0)            # CollNode.ALL_ENEMY
+
+    def monster(name, joints, colls, clips, frame_end=30):
+        draw_node(name, joints, colls)
+        gameplay(name, name, clips, frame_end)
+
+    # BossBeacon: IDLE, IDLE_BREAK1, IDLE_BREAK2, DIE, GETHIT_LAYER.
+    monster("hero\\beacon", [], [body(100, 100)], 5)
+    # HamsterBoss: mouth 10, grenade exits 17 and 14, tongue 251 -> 252, back spikes 253..255.
+    monster("monsters\\hamsterboss", [(10, 0, 300, 100), (14, 0, 0, 300), (17, 0, 50, 300),
+                                      (251, 0, 300, 100), (252, 0, 900, 100), (253, 0, -200, 200),
+                                      (254, 0, -250, 150), (255, 0, -300, 100)],
+            [body(200, 200, 50)], 14)
+    monster("monsters\\hamsterwheelmiddle", [], [], 1)
+    monster("monsters\\hamsterwheelseg", [], [], 1)
+    monster("shots\\hamstershot", [], [], 1, 3)
+    # GorillaBoss: grenade exits 11..13, blade 15, jets 19..23 with flames 24..28 (a jet is shot
+    # off through the collision node bound to it), laser 32.
+    jets = [(19 + i, 0, -200 + 100 * i, 0) for i in range(5)]
+    flames = [(24 + i, 19 + i, 0, -100) for i in range(5)]
+    monster("monsters\\gorillaboss", [(11, 0, 100, 200), (12, 0, 150, 200), (13, 0, 200, 200),
+                                      (15, 0, 300, 100)] + jets + flames + [(32, 0, 150, 300)],
+            [body(250, 300, 150)] + [coll_rect(1 + i, 16, 0, 0, 60, 60, 19 + i) for i in range(5)],
+            16)
+    monster("monsters\\Chimputee", [(1, 0, 0, -100), (9, 0, 100, 50)], [body(100, 150)], 8)
+    monster("shots\\banana", [], [], 1, 3)
+    monster("shots\\gorillablade", [], [], 1, 3)
+    # SheMech: arm 23 -> 71, laser 24, kiss 513; the root is at the hip, 600 above its feet.
+    monster("monsters\\shemech", [(23, 0, 0, 0), (71, 23, 200, 0), (24, 0, 200, 0),
+                                  (513, 0, 100, 300)], [body(150, 400, -200)], 9)
+    monster("shots\\mech_rocket", [(4, 0, -30, 0)], [], 1, 3)
+    monster("shots\\biomech_kiss", [], [], 1, 3)
+    # Thalas: helmet 11, armor 78, grenade exit 79, armor light 109; its head is coll node 0.
+    monster("monsters\\thalas", [(11, 0, 100, 100), (78, 0, 0, 0), (79, 0, 100, -50),
+                                 (109, 0, 0, 50)], [body(200, 150)], 8)
+    monster("monsters\\Thalas_mask", [], [], 1)
+    monster("shots\\Bomber_shot", [(1, 0, 0, 0)], [], 1, 3)
+    # GeneralBoss: IDLE, FLOAT, SHOOT, DIE.
+    monster("monsters\\general_fight", [], [body(400, 600)], 4)
+    # FinalBoss: boot exits 6..8, chest 13, heads 37 / 559 / 603 / 604, blade 25 -> 1066, missile
+    # exit 432, claw 474 (uniform scale 2.8).
+    monster("monsters\\FinalBoss", [(6, 0, 50, -100), (7, 0, 80, -100), (8, 0, 110, -100),
+                                    (13, 0, 0, 150), (25, 0, 100, 100), (1066, 25, 150, 0),
+                                    (37, 0, 0, 250), (559, 0, 0, 250), (603, 0, -40, 250),
+                                    (604, 0, 40, 250), (432, 0, 50, 200), (474, 0, 120, 50)],
+            [body(150, 250, 100)], 14)
+    monster("shots\\spider_rocket", [(4, 0, -30, 0)], [], 1, 3)
+    monster("shots\\catshot_laser", [], [], 1, 3)
+    monster("shots\\circleshot", [], [], 1, 3)
+    # An arena wall (hamsterboss): low enough for the hero to jump, high enough to turn the wheel.
+    draw_node("bosses\\wall", [], [coll_rect(0, SOLID, 0, 100, 50, 100)])
+    monster("monsters\\femikaze", [(460, 0, 0, 50), (461, 0, 0, 100)], [body(100, 200, 200)], 7)
+
+
+def boss_movies(level, x, y):
+    """A boss's movies: the intro (walking into it at x 6200 starts it; a started director counts
+    as active, so it is also the boss's trigger) pans to the boss; the dying and closing movies
+    are forced on by code, so they lie high above the floor where the hero never stands."""
+    info = place(level, "GameClasses.MovieInfoVolume", "rectVol", "", x, y,
+                 [("TravelTime", 1000.0), ("WaitTime", 1000.0)])
+    intro = place(level, "GameClasses.MovieDirectorVolume", "rectVol", "", 6200, 300,
+                  [("StartMovieInfoLink", info)], (2, 6))
+    return [intro] + [place(level, "GameClasses.MovieDirectorVolume", "rectVol", "", x, 5000 + 200 * i)
+                      for i in range(2)]
+
+
+def boss_stages(level, x):
+    """Three boss volumes the boss switches on at its health marks (Stage1Vol..Stage3Vol)."""
+    return [(name, place(level, "GameClasses.BossVolume", "rectVol", "", x + 100 * i, 4000,
+                         [("Name", name)]))
+            for i, name in enumerate(["Stage1Vol", "Stage2Vol", "Stage3Vol"])]
+
+
+def boss_beacon(level, boss, x, closing, beacon="BossBeacon", props=()):
+    """The beacon hidden in the boss: when the boss is dead it flies out to a point above the
+    floor; shot down, it plays the closing movie and changes level through the exit."""
+    target = place(level, "GameClasses.Volume", "rectVol", "", x - 300, 350)
+    link = [("LoadLevelVolumeLink", exits[level])] if level in exits else []
+    return place(level, beacon, "hero\\beacon", "", x, 300,
+                 [("TargetBossLink", boss), ("TargetPosLink", target),
+                  ("PostMovieDirLink", closing)] + link + list(props))
+
+
 def bosses():
     """Bosses, their beacons and boss volumes (band x 6000..7800)."""
+    boss_data()
+    # egyptboss: the gorilla (HudObj's talk 16, "Boss1 chim dead": the first boss, with chimps),
+    # flying in its fly volume above the floor.
+    level = "egyptboss"
+    intro, dying, closing = boss_movies(level, 7000, 600)
+    fly = place(level, "GameClasses.Volume", "rectVol", "", 7000, 650, scale=(14, 7))
+    boss = place(level, "CloudberryKingdom.GorillaBoss", "monsters\\gorillaboss", "", 7000, 600,
+                 [("TriggerLink", intro), ("DyingMovieDirectorLink", dying), ("FlyVolumeId", fly)]
+                 + boss_stages(level, 7000))
+    boss_beacon(level, boss, 7000, closing)
+    # hamsterboss: the hamster comes out of the middle of three tubes in the ceiling and rolls in
+    # its wheel between two walls.
+    level = "hamsterboss"
+    intro, dying, closing = boss_movies(level, 7000, 300)
+    tubes = [("Tube%dLink" % (i + 1), place(level, "GameClasses.Volume", "rectVol", "", x, 900))
+             for i, x in enumerate([6500, 7000, 7500])]
+    for x in [6050, 7950]:
+        place(level, "GameClasses.EnvObj", "bosses\\wall", "", x, 0, [("CollOn", True)])
+    boss = place(level, "HamsterBoss", "monsters\\hamsterboss", "", 7000, 200,
+                 [("TriggerLink", intro), ("DyingMovieDirectorLink", dying)] + tubes
+                 + boss_stages(level, 7000))
+    boss_beacon(level, boss, 7000, closing)
     pass
 
 

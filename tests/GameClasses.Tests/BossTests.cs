@@ -1,0 +1,55 @@
+using System;
+using GameClasses;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SSGame;
+using Xunit;
+using Xunit.Abstractions;
+
+public class BossTests : IDisposable
+{
+    private LevelTests levelTests = new LevelTests();
+    private static SSMain game { get { return LevelTests.game; } }
+    private readonly ITestOutputHelper output;
+
+    public BossTests(ITestOutputHelper output)
+    {
+        this.output = output;
+        // The bosses keep their looping cues (jets, blades): they run with the sounds loaded.
+        game.FileManAccess.LoadAudio("Kitty.xgs", "Wave Bank.xwb", "Sound Bank.xsb");
+        game.debugSoundOn = true;
+    }
+
+    public void Dispose()
+    {
+        game.debugSoundOn = false;
+        levelTests.Dispose();
+    }
+
+    private static HeroObj HeroAt(float x)
+    {
+        HeroObj hero = game.playerList[0];
+        hero.PosSam = new Vector2(x, 100);
+        game.camInfo.Pos = -hero.PosSam;
+        LevelTests.LevelFrames(30);
+        return hero;
+    }
+
+    [Theory]
+    [InlineData("egyptboss")]
+    [InlineData("hamsterboss")]
+    public void Explore(string level)
+    {
+        MenuBase.menuPlayerIndex = 0;
+        LevelTests.StartLevel(level);
+        Enemy boss = LevelTests.FindFirst<BossBase>();
+        BossBeacon beacon = LevelTests.FindFirst<BossBeacon>();
+        HeroObj hero = HeroAt(6200);
+        Enemy.invincible = false;
+        for (int i = 0; i < 40; i++)
+        {
+            LevelTests.LevelFrames(30);
+            output.WriteLine(i + " boss " + boss.CurrentState + " hp " + boss.Health + " pos " + boss.Pos + " hero " + hero.PosSam + " hp " + hero.Health + " movie " + MidGame.MoviePlaying + " beacon " + beacon.CurrentState);
+        }
+    }
+}
