@@ -297,15 +297,17 @@ def boss_data():
 
 
 def boss_movies(level, x, y):
-    """A boss's movies: the intro (walking into it at x 6200 starts it; a started director counts
-    as active, so it is also the boss's trigger) pans to the boss; the dying and closing movies
-    are forced on by code, so they lie high above the floor where the hero never stands."""
-    info = place(level, "GameClasses.MovieInfoVolume", "rectVol", "", x, y,
-                 [("TravelTime", 1000.0), ("WaitTime", 1000.0)])
-    intro = place(level, "GameClasses.MovieDirectorVolume", "rectVol", "", 6200, 300,
-                  [("StartMovieInfoLink", info)], (2, 6))
-    return [intro] + [place(level, "GameClasses.MovieDirectorVolume", "rectVol", "", x, 5000 + 200 * i)
-                      for i in range(2)]
+    """A boss's movies, each panning to the boss (a director needs its first movie info): the
+    intro (walking into it at x 6200 starts it; a started director counts as active, so it is
+    also the boss's trigger), and the dying and closing movies, which code forces on: they lie
+    high above the floor, where the hero never stands."""
+    movies = []
+    for i, (dx, dy, scale) in enumerate([(6200, 300, (2, 6)), (x, 5000, None), (x, 5200, None)]):
+        info = place(level, "GameClasses.MovieInfoVolume", "rectVol", "", x, y + 100 * i,
+                     [("TravelTime", 500.0), ("WaitTime", 1000.0)])
+        movies.append(place(level, "GameClasses.MovieDirectorVolume", "rectVol", "", dx, dy,
+                            [("StartMovieInfoLink", info)], scale))
+    return movies
 
 
 def boss_stages(level, x):

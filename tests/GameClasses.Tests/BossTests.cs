@@ -35,6 +35,13 @@ public class BossTests : IDisposable
         return hero;
     }
 
+    private static void Hit(GameObj target, float amount)
+    {
+        DamageInfo damage = new DamageInfo();
+        damage.Setup(amount, target.Pos + new Vector2(-50, 10), -Vector2.UnitX, null, DamageInfo.Style.CONTACT, game.playerList[0]);
+        target.DamageHit(damage);
+    }
+
     [Theory]
     [InlineData("egyptboss")]
     [InlineData("hamsterboss")]
@@ -46,10 +53,13 @@ public class BossTests : IDisposable
         BossBeacon beacon = LevelTests.FindFirst<BossBeacon>();
         HeroObj hero = HeroAt(6200);
         Enemy.invincible = false;
-        for (int i = 0; i < 40; i++)
+        for (int i = 0; i < 120; i++)
         {
+            hero.HeroPersistAccess.TempInvincibleTurnOn();
             LevelTests.LevelFrames(30);
-            output.WriteLine(i + " boss " + boss.CurrentState + " hp " + boss.Health + " pos " + boss.Pos + " hero " + hero.PosSam + " hp " + hero.Health + " movie " + MidGame.MoviePlaying + " beacon " + beacon.CurrentState);
+            if (i > 20 && i % 3 == 0 && boss.Health > 0) Hit(boss, 500);
+            if (beacon.CurrentState == Enemy.STATES.IDLE) Hit(beacon, 30);
+            output.WriteLine(i + " boss " + boss.CurrentState + " hp " + boss.Health + " pos " + boss.Pos + " hero " + hero.PosSam + " hp " + hero.Health + " movie " + MidGame.MoviePlaying + " beacon " + beacon.CurrentState + " " + beacon.Pos + " next " + game.nextLevelStr);
         }
     }
 }
