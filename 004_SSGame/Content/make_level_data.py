@@ -277,7 +277,7 @@ def boss_data():
     # Thalas: helmet 11, armor 78, grenade exit 79, armor light 109; its head is coll node 0.
     monster("monsters\\thalas", [(11, 0, 100, 100), (78, 0, 0, 0), (79, 0, 100, -50),
                                  (109, 0, 0, 50)], [body(200, 150)], 8)
-    monster("monsters\\Thalas_mask", [], [], 1)
+    monster("monsters\\Thalas_mask", [], [], 3)          # DinoArmorBase: GLOW, GETHIT_LAYER, DESTROYED
     monster("shots\\Bomber_shot", [(1, 0, 0, 0)], [], 1, 3)
     # GeneralBoss: IDLE, FLOAT, SHOOT, DIE.
     monster("monsters\\general_fight", [], [body(400, 600)], 4)
@@ -296,18 +296,21 @@ def boss_data():
     monster("monsters\\femikaze", [(460, 0, 0, 50), (461, 0, 0, 100)], [body(100, 200, 200)], 7)
 
 
+def movie(level, x, y, focus, wait=1000.0, scale=None):
+    """A movie director at x, y whose one movie info pans the camera to `focus` and waits."""
+    info = place(level, "GameClasses.MovieInfoVolume", "rectVol", "", focus[0], focus[1],
+                 [("TravelTime", 500.0), ("WaitTime", wait)])
+    return place(level, "GameClasses.MovieDirectorVolume", "rectVol", "", x, y,
+                 [("StartMovieInfoLink", info)], scale)
+
+
 def boss_movies(level, x, y):
-    """A boss's movies, each panning to the boss (a director needs its first movie info): the
-    intro (walking into it at x 6200 starts it; a started director counts as active, so it is
+    """A boss's movies, each panning to the boss at x, y (a director needs its first movie info):
+    the intro (walking into it at x 6200 starts it; a started director counts as active, so it is
     also the boss's trigger), and the dying and closing movies, which code forces on: they lie
     high above the floor, where the hero never stands."""
-    movies = []
-    for i, (dx, dy, scale) in enumerate([(6200, 300, (2, 6)), (x, 5000, None), (x, 5200, None)]):
-        info = place(level, "GameClasses.MovieInfoVolume", "rectVol", "", x, y + 100 * i,
-                     [("TravelTime", 500.0), ("WaitTime", 1000.0)])
-        movies.append(place(level, "GameClasses.MovieDirectorVolume", "rectVol", "", dx, dy,
-                            [("StartMovieInfoLink", info)], scale))
-    return movies
+    return [movie(level, 6200, 300, (x, y), scale=(2, 6)),
+            movie(level, x, 5000, (x, y)), movie(level, x, 5200, (x, y))]
 
 
 def boss_stages(level, x):
@@ -351,7 +354,45 @@ def bosses():
                  [("TriggerLink", intro), ("DyingMovieDirectorLink", dying)] + tubes
                  + boss_stages(level, 7000))
     boss_beacon(level, boss, 7000, closing)
-    pass
+    # level3: a biomech boss (no trigger: it fights when the hero comes near).
+    level = "level3"
+    closing = movie(level, 7000, 5200, (7000, 300))
+    boss = place(level, "BiomechBaseBoss", "monsters\\biomechsmall", "", 7000, 600)
+    boss_beacon(level, boss, 7000, closing)
+    # level7: an armored Thalas, flying in its idle volume.
+    level = "level7"
+    intro, closing = movie(level, 6200, 300, (7000, 500), scale=(2, 6)), movie(level, 7000, 5200, (7000, 500))
+    idle = place(level, "GameClasses.Volume", "rectVol", "", 7000, 500, scale=(14, 6))
+    boss = place(level, "ProjectMercury.GameClasses.Thalas", "monsters\\thalas", "", 7000, 500,
+                 [("HasArmor", True), ("TriggerLink", intro), ("IdleVolLink", idle)])
+    boss_beacon(level, boss, 7000, closing)
+    # level9: the shemech walks in during its intro until it reaches its movie target, and taunts.
+    level = "level9"
+    intro, dying, closing = boss_movies(level, 7000, 300)
+    target = place(level, "GameClasses.Volume", "rectVol", "", 7100, 300, scale=(4, 8))
+    boss = place(level, "SheMech", "monsters\\shemech", "", 7500, 700,
+                 [("TriggerLink", intro), ("MovieTargetLink", target), ("DyingMovieDirectorLink", dying)]
+                 + boss_stages(level, 7000))
+    boss_beacon(level, boss, 7000, closing)
+    # finalboss: the general fights first; dead, it flies (during its long movie) into the final
+    # boss's chest joint, which wakes the final boss. The final beacon has no exit to open: beaten,
+    # it rolls the credits, switches on its credits-fight volume and ends the game.
+    level = "finalboss"
+    intro, dying, closing = boss_movies(level, 7000, 400)
+    general_dying, fly_movie, missile_movie = [movie(level, 7300, 5400 + 200 * i, (7300, 700), wait)
+                                               for i, wait in enumerate([1000.0, 20000.0, 1000.0])]
+    area = place(level, "GameClasses.Volume", "rectVol", "", 7000, 700, scale=(14, 14))
+    health_vol, credits_vol = [place(level, "GameClasses.BossVolume", "rectVol", "", 7000 + 100 * i, 4400,
+                                     [("Name", name)])
+                               for i, name in enumerate(["HeathVolTrigger", "CreditsFightTrigger"])]
+    boss = place(level, "Tharsis.Game.FinalBoss", "monsters\\FinalBoss", "", 7300, 420,
+                 [("BoundaryVolLink", area), ("HeathVolTriggerLink", health_vol),
+                  ("MissileMovieDirectorLink", missile_movie), ("DyingMovieDirectorLink", dying)]
+                 + boss_stages(level, 7000))
+    place(level, "GeneralBoss", "monsters\\general_fight", "", 6800, 600,
+          [("DyingMovieDirectorLink", general_dying), ("DeadFlyMovieDirectorLink", fly_movie),
+           ("FinalBossLink", boss)])
+    boss_beacon(level, boss, 7000, closing, "FinalBossBeacon", [("CreditsFightTriggerLink", credits_vol)])
 
 
 def level_objects():

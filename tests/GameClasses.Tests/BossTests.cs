@@ -43,21 +43,24 @@ public class BossTests : IDisposable
     }
 
     [Theory]
-    [InlineData("egyptboss")]
-    [InlineData("hamsterboss")]
+    [InlineData("level3")]
+    [InlineData("level7")]
     public void Explore(string level)
     {
         MenuBase.menuPlayerIndex = 0;
         LevelTests.StartLevel(level);
-        Enemy boss = LevelTests.FindFirst<BossBase>();
+        Enemy boss = level == "level3" ? LevelTests.FindFirst<BiomechBaseBoss>() : level == "level7" ? LevelTests.FindFirst<ProjectMercury.GameClasses.Thalas>() : level == "finalboss" ? LevelTests.FindFirst<GeneralBoss>() : LevelTests.FindFirst<BossBase>();
         BossBeacon beacon = LevelTests.FindFirst<BossBeacon>();
-        HeroObj hero = HeroAt(6200);
+        HeroObj hero = HeroAt(level == "level3" ? 6700 : 6200);
         Enemy.invincible = false;
         for (int i = 0; i < 120; i++)
         {
             hero.HeroPersistAccess.TempInvincibleTurnOn();
             LevelTests.LevelFrames(30);
-            if (i > 20 && i % 3 == 0 && boss.Health > 0) Hit(boss, 500);
+            if (i > 20 && i % 3 == 0 && boss.Health > 0) Hit(boss, level == "level3" ? 5 : 500);
+            var f = typeof(Enemy).GetField("objToAttack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var h = typeof(Enemy).GetField("hasSight", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            output.WriteLine("attack " + f?.GetValue(boss) + " sight " + h?.GetValue(boss));
             if (beacon.CurrentState == Enemy.STATES.IDLE) Hit(beacon, 30);
             output.WriteLine(i + " boss " + boss.CurrentState + " hp " + boss.Health + " pos " + boss.Pos + " hero " + hero.PosSam + " hp " + hero.Health + " movie " + MidGame.MoviePlaying + " beacon " + beacon.CurrentState + " " + beacon.Pos + " next " + game.nextLevelStr);
         }
