@@ -379,15 +379,17 @@ def bosses():
     # it rolls the credits, switches on its credits-fight volume and ends the game.
     level = "finalboss"
     intro, dying, closing = boss_movies(level, 7000, 400)
-    general_dying, fly_movie, missile_movie = [movie(level, 7300, 5400 + 200 * i, (7300, 700), wait)
-                                               for i, wait in enumerate([1000.0, 20000.0, 1000.0])]
+    general_dying, fly_movie, missile_movie, face_movie = [
+        movie(level, 7300, 5400 + 200 * i, (7300, 700), wait)
+        for i, wait in enumerate([1000.0, 20000.0, 1000.0, 1000.0])]
     area = place(level, "GameClasses.Volume", "rectVol", "", 7000, 700, scale=(14, 14))
     health_vol, credits_vol = [place(level, "GameClasses.BossVolume", "rectVol", "", 7000 + 100 * i, 4400,
                                      [("Name", name)])
                                for i, name in enumerate(["HeathVolTrigger", "CreditsFightTrigger"])]
     boss = place(level, "Tharsis.Game.FinalBoss", "monsters\\FinalBoss", "", 7300, 420,
                  [("BoundaryVolLink", area), ("HeathVolTriggerLink", health_vol),
-                  ("MissileMovieDirectorLink", missile_movie), ("DyingMovieDirectorLink", dying)]
+                  ("MissileMovieDirectorLink", missile_movie), ("FaceMovieDirectorLink", face_movie),
+                  ("DyingMovieDirectorLink", dying)]
                  + boss_stages(level, 7000))
     place(level, "GeneralBoss", "monsters\\general_fight", "", 6800, 600,
           [("DyingMovieDirectorLink", general_dying), ("DeadFlyMovieDirectorLink", fly_movie),

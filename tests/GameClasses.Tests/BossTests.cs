@@ -42,6 +42,26 @@ public class BossTests : IDisposable
         target.DamageHit(damage);
     }
 
+    [Fact]
+    public void ExploreFinal()
+    {
+        MenuBase.menuPlayerIndex = 0;
+        LevelTests.StartLevel("finalboss");
+        GeneralBoss general = LevelTests.FindFirst<GeneralBoss>();
+        Tharsis.Game.FinalBoss boss = LevelTests.FindFirst<Tharsis.Game.FinalBoss>();
+        FinalBossBeacon beacon = LevelTests.FindFirst<FinalBossBeacon>();
+        HeroObj hero = HeroAt(6200);
+        for (int i = 0; i < 160; i++)
+        {
+            hero.HeroPersistAccess.TempInvincibleTurnOn();
+            LevelTests.LevelFrames(30);
+            if (i == 10) Hit(general, 300);
+            if (i > 50 && i % 3 == 0 && boss.Health > 0 && boss.CurrentState != Enemy.STATES.SAFE_WAIT) Hit(boss, 1500);
+            if (beacon.CurrentState == Enemy.STATES.IDLE) Hit(beacon, 30);
+            output.WriteLine(i + " general " + general.CurrentState + " boss " + boss.CurrentState + " hp " + boss.Health + " pos " + boss.Pos + " hero hp " + hero.Health + " movie " + MidGame.MoviePlaying + " beacon " + beacon.CurrentState + " " + beacon.rollCredits + " cur " + (MidGame.BossCurrent == null ? "-" : MidGame.BossCurrent.GetType().Name));
+        }
+    }
+
     [Theory]
     [InlineData("level3")]
     [InlineData("level7")]
