@@ -249,7 +249,7 @@ def boss_data():
         gameplay(name, name, clips, frame_end)
 
     # BossBeacon: IDLE, IDLE_BREAK1, IDLE_BREAK2, DIE, GETHIT_LAYER.
-    monster("hero\\beacon", [], [body(100, 100)], 5)
+    monster("hero\\beacon", [], [body(150, 150)], 5)
     # HamsterBoss: mouth 10, grenade exits 17 and 14, tongue 251 -> 252, back spikes 253..255.
     monster("monsters\\hamsterboss", [(10, 0, 300, 100), (14, 0, 0, 300), (17, 0, 50, 300),
                                       (251, 0, 300, 100), (252, 0, 900, 100), (253, 0, -200, 200),
@@ -323,7 +323,7 @@ def boss_stages(level, x):
 def boss_beacon(level, boss, x, closing, beacon="BossBeacon", props=()):
     """The beacon hidden in the boss: when the boss is dead it flies out to a point above the
     floor; shot down, it plays the closing movie and changes level through the exit."""
-    target = place(level, "GameClasses.Volume", "rectVol", "", x - 300, 350)
+    target = place(level, "GameClasses.Volume", "rectVol", "", x - 300, 150)
     link = [("LoadLevelVolumeLink", exits[level])] if level in exits else []
     return place(level, beacon, "hero\\beacon", "", x, 300,
                  [("TargetBossLink", boss), ("TargetPosLink", target),
@@ -343,11 +343,12 @@ def bosses():
                  + boss_stages(level, 7000))
     boss_beacon(level, boss, 7000, closing)
     # hamsterboss: the hamster comes out of the middle of three tubes in the ceiling and rolls in
-    # its wheel between two walls.
+    # its wheel between two walls; it turns 490 short of a wall, so the tubes it walks to lie
+    # within that.
     level = "hamsterboss"
     intro, dying, closing = boss_movies(level, 7000, 300)
     tubes = [("Tube%dLink" % (i + 1), place(level, "GameClasses.Volume", "rectVol", "", x, 900))
-             for i, x in enumerate([6500, 7000, 7500])]
+             for i, x in enumerate([6700, 7000, 7300])]
     for x in [6050, 7950]:
         place(level, "GameClasses.EnvObj", "bosses\\wall", "", x, 0, [("CollOn", True)])
     boss = place(level, "HamsterBoss", "monsters\\hamsterboss", "", 7000, 200,

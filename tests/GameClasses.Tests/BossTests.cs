@@ -1,38 +1,65 @@
 using System;
+using CloudberryKingdom;
 using GameClasses;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using ProjectMercury.GameClasses;
 using SSGame;
+using Tharsis.Game;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>
+/// The boss fights right of x 6000 in their story levels: each wakes when the hero walks into its
+/// intro movie (x 6200), and when it is dead its beacon flies out; shot down, the beacon sends the
+/// hero through the level's exit. Needs a display.
+/// </summary>
 public class BossTests : IDisposable
 {
     private LevelTests levelTests = new LevelTests();
     private static SSMain game { get { return LevelTests.game; } }
-    private readonly ITestOutputHelper output;
 
-    public BossTests(ITestOutputHelper output)
+    public BossTests()
     {
-        this.output = output;
-        // The bosses keep their looping cues (jets, blades): they run with the sounds loaded.
+        // The bosses keep handles on their looping cues (jets, blades): the fights run with the
+        // sounds loaded, as the program runs them.
         game.FileManAccess.LoadAudio("Kitty.xgs", "Wave Bank.xwb", "Sound Bank.xsb");
         game.debugSoundOn = true;
+        // The title menu sets the player whose buttons answer the movies' talk prompts.
+        MenuBase.menuPlayerIndex = 0;
     }
 
     public void Dispose()
     {
         game.debugSoundOn = false;
+        game.currentGamePadStates[0] = new GamePadState();
+        // As the return to the title clears them: a test may end in the middle of a movie.
+        MidGame.MoviePlaying = false;
+        MidGame.BossCurrent = null;
         levelTests.Dispose();
     }
 
-    private static HeroObj HeroAt(float x)
+    // Starts the level with the hero left of the intro, and walks him into it (jumping, as over
+    // the hamster's arena wall).
+    private static HeroObj WalkIntoIntro(string level)
     {
+        LevelTests.StartLevel(level);
         HeroObj hero = game.playerList[0];
-        hero.PosSam = new Vector2(x, 100);
+        hero.PosSam = new Vector2(5900, 100);
         game.camInfo.Pos = -hero.PosSam;
         LevelTests.LevelFrames(30);
+        LevelTests.LevelFrames(60, HeroObj.controlConfig[0].keyMoveRight, HeroObj.controlConfig[0].keyJump);
+        LevelTests.LevelFrames(40, HeroObj.controlConfig[0].keyMoveRight);
         return hero;
+    }
+
+    // Frames until the condition holds (at most count); true when it did.
+    private static bool FramesUntil(int count, Func<bool> condition)
+    {
+        for (int i = 0; i < count && !condition(); i++)
+        {
+            LevelTests.LevelFrames(1);
+        }
+        return condition();
     }
 
     private static void Hit(GameObj target, float amount)
@@ -42,47 +69,146 @@ public class BossTests : IDisposable
         target.DamageHit(damage);
     }
 
-    [Fact]
-    public void ExploreFinal()
+    private static BossVolume Stage(string name)
     {
-        MenuBase.menuPlayerIndex = 0;
-        LevelTests.StartLevel("finalboss");
-        GeneralBoss general = LevelTests.FindFirst<GeneralBoss>();
-        Tharsis.Game.FinalBoss boss = LevelTests.FindFirst<Tharsis.Game.FinalBoss>();
-        FinalBossBeacon beacon = LevelTests.FindFirst<FinalBossBeacon>();
-        HeroObj hero = HeroAt(6200);
-        for (int i = 0; i < 160; i++)
-        {
-            hero.HeroPersistAccess.TempInvincibleTurnOn();
-            LevelTests.LevelFrames(30);
-            if (i == 10) Hit(general, 300);
-            if (i > 50 && i % 3 == 0 && boss.Health > 0 && boss.CurrentState != Enemy.STATES.SAFE_WAIT) Hit(boss, 1500);
-            if (beacon.CurrentState == Enemy.STATES.IDLE) Hit(beacon, 30);
-            output.WriteLine(i + " general " + general.CurrentState + " boss " + boss.CurrentState + " hp " + boss.Health + " pos " + boss.Pos + " hero hp " + hero.Health + " movie " + MidGame.MoviePlaying + " beacon " + beacon.CurrentState + " " + beacon.rollCredits + " cur " + (MidGame.BossCurrent == null ? "-" : MidGame.BossCurrent.GetType().Name));
-        }
+        BossVolume found = null;
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is BossVolume && ((BossVolume)o).Name == name) found = (BossVolume)o; });
+        return found;
     }
 
-    [Theory]
-    [InlineData("level3")]
-    [InlineData("level7")]
-    public void Explore(string level)
+    // The hero holds the shoot button, aiming with the right stick.
+    private static void Shoot(Vector2 aim)
     {
-        MenuBase.menuPlayerIndex = 0;
-        LevelTests.StartLevel(level);
-        Enemy boss = level == "level3" ? LevelTests.FindFirst<BiomechBaseBoss>() : level == "level7" ? LevelTests.FindFirst<ProjectMercury.GameClasses.Thalas>() : level == "finalboss" ? LevelTests.FindFirst<GeneralBoss>() : LevelTests.FindFirst<BossBase>();
+        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, aim, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+    }
+
+    [Fact]
+    public void GorillaWakesWhenTheHeroWalksIntoItsIntroAndHurtsHim()
+    {
+        HeroObj hero = WalkIntoIntro("egyptboss");
+        GorillaBoss gorilla = LevelTests.FindFirst<GorillaBoss>();
+        Assert.True(FramesUntil(200, () => gorilla.CurrentState != Enemy.STATES.TRIGGER_WAIT));
+        Assert.Same(gorilla, MidGame.BossCurrent);
+        Assert.True(FramesUntil(1500, () => hero.Health < hero.HealthMax));
+    }
+
+    [Fact]
+    public void GorillaSwitchesOnAStageVolumeAtEachHealthMark()
+    {
+        WalkIntoIntro("egyptboss");
+        GorillaBoss gorilla = LevelTests.FindFirst<GorillaBoss>();
+        FramesUntil(200, () => gorilla.CurrentState != Enemy.STATES.TRIGGER_WAIT);
+        Hit(gorilla, gorilla.HealthMax * 0.2f);
+        Assert.False(Stage("Stage1Vol").isActive());
+        Hit(gorilla, gorilla.HealthMax * 0.1f);
+        Assert.True(Stage("Stage1Vol").isActive());
+        Assert.False(Stage("Stage2Vol").isActive());
+        Hit(gorilla, gorilla.HealthMax * 0.25f);
+        Assert.True(Stage("Stage2Vol").isActive());
+    }
+
+    [Fact]
+    public void HamsterComesOutOfItsTubeRollingAndLeavesItsWheelAtThreeQuartersHealth()
+    {
+        WalkIntoIntro("hamsterboss");
+        HamsterBoss hamster = LevelTests.FindFirst<HamsterBoss>();
+        Assert.True(FramesUntil(1500, () => hamster.CurrentState == Enemy.STATES.RUN));
+        Assert.Same(hamster, MidGame.BossCurrent);
+        Hit(hamster, hamster.HealthMax * 0.2f);
+        Assert.Equal(Enemy.STATES.RUN, hamster.CurrentState);
+        // Out of its broken wheel, it walks to the tube nearest the hero and crawls up into it
+        // (hit on the floor: a wheel bouncing high above the hero aims its barf at him instead).
+        Assert.True(FramesUntil(300, () => hamster.Pos.Y < 200));
+        Hit(hamster, hamster.HealthMax * 0.1f);
+        Assert.True(Stage("Stage1Vol").isActive());
+        Assert.True(FramesUntil(1500, () => hamster.CurrentState == Enemy.STATES.ENTERING_TUBE));
+        Assert.True(FramesUntil(600, () => hamster.CurrentState == Enemy.STATES.IN_TUBE));
+    }
+
+    [Fact]
+    public void BiomechBossShotByTheHeroDiesAndItsBeaconShotDownLeadsToTheNextLevel()
+    {
+        LevelTests.StartLevel("level3");
+        BiomechBaseBoss biomech = LevelTests.FindFirst<BiomechBaseBoss>();
         BossBeacon beacon = LevelTests.FindFirst<BossBeacon>();
-        HeroObj hero = HeroAt(level == "level3" ? 6700 : 6200);
-        Enemy.invincible = false;
-        for (int i = 0; i < 120; i++)
-        {
-            hero.HeroPersistAccess.TempInvincibleTurnOn();
-            LevelTests.LevelFrames(30);
-            if (i > 20 && i % 3 == 0 && boss.Health > 0) Hit(boss, level == "level3" ? 5 : 500);
-            var f = typeof(Enemy).GetField("objToAttack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            var h = typeof(Enemy).GetField("hasSight", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            output.WriteLine("attack " + f?.GetValue(boss) + " sight " + h?.GetValue(boss));
-            if (beacon.CurrentState == Enemy.STATES.IDLE) Hit(beacon, 30);
-            output.WriteLine(i + " boss " + boss.CurrentState + " hp " + boss.Health + " pos " + boss.Pos + " hero " + hero.PosSam + " hp " + hero.Health + " movie " + MidGame.MoviePlaying + " beacon " + beacon.CurrentState + " " + beacon.Pos + " next " + game.nextLevelStr);
-        }
+        HeroObj hero = game.playerList[0];
+        hero.PosSam = new Vector2(6300, 100);
+        game.camInfo.Pos = -hero.PosSam;
+        LevelTests.LevelFrames(30);
+        Shoot(Vector2.UnitX);
+        Assert.True(FramesUntil(600, () => biomech.IsDead()));
+        game.currentGamePadStates[0] = new GamePadState();
+        // The beacon flies out of the boss to its spot (shots still flying may bring it down on
+        // the way); the hero shoots it there.
+        Assert.True(FramesUntil(300, () => beacon.CurrentState == Enemy.STATES.IDLE || beacon.CurrentState == Enemy.STATES.DIE));
+        Assert.Null(game.nextLevelStr);
+        Shoot(Vector2.UnitX);
+        Assert.True(FramesUntil(3000, () => beacon.CurrentState != Enemy.STATES.IDLE));
+        game.currentGamePadStates[0] = new GamePadState();
+        Assert.True(FramesUntil(600, () => game.nextLevelStr != null));
+        Assert.Equal("level4", game.nextLevelStr);
+    }
+
+    [Fact]
+    public void ArmoredThalasFliesAtTheHeroAndThrowsGrenades()
+    {
+        HeroObj hero = WalkIntoIntro("level7");
+        Thalas thalas = LevelTests.FindFirst<Thalas>();
+        Assert.True(FramesUntil(200, () => thalas.CurrentState != Enemy.STATES.TRIGGER_WAIT));
+        Assert.True(FramesUntil(1500, () => thalas.CurrentState == Enemy.STATES.SHOOT));
+        Assert.True(FramesUntil(300, () => GrenaderGrenade.ObjListAccess.CurrentLiving > 0));
+    }
+
+    [Fact]
+    public void SheMechWalksInToTauntThenSwitchesOnAStageVolumeAtEachHealthMark()
+    {
+        WalkIntoIntro("level9");
+        SheMech shemech = LevelTests.FindFirst<SheMech>();
+        Assert.True(FramesUntil(300, () => shemech.CurrentState == Enemy.STATES.TAUNT_INTRO));
+        Assert.True(FramesUntil(600, () => shemech.CurrentState != Enemy.STATES.TAUNT_INTRO));
+        Hit(shemech, shemech.HealthMax * 0.3f);
+        Assert.True(Stage("Stage1Vol").isActive());
+        Assert.False(Stage("Stage2Vol").isActive());
+        Hit(shemech, shemech.HealthMax * 0.3f);
+        Assert.True(Stage("Stage2Vol").isActive());
+    }
+
+    [Fact]
+    public void DeadGeneralFliesIntoTheFinalBossAndWakesIt()
+    {
+        WalkIntoIntro("finalboss");
+        GeneralBoss general = LevelTests.FindFirst<GeneralBoss>();
+        FinalBoss final = LevelTests.FindFirst<FinalBoss>();
+        Assert.True(FramesUntil(300, () => MidGame.BossCurrent == general));
+        Hit(general, general.HealthMax);
+        Assert.Equal(Enemy.STATES.TRIGGER_WAIT, final.CurrentState);
+        Assert.True(FramesUntil(2000, () => MidGame.BossCurrent == final));
+        Assert.True(FramesUntil(60, () => general.CurrentState == Enemy.STATES.DEAD));
+        Assert.True(FramesUntil(600, () => final.CurrentState != Enemy.STATES.SAFE_WAIT));
+    }
+
+    [Fact]
+    public void FinalBossLosesItsMaskAtItsFirstHealthMarkAndItsBeaconRollsTheCredits()
+    {
+        WalkIntoIntro("finalboss");
+        GeneralBoss general = LevelTests.FindFirst<GeneralBoss>();
+        FinalBoss final = LevelTests.FindFirst<FinalBoss>();
+        FinalBossBeacon beacon = LevelTests.FindFirst<FinalBossBeacon>();
+        FramesUntil(300, () => MidGame.BossCurrent == general);
+        Hit(general, general.HealthMax);
+        FramesUntil(2000, () => MidGame.BossCurrent == final);
+        FramesUntil(600, () => final.CurrentState != Enemy.STATES.SAFE_WAIT);
+        Hit(final, final.HealthMax * 0.05f);
+        Assert.NotEqual(Enemy.STATES.KNOCK_BACK, final.CurrentState);
+        Hit(final, final.HealthMax * 0.06f);
+        Assert.Equal(Enemy.STATES.KNOCK_BACK, final.CurrentState);
+        Assert.True(Stage("Stage1Vol").isActive());
+        Hit(final, final.HealthMax);
+        Assert.True(FramesUntil(1000, () => beacon.CurrentState == Enemy.STATES.IDLE));
+        int beaten = MidGame.heroPersist.BeatGameCount;
+        Hit(beacon, beacon.HealthMax);
+        Assert.True(FramesUntil(1000, () => beacon.rollCredits));
+        Assert.Equal(beaten + 1, MidGame.heroPersist.BeatGameCount);
+        Assert.True(Stage("CreditsFightTrigger").isActive());
     }
 }
