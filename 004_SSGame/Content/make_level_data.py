@@ -333,6 +333,10 @@ def boss_beacon(level, boss, x, closing, beacon="BossBeacon", props=()):
 def bosses():
     """Bosses, their beacons and boss volumes (band x 6000..7800)."""
     boss_data()
+    # The floor pieces stop colliding once the camera is beyond their update range (their centres
+    # lie at x 0 and 8000): one more piece lies under each arena.
+    for level in ["egyptboss", "hamsterboss", "level3", "level7", "level9", "finalboss"]:
+        place(level, "GameClasses.EnvObj", "level1\\ground", "", 7000, 0, [("CollOn", True)])
     # egyptboss: the gorilla (HudObj's talk 16, "Boss1 chim dead": the first boss, with chimps),
     # flying in its fly volume above the floor.
     level = "egyptboss"

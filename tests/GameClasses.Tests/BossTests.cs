@@ -32,9 +32,11 @@ public class BossTests : IDisposable
     {
         game.debugSoundOn = false;
         game.currentGamePadStates[0] = new GamePadState();
-        // As the return to the title clears them: a test may end in the middle of a movie.
+        // As the return to the title clears them: a test may end in the middle of a movie, or
+        // with the zoom the dead general locks.
         MidGame.MoviePlaying = false;
         MidGame.BossCurrent = null;
+        game.camInfo.UnlockGameZoom();
         levelTests.Dispose();
     }
 
