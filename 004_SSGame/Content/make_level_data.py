@@ -374,7 +374,7 @@ def bosses():
     # level9: the shemech walks in during its intro until it reaches its movie target, and taunts.
     level = "level9"
     intro, dying, closing = boss_movies(level, 7000, 300)
-    target = place(level, "GameClasses.Volume", "rectVol", "", 7100, 300, scale=(4, 8))
+    target = place(level, "GameClasses.Volume", "rectVol", "", 7300, 300, scale=(4, 8))
     boss = place(level, "SheMech", "monsters\\shemech", "", 7500, 700,
                  [("TriggerLink", intro), ("MovieTargetLink", target), ("DyingMovieDirectorLink", dying)]
                  + boss_stages(level, 7000))

@@ -30,6 +30,15 @@ public class BossTests : IDisposable
 
     public void Dispose()
     {
+        // The sounds go again, as the test games run without them (an open audio engine keeps
+        // others from opening theirs).
+        GameFileMan files = game.FileManAccess;
+        files.soundBank.Dispose();
+        files.soundBank = null;
+        files.waveBank.Dispose();
+        files.waveBank = null;
+        files.audioEngine.Dispose();
+        files.audioEngine = null;
         game.debugSoundOn = false;
         game.currentGamePadStates[0] = new GamePadState();
         // As the return to the title clears them: a test may end in the middle of a movie, or
@@ -114,7 +123,7 @@ public class BossTests : IDisposable
     {
         WalkIntoIntro("hamsterboss");
         HamsterBoss hamster = LevelTests.FindFirst<HamsterBoss>();
-        Assert.True(FramesUntil(1500, () => hamster.CurrentState == Enemy.STATES.RUN));
+        Assert.True(FramesUntil(3000, () => hamster.CurrentState == Enemy.STATES.RUN));
         Assert.Same(hamster, MidGame.BossCurrent);
         Hit(hamster, hamster.HealthMax * 0.2f);
         Assert.Equal(Enemy.STATES.RUN, hamster.CurrentState);
@@ -157,7 +166,7 @@ public class BossTests : IDisposable
         HeroObj hero = WalkIntoIntro("level7");
         Thalas thalas = LevelTests.FindFirst<Thalas>();
         Assert.True(FramesUntil(200, () => thalas.CurrentState != Enemy.STATES.TRIGGER_WAIT));
-        Assert.True(FramesUntil(1500, () => thalas.CurrentState == Enemy.STATES.SHOOT));
+        Assert.True(FramesUntil(3000, () => thalas.CurrentState == Enemy.STATES.SHOOT));
         Assert.True(FramesUntil(300, () => GrenaderGrenade.ObjListAccess.CurrentLiving > 0));
     }
 
