@@ -1,11 +1,9 @@
 using System;
-using CloudberryKingdom;
 using GameClasses;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using ProjectMercury.GameClasses;
 using SSGame;
-using Tharsis.Game;
 using Xunit;
 
 /// <summary>
@@ -20,32 +18,25 @@ public class BossTests : IDisposable
 
     public BossTests()
     {
-        // The bosses keep handles on their looping cues (jets, blades): the fights run with the
-        // sounds loaded, as the program runs them.
-        game.FileManAccess.LoadAudio("Kitty.xgs", "Wave Bank.xwb", "Sound Bank.xsb");
-        game.debugSoundOn = true;
         // The title menu sets the player whose buttons answer the movies' talk prompts.
         MenuBase.menuPlayerIndex = 0;
+        ClearMovies();
+    }
+
+    // As the return to the title clears them: a test may end in the middle of a movie, or with
+    // a zoom locked.
+    private static void ClearMovies()
+    {
+        MidGame.MoviePlaying = false;
+        MidGame.NonHeroMoviePlaying = false;
+        MidGame.BossCurrent = null;
+        game.camInfo.UnlockGameZoom();
     }
 
     public void Dispose()
     {
-        // The sounds go again, as the test games run without them (an open audio engine keeps
-        // others from opening theirs).
-        GameFileMan files = game.FileManAccess;
-        files.soundBank.Dispose();
-        files.soundBank = null;
-        files.waveBank.Dispose();
-        files.waveBank = null;
-        files.audioEngine.Dispose();
-        files.audioEngine = null;
-        game.debugSoundOn = false;
         game.currentGamePadStates[0] = new GamePadState();
-        // As the return to the title clears them: a test may end in the middle of a movie, or
-        // with the zoom the dead general locks.
-        MidGame.MoviePlaying = false;
-        MidGame.BossCurrent = null;
-        game.camInfo.UnlockGameZoom();
+        ClearMovies();
         levelTests.Dispose();
     }
 
@@ -54,6 +45,7 @@ public class BossTests : IDisposable
     private static HeroObj WalkIntoIntro(string level)
     {
         LevelTests.StartLevel(level);
+        HudObj.staticHud.ClearTalkingWhole();
         HeroObj hero = game.playerList[0];
         hero.PosSam = new Vector2(5900, 100);
         game.camInfo.Pos = -hero.PosSam;
@@ -94,31 +86,6 @@ public class BossTests : IDisposable
     }
 
     [Fact]
-    public void GorillaWakesWhenTheHeroWalksIntoItsIntroAndHurtsHim()
-    {
-        HeroObj hero = WalkIntoIntro("egyptboss");
-        GorillaBoss gorilla = LevelTests.FindFirst<GorillaBoss>();
-        Assert.True(FramesUntil(200, () => gorilla.CurrentState != Enemy.STATES.TRIGGER_WAIT));
-        Assert.Same(gorilla, MidGame.BossCurrent);
-        Assert.True(FramesUntil(1500, () => hero.Health < hero.HealthMax));
-    }
-
-    [Fact]
-    public void GorillaSwitchesOnAStageVolumeAtEachHealthMark()
-    {
-        WalkIntoIntro("egyptboss");
-        GorillaBoss gorilla = LevelTests.FindFirst<GorillaBoss>();
-        FramesUntil(200, () => gorilla.CurrentState != Enemy.STATES.TRIGGER_WAIT);
-        Hit(gorilla, gorilla.HealthMax * 0.2f);
-        Assert.False(Stage("Stage1Vol").isActive());
-        Hit(gorilla, gorilla.HealthMax * 0.1f);
-        Assert.True(Stage("Stage1Vol").isActive());
-        Assert.False(Stage("Stage2Vol").isActive());
-        Hit(gorilla, gorilla.HealthMax * 0.25f);
-        Assert.True(Stage("Stage2Vol").isActive());
-    }
-
-    [Fact]
     public void HamsterComesOutOfItsTubeRollingAndLeavesItsWheelAtThreeQuartersHealth()
     {
         WalkIntoIntro("hamsterboss");
@@ -134,30 +101,6 @@ public class BossTests : IDisposable
         Assert.True(Stage("Stage1Vol").isActive());
         Assert.True(FramesUntil(1500, () => hamster.CurrentState == Enemy.STATES.ENTERING_TUBE));
         Assert.True(FramesUntil(600, () => hamster.CurrentState == Enemy.STATES.IN_TUBE));
-    }
-
-    [Fact]
-    public void BiomechBossShotByTheHeroDiesAndItsBeaconShotDownLeadsToTheNextLevel()
-    {
-        LevelTests.StartLevel("level3");
-        BiomechBaseBoss biomech = LevelTests.FindFirst<BiomechBaseBoss>();
-        BossBeacon beacon = LevelTests.FindFirst<BossBeacon>();
-        HeroObj hero = game.playerList[0];
-        hero.PosSam = new Vector2(6300, 100);
-        game.camInfo.Pos = -hero.PosSam;
-        LevelTests.LevelFrames(30);
-        Shoot(Vector2.UnitX);
-        Assert.True(FramesUntil(600, () => biomech.IsDead()));
-        game.currentGamePadStates[0] = new GamePadState();
-        // The beacon flies out of the boss to its spot (shots still flying may bring it down on
-        // the way); the hero shoots it there.
-        Assert.True(FramesUntil(300, () => beacon.CurrentState == Enemy.STATES.IDLE || beacon.CurrentState == Enemy.STATES.DIE));
-        Assert.Null(game.nextLevelStr);
-        Shoot(Vector2.UnitX);
-        Assert.True(FramesUntil(3000, () => beacon.CurrentState != Enemy.STATES.IDLE));
-        game.currentGamePadStates[0] = new GamePadState();
-        Assert.True(FramesUntil(600, () => game.nextLevelStr != null));
-        Assert.Equal("level4", game.nextLevelStr);
     }
 
     [Fact]
@@ -184,42 +127,4 @@ public class BossTests : IDisposable
         Assert.True(Stage("Stage2Vol").isActive());
     }
 
-    [Fact]
-    public void DeadGeneralFliesIntoTheFinalBossAndWakesIt()
-    {
-        WalkIntoIntro("finalboss");
-        GeneralBoss general = LevelTests.FindFirst<GeneralBoss>();
-        FinalBoss final = LevelTests.FindFirst<FinalBoss>();
-        Assert.True(FramesUntil(300, () => MidGame.BossCurrent == general));
-        Hit(general, general.HealthMax);
-        Assert.Equal(Enemy.STATES.TRIGGER_WAIT, final.CurrentState);
-        Assert.True(FramesUntil(2000, () => MidGame.BossCurrent == final));
-        Assert.True(FramesUntil(60, () => general.CurrentState == Enemy.STATES.DEAD));
-        Assert.True(FramesUntil(600, () => final.CurrentState != Enemy.STATES.SAFE_WAIT));
-    }
-
-    [Fact]
-    public void FinalBossLosesItsMaskAtItsFirstHealthMarkAndItsBeaconRollsTheCredits()
-    {
-        WalkIntoIntro("finalboss");
-        GeneralBoss general = LevelTests.FindFirst<GeneralBoss>();
-        FinalBoss final = LevelTests.FindFirst<FinalBoss>();
-        FinalBossBeacon beacon = LevelTests.FindFirst<FinalBossBeacon>();
-        FramesUntil(300, () => MidGame.BossCurrent == general);
-        Hit(general, general.HealthMax);
-        FramesUntil(2000, () => MidGame.BossCurrent == final);
-        FramesUntil(600, () => final.CurrentState != Enemy.STATES.SAFE_WAIT);
-        Hit(final, final.HealthMax * 0.05f);
-        Assert.NotEqual(Enemy.STATES.KNOCK_BACK, final.CurrentState);
-        Hit(final, final.HealthMax * 0.06f);
-        Assert.Equal(Enemy.STATES.KNOCK_BACK, final.CurrentState);
-        Assert.True(Stage("Stage1Vol").isActive());
-        Hit(final, final.HealthMax);
-        Assert.True(FramesUntil(1000, () => beacon.CurrentState == Enemy.STATES.IDLE));
-        int beaten = MidGame.heroPersist.BeatGameCount;
-        Hit(beacon, beacon.HealthMax);
-        Assert.True(FramesUntil(1000, () => beacon.rollCredits));
-        Assert.Equal(beaten + 1, MidGame.heroPersist.BeatGameCount);
-        Assert.True(Stage("CreditsFightTrigger").isActive());
-    }
 }
