@@ -8,8 +8,9 @@ using Xunit;
 
 /// <summary>
 /// The boss fights right of x 6000 in their story levels: each wakes when the hero walks into its
-/// intro movie (x 6200), and when it is dead its beacon flies out; shot down, the beacon sends the
-/// hero through the level's exit. Needs a display.
+/// intro movie (x 6200). The test games run without sounds, so only the bosses that keep no
+/// looping cue are fought here (the gorilla, the final boss and the beacons start theirs). Needs
+/// a display.
 /// </summary>
 public class BossTests : IDisposable
 {
@@ -79,12 +80,6 @@ public class BossTests : IDisposable
         return found;
     }
 
-    // The hero holds the shoot button, aiming with the right stick.
-    private static void Shoot(Vector2 aim)
-    {
-        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, aim, 0, 1, HeroObj.controlConfig[0].buttonShoot);
-    }
-
     [Fact]
     public void HamsterComesOutOfItsTubeRollingAndLeavesItsWheelAtThreeQuartersHealth()
     {
@@ -126,5 +121,4 @@ public class BossTests : IDisposable
         Hit(shemech, shemech.HealthMax * 0.3f);
         Assert.True(Stage("Stage2Vol").isActive());
     }
-
 }
