@@ -21,6 +21,8 @@ public class BossTests : IDisposable
     {
         // The title menu sets the player whose buttons answer the movies' talk prompts.
         MenuBase.menuPlayerIndex = 0;
+        // The update ranges follow the camera of the game made last (another test class's).
+        CamInfo.thisCamInfo = game.camInfo;
         ClearMovies();
     }
 
