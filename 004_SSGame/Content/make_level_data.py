@@ -502,9 +502,169 @@ def enemies_part2():
           [("TimeBetweenSpawns", 0.5), ("TriggerLink", trigger)], (2, 2))
 
 
+def boss_data():
+    """Draw nodes, gameplay data and clips the bosses, their shots and minions load: the joints
+    their code indexes, a body hit as an enemy (bound to the root), one clip per ANIMS entry.
+    Clips run 30 frames (the frame events the code waits for lie below that)."""
+    def body(half_x, half_y, y=0, cid=0):
+        return coll_rect(cid, 16, 0, y, half_x, half_y, 0)            # CollNode.ALL_ENEMY
+
+    def monster(name, joints, colls, clips, frame_end=30):
+        draw_node(name, joints, colls)
+        gameplay(name, name, clips, frame_end)
+
+    # BossBeacon: IDLE, IDLE_BREAK1, IDLE_BREAK2, DIE, GETHIT_LAYER.
+    monster("hero\\beacon", [], [body(150, 150)], 5)
+    # HamsterBoss: mouth 10, grenade exits 17 and 14, tongue 251 -> 252, back spikes 253..255.
+    monster("monsters\\hamsterboss", [(10, 0, 300, 100), (14, 0, 0, 300), (17, 0, 50, 300),
+                                      (251, 0, 300, 100), (252, 0, 900, 100), (253, 0, -200, 200),
+                                      (254, 0, -250, 150), (255, 0, -300, 100)],
+            [body(200, 200, 50)], 14)
+    monster("monsters\\hamsterwheelmiddle", [], [], 1)
+    monster("monsters\\hamsterwheelseg", [], [], 1)
+    monster("shots\\hamstershot", [], [], 1, 3)
+    # GorillaBoss: grenade exits 11..13, blade 15, jets 19..23 with flames 24..28 (a jet is shot
+    # off through the collision node bound to it), laser 32.
+    jets = [(19 + i, 0, -200 + 100 * i, 0) for i in range(5)]
+    flames = [(24 + i, 19 + i, 0, -100) for i in range(5)]
+    monster("monsters\\gorillaboss", [(11, 0, 100, 200), (12, 0, 150, 200), (13, 0, 200, 200),
+                                      (15, 0, 300, 100)] + jets + flames + [(32, 0, 150, 300)],
+            [body(250, 300, 150)] + [coll_rect(1 + i, 16, 0, 0, 60, 60, 19 + i) for i in range(5)],
+            16)
+    monster("monsters\\Chimputee", [(1, 0, 0, -100), (9, 0, 100, 50)], [body(100, 150)], 8)
+    monster("shots\\banana", [], [], 1, 3)
+    monster("shots\\gorillablade", [], [], 1, 3)
+    # SheMech: arm 23 -> 71, laser 24, kiss 513; the root is at the hip, 600 above its feet.
+    monster("monsters\\shemech", [(23, 0, 0, 0), (71, 23, 200, 0), (24, 0, 200, 0),
+                                  (513, 0, 100, 300)], [body(150, 400, -200)], 9)
+    monster("shots\\mech_rocket", [(4, 0, -30, 0)], [], 1, 3)
+    monster("shots\\biomech_kiss", [], [], 1, 3)
+    # Thalas: helmet 11, armor 78, grenade exit 79, armor light 109; its head is coll node 0.
+    monster("monsters\\thalas", [(11, 0, 100, 100), (78, 0, 0, 0), (79, 0, 100, -50),
+                                 (109, 0, 0, 50)], [body(200, 150)], 8)
+    monster("monsters\\Thalas_mask", [], [], 3)          # DinoArmorBase: GLOW, GETHIT_LAYER, DESTROYED
+    monster("shots\\Bomber_shot", [(1, 0, 0, 0)], [], 1, 3)
+    # GeneralBoss: IDLE, FLOAT, SHOOT, DIE.
+    monster("monsters\\general_fight", [], [body(400, 600)], 4)
+    # FinalBoss: boot exits 6..8, chest 13, heads 37 / 559 / 603 / 604, blade 25 -> 1066, missile
+    # exit 432, claw 474 (uniform scale 2.8).
+    monster("monsters\\FinalBoss", [(6, 0, 50, -100), (7, 0, 80, -100), (8, 0, 110, -100),
+                                    (13, 0, 0, 150), (25, 0, 100, 100), (1066, 25, 150, 0),
+                                    (37, 0, 0, 250), (559, 0, 0, 250), (603, 0, -40, 250),
+                                    (604, 0, 40, 250), (432, 0, 50, 200), (474, 0, 120, 50)],
+            [body(150, 250, 100)], 14)
+    monster("shots\\spider_rocket", [(4, 0, -30, 0)], [], 1, 3)
+    monster("shots\\catshot_laser", [], [], 1, 3)
+    monster("shots\\circleshot", [], [], 1, 3)
+    # An arena wall (hamsterboss): low enough for the hero to jump, high enough to turn the wheel.
+    draw_node("bosses\\wall", [], [coll_rect(0, SOLID, 0, 100, 50, 100)])
+    monster("monsters\\femikaze", [(460, 0, 0, 50), (461, 0, 0, 100)], [body(100, 200, 200)], 7)
+
+
+def movie(level, x, y, focus, wait=1000.0, scale=None):
+    """A movie director at x, y whose one movie info pans the camera to `focus` and waits."""
+    info = place(level, "GameClasses.MovieInfoVolume", "rectVol", "", focus[0], focus[1],
+                 [("TravelTime", 500.0), ("WaitTime", wait)])
+    return place(level, "GameClasses.MovieDirectorVolume", "rectVol", "", x, y,
+                 [("StartMovieInfoLink", info)], scale)
+
+
+def boss_movies(level, x, y):
+    """A boss's movies, each panning to the boss at x, y (a director needs its first movie info):
+    the intro (walking into it at x 6200 starts it; a started director counts as active, so it is
+    also the boss's trigger), and the dying and closing movies, which code forces on: they lie
+    high above the floor, where the hero never stands."""
+    return [movie(level, 6200, 300, (x, y), scale=(2, 6)),
+            movie(level, x, 5000, (x, y)), movie(level, x, 5200, (x, y))]
+
+
+def boss_stages(level, x):
+    """Three boss volumes the boss switches on at its health marks (Stage1Vol..Stage3Vol)."""
+    return [(name, place(level, "GameClasses.BossVolume", "rectVol", "", x + 100 * i, 4000,
+                         [("Name", name)]))
+            for i, name in enumerate(["Stage1Vol", "Stage2Vol", "Stage3Vol"])]
+
+
+def boss_beacon(level, boss, x, closing, beacon="BossBeacon", props=()):
+    """The beacon hidden in the boss: when the boss is dead it flies out to a point above the
+    floor; shot down, it plays the closing movie and changes level through the exit."""
+    target = place(level, "GameClasses.Volume", "rectVol", "", x - 300, 150)
+    link = [("LoadLevelVolumeLink", exits[level])] if level in exits else []
+    return place(level, beacon, "hero\\beacon", "", x, 300,
+                 [("TargetBossLink", boss), ("TargetPosLink", target),
+                  ("PostMovieDirLink", closing)] + link + list(props))
+
+
 def bosses():
     """Bosses, their beacons and boss volumes (band x 6000..7800)."""
-    pass
+    boss_data()
+    # The floor pieces stop colliding once the camera is beyond their update range (their centres
+    # lie at x 0 and 8000): one more piece lies under each arena.
+    for level in ["egyptboss", "hamsterboss", "level3", "level7", "level9", "finalboss"]:
+        place(level, "GameClasses.EnvObj", "level1\\ground", "", 7000, 0, [("CollOn", True)])
+    # egyptboss: the gorilla (HudObj's talk 16, "Boss1 chim dead": the first boss, with chimps),
+    # flying in its fly volume above the floor.
+    level = "egyptboss"
+    intro, dying, closing = boss_movies(level, 7000, 600)
+    fly = place(level, "GameClasses.Volume", "rectVol", "", 7000, 650, scale=(14, 7))
+    boss = place(level, "CloudberryKingdom.GorillaBoss", "monsters\\gorillaboss", "", 7000, 600,
+                 [("TriggerLink", intro), ("DyingMovieDirectorLink", dying), ("FlyVolumeId", fly)]
+                 + boss_stages(level, 7000))
+    boss_beacon(level, boss, 7000, closing)
+    # hamsterboss: the hamster comes out of the middle of three tubes in the ceiling and rolls in
+    # its wheel between two walls; it turns 490 short of a wall, so the tubes it walks to lie
+    # within that.
+    level = "hamsterboss"
+    intro, dying, closing = boss_movies(level, 7000, 300)
+    tubes = [("Tube%dLink" % (i + 1), place(level, "GameClasses.Volume", "rectVol", "", x, 900))
+             for i, x in enumerate([6700, 7000, 7300])]
+    for x in [6050, 7950]:
+        place(level, "GameClasses.EnvObj", "bosses\\wall", "", x, 0, [("CollOn", True)])
+    boss = place(level, "HamsterBoss", "monsters\\hamsterboss", "", 7000, 200,
+                 [("TriggerLink", intro), ("DyingMovieDirectorLink", dying)] + tubes
+                 + boss_stages(level, 7000))
+    boss_beacon(level, boss, 7000, closing)
+    # level3: a biomech boss (no trigger: it fights when the hero comes near).
+    level = "level3"
+    closing = movie(level, 7000, 5200, (7000, 300))
+    boss = place(level, "BiomechBaseBoss", "monsters\\biomechsmall", "", 7000, 600)
+    boss_beacon(level, boss, 7000, closing)
+    # level7: an armored Thalas, flying in its idle volume.
+    level = "level7"
+    intro, closing = movie(level, 6200, 300, (7000, 500), scale=(2, 6)), movie(level, 7000, 5200, (7000, 500))
+    idle = place(level, "GameClasses.Volume", "rectVol", "", 7000, 500, scale=(14, 6))
+    boss = place(level, "ProjectMercury.GameClasses.Thalas", "monsters\\thalas", "", 7000, 500,
+                 [("HasArmor", True), ("TriggerLink", intro), ("IdleVolLink", idle)])
+    boss_beacon(level, boss, 7000, closing)
+    # level9: the shemech walks in during its intro until it reaches its movie target, and taunts.
+    level = "level9"
+    intro, dying, closing = boss_movies(level, 7000, 300)
+    target = place(level, "GameClasses.Volume", "rectVol", "", 7300, 300, scale=(4, 8))
+    boss = place(level, "SheMech", "monsters\\shemech", "", 7500, 700,
+                 [("TriggerLink", intro), ("MovieTargetLink", target), ("DyingMovieDirectorLink", dying)]
+                 + boss_stages(level, 7000))
+    boss_beacon(level, boss, 7000, closing)
+    # finalboss: the general fights first; dead, it flies (during its long movie) into the final
+    # boss's chest joint, which wakes the final boss. The final beacon has no exit to open: beaten,
+    # it rolls the credits, switches on its credits-fight volume and ends the game.
+    level = "finalboss"
+    intro, dying, closing = boss_movies(level, 7000, 400)
+    general_dying, fly_movie, missile_movie, face_movie = [
+        movie(level, 7300, 5400 + 200 * i, (7300, 700), wait)
+        for i, wait in enumerate([1000.0, 20000.0, 1000.0, 1000.0])]
+    area = place(level, "GameClasses.Volume", "rectVol", "", 7000, 700, scale=(14, 14))
+    health_vol, credits_vol = [place(level, "GameClasses.BossVolume", "rectVol", "", 7000 + 100 * i, 4400,
+                                     [("Name", name)])
+                               for i, name in enumerate(["HeathVolTrigger", "CreditsFightTrigger"])]
+    boss = place(level, "Tharsis.Game.FinalBoss", "monsters\\FinalBoss", "", 7300, 420,
+                 [("BoundaryVolLink", area), ("HeathVolTriggerLink", health_vol),
+                  ("MissileMovieDirectorLink", missile_movie), ("FaceMovieDirectorLink", face_movie),
+                  ("DyingMovieDirectorLink", dying)]
+                 + boss_stages(level, 7000))
+    place(level, "GeneralBoss", "monsters\\general_fight", "", 6800, 600,
+          [("DyingMovieDirectorLink", general_dying), ("DeadFlyMovieDirectorLink", fly_movie),
+           ("FinalBossLink", boss)])
+    boss_beacon(level, boss, 7000, closing, "FinalBossBeacon", [("CreditsFightTriggerLink", credits_vol)])
 
 
 def coll_mat(cid, flags, material, x, y, half_x, half_y, bind=0):

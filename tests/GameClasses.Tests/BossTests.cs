@@ -1,0 +1,126 @@
+using System;
+using GameClasses;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using ProjectMercury.GameClasses;
+using SSGame;
+using Xunit;
+
+/// <summary>
+/// The boss fights right of x 6000 in their story levels: each wakes when the hero walks into its
+/// intro movie (x 6200). The test games run without sounds, so only the bosses that keep no
+/// looping cue are fought here (the gorilla, the final boss and the beacons start theirs). Needs
+/// a display.
+/// </summary>
+public class BossTests : IDisposable
+{
+    private LevelTests levelTests = new LevelTests();
+    private static SSMain game { get { return LevelTests.game; } }
+
+    public BossTests()
+    {
+        // The title menu sets the player whose buttons answer the movies' talk prompts.
+        MenuBase.menuPlayerIndex = 0;
+        // The update ranges follow the camera of the game made last (another test class's).
+        CamInfo.thisCamInfo = game.camInfo;
+        ClearMovies();
+    }
+
+    // As the return to the title clears them: a test may end in the middle of a movie, or with
+    // a zoom locked.
+    private static void ClearMovies()
+    {
+        MidGame.MoviePlaying = false;
+        MidGame.NonHeroMoviePlaying = false;
+        MidGame.BossCurrent = null;
+        game.camInfo.UnlockGameZoom();
+    }
+
+    public void Dispose()
+    {
+        game.currentGamePadStates[0] = new GamePadState();
+        ClearMovies();
+        levelTests.Dispose();
+    }
+
+    // Starts the level with the hero left of the intro, and walks him into it (jumping, as over
+    // the hamster's arena wall).
+    private static HeroObj WalkIntoIntro(string level)
+    {
+        LevelTests.StartLevel(level);
+        HudObj.staticHud.ClearTalkingWhole();
+        HeroObj hero = game.playerList[0];
+        hero.PosSam = new Vector2(5900, 100);
+        game.camInfo.Pos = -hero.PosSam;
+        LevelTests.LevelFrames(30);
+        LevelTests.LevelFrames(60, HeroObj.controlConfig[0].keyMoveRight, HeroObj.controlConfig[0].keyJump);
+        LevelTests.LevelFrames(40, HeroObj.controlConfig[0].keyMoveRight);
+        return hero;
+    }
+
+    // Frames until the condition holds (at most count); true when it did.
+    private static bool FramesUntil(int count, Func<bool> condition)
+    {
+        for (int i = 0; i < count && !condition(); i++)
+        {
+            LevelTests.LevelFrames(1);
+        }
+        return condition();
+    }
+
+    private static void Hit(GameObj target, float amount)
+    {
+        DamageInfo damage = new DamageInfo();
+        damage.Setup(amount, target.Pos + new Vector2(-50, 10), -Vector2.UnitX, null, DamageInfo.Style.CONTACT, game.playerList[0]);
+        target.DamageHit(damage);
+    }
+
+    private static BossVolume Stage(string name)
+    {
+        BossVolume found = null;
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is BossVolume && ((BossVolume)o).Name == name) found = (BossVolume)o; });
+        return found;
+    }
+
+    [Fact]
+    public void HamsterComesOutOfItsTubeRollingAndLeavesItsWheelAtThreeQuartersHealth()
+    {
+        WalkIntoIntro("hamsterboss");
+        HamsterBoss hamster = LevelTests.FindFirst<HamsterBoss>();
+        Assert.True(FramesUntil(3000, () => hamster.CurrentState == Enemy.STATES.RUN));
+        Assert.Same(hamster, MidGame.BossCurrent);
+        Hit(hamster, hamster.HealthMax * 0.2f);
+        Assert.Equal(Enemy.STATES.RUN, hamster.CurrentState);
+        // Out of its broken wheel, it walks to the tube nearest the hero and crawls up into it
+        // (hit on the floor: a wheel bouncing high above the hero aims its barf at him instead).
+        Assert.True(FramesUntil(300, () => hamster.Pos.Y < 200));
+        Hit(hamster, hamster.HealthMax * 0.1f);
+        Assert.True(Stage("Stage1Vol").isActive());
+        Assert.True(FramesUntil(1500, () => hamster.CurrentState == Enemy.STATES.ENTERING_TUBE));
+        Assert.True(FramesUntil(600, () => hamster.CurrentState == Enemy.STATES.IN_TUBE));
+    }
+
+    [Fact]
+    public void ArmoredThalasFliesAtTheHeroAndThrowsGrenades()
+    {
+        HeroObj hero = WalkIntoIntro("level7");
+        Thalas thalas = LevelTests.FindFirst<Thalas>();
+        Assert.True(FramesUntil(200, () => thalas.CurrentState != Enemy.STATES.TRIGGER_WAIT));
+        Assert.True(FramesUntil(3000, () => thalas.CurrentState == Enemy.STATES.SHOOT));
+        Assert.True(FramesUntil(300, () => GrenaderGrenade.ObjListAccess.CurrentLiving > 0));
+    }
+
+    [Fact]
+    public void SheMechWalksInToTauntThenSwitchesOnAStageVolumeAtEachHealthMark()
+    {
+        WalkIntoIntro("level9");
+        SheMech shemech = LevelTests.FindFirst<SheMech>();
+        Assert.True(FramesUntil(300, () => shemech.CurrentState == Enemy.STATES.TAUNT_INTRO));
+        Assert.True(FramesUntil(600, () => shemech.CurrentState != Enemy.STATES.TAUNT_INTRO));
+        Hit(shemech, shemech.HealthMax * 0.3f);
+        Assert.True(Stage("Stage1Vol").isActive());
+        Assert.False(Stage("Stage2Vol").isActive());
+        Hit(shemech, shemech.HealthMax * 0.3f);
+        Assert.True(Stage("Stage2Vol").isActive());
+    }
+}
