@@ -585,11 +585,23 @@ def boss_stages(level, x):
             for i, name in enumerate(["Stage1Vol", "Stage2Vol", "Stage3Vol"])]
 
 
+def shut_exit(level):
+    """The level's exit starts without collision: the hero can't walk out past the boss; the
+    beacon opens it (LoadLevelVolume.changeLevel turns collision on)."""
+    o = next(o for o in levels[level] if o[4] == exits[level])
+    p = 9 + (1 if o[6] else 0)                 # after the load mask: x, y, [scale x, y], count
+    p += 2 + (2 if o[p - 1] & 6 else 0)
+    o[p] += 2
+    o += ["CollOn", False]
+
+
 def boss_beacon(level, boss, x, closing, beacon="BossBeacon", props=()):
     """The beacon hidden in the boss: when the boss is dead it flies out to a point above the
     floor; shot down, it plays the closing movie and changes level through the exit."""
     target = place(level, "GameClasses.Volume", "rectVol", "", x - 300, 150)
     link = [("LoadLevelVolumeLink", exits[level])] if level in exits else []
+    if link:
+        shut_exit(level)
     return place(level, beacon, "hero\\beacon", "", x, 300,
                  [("TargetBossLink", boss), ("TargetPosLink", target),
                   ("PostMovieDirLink", closing)] + link + list(props))
@@ -843,10 +855,10 @@ def dialog_movies_music():
     gone = place("level2more", "GameClasses.Volume", "rectVol", "", 1450, 100, scale=(2, 4))
     place("level2more", "GnarrMovie", "movies\\gnarr", "movies\\gnarr", 1300, 100,
           [("SpecTriggerLink", director), ("SpecTriggerVolLink", trigger), ("DisappearVolLink", gone)])
-    # "General6, level 3 crushed" (15) ends level3: after its last line the screen fades and the
-    # level's exit loads the next level.
-    talk("level3", 1400, 15, [(0, 1000, 600000, 0)], exits["level3"],
-         movie_actors("level3", 1200), True)
+    # "General6, level 3 crushed" (15) ends level3, past its boss: after its last line the screen
+    # fades and the level's exit loads the next level.
+    talk("level3", 7800, 15, [(0, 1000, 600000, 0)], exits["level3"],
+         movie_actors("level3", 7500), True)
 
 
 story_levels()

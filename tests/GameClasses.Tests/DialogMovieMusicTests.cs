@@ -113,7 +113,7 @@ public class DialogMovieMusicTests : IDisposable
     public void MovieEndsIntoTheExitItLinks()
     {
         LevelTests.StartLevel("level3");
-        HeroAt(1400);
+        HeroAt(7800);
         Assert.Equal(15, HudObj.staticHud.TalkingWholeIndex);
         for (int line = 0; line < 5; line++)
             NextLine();
