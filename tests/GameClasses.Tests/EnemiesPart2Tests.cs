@@ -117,7 +117,7 @@ public class EnemiesPart2Tests : IDisposable
         Enemy vuvu = Spawned(300);
         Assert.InRange(vuvu.Pos.Y, 0f, 100f);       // stands on the floor (top at y 0)
         Assert.True(hero.Health < health);
-        ShootDead(vuvu, 10);
+        ShootDead(vuvu, 30);
         LevelTests.LevelFrames(150);
         Assert.True(vuvu.UpdateDead);               // blown up
         SpawnsAgain(vuvu);
