@@ -76,15 +76,15 @@ public class EnemiesPart2Tests : IDisposable
         Assert.True(enemy.IsDead());
     }
 
-    // Runs the level until the hero's health falls (or the frames run out).
+    // Runs the level until the hero's health or armor falls (or the frames run out).
     private static void UntilHurt(HeroObj hero, int frames)
     {
-        float health = hero.Health;
-        for (int i = 0; i < frames && hero.Health >= health; i += 30)
+        float health = hero.Health + hero.Armor;
+        for (int i = 0; i < frames && hero.Health + hero.Armor >= health; i += 30)
         {
             LevelTests.LevelFrames(30);
         }
-        Assert.True(hero.Health < health);
+        Assert.True(hero.Health + hero.Armor < health);
     }
 
     // The spawner spawns another of its kind once the last one is dead.

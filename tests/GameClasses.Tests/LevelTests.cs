@@ -42,15 +42,19 @@ public class LevelTests : IDisposable
         ObjScene.publicGame = game;
         // The menus keep static links (pause menu, gun stacker) to the game that loaded them last;
         // another test class's game may have loaded its own front menu since.
-        game.LoadState = MidGame.LOAD_STATE.MENU_LOAD_AND_PREP;
         // The player who pressed start on the title (the HUD's talks read their buttons).
         MenuBase.menuPlayerIndex = 0;
-        game.StartNewGameReal(ChooseLevelMenu.levelStrNames[0], false);
+        StartLevel(ChooseLevelMenu.levelStrNames[0]);
     }
 
-    // Starts the named level as Choose level starts it (in place of level1).
+    // Starts the named level as Choose level starts it (in place of level1), after what the
+    // title clears when a level is left for it (SSMain.ReturnToTitleMenu): a test may have ended
+    // in a movie.
     internal static void StartLevel(string name)
     {
+        MidGame.MoviePlaying = false;
+        MidGame.NonHeroMoviePlaying = false;
+        MidGame.MenuMoviePlaying = false;
         game.LoadState = MidGame.LOAD_STATE.MENU_LOAD_AND_PREP;
         game.StartNewGameReal(name, false);
     }
