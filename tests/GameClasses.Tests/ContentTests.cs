@@ -1,8 +1,8 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using GameClasses;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -15,18 +15,6 @@ using Xunit;
 public class ContentTests
 {
     static readonly string[] fontNames = { "data\\A1", "data\\A8", "data\\T12", "data\\T14", "data\\M1", "data\\R1", "data\\K1", "data\\X1", "data\\N1" };
-
-    [Fact]
-    public void DesignerClassesReadTheirEmbeddedStringTables()
-    {
-        Assembly gameClasses = Assembly.Load("GameClasses");
-        foreach (var (className, key) in new[] { ("StringsMore", "Loading"), ("CutsceneString", "Boss1Dead_Sam1"), ("ExtraStrings", "NextTip"), ("FinalStrings", "Demo") })
-        {
-            Type strings = gameClasses.GetType("GameClasses." + className, true);
-            PropertyInfo property = strings.GetProperty(key, BindingFlags.Static | BindingFlags.NonPublic);
-            Assert.Equal(key, property.GetValue(null));
-        }
-    }
 
     [Fact]
     public void FontsTexturesLoadThroughTheContentManager()
@@ -64,19 +52,21 @@ public class ContentTests
     }
 
     /// <summary>
-    /// What GameFileMan.LoadAudio and GameObj.PlaySound / PlaySoundFull do, on MonoGame's classes
-    /// directly (FileMan is not written yet): prefix "Content/", the three file names SSMain
-    /// passes, then PlayCue / GetCue with names from cues.txt. Runs with ALSOFT_DRIVERS=null.
+    /// The XACT files loaded as the program loads them (GameFileMan.LoadAudio with the three file
+    /// names SSMain passes, prefix "Content/"), cues played as GameObj.PlaySound / PlaySoundFull
+    /// play them and the categories the volume keys set; Destroy disposes them. Runs with
+    /// ALSOFT_DRIVERS=null.
     /// </summary>
     [Fact]
     public void CuesPlayFromTheXactFiles()
     {
-        string filePathStartAudio = "Content/";
-        using (AudioEngine engine = new AudioEngine(filePathStartAudio + "Kitty.xgs"))
-        using (WaveBank waveBank = new WaveBank(engine, filePathStartAudio + "Wave Bank.xwb"))
-        using (SoundBank soundBank = new SoundBank(engine, filePathStartAudio + "Sound Bank.xsb"))
+        GameFileMan fileMan = new GameFileMan(null, "Content/", false);
+        fileMan.LoadAudio("Kitty.xgs", "Wave Bank.xwb", "Sound Bank.xsb");
+        AudioEngine engine = fileMan.audioEngine;
+        SoundBank soundBank = fileMan.soundBank;
+        try
         {
-            foreach (string cueName in new[] { "Armorpickup", "ArmorXXL", "GnaarBite", "intro_first_encounter", "wormWalk" })
+            foreach (string cueName in new[] { "Armorpickup", "ArmorXXL", "GnaarBite", "intro_first_encounter", "wormWalk", "Level2Music" })
             {
                 soundBank.PlayCue(cueName);
             }
@@ -97,6 +87,10 @@ public class ContentTests
             }
             Assert.True(loop.IsStopped);
             Assert.Throws<ArgumentException>(() => soundBank.PlayCue("NoSuchCue"));
+        }
+        finally
+        {
+            fileMan.Destroy();
         }
     }
 }

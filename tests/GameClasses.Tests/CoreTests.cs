@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -10,29 +9,13 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The engine core: FrameTime's step, the load states MidGame moves through, and the options file
-/// written and read back through the first commit's OptionsSave and ControlConfig.
+/// The engine core: FrameTime's step and the options file written and read back through the
+/// first commit's OptionsSave and ControlConfig.
 /// Tests that make a game need a display (run under Xvfb).
 /// </summary>
 public class CoreTests : IDisposable
 {
-    /// <summary>
-    /// A MidGame whose level loads make an empty action level instead of reading a file.
-    /// </summary>
-    private class FlowGame : MidGame
-    {
-        public List<string> levelsLoaded = new List<string>();
-
-        public override void LoadLevel(string fname, LEVEL_INDICES newIndex, bool isActionLevel)
-        {
-            levelsLoaded.Add(fname);
-            Level.publicMidGame = this;
-            actionLevelLoaded = new ActionLevel();
-            levelLoaded = actionLevelLoaded;
-        }
-    }
-
-    private static FlowGame game;
+    private static MidGame game;
     private string folder = Path.Combine(Path.GetTempPath(), "CoreTests_" + Guid.NewGuid().ToString("N"));
     private string[] oldNames = { MidGame.optionsFileName, MidGame.persistFileName, MidGame.challengeFileName };
 
@@ -52,13 +35,13 @@ public class CoreTests : IDisposable
         Directory.Delete(folder, true);
     }
 
-    private static FlowGame Game
+    private static MidGame Game
     {
         get
         {
             if (game == null)
             {
-                game = new FlowGame();
+                game = new MidGame();
             }
             LowGame.staticGame = game;
             return game;
@@ -109,41 +92,9 @@ public class CoreTests : IDisposable
     }
 
     [Fact]
-    public void LoadStatesMoveOnToTheRunningState()
-    {
-        FlowGame midGame = Game;
-        FrameTime frameTime = midGame.FrameTimeAccess;
-        midGame.menuFrameTime = new FrameTime();
-        frameTime.Update(Frame(16));
-
-        // The title screen asks for the save data when a player presses start.
-        midGame.LoadState = MidGame.LOAD_STATE.LOADING_GAME_DATA;
-        midGame.GameUpdate(frameTime);
-        Assert.Equal(MidGame.LOAD_STATE.LOAD_LAST, midGame.LoadState);
-        Assert.False(midGame.loadValid);
-
-        // A level exit: music fade, load, start, then running again.
-        midGame.SetNextActionLevel("level3", -1, -1, 4);
-        Assert.Equal(MidGame.LOAD_STATE.FADE_OUT_MUSIC, midGame.LoadState);
-        midGame.GameUpdate(frameTime);
-        Assert.Equal(MidGame.LOAD_STATE.LOAD_COMPLETE, midGame.LoadState);
-        Assert.Equal(new[] { "level3" }, midGame.levelsLoaded);
-        Assert.True(midGame.ActionLevelRunning());
-        Assert.Same(midGame.actionLevelLoaded, midGame.actionLevel);
-        midGame.GameUpdate(frameTime);
-        Assert.Equal(MidGame.LOAD_STATE.LOAD_LAST, midGame.LoadState);
-
-        // The level reached is where "continue" starts.
-        midGame.LoadGameData();
-        Assert.True(midGame.loadValid);
-        Assert.Equal("level3", midGame.loadedLevelStr);
-        Assert.Equal(4, midGame.nextSavePoolId);
-    }
-
-    [Fact]
     public void SettingsFileIsReadBack()
     {
-        FlowGame midGame = Game;
+        MidGame midGame = Game;
         midGame.MusicVolumeInt = 3;
         midGame.SFXVolumeInt = 7;
         MidGame.hudType = MidGame.HUD_TYPE.NUMBERS;

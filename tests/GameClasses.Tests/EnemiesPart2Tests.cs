@@ -67,10 +67,12 @@ public class EnemiesPart2Tests : IDisposable
         hero.TurnOnCheats();
         hero.SetWeapon(HeroPersist.WEAPON_ROCKETLAUNCHER, true);
         game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
-        for (int i = 0; i < seconds && !enemy.IsDead(); i++)
+        // Frame by frame: a spawner may take the dead enemy back from its pool and send it again.
+        for (int i = 0; i < seconds * 60 && !enemy.IsDead(); i++)
         {
-            hero.PosSam = new Vector2(enemy.Pos.X - 600, 100);
-            LevelTests.LevelFrames(60);
+            if (i % 60 == 0)
+                hero.PosSam = new Vector2(enemy.Pos.X - 600, 100);
+            LevelTests.LevelFrames(1);
         }
         game.currentGamePadStates[0] = new GamePadState();
         Assert.True(enemy.IsDead());
@@ -117,8 +119,9 @@ public class EnemiesPart2Tests : IDisposable
         Enemy vuvu = Spawned(300);
         Assert.InRange(vuvu.Pos.Y, 0f, 100f);       // stands on the floor (top at y 0)
         Assert.True(hero.Health < health);
-        ShootDead(vuvu, 30);
-        LevelTests.LevelFrames(150);
+        ShootDead(vuvu, 10);
+        for (int i = 0; i < 150 && !vuvu.UpdateDead; i++)
+            LevelTests.LevelFrames(1);
         Assert.True(vuvu.UpdateDead);               // blown up
         SpawnsAgain(vuvu);
     }
