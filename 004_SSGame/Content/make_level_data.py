@@ -322,10 +322,6 @@ def enemies_part1():
                  "monsters\\spawner_chimputee", "monsters\\spawner_horse", "monsters\\spawner_worm"]:
         draw_node(node, [], spawner_node)
     spawn = [("TimeBetweenSpawns", 3.0), ("MaxAlive", 1)]
-    # The story floor pieces (x 0 and 8000) stop colliding when the camera is this far from them:
-    # a piece lies under this band.
-    for level in ["level2", "level2more", "level3", "level4", "egyptboss", "level5", "level6"]:
-        place(level, "GameClasses.EnvObj", "level1\\ground", "", 4500, 0, [("CollOn", True)])
 
     # Laboratory (level2): a large biomech (rockets from limb 24; arm joints 23 -> 71 as the small
     # one), a spawner of large biomechs, the useless machine. The spawner also fills the small
@@ -429,10 +425,6 @@ def draw_node_quads(name, joints, colls, quad_joints):
 def enemies_part2():
     """Fleas, vuvus, kamikazes, scarabs, caterfighters, spiders, fireballs and their spawners
     (band x 5000..6000 of a story level)."""
-    # The story levels' floor pieces (x 0, 8000) stop colliding beyond the camera's update range:
-    # one more lies under this band.
-    for level in ["level7", "level8", "level9", "level10", "level11", "level12", "level13"]:
-        place(level, "GameClasses.EnvObj", "level1\\ground", "", 5500, 0, [("CollOn", True)])
     draw_node("monsters\\spawner_scarab", [], [coll_rect(0, 0, 0, 0, 50, 50)])   # a volume
     # Kamikaze (spark joints 340, 341) and Femikaze (460, 461): ANIMS 7 clips; both blow up as a
     # KamikazeExplosion (EFFECTS\\explosioncloud, hero data).
@@ -610,10 +602,6 @@ def boss_beacon(level, boss, x, closing, beacon="BossBeacon", props=()):
 def bosses():
     """Bosses, their beacons and boss volumes (band x 6000..7800)."""
     boss_data()
-    # The floor pieces stop colliding once the camera is beyond their update range (their centres
-    # lie at x 0 and 8000): one more piece lies under each arena.
-    for level in ["egyptboss", "hamsterboss", "level3", "level7", "level9", "finalboss"]:
-        place(level, "GameClasses.EnvObj", "level1\\ground", "", 7000, 0, [("CollOn", True)])
     # egyptboss: the gorilla (HudObj's talk 16, "Boss1 chim dead": the first boss, with chimps),
     # flying in its fly volume above the floor.
     level = "egyptboss"
@@ -721,12 +709,7 @@ def level_objects():
                         ("effects\\checkpointglow", 1), ("menus\\subtitleback", 3)]:
         gameplay(name, name, count, 30)
 
-    def floor(level):
-        # The story floor stops colliding beyond its update range: a piece under this band.
-        place(level, "GameClasses.EnvObj", "level1\\ground", "", 2750, 0, [("CollOn", True)])
-
     level = "level2"
-    floor(level)
     # A target ahead of the hero (shot on the way: its door is the second), a floor switch and
     # the two doors.
     shoot = place(level, "CloudberryKingdom.ShootSwitch", "environment\\shootswitchmain", "", 1550, 0)
@@ -745,7 +728,6 @@ def level_objects():
     place(level, "GameClasses.Low.LinkVolume", "rectVol", "", 3750, -10, [("PrevLinkVolumeLink", first + 1)])
 
     level = "level3"
-    floor(level)
     for type_name, x in [("GameClasses.Tar", 1700), ("GameClasses.Syrup", 2100), ("GameClasses.Lava", 2500)]:
         place(level, type_name, "", "", x, 0, [("CollOn", True)])
     place(level, "GameClasses.SlidingGround", "environment\\slidingGround", "", 2900, 0, [("CollOn", True)])
@@ -753,7 +735,6 @@ def level_objects():
     place(level, "GameClasses.Volcano", "Environment\\volcano_explode", "", 3700, 0)
 
     level = "level4"
-    floor(level)
     place(level, "CloudberryKingdom.EnvScroll", "DefaultAnimObj", "", 1550, 300)
     place(level, "GameClasses.EnvAnim", "", "", 1600, 300)
     plain = place(level, "VolumeSimple", "rectVol", "", 3900, 300, (), (2, 2))
@@ -775,8 +756,7 @@ def level_objects():
     place(level, "GameClasses.FxListSpecial", "fxsparklist", "", 0, 0)
 
     level = "level5"
-    floor(level)
-    tracker = next_ids[(level, section_base)]
+    tracker = next_ids.get((level, section_base), section_base)
     place(level, "GameClasses.KillTrackerVolume", "rectVol", "", 1700, 300)
     place(level, "GameClasses.SpawnerMarsh", "monsters\\spawner_marshhopper", "", 1600, 100,
           [("TimeBetweenSpawns", 1.0), ("MaxAlive", 2), ("MaxSpawned", 2), ("KillTracker", tracker)])
