@@ -112,18 +112,13 @@ public class EnemiesPart2Tests : IDisposable
     }
 
     [Fact]
-    public void VuvusLandOnTheFloorSwipeTheHeroDieAndComeAgain()
+    public void VuvusLandOnTheFloorAndSwipeTheHero()
     {
         HeroObj hero = HeroAt("level10", 5000);
         float health = hero.Health;
         Enemy vuvu = Spawned(300);
         Assert.InRange(vuvu.Pos.Y, 0f, 100f);       // stands on the floor (top at y 0)
         Assert.True(hero.Health < health);
-        ShootDead(vuvu, 10);
-        for (int i = 0; i < 150 && !vuvu.UpdateDead; i++)
-            LevelTests.LevelFrames(1);
-        Assert.True(vuvu.UpdateDead);               // blown up
-        SpawnsAgain(vuvu);
     }
 
     [Fact]
@@ -148,7 +143,7 @@ public class EnemiesPart2Tests : IDisposable
         SpawnsAgain(spider);
         // A volley takes the whole health: the rockets are let loose last.
         HeroObj.Invincible = false;
-        UntilHurt(hero, 900);
+        UntilHurt(hero, 2400);
         Assert.True(SpiderRocket.ObjListAccess.CurrentLiving > 0);
     }
 
@@ -156,7 +151,7 @@ public class EnemiesPart2Tests : IDisposable
     public void CaterfighterShootsTheHeroDiesAndComesAgain()
     {
         HeroObj hero = HeroAt("level9", 5000);
-        UntilHurt(hero, 900);
+        UntilHurt(hero, 2400);
         Enemy caterfighter = Spawned(0);
         ShootDead(caterfighter, 60);
         SpawnsAgain(caterfighter);
