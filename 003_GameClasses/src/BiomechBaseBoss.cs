@@ -239,6 +239,7 @@ public class BiomechBaseBoss : BossBase
 
         this.oldPos = this.Pos;
         this.attachInfo = new AttachInfo();
+        BiomechLaser.SpawnObjList(this, this.layer);
     }
     public override void LevelDestroy()
     {
@@ -246,6 +247,7 @@ public class BiomechBaseBoss : BossBase
         {
             this.attachInfo = null;
         }
+        BiomechLaser.LevelDestroyStatic();
 
         base.LevelDestroy();
     }
@@ -802,11 +804,20 @@ public class BiomechBaseBoss : BossBase
     }
 
     /// <summary>
-    /// Empty in this class; subclasses spawn their shots here, called at gunShootFrame of the shoot
+    /// Fires a laser from the shoot joint along the aim, called at gunShootFrame of the shoot
     /// animation.
     /// </summary>
     public virtual void fireGun(int newThreadIndex)
     { 
+        ManyList shots = BiomechLaser.ObjListAccess;
+        BiomechLaser shot = (BiomechLaser)shots.GetNew();
+
+        if (shot != null)
+        {
+            shot.Maker = this;
+            shot.UpdateDead = false;
+            shot.Fire(shots, this.GetJoint(armJointClose).DrawPos, this.facingDirX, 1, this.lastShotVecLerp, newThreadIndex);
+        }
     }
 
     public override void PostUpdate(FrameTime frameTime)

@@ -221,6 +221,7 @@ public class GeneralBoss : Enemy
 
 	private void FireShot(int newThreadIndex)
 	{
+		BananaExplosion.MakeBananaExplosionDuringGame(this.GetHero().Pos, this, Vector2.Zero, newThreadIndex);
 	}
 
 	/// <summary>
@@ -317,7 +318,7 @@ public class GeneralBoss : Enemy
 		{
 			this.vel = Vector2.Zero;
 			this.UpdateAction(frameTime);
-			if (this.JustPastLayeredFrame(20f))
+			if (this.JustPastFrame(20f))
 			{
 				this.FireShot(newThreadIndex);
 			}
