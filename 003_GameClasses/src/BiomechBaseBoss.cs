@@ -844,6 +844,7 @@ public class BiomechBaseBoss : BossBase
     {
         if (this.objToAttack == null)
         {
+            this.objToAttack = this.GetHero();
             return;
         }
 

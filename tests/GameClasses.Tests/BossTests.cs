@@ -123,4 +123,44 @@ public class BossTests : IDisposable
         Hit(shemech, shemech.HealthMax * 0.3f);
         Assert.True(Stage("Stage2Vol").isActive());
     }
+
+    [Fact]
+    public void BiomechBossShootsItsLaserAtTheHero()
+    {
+        // Near it, past the worms (they play a cue the test game has not).
+        LevelTests.StartLevel("level3");
+        HudObj.staticHud.ClearTalkingWhole();
+        game.playerList[0].PosSam = new Vector2(6600, 100);
+        game.camInfo.Pos = -game.playerList[0].PosSam;
+        BiomechBaseBoss boss = LevelTests.FindFirst<BiomechBaseBoss>();
+        Assert.True(FramesUntil(1500, () => boss.CurrentState == Enemy.STATES.SHOOT));
+        Assert.True(FramesUntil(200, () => BiomechLaser.ObjListAccess.CurrentLiving > 0));
+    }
+
+    [Fact]
+    public void GeneralFloatsThenShootsAnExplosionAtTheHero()
+    {
+        WalkIntoIntro("finalboss");
+        GeneralBoss general = LevelTests.FindFirst<GeneralBoss>();
+        Assert.True(FramesUntil(1500, () => general.CurrentState == Enemy.STATES.FLY));
+        Assert.True(FramesUntil(600, () => general.CurrentState == Enemy.STATES.SHOOT));
+        Assert.True(FramesUntil(200, () => BananaExplosion.explodeList.CurrentLiving > 0));
+    }
+
+    // A boss level's exit starts shut: the hero standing in it goes nowhere until the beaten
+    // boss's beacon opens it (BossBeacon calls LoadLevelVolume.changeLevel; the beacon itself
+    // plays cues, which the test game, sound off, has not).
+    [Fact]
+    public void BossLevelExitLoadsTheNextLevelOnlyOnceOpened()
+    {
+        LevelTests.StartLevel("level7");
+        LoadLevelVolume exit = LevelTests.FindFirst<LoadLevelVolume>();
+        game.playerList[0].PosSam = exit.Pos;
+        game.camInfo.Pos = -exit.Pos;
+        LevelTests.LevelFrames(10);
+        Assert.Null(game.nextLevelStr);
+        exit.changeLevel();
+        LevelTests.LevelFrames(10);
+        Assert.Equal("level8", game.nextLevelStr);
+    }
 }
