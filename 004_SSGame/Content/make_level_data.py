@@ -221,6 +221,10 @@ def story_levels():
         for x in range(0, EXIT_X + 1, 2000):
             place(level, "GameClasses.EnvObj", "level1\\ground", "", x, 0, [("CollOn", True)])
         warps[level] = place(level, "HeroWarp", "rectVol", "", 0, 100, [("HeroStart", True)])
+        # As in level1, the floor under the start loads first: the hero joins the level right
+        # after it, so it updates (and collides) before the hero's first step, which also holds
+        # the load time.
+        levels[level] = levels[level][3:] + levels[level][:3]
     place("level1", "GameClasses.EnvObj", "level1\\ground", "", 4500, 0, [("CollOn", True)])
     for i, level in enumerate(STORY_LEVELS[:-1]):
         x = 4500 if level == "level1" else EXIT_X
