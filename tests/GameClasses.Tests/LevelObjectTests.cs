@@ -144,17 +144,33 @@ public class LevelObjectTests : IDisposable
         Assert.True(top > 300);
     }
 
-    // Frames with the camera's per-frame preparation and follow, as SSMain runs them.
-    private static void CamFrames(int count)
+    // Frames with the camera's per-frame preparation and follow, as SSMain runs them, keys held.
+    private static void CamFrames(int count, params Keys[] keys)
     {
         for (int i = 0; i < count; i++)
         {
             game.camInfo.PrepView();
-            LevelTests.LevelFrames(1);
+            LevelTests.LevelFrames(1, keys);
             FrameTime frameTime = new FrameTime();
             frameTime.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
             game.camInfo.PostUpdate(frameTime);
         }
+    }
+
+    [Fact]
+    public void CameraFollowsTheHeroAgainAfterTheLevelsTalk()
+    {
+        StartLevel3();
+        HeroAt(400);
+        Assert.True(MidGame.MoviePlaying);
+        for (int i = 0; i < 20 && MidGame.MoviePlaying; i++)
+        {
+            CamFrames(90);
+            CamFrames(1, HeroObj.controlConfig[0].keyMenus);
+        }
+        Assert.False(MidGame.MoviePlaying);
+        CamFrames(200, Right);
+        Assert.InRange(-game.camInfo.Pos.X, game.playerList[0].PosSam.X - 300, game.playerList[0].PosSam.X + 300);
     }
 
     [Fact]

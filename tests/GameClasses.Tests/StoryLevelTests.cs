@@ -71,7 +71,14 @@ public class StoryLevelTests : IDisposable
             LevelTests.StartLevel(names[i]);
             Assert.Equal(names[i], game.currentLevelStr);
             Assert.True(game.HeroLevelActive, names[i]);
-            LevelTests.LevelFrames(5);
+            // The program's first frame after a load: its step holds the load time (at most
+            // 500 ms). The hero lands on the floor (top at y 0).
+            FrameTime frameTime = new FrameTime();
+            frameTime.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(500)));
+            game.actionLevel.GameUpdate(frameTime, false);
+            game.actionLevel.GamePostUpdate(frameTime, false);
+            game.actionLevel.GameUpdateReset();
+            Assert.InRange(LevelTests.LevelFrames(5).Y, 0f, 100f);
             LoadLevelVolume exit = LevelTests.FindFirst<LoadLevelVolume>();
             if (i < names.Length - 1)
             {
