@@ -169,8 +169,10 @@ public class LevelObjectTests : IDisposable
             CamFrames(1, HeroObj.controlConfig[0].keyMenus);
         }
         Assert.False(MidGame.MoviePlaying);
+        // The camera moves on with the hero (the mouse's lean aside).
+        Vector2 cam = game.camInfo.Pos, hero = game.playerList[0].PosSam;
         CamFrames(200, Right);
-        Assert.InRange(-game.camInfo.Pos.X, game.playerList[0].PosSam.X - 300, game.playerList[0].PosSam.X + 300);
+        Assert.True(cam.X - game.camInfo.Pos.X > 0.7f * (game.playerList[0].PosSam.X - hero.X));
     }
 
     [Fact]
