@@ -234,6 +234,7 @@ public class MidGame : LowGame
     protected AudioCategory musicCategory;
     protected AudioCategory sfxCategory;
     protected Cue musicCue;
+    public MusicPlayer musicPlayer = new MusicPlayer();
     public CrashInfo crashInfo = new CrashInfo();
 
     private FrameTime gameFrameTime = new FrameTime();
@@ -750,6 +751,7 @@ public class MidGame : LowGame
     private void ClearForNewLevel()
     {
         TryActionLevelDestroy();
+        musicPlayer.StopMusicNow();
         BossCurrent = null;
         // A movie that hands on to a level exit ends in the old level: the new one starts with
         // the hero's controls and the camera's priorities (as ReturnToTitleMenu clears them).
@@ -901,6 +903,20 @@ public class MidGame : LowGame
         {
             actionLevel.GameUpdate(frameTime, false);
         }
+        // A story level's music ("<Level>Music") fades in while the action music is on
+        // (MusicObjVolume) and out while it is off.
+        if (actionLevel != null && challengeMode == false && audioPrepared == true)
+        {
+            if (MusicObjVolume.actionMusicActive == true)
+            {
+                musicPlayer.PlayMusicBlend(char.ToUpperInvariant(currentLevelStr[0]) + currentLevelStr.Substring(1) + "Music", FileManAccess);
+            }
+            else
+            {
+                musicPlayer.StopMusicBlend();
+            }
+        }
+        musicPlayer.Update(frameTime);
         if (activeMenu != null)
         {
             activeMenu.GameUpdate(menuFrameTime, true);
@@ -1035,6 +1051,7 @@ public class MidGame : LowGame
         if (audioPrepared == true)
         {
             sfxCategory.Stop(AudioStopOptions.Immediate);
+            musicPlayer.StopMusicNow();
             sfxCategory.SetVolume(sfxVolumeInt * 0.1f);
             musicCategory.SetVolume(musicVolumeInt * 0.1f);
         }
@@ -1477,6 +1494,8 @@ public class MidGame : LowGame
     protected override void LoadContent()
     {
         base.LoadContent();
+        // Loads the subtitle groups (Content/subtitles).
+        new DialogController(this);
         BlurShader = new BloomComponent(this);
         BlurShader.Initialize();
         BlurShader.Visible = debugDrawShaders;

@@ -1,6 +1,7 @@
 #!/usr/bin/env python3
 """Writes the first action level `level1` and the data its hero, guns, shots and HUD load (art
 blank), in the same formats as make_menu_data.py. Run from this folder."""
+import struct
 from make_menu_data import write, name_path, joint, CAM
 
 def coll_rect(cid, flags, x, y, half_x, half_y, bind=-1):
@@ -807,16 +808,14 @@ def dialog_movies_music():
     for node in ["movies\\general", "movies\\kami", "movies\\femi"]:
         gameplay(node, node, 3)
     for level in STORY_LEVELS:
-        # The level's music: a sound volume playing its music cue once (not faded by distance),
-        # and a music volume turning the action music on.
-        place(level, "GameClasses.SoundVolume", "rectVol", "", 200, 100,
-              [("SoundName", music_cue(level)), ("DoLoop", False)])
+        # A music volume turning the action music on: the game's MusicPlayer fades the level's
+        # music cue in (music_cue) while it is on.
         place(level, "GameClasses.MusicObjVolume", "rectVol", "", 200, 100, [("TurnOnAction", True)],
               (2, 4))
     # The level intros of the string tables (talks 0, 8 and 9): the camera pans to the info volume
     # and back while the heads talk; the level goes on after the last line. level1's is above its
-    # pickups (y 200..600): off the walk over them, the hero jumps into it.
-    talk("level1", 1300, 0, [(0, 500, 1000, 0)], y=400)
+    # pickups (y 150..550): off the walk over them, the hero jumps into it.
+    talk("level1", 1300, 0, [(0, 500, 1000, 0)], y=350)
     talk("level2", 400, 8, [(0, 500, 1000, 0)])
     talk("level3", 400, 9, [(0, 500, 1000, 0)])
     # The General's first talk (10) in level2: the hero is driven on, the camera pans over the
@@ -839,6 +838,19 @@ def dialog_movies_music():
     # fades and the level's exit loads the next level.
     talk("level3", 7800, 15, [(0, 1000, 600000, 0)], exits["level3"],
          movie_actors("level3", 7500), True)
+    # The subtitle groups DialogController loads (Content/subtitles.xnb, read by
+    # SubtitleDataTypeReader): version, name, group count (above the groups and the end marker),
+    # comment, then group 0 with a part per DialogController.dialogLines line (bust index, seconds,
+    # text: the line's cue name), each list ending in -1.
+    lines = [1.0, "subtitles", 3, "", 0, "", ""]
+    for cue in ["intro_first_encounter", "Intro_Approaching_doorway"]:
+        lines += [0, 3.0, cue]
+    payload = "".join(str(v) + "\r\n" for v in lines + [-1, -1]).encode()
+    reader = b"TaltaNex.SubtitleDataTypeReader, GameClasses"
+    body = bytes([1, len(reader)]) + reader + struct.pack("<i", 0) + bytes([0, 1]) + \
+        struct.pack("<i", len(payload)) + payload
+    with open("subtitles.xnb", "wb") as f:
+        f.write(b"XNBd" + bytes([5, 0]) + struct.pack("<i", 10 + len(body)) + body)
 
 
 story_levels()

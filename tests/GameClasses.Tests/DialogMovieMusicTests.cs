@@ -35,12 +35,13 @@ public class DialogMovieMusicTests : IDisposable
         return hero;
     }
 
-    // level1's talk is above its pickups: the hero jumps into it.
+    // level1's talk is above its pickups: the hero jumps into it from the floor.
     private static void JumpAt(float x)
     {
         HeroAt(x);
-        LevelTests.LevelFrames(20, HeroObj.controlConfig[0].keyJump);
         LevelTests.LevelFrames(30);
+        for (int i = 0; i < 60 && !MidGame.MoviePlaying; i++)
+            LevelTests.LevelFrames(1, HeroObj.controlConfig[0].keyJump);
     }
 
     // Waits for the line to be shown (frames slide in 500 ms, text fades in 800 ms), then presses
@@ -60,10 +61,14 @@ public class DialogMovieMusicTests : IDisposable
     public void WalkingIntoTheTalkShowsItsLinesOneByOneAndGivesTheHeroBack()
     {
         JumpAt(1300);
+        LevelTests.LevelFrames(30);
         HudObj hud = HudObj.staticHud;
         Assert.True(MidGame.MoviePlaying);
         Assert.True(hud.TalkingWholeActive);
         Assert.Equal(0, hud.TalkingWholeIndex);
+        // The dialog volume there is the current one and its repeater asked for its line.
+        Assert.Equal(1300, DialogController.currentDialogVolume.Pos.X);
+        Assert.Equal(1, DialogController.dialogLineIndex);
         for (int line = 1; line < 7; line++)
         {
             NextLine();
@@ -140,12 +145,52 @@ public class DialogMovieMusicTests : IDisposable
     }
 
     [Fact]
-    public void EachLevelsMusicVolumeNamesItsMusicCueAndTurnsTheActionMusicOn()
+    public void EachLevelsMusicVolumeTurnsTheActionMusicOn()
     {
         LevelTests.StartLevel("level2more");
-        Assert.Equal("Level2moreMusic", LevelTests.FindFirst<SoundVolume>().SoundName);
         MusicObjVolume.actionMusicActive = false;
         HeroAt(200);
         Assert.True(MusicObjVolume.actionMusicActive);
+    }
+
+    /// <summary>
+    /// Each story level's music cue ("&lt;Level&gt;Music", as MidGame names it) fades in from the
+    /// XACT files the program loads, plays, and fades out. Runs with ALSOFT_DRIVERS=null.
+    /// </summary>
+    [Fact]
+    public void MusicPlayerFadesEachStoryLevelsCueInAndOut()
+    {
+        GameFileMan fileMan = new GameFileMan(null, "Content/", false);
+        fileMan.LoadAudio("Kitty.xgs", "Wave Bank.xwb", "Sound Bank.xsb");
+        try
+        {
+            foreach (string level in NewGameMenu.levelStrNames)
+            {
+                MusicPlayer music = new MusicPlayer();
+                music.PlayMusicBlend(char.ToUpperInvariant(level[0]) + level.Substring(1) + "Music", fileMan);
+                Assert.False(music.IsPlaying());
+                for (int i = 0; i < 130; i++)
+                    music.Update(LevelTests.NewFrameTime());
+                Assert.True(music.IsPlaying());
+                music.StopMusicBlend();
+                Assert.False(music.IsPlaying());
+            }
+        }
+        finally
+        {
+            fileMan.Destroy();
+        }
+    }
+
+    /// <summary>
+    /// The subtitle groups DialogController loads from Content/subtitles: a part per dialog line.
+    /// </summary>
+    [Fact]
+    public void DialogControllerLoadsTheSubtitleGroups()
+    {
+        SubtitlePart[] parts = DialogController.subtitleGroups.List[0].subtitles;
+        Assert.Equal(DialogController.dialogLines.Length - 1, parts.Length);
+        Assert.Equal(DialogController.dialogLines[1].AudioName, parts[0].subtitle);
+        Assert.Equal(3000f, parts[0].displayTime);
     }
 }
