@@ -769,10 +769,6 @@ def level_objects():
     place(level, "GameClasses.SlidingDoorJumppad", "environment\\door", "", 3800, 0)
 
 
-def music_cue(level):
-    return level[0].upper() + level[1:] + "Music"      # in cues.txt with the category Music
-
-
 def talk(level, x, talking_index, infos, link=-1, actors=(), force_fade=False, y=200):
     """A MovieDirectorVolume (the hero walks into it: scale 2, 4) running the HUD's talk
     `talking_index` (HudObj.talkingParts) along a chain of MovieInfoVolumes (x offset, travel,
@@ -809,7 +805,7 @@ def dialog_movies_music():
         gameplay(node, node, 3)
     for level in STORY_LEVELS:
         # A music volume turning the action music on: the game's MusicPlayer fades the level's
-        # music cue in (music_cue) while it is on.
+        # music cue in while it is on ("Level2more" + "Music": in cues.txt with the category Music).
         place(level, "GameClasses.MusicObjVolume", "rectVol", "", 200, 100, [("TurnOnAction", True)],
               (2, 4))
     # The level intros of the string tables (talks 0, 8 and 9): the camera pans to the info volume

@@ -87,6 +87,20 @@ public class ContentTests
             }
             Assert.True(loop.IsStopped);
             Assert.Throws<ArgumentException>(() => soundBank.PlayCue("NoSuchCue"));
+
+            // Each story level's music cue ("<Level>Music", as MidGame names it) fades in through
+            // the MusicPlayer, plays and fades out (one audio engine in the test process).
+            foreach (string level in NewGameMenu.levelStrNames)
+            {
+                MusicPlayer music = new MusicPlayer();
+                music.PlayMusicBlend(char.ToUpperInvariant(level[0]) + level.Substring(1) + "Music", fileMan);
+                Assert.False(music.IsPlaying());
+                for (int i = 0; i < 130; i++)
+                    music.Update(LevelTests.NewFrameTime());
+                Assert.True(music.IsPlaying());
+                music.StopMusicBlend();
+                Assert.False(music.IsPlaying());
+            }
         }
         finally
         {

@@ -154,35 +154,6 @@ public class DialogMovieMusicTests : IDisposable
     }
 
     /// <summary>
-    /// Each story level's music cue ("&lt;Level&gt;Music", as MidGame names it) fades in from the
-    /// XACT files the program loads, plays, and fades out. Runs with ALSOFT_DRIVERS=null.
-    /// </summary>
-    [Fact]
-    public void MusicPlayerFadesEachStoryLevelsCueInAndOut()
-    {
-        GameFileMan fileMan = new GameFileMan(null, "Content/", false);
-        fileMan.LoadAudio("Kitty.xgs", "Wave Bank.xwb", "Sound Bank.xsb");
-        try
-        {
-            foreach (string level in NewGameMenu.levelStrNames)
-            {
-                MusicPlayer music = new MusicPlayer();
-                music.PlayMusicBlend(char.ToUpperInvariant(level[0]) + level.Substring(1) + "Music", fileMan);
-                Assert.False(music.IsPlaying());
-                for (int i = 0; i < 130; i++)
-                    music.Update(LevelTests.NewFrameTime());
-                Assert.True(music.IsPlaying());
-                music.StopMusicBlend();
-                Assert.False(music.IsPlaying());
-            }
-        }
-        finally
-        {
-            fileMan.Destroy();
-        }
-    }
-
-    /// <summary>
     /// The subtitle groups DialogController loads from Content/subtitles: a part per dialog line.
     /// </summary>
     [Fact]
