@@ -17,6 +17,7 @@ public class DialogMovieMusicTests : IDisposable
     public DialogMovieMusicTests()
     {
         MenuBase.menuPlayerIndex = 0;
+        DialogController.StopCurrentDialog();         // as the title does
     }
 
     public void Dispose()
