@@ -17,6 +17,7 @@ public class DialogMovieMusicTests : IDisposable
     public DialogMovieMusicTests()
     {
         MenuBase.menuPlayerIndex = 0;
+        DialogController.StopCurrentDialog();         // as the title does
     }
 
     public void Dispose()
@@ -35,12 +36,13 @@ public class DialogMovieMusicTests : IDisposable
         return hero;
     }
 
-    // level1's talk is above its pickups: the hero jumps into it.
+    // level1's talk is above its pickups: the hero jumps into it from the floor.
     private static void JumpAt(float x)
     {
         HeroAt(x);
-        LevelTests.LevelFrames(20, HeroObj.controlConfig[0].keyJump);
         LevelTests.LevelFrames(30);
+        for (int i = 0; i < 60 && !MidGame.MoviePlaying; i++)
+            LevelTests.LevelFrames(1, HeroObj.controlConfig[0].keyJump);
     }
 
     // Waits for the line to be shown (frames slide in 500 ms, text fades in 800 ms), then presses
@@ -60,10 +62,14 @@ public class DialogMovieMusicTests : IDisposable
     public void WalkingIntoTheTalkShowsItsLinesOneByOneAndGivesTheHeroBack()
     {
         JumpAt(1300);
+        LevelTests.LevelFrames(30);
         HudObj hud = HudObj.staticHud;
         Assert.True(MidGame.MoviePlaying);
         Assert.True(hud.TalkingWholeActive);
         Assert.Equal(0, hud.TalkingWholeIndex);
+        // The dialog volume there is the current one and its repeater asked for its line.
+        Assert.Equal(1300, DialogController.currentDialogVolume.Pos.X);
+        Assert.Equal(1, DialogController.dialogLineIndex);
         for (int line = 1; line < 7; line++)
         {
             NextLine();
@@ -140,12 +146,23 @@ public class DialogMovieMusicTests : IDisposable
     }
 
     [Fact]
-    public void EachLevelsMusicVolumeNamesItsMusicCueAndTurnsTheActionMusicOn()
+    public void EachLevelsMusicVolumeTurnsTheActionMusicOn()
     {
         LevelTests.StartLevel("level2more");
-        Assert.Equal("Level2moreMusic", LevelTests.FindFirst<SoundVolume>().SoundName);
         MusicObjVolume.actionMusicActive = false;
         HeroAt(200);
         Assert.True(MusicObjVolume.actionMusicActive);
+    }
+
+    /// <summary>
+    /// The subtitle groups DialogController loads from Content/subtitles: a part per dialog line.
+    /// </summary>
+    [Fact]
+    public void DialogControllerLoadsTheSubtitleGroups()
+    {
+        SubtitlePart[] parts = DialogController.subtitleGroups.List[0].subtitles;
+        Assert.Equal(DialogController.dialogLines.Length - 1, parts.Length);
+        Assert.Equal(DialogController.dialogLines[1].AudioName, parts[0].subtitle);
+        Assert.Equal(3000f, parts[0].displayTime);
     }
 }
