@@ -550,7 +550,6 @@ def boss_data():
     monster("shots\\circleshot", [], [], 1, 3)
     # An arena wall (hamsterboss): low enough for the hero to jump, high enough to turn the wheel.
     draw_node("bosses\\wall", [], [coll_rect(0, SOLID, 0, 100, 50, 100)])
-    monster("monsters\\femikaze", [(460, 0, 0, 50), (461, 0, 0, 100)], [body(100, 200, 200)], 7)
 
 
 def movie(level, x, y, focus, wait=1000.0, scale=None):

@@ -112,13 +112,18 @@ public class EnemiesPart2Tests : IDisposable
     }
 
     [Fact]
-    public void VuvusLandOnTheFloorAndSwipeTheHero()
+    public void VuvusLandOnTheFloorSwipeTheHeroDieAndComeAgain()
     {
-        HeroObj hero = HeroAt("level10", 5000);
-        float health = hero.Health;
-        Enemy vuvu = Spawned(300);
+        UntilHurt(HeroAt("level10", 5000), 600);
+        // Two vuvus swiping soon kill a hero without armor, and a dead hero shoots no more.
+        HeroObj.Invincible = true;
+        Enemy vuvu = Spawned(120);
         Assert.InRange(vuvu.Pos.Y, 0f, 100f);       // stands on the floor (top at y 0)
-        Assert.True(hero.Health < health);
+        ShootDead(vuvu, 10);
+        for (int i = 0; i < 150 && !vuvu.UpdateDead; i++)
+            LevelTests.LevelFrames(1);
+        Assert.True(vuvu.UpdateDead);               // blown up
+        SpawnsAgain(vuvu);
     }
 
     [Fact]
