@@ -156,6 +156,7 @@ public class EnemiesPart2Tests : IDisposable
     public void CaterfighterShootsTheHeroDiesAndComesAgain()
     {
         HeroObj hero = HeroAt("level9", 5000);
+        hero.Armor = 200;               // a volley may take a bare hero's whole health, and a dead hero shoots no more
         UntilHurt(hero, 2400);
         Enemy caterfighter = Spawned(0);
         ShootDead(caterfighter, 60);
