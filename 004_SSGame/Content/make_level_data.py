@@ -391,9 +391,8 @@ def enemies_part1():
     enemy_data("Monsters\\lavagolem", [], 350, 0.4, 9, [3, 4, 8], frames=60)
     enemy_shot("shots\\lava_shot")
     # The cave's ceiling (x 3900..5100) stops the gollem's big jump (its foot test reaches along
-    # its travel). A node of its own: a scaled "level1\\ground" scales the floor's shared node too.
-    draw_node("level5\\ceiling", [], [coll_rect(0, SOLID, 0, -50, 600, 50)])
-    place("level5", "GameClasses.EnvObj", "level5\\ceiling", "", 4500, 900, [("CollOn", True)])
+    # its travel).
+    place("level5", "GameClasses.EnvObj", "level1\\ground", "", 4500, 900, [("CollOn", True)], (0.15, 1))
     place("level5", "Boxer2dTest.LavaGollem", "Monsters\\lavagolem", "", 4300, 200)
     place("level5", "CloudberryKingdom.SpawnerGollem", "monsters\\spawner_chimputee", "", 4700, 200, spawn)
 
