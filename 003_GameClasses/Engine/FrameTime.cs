@@ -35,9 +35,7 @@ public class FrameTime
 
     public void Update(GameTime gameTime)
     {
-        // A frame that held a level load or its first draw (300..500 ms) carried a falling hero
-        // through the floor in one step: a step is at most 100 ms.
-        stepNoMod = Math.Min((float)gameTime.ElapsedGameTime.TotalMilliseconds, 100f);
+        stepNoMod = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
 
         float mod = speedMod;
         if (paused && stepMode && stepCount > 0)
