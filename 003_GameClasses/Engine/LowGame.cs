@@ -59,6 +59,9 @@ public class LowGame : Microsoft.Xna.Framework.Game
     public LowGame()
     {
         staticGame = this;
+        // The frame after a level load or its first draw took 300..500 ms and carried the falling
+        // hero through the floor at the level start: a frame's step is at most 100 ms.
+        MaxElapsedTime = TimeSpan.FromMilliseconds(100);
         graphics = new GraphicsDeviceManager(this);
         camInfo = new CamInfo();
         CamInfo.thisCamInfo = camInfo;
