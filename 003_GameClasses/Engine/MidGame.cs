@@ -24,7 +24,9 @@ public class MidGame : LowGame
 {
     public enum LOAD_STATE { LOAD_FIRST, FADE_IN_MIVENOR, MENU_LOAD_AND_PREP, LEVEL_LOAD_AND_PREP, FLAG_GAMEDATA_LOADED, LOAD_LAST, LOADING_GAME_DATA, LOADING_LEVEL, LEVEL_POST_LOADING, FADE_OUT_MUSIC, LOAD_COMPLETE }
     public enum LEVEL_INDICES { FRONT_END_MENU_INDEX }
-    [Flags] public enum CAM_FLAGS { HERO_ONLY = 1, NORMAL_ALL = 2, SPECIAL_FOCUS = 4, NO_LOW_PRIORITY = HERO_ONLY | SPECIAL_FOCUS }
+    // A movie sets the flags to 1 and frames its focus as SPECIAL_FOCUS; the hero frames itself as
+    // NORMAL_ALL, so after a movie (NO_LOW_PRIORITY) the camera follows the hero again.
+    [Flags] public enum CAM_FLAGS { SPECIAL_FOCUS = 1, NORMAL_ALL = 2, HERO_ONLY = 4, NO_LOW_PRIORITY = SPECIAL_FOCUS | NORMAL_ALL }
     public enum BLOOD_TYPE { RED, GREEN, WHITE, DONUTS, OFF, NONE = OFF, SPARKS, NO_BLOOD }
     public enum HUD_TYPE { BARS, NUMBERS, NONE }
     public enum RETICULE_TYPE { STANDARD, OFF }
