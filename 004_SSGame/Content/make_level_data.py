@@ -552,8 +552,9 @@ def boss_data():
     monster("shots\\spider_rocket", [(4, 0, -30, 0)], [], 1, 3)
     monster("shots\\catshot_laser", [], [], 1, 3)
     monster("shots\\circleshot", [], [], 1, 3)
-    # An arena wall (hamsterboss): low enough for the hero to jump, high enough to turn the wheel.
-    draw_node("bosses\\wall", [], [coll_rect(0, SOLID, 0, 100, 50, 100)])
+    # An arena wall (hamsterboss): low enough for the hero to jump (its feet rise about 165),
+    # high enough to turn the wheel (its forward probe runs at its centre, colRad 140 up).
+    draw_node("bosses\\wall", [], [coll_rect(0, SOLID, 0, 75, 50, 75)])
     monster("monsters\\femikaze", [(460, 0, 0, 50), (461, 0, 0, 100)], [body(100, 200, 200)], 7)
 
 
@@ -617,7 +618,7 @@ def bosses():
     boss_beacon(level, boss, 7000, closing)
     # hamsterboss: the hamster comes out of the middle of three tubes in the ceiling and rolls in
     # its wheel between two walls; it turns 490 short of a wall, so the tubes it walks to lie
-    # within that.
+    # within that. It waits 1000 above its tube, beyond the camera's update range: A_U.
     level = "hamsterboss"
     intro, dying, closing = boss_movies(level, 7000, 300)
     tubes = [("Tube%dLink" % (i + 1), place(level, "GameClasses.Volume", "rectVol", "", x, 900))
@@ -625,7 +626,7 @@ def bosses():
     for x in [6050, 7950]:
         place(level, "GameClasses.EnvObj", "bosses\\wall", "", x, 0, [("CollOn", True)])
     boss = place(level, "HamsterBoss", "monsters\\hamsterboss", "", 7000, 200,
-                 [("TriggerLink", intro), ("DyingMovieDirectorLink", dying)] + tubes
+                 [("TriggerLink", intro), ("DyingMovieDirectorLink", dying), ("A_U", True)] + tubes
                  + boss_stages(level, 7000))
     boss_beacon(level, boss, 7000, closing)
     # level3: a biomech boss (no trigger: it fights when the hero comes near).
