@@ -54,7 +54,7 @@ public class MidGame : LowGame
     public static Enemy bossCurrent;
     public static bool bossFight;
     public static bool DrawHUD = true;
-    public static bool DrawHUDDebug;
+    public static bool DrawHUDDebug = true;
     public static BLOOD_TYPE bloodType = BLOOD_TYPE.RED;
     public static HUD_TYPE hudType = HUD_TYPE.BARS;
     public static RETICULE_TYPE reticuleType = RETICULE_TYPE.STANDARD;
