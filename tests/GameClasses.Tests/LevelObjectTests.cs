@@ -230,6 +230,21 @@ public class LevelObjectTests : IDisposable
     }
 
     [Fact]
+    public void ControlsVolumeDrawsItsHintWhileTheHeroIsInside()
+    {
+        LevelTests.StartLevel("level4");
+        ShowControlsVolume volume = LevelTests.FindFirst<ShowControlsVolume>();
+        GameObj back = (GameObj)typeof(ShowControlsVolume).GetField("menuSelectionBack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(volume);
+        HeroAt(volume.Pos.X);
+        Vector2 before = back.Pos;
+        LowGame.spriteBatch = new Microsoft.Xna.Framework.Graphics.SpriteBatch(game.GraphicsDevice);
+        LowGame.SpriteBatchBegin();
+        volume.Draw(game.graphics, game.debugDraw, game.camInfo);
+        LowGame.spriteBatch.End();
+        Assert.NotEqual(before, back.Pos);
+    }
+
+    [Fact]
     public void KillTrackerOpensItsDoorWhenTheSpawnedAreDead()
     {
         LevelTests.StartLevel("level5");
