@@ -671,9 +671,12 @@ public class MidGame : LowGame
     /// <summary>
     /// Asks for a change of action level. The music fades (FADE_OUT_MUSIC), then GameUpdate loads
     /// the level (LOADING_LEVEL, LEVEL_POST_LOADING) and starts it (LOAD_COMPLETE, then LOAD_LAST).
+    /// An exit asks again at each of its overlap tests: while the music fades, the fade goes on.
     /// </summary>
     public void SetNextActionLevel(string levelName, int loadVolId, int fromVolId, int savePoolId)
     {
+        if (loadState == LOAD_STATE.FADE_OUT_MUSIC && nextLevelStr == levelName)
+            return;
         nextLevelStr = levelName;
         nextLoadVolId = loadVolId;
         nextFromVolId = fromVolId;
