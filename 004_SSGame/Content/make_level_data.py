@@ -365,10 +365,10 @@ def enemies_part1():
     # Females come from a pool of one: each respawn brings back the same gnarr.
     place("level3", "SpawnerGnarr", "monsters\\spawner_gnarr", "", 4900, 100, spawn + [("Gender", 1)])
 
-    # City (level4): a chimputee spawner (chimputee: ground test joint 1, banana hand 9). A placed
-    # chimputee would find no hero at its post load (it targets only the hero it found then).
+    # City (level4): a chimputee (ground test joint 1, banana hand 9) and a chimputee spawner.
     enemy_data("monsters\\Chimputee", [(1, 0, 0, -100), (9, 0, 100, 0)], 100, 0.3, 8, [3, 6])
     enemy_shot("shots\\banana")
+    place("level4", "CloudberryKingdom.Chimputee", "monsters\\Chimputee", "", 4400, 200)
     place("level4", "CloudberryKingdom.SpawnerChimputee", "monsters\\spawner_chimputee", "", 4700, 200, spawn)
 
     # Dino chase (egyptboss): a spino (ankle 5 and mouth 17 reach the hero from 225 and 400 away,

@@ -116,6 +116,16 @@ public class EnemiesPart1Tests : IDisposable
     }
 
     [Fact]
+    public void PlacedChimputeeHurtsTheHero()
+    {
+        // The hero spawns after the level's post load, where the monkey first looks for it.
+        HeroObj hero = Start("level4", 4200);
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is Spawner) o.UpdateDead = true; });
+        float health = hero.Health;
+        Assert.True(Until(() => hero.Health < health, 3000));
+    }
+
+    [Fact]
     public void SoldierSpawnerSendsAnotherAfterTheHeroKillsOne()
     {
         HeroObj.Invincible = true;

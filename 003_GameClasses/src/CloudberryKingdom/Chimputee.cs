@@ -450,6 +450,8 @@ namespace CloudberryKingdom
             Pos = pos + vel * frameTime.GetStep() + effectVel * frameTime.GetStep();
             effectVel *= effectVelDamp;
 
+            // The hero spawns after the level's post load: without a target, look it up.
+            if (objToAttack == null || objToAttack.Deleted) objToAttack = GetHero();
             if (objToAttack != null)
             {
                 if (objToAttack.IsDead())
