@@ -116,13 +116,16 @@ public class EnemiesPart1Tests : IDisposable
     }
 
     [Fact]
-    public void PlacedChimputeeHurtsTheHero()
+    public void PlacedChimputeeHurtsTheHeroAndDiesToItsGun()
     {
         // The hero spawns after the level's post load, where the monkey first looks for it.
         HeroObj hero = Start("level4", 4200);
         GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is Spawner) o.UpdateDead = true; });
         float health = hero.Health;
         Assert.True(Until(() => hero.Health < health, 3000));
+        HeroObj.Invincible = true;
+        Chimputee chimputee = LevelTests.FindFirst<Chimputee>();
+        Assert.True(ShootUntil(chimputee, () => chimputee.IsDead(), 1500));
     }
 
     [Fact]
