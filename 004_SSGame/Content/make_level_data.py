@@ -487,8 +487,10 @@ def enemies_part2():
     gameplay("shots\\catshot_laser", "shots\\catshot_laser", 1, 3)
     draw_node("shots\\catshot_bomb", [(1, 0, 0, 0)])
     gameplay("shots\\catshot_bomb", "shots\\catshot_bomb", 2, 3)
+    # Its dead fade and go back to the pool: a corpse left standing keeps its collision, catches
+    # the hero's shots, holds the next caterfighter up and keeps its place in the pool of ten.
     place("level9", "SpawnerCaterpillar", "monsters\\spawner_biomech", "", 5500, 200,
-          [("TimeBetweenSpawns", 2.0), ("MaxAlive", 1)])
+          [("TimeBetweenSpawns", 2.0), ("MaxAlive", 1), ("FadesOnDeath", True)])
     # Fireballs rain around the hero from a scaled spawner volume.
     draw_node("shots\\fireball")
     gameplay("shots\\fireball", "shots\\fireball", 1, 3)

@@ -161,6 +161,9 @@ public class EnemiesPart2Tests : IDisposable
         Enemy caterfighter = Spawned(0);
         ShootDead(caterfighter, 60);
         SpawnsAgain(caterfighter);
+        for (int i = 0; i < 600 && !caterfighter.UpdateDead; i++)
+            LevelTests.LevelFrames(1);
+        Assert.True(caterfighter.UpdateDead);      // faded (8 s) and back in the pool
     }
 
     [Fact]

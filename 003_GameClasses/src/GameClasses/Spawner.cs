@@ -403,10 +403,12 @@ namespace GameClasses
 
             int lastSpawnId = -1;
             read(fs, ref lastSpawnId);
-            // With -1, lastSpawned keeps its value from before the load.
+            // With -1, lastSpawned keeps its value from before the load. The rebuilt level's
+            // liveList starts empty: the saved last spawn counts against MaxAlive again.
             if (lastSpawnId != -1)
             {
                 lastSpawned = ConnectObj(lastSpawnId);
+                if (liveList != null && lastSpawned != null) liveList.Add(lastSpawned);
             }
         }
 
