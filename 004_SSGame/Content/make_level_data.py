@@ -372,12 +372,13 @@ def enemies_part1():
     place("level4", "CloudberryKingdom.SpawnerChimputee", "monsters\\spawner_chimputee", "", 4700, 200, spawn)
 
     # Dino chase (egyptboss): a spino (ankle 5 and mouth 17 reach the hero from 225 and 400 away,
-    # where it kicks and bites), an armored theriz (helmet on joint 5, armor 189, lights 222 223,
-    # gun 190 -> barrel 191, neck 609), a dino spawner (spinos; it also fills the thalas pool) and
-    # right of them a longi (its body stays where it dies).
+    # where it kicks and bites), an armored theriz (helmet on its head joint 5, in front of the body
+    # (the front is -x) at the hero's shot height, so the armor takes the hit first; armor 189,
+    # lights 222 223, gun 190 -> barrel 191, neck 609), a dino spawner (spinos; it also fills the
+    # thalas pool) and right of them a longi (its body stays where it dies).
     enemy_data("monsters\\longi", [], 40, 0.25, 5, [4])
     enemy_data("monsters\\spino", [(5, 0, 300, -250), (17, 0, 600, -100), (189, 0, 0, 0)], 280, 0.6, 12, [6], 300)
-    enemy_data("monsters\\theriz", [(5, 0, 0, 100), (189, 0, 0, 100), (222, 0, 0, 0), (223, 0, 0, 0),
+    enemy_data("monsters\\theriz", [(5, 0, -250, -150), (189, 0, 0, 100), (222, 0, 0, 0), (223, 0, 0, 0),
                                    (190, 0, 100, 0), (191, 190, 50, 0), (609, 0, 0, 100)], 230, 0.8, 19, [4, 5, 6, 16], 200)
     draw_node("monsters\\theriz_mask", [], [coll_rect(0, 16, 0, 0, 80, 80, 0)])
     gameplay("monsters\\theriz_mask", "monsters\\theriz_mask", 3, 30)

@@ -140,4 +140,26 @@ public class EnemiesPart1Tests : IDisposable
         Assert.True(Until(() => spawner.LastSpawned != first && !spawner.LastSpawned.IsDead(), 600));
         Assert.IsType<RocketerSoldier>(spawner.LastSpawned);
     }
+
+    [Fact]
+    public void ArmoredTherizHelmetTakesTheHeroShotsFirst()
+    {
+        // Armor on a dino takes the hit first; once it breaks, the theriz turns friend.
+        HeroObj.Invincible = true;
+        Start("egyptboss", 4000);
+        GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if ((o is Enemy || o is Spawner) && !(o is Theriz)) o.UpdateDead = true; });
+        Theriz theriz = LevelTests.FindFirst<Theriz>();
+        TherizHelmet helmet = null;
+        Assert.True(Until(() =>
+        {
+            for (GameCollNode n = game.actionLevel.GameCollListAccess.head; n != null; n = n.next)
+                if (n.gameObj is TherizHelmet) helmet = (TherizHelmet)n.gameObj;
+            return helmet != null;
+        }, 100));
+        Assert.True(ShootUntil(helmet, () => helmet.Health < helmet.HealthMax, 600));
+        Assert.Equal(theriz.HealthMax, theriz.Health);
+        helmet.Health = 1;
+        Assert.True(ShootUntil(helmet, () => helmet.IsDead(), 600));
+        Assert.True(Until(() => theriz.IsPlayerFriend, 300));
+    }
 }
