@@ -531,9 +531,10 @@ def boss_data():
     monster("monsters\\Chimputee", [(1, 0, 0, -100), (9, 0, 100, 50)], [body(100, 150)], 8)
     monster("shots\\banana", [], [], 1, 3)
     monster("shots\\gorillablade", [], [], 1, 3)
-    # SheMech: arm 23 -> 71, laser 24, kiss 513; the root is at the hip, 600 above its feet.
+    # SheMech: arm 23 -> 71, laser 24, kiss 513; the root is at the hip, 600 above its feet; its
+    # body reaches below them (the hero's shots fly 5 above its feet).
     monster("monsters\\shemech", [(23, 0, 0, 0), (71, 23, 200, 0), (24, 0, 200, 0),
-                                  (513, 0, 100, 300)], [body(150, 400, -200)], 9)
+                                  (513, 0, 100, 300)], [body(150, 425, -200)], 9)
     monster("shots\\mech_rocket", [(4, 0, -30, 0)], [], 1, 3)
     monster("shots\\biomech_kiss", [], [], 1, 3)
     # Thalas: helmet 11, armor 78, grenade exit 79, armor light 109; its head is coll node 0.
