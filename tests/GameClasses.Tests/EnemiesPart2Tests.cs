@@ -172,4 +172,18 @@ public class EnemiesPart2Tests : IDisposable
         UntilHurt(HeroAt("level12", 5000), 1200);
         Assert.True(Boxer2dTest.FireBall.ObjListAccess.CurrentLiving > 0);
     }
+
+    [Fact]
+    public void Level13QuickSaveWithAFleaOutLoadsBack()
+    {
+        HeroObj hero = HeroAt("level13", 5000);
+        Spawned(150);                                  // a flea is out
+        Vector2 saved = hero.PosSam;
+        game.QuickSaveThreaded(false);
+        hero.PosSam = new Vector2(4000, 100);
+        // A pool left over from the old level shifted the rebuilt level's ids off the saved ones.
+        Assert.True(game.QuickLoadGameData(0));
+        game.GameUpdate(LevelTests.NewFrameTime());
+        Assert.Equal(saved.X, game.playerList[0].PosSam.X);
+    }
 }

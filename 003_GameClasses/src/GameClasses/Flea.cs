@@ -362,6 +362,7 @@ namespace GameClasses
                 staticDrawNodeReference = null;
             }
             destroyObjList();
+            MarshExplosion.LevelDestroyStatic();
         }
 
 
