@@ -1333,6 +1333,7 @@ public class Caterfighter : Enemy
 		base.QuickSave( fs );
   		AnimNode.AddTextLine( fs, hitsJumpthrough.ToString() );
   		AnimNode.AddTextLine( fs, deadCollSet.ToString() );
+  		AnimNode.AddTextLine( fs, fadesOnDeath.ToString() );
   	
 		GameObj.write( fs, currentBodySection );
 	  	for (int i = 0; i < bodySectionJoints.Length; ++i)
@@ -1352,6 +1353,7 @@ public class Caterfighter : Enemy
 		base.QuickLoad( sr );
   		hitsJumpthrough = AnimNode.ReadBool( sr );
   		deadCollSet = AnimNode.ReadBool( sr );
+  		fadesOnDeath = AnimNode.ReadBool( sr );
   		// Collision flags depend on hitsJumpthrough, so they are reapplied after loading the flag.
   		if(  hitsJumpthrough )
   		{
