@@ -26,20 +26,10 @@ public class DialogMovieMusicTests : IDisposable
         levelTests.Dispose();
     }
 
-    // Puts the hero at x (the camera on it) and lets the volume there start its talk.
-    private static HeroObj HeroAt(float x)
-    {
-        HeroObj hero = game.playerList[0];
-        hero.PosSam = new Vector2(x, 100);
-        game.camInfo.Pos = -hero.PosSam;
-        LevelTests.LevelFrames(30);
-        return hero;
-    }
-
     // level1's talk is above its pickups: the hero jumps into it from the floor.
     private static void JumpAt(float x)
     {
-        HeroAt(x);
+        LevelTests.HeroAt(x);
         LevelTests.LevelFrames(30);
         for (int i = 0; i < 60 && !MidGame.MoviePlaying; i++)
             LevelTests.LevelFrames(1, HeroObj.controlConfig[0].keyJump);
@@ -98,7 +88,7 @@ public class DialogMovieMusicTests : IDisposable
     public void MovieDrivesTheHeroAndItsActorsAndTheLevelGoesOn()
     {
         LevelTests.StartLevel("level2");
-        HeroObj hero = HeroAt(1000);
+        HeroObj hero = LevelTests.HeroAt(1000);
         MovieDirectorVolume director = null;
         GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is MovieDirectorVolume d && d.InUse()) director = d; });
         Assert.True(MidGame.MoviePlaying);
@@ -119,7 +109,7 @@ public class DialogMovieMusicTests : IDisposable
     public void MovieEndsIntoTheExitItLinks()
     {
         LevelTests.StartLevel("level3");
-        HeroAt(7800);
+        LevelTests.HeroAt(7800);
         Assert.Equal(15, HudObj.staticHud.TalkingWholeIndex);
         for (int line = 0; line < 5; line++)
             NextLine();
@@ -150,7 +140,7 @@ public class DialogMovieMusicTests : IDisposable
     {
         LevelTests.StartLevel("level2more");
         MusicObjVolume.actionMusicActive = false;
-        HeroAt(200);
+        LevelTests.HeroAt(200);
         Assert.True(MusicObjVolume.actionMusicActive);
     }
 

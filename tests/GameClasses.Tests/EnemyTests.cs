@@ -32,22 +32,11 @@ public class EnemyTests : IDisposable
         return found;
     }
 
-    // Puts the hero at x, the camera on it (objects update near the camera), and lets
-    // the hero land.
-    private static HeroObj HeroAt(float x)
-    {
-        HeroObj hero = game.playerList[0];
-        hero.PosSam = new Vector2(x, 100);
-        game.camInfo.Pos = -hero.PosSam;
-        LevelFrames(30);
-        return hero;
-    }
-
     [Fact]
     public void SoldierHitByHeroShotsDies()
     {
         SoldierBase soldier = (SoldierBase)Find(7);
-        HeroAt(soldier.Pos.X - 300);
+        LevelTests.HeroAt(soldier.Pos.X - 300);
         // The shoot button, aiming right with the right stick.
         game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
         LevelFrames(120);
@@ -60,7 +49,7 @@ public class EnemyTests : IDisposable
     public void SoldierRocketsHurtTheHero()
     {
         Find(8).UpdateDead = true;           // the spawner stays still: only the soldier attacks
-        HeroObj hero = HeroAt(Find(7).Pos.X - 300);
+        HeroObj hero = LevelTests.HeroAt(Find(7).Pos.X - 300);
         float health = hero.Health;
         LevelFrames(400);
         Assert.Equal(0, Marshhopper.ObjListAccess.CurrentLiving);
@@ -71,7 +60,7 @@ public class EnemyTests : IDisposable
     public void SpawnerSpawnsMarshhoppers()
     {
         Spawner spawner = (Spawner)Find(8);
-        HeroAt(spawner.Pos.X - 600);
+        LevelTests.HeroAt(spawner.Pos.X - 600);
         Assert.Null(spawner.LastSpawned);
         LevelFrames(200);
         Assert.IsType<Marshhopper>(spawner.LastSpawned);

@@ -31,16 +31,6 @@ public class LevelObjectTests : IDisposable
         levelTests.Dispose();
     }
 
-    // Puts the hero at x, the camera on it, and lets the hero land.
-    private static HeroObj HeroAt(float x)
-    {
-        HeroObj hero = game.playerList[0];
-        hero.PosSam = new Vector2(x, 100);
-        game.camInfo.Pos = -hero.PosSam;
-        LevelTests.LevelFrames(30);
-        return hero;
-    }
-
     private static Vector2 Walk(int frames, Keys key)
     {
         return LevelTests.LevelFrames(frames, key);
@@ -62,11 +52,11 @@ public class LevelObjectTests : IDisposable
         LevelTests.StartLevel("level2");
         // The floor switch's door lets the hero by; the next door holds until the target the hero
         // passed on the way is shot.
-        HeroAt(1300);
+        LevelTests.HeroAt(1300);
         float stopped = Walk(200, Right).X;
         Assert.True(LevelTests.FindFirst<FloorSwitch>().isActive());
         Assert.InRange(stopped, 2100, 2260);
-        HeroAt(1300);
+        LevelTests.HeroAt(1300);
         game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
         LevelTests.LevelFrames(150);
         game.currentGamePadStates[0] = new GamePadState();
@@ -79,7 +69,7 @@ public class LevelObjectTests : IDisposable
     {
         LevelTests.StartLevel("level2");
         EnvTriggerObj platform = LevelTests.FindFirst<EnvTriggerMaxilla>();
-        HeroAt(2350);
+        LevelTests.HeroAt(2350);
         Assert.False(LevelTests.FindFirst<TriggerVolume>().isActive());
         Walk(100, Right);
         Assert.True(LevelTests.FindFirst<TriggerVolume>().isActive());
@@ -92,7 +82,7 @@ public class LevelObjectTests : IDisposable
     {
         LevelTests.StartLevel("level2");
         MovingPlatform platform = LevelTests.FindFirst<MovingPlatform>();
-        HeroObj hero = HeroAt(platform.Pos.X);
+        HeroObj hero = LevelTests.HeroAt(platform.Pos.X);
         float start = hero.PosSam.X;
         float platformStart = platform.Pos.X;
         float rode = LevelTests.LevelFrames(60).X;
@@ -103,7 +93,7 @@ public class LevelObjectTests : IDisposable
     // The hero's walk speed and health loss over 60 frames walking right from x.
     private static Vector2 WalkOver(float x)
     {
-        HeroObj hero = HeroAt(x);
+        HeroObj hero = LevelTests.HeroAt(x);
         float health = hero.Health;
         float start = hero.PosSam.X;
         return new Vector2(Walk(60, Right).X - start, health - hero.Health);
@@ -127,7 +117,7 @@ public class LevelObjectTests : IDisposable
     public void SlidingGroundCarriesTheHero()
     {
         StartLevel3();
-        HeroObj hero = HeroAt(LevelTests.FindFirst<SlidingGround>().Pos.X - 100);
+        HeroObj hero = LevelTests.HeroAt(LevelTests.FindFirst<SlidingGround>().Pos.X - 100);
         float start = hero.PosSam.X;
         Assert.True(LevelTests.LevelFrames(30).X > start + 50);
     }
@@ -137,7 +127,7 @@ public class LevelObjectTests : IDisposable
     {
         StartLevel3();
         Trampoline trampoline = LevelTests.FindFirst<Trampoline>();
-        HeroObj hero = HeroAt(trampoline.Pos.X);
+        HeroObj hero = LevelTests.HeroAt(trampoline.Pos.X);
         float top = hero.PosSam.Y;
         for (int i = 0; i < 60; i++)
             top = Math.Max(top, LevelTests.LevelFrames(1).Y);
@@ -161,7 +151,7 @@ public class LevelObjectTests : IDisposable
     public void CameraFollowsTheHeroAgainAfterTheLevelsTalk()
     {
         StartLevel3();
-        HeroAt(400);
+        LevelTests.HeroAt(400);
         Assert.True(MidGame.MoviePlaying);
         for (int i = 0; i < 20 && MidGame.MoviePlaying; i++)
         {
@@ -180,11 +170,11 @@ public class LevelObjectTests : IDisposable
     {
         LevelTests.StartLevel("level4");
         CamVolume volume = LevelTests.FindFirst<CamVolume>();
-        HeroAt(volume.Pos.X);
+        LevelTests.HeroAt(volume.Pos.X);
         CamFrames(120);
         Assert.Equal(volume.Zoom, game.camInfo.Zoom, 2);
         Assert.Equal(-volume.Pos.Y, game.camInfo.Pos.Y, 0);
-        HeroAt(volume.Pos.X + 500);
+        LevelTests.HeroAt(volume.Pos.X + 500);
         CamFrames(120);
         Assert.True(game.camInfo.Zoom > volume.Zoom + 0.05f);
     }
@@ -197,7 +187,7 @@ public class LevelObjectTests : IDisposable
         PhoenixSecret phoenix = LevelTests.FindFirst<PhoenixSecret>();
         Assert.False(phoenix.DrawOn);
         float left = checkpoint.Left, right = checkpoint.Right;
-        HeroAt(checkpoint.Pos.X - 200);
+        LevelTests.HeroAt(checkpoint.Pos.X - 200);
         Walk(40, Right);
         Assert.True(checkpoint.isActive());
         Assert.True(File.Exists(MidGame.quickSaveFileName + "0.sav"));
@@ -223,7 +213,7 @@ public class LevelObjectTests : IDisposable
         LevelTests.StartLevel("level4");
         MessageVolume volume = LevelTests.FindFirst<MessageVolume>();
         FieldInfo text = typeof(HudObj).GetField("hudString", BindingFlags.NonPublic | BindingFlags.Instance);
-        HeroAt(volume.Pos.X - 200);
+        LevelTests.HeroAt(volume.Pos.X - 200);
         Assert.Equal("", text.GetValue(HudObj.staticHud));
         Walk(40, Right);
         Assert.NotEqual("", text.GetValue(HudObj.staticHud));
@@ -235,7 +225,7 @@ public class LevelObjectTests : IDisposable
         LevelTests.StartLevel("level4");
         ShowControlsVolume volume = LevelTests.FindFirst<ShowControlsVolume>();
         GameObj back = (GameObj)typeof(ShowControlsVolume).GetField("menuSelectionBack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(volume);
-        HeroAt(volume.Pos.X);
+        LevelTests.HeroAt(volume.Pos.X);
         Vector2 before = back.Pos;
         LowGame.spriteBatch = new Microsoft.Xna.Framework.Graphics.SpriteBatch(game.GraphicsDevice);
         LowGame.SpriteBatchBegin();
@@ -249,7 +239,7 @@ public class LevelObjectTests : IDisposable
     {
         LevelTests.StartLevel("level5");
         KillTrackerVolume tracker = LevelTests.FindFirst<KillTrackerVolume>();
-        HeroObj hero = HeroAt(tracker.Pos.X - 200);
+        HeroObj hero = LevelTests.HeroAt(tracker.Pos.X - 200);
         HeroObj.Invincible = true;
         LevelTests.LevelFrames(60);
         Assert.False(tracker.isActive());
@@ -267,11 +257,11 @@ public class LevelObjectTests : IDisposable
         LevelTests.StartLevel("level5");
         PurgeVolume purge = LevelTests.FindFirst<PurgeVolume>();
         HeroObj.Invincible = true;
-        HeroAt(2100);
+        LevelTests.HeroAt(2100);
         LevelTests.LevelFrames(150);
         HeroObj.Invincible = false;
         Assert.True(Marshhopper.ObjListAccess.CurrentLiving > 0);
-        HeroAt(purge.Pos.X);
+        LevelTests.HeroAt(purge.Pos.X);
         Assert.True(purge.isActive());
         Assert.Equal(0, Marshhopper.ObjListAccess.CurrentLiving);
     }
@@ -281,10 +271,10 @@ public class LevelObjectTests : IDisposable
     {
         LevelTests.StartLevel("level5");
         SlidingDoorJumppad door = LevelTests.FindFirst<SlidingDoorJumppad>();
-        HeroObj hero = HeroAt(door.Pos.X - 150);
+        HeroObj hero = LevelTests.HeroAt(door.Pos.X - 150);
         Assert.False(hero.HeroPersistAccess.jumppadAvailable);
         Assert.True(Walk(60, Right).X < door.Pos.X);
-        HeroAt(LevelTests.FindFirst<JumppadPup>().Pos.X - 100);
+        LevelTests.HeroAt(LevelTests.FindFirst<JumppadPup>().Pos.X - 100);
         Walk(30, Right);
         Assert.True(hero.HeroPersistAccess.jumppadAvailable);
         Assert.True(Walk(100, Right).X > door.Pos.X + 100);

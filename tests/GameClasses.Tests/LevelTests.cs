@@ -59,6 +59,17 @@ public class LevelTests : IDisposable
         game.StartNewGameReal(name, false);
     }
 
+    // Puts the hero at x, the camera on it (objects update near the camera), and lets the hero
+    // land.
+    internal static HeroObj HeroAt(float x)
+    {
+        HeroObj hero = game.playerList[0];
+        hero.PosSam = new Vector2(x, 100);
+        game.camInfo.Pos = -hero.PosSam;
+        LevelFrames(30);
+        return hero;
+    }
+
     // The first object of the running action level that is a T, or null.
     internal static T FindFirst<T>() where T : GameObj
     {
