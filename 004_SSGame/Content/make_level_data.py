@@ -54,6 +54,10 @@ draw_node("rectVol", [], [coll_rect(0, 0, 0, 0, 50, 50)])
 draw_node("hero\\sam__2", [(14, 0, 0, 40), (16, 14, 30, 0), (18, 0, 0, 40), (21, 0, 0, 50)],
           [coll_rect(0, 1, 0, 0, 100, 300, 0)])
 gameplay("hero\\sam", "hero\\sam__2", 23)        # HeroObj.ANIMS_RUN_SHOOT
+# The layered one-shots the hero waits out (recoil, reload, jump pad throw, weapon swap) end: a
+# looping swap never ends, and the gun stops following the aim.
+for i in [5, 20, 21, 22]:
+    write(name_path("anims", "hero\\sam_" + str(i), ".anim"), [0, 1, False, 0])
 
 draw_node("hero\\reticulefar")                 # gameplay hero\reticule (menu data)
 draw_node("hero\\gunstacker")
