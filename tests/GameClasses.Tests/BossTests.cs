@@ -38,6 +38,7 @@ public class BossTests : IDisposable
 
     public void Dispose()
     {
+        HeroObj.Invincible = false;
         game.currentGamePadStates[0] = new GamePadState();
         ClearMovies();
         levelTests.Dispose();
@@ -145,6 +146,26 @@ public class BossTests : IDisposable
         Assert.True(FramesUntil(1500, () => general.CurrentState == Enemy.STATES.FLY));
         Assert.True(FramesUntil(600, () => general.CurrentState == Enemy.STATES.SHOOT));
         Assert.True(FramesUntil(200, () => BananaExplosion.explodeList.CurrentLiving > 0));
+    }
+
+    // The gorilla's attack cycle widens at its first health mark: above three quarters it shoots
+    // its eye laser, swipes and throws grenades; below, it also shoots its saw blade. (Woken here
+    // without its intro, which starts its jet cue: the test game has no sounds.)
+    [Fact]
+    public void GorillaShootsItsLaserThenAddsItsSawBladeAtThreeQuartersHealth()
+    {
+        LevelTests.StartLevel("egyptboss");
+        LevelTests.HeroAt(5900);
+        HeroObj.Invincible = true;
+        CloudberryKingdom.GorillaBoss gorilla = LevelTests.FindFirst<CloudberryKingdom.GorillaBoss>();
+        gorilla.CurrentState = Enemy.STATES.HOVER;
+        Assert.True(FramesUntil(600, () => GorillaLaser.ObjListAccess.CurrentLiving > 0));
+        Assert.True(FramesUntil(3000, () => gorilla.CurrentAttack == CloudberryKingdom.GorillaBoss.ATTACKS.SHOOT_GRENADES));
+        Assert.False(FramesUntil(1500, () => gorilla.CurrentAttack == CloudberryKingdom.GorillaBoss.ATTACKS.SHOOT_BLADE));
+        Hit(gorilla, gorilla.HealthMax * 0.3f);
+        Assert.True(Stage("Stage1Vol").isActive());
+        Assert.True(FramesUntil(3000, () => gorilla.CurrentAttack == CloudberryKingdom.GorillaBoss.ATTACKS.SHOOT_BLADE));
+        Assert.True(FramesUntil(300, () => Game.GorillaSawBlade.ObjListAccess.CurrentLiving > 0));
     }
 
     // A boss level's exit starts shut: the hero standing in it goes nowhere until the beaten
