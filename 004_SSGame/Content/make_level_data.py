@@ -622,13 +622,15 @@ def bosses():
     boss_beacon(level, boss, 7000, closing)
     # hamsterboss: the hamster comes out of the middle of three tubes in the ceiling and rolls in
     # its wheel between two walls; it turns 490 short of a wall, so the tubes it walks to lie
-    # within that. It waits 1000 above its tube, beyond the camera's update range: A_U.
+    # within that. It waits 1000 above its tube, beyond the camera's update range: A_U. The walls
+    # too: a wall collides only while updated, and 1900 apart, one lies out of range of a hero
+    # standing by the other (the wheel rolled through it).
     level = "hamsterboss"
     intro, dying, closing = boss_movies(level, 7000, 300)
     tubes = [("Tube%dLink" % (i + 1), place(level, "GameClasses.Volume", "rectVol", "", x, 900))
              for i, x in enumerate([6700, 7000, 7300])]
     for x in [6050, 7950]:
-        place(level, "GameClasses.EnvObj", "bosses\\wall", "", x, 0, [("CollOn", True)])
+        place(level, "GameClasses.EnvObj", "bosses\\wall", "", x, 0, [("CollOn", True), ("A_U", True)])
     boss = place(level, "HamsterBoss", "monsters\\hamsterboss", "", 7000, 200,
                  [("TriggerLink", intro), ("DyingMovieDirectorLink", dying), ("A_U", True)] + tubes
                  + boss_stages(level, 7000))

@@ -100,6 +100,22 @@ public class BossTests : IDisposable
         Assert.True(FramesUntil(600, () => hamster.CurrentState == Enemy.STATES.IN_TUBE));
     }
 
+    // The wheel turns at either arena wall, also at the one far from a hero standing by the
+    // other (out of the camera's update range a wall would not collide). The program's camera
+    // holds the level's zoom, 1 (its least), which sets that range.
+    [Fact]
+    public void HamsterWheelTurnsAtTheWallFarFromTheHero()
+    {
+        WalkIntoIntro("hamsterboss");
+        HamsterBoss hamster = LevelTests.FindFirst<HamsterBoss>();
+        Assert.True(FramesUntil(3000, () => hamster.CurrentState == Enemy.STATES.RUN));
+        Assert.Equal(-1, hamster.FacingDirX);
+        game.camInfo.Zoom = 1f;
+        LevelTests.HeroAt(7850);
+        Assert.True(FramesUntil(1500, () => hamster.FacingDirX == 1));
+        Assert.True(hamster.Pos.X > 6100);
+    }
+
     [Fact]
     public void ArmoredThalasFliesAtTheHeroAndThrowsGrenades()
     {
