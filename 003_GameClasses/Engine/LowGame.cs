@@ -60,8 +60,10 @@ public class LowGame : Microsoft.Xna.Framework.Game
     {
         staticGame = this;
         // The frame after a level load or its first draw took 300..500 ms and carried the falling
-        // hero through the floor at the level start: a frame's step is at most 100 ms.
-        MaxElapsedTime = TimeSpan.FromMilliseconds(100);
+        // hero through the floor at the level start, and a 100 ms frame the hamster boss landing
+        // from its tube (2.6 per ms, past its ground probe of 105..140): a frame's step is at
+        // most 40 ms.
+        MaxElapsedTime = TimeSpan.FromMilliseconds(40);
         graphics = new GraphicsDeviceManager(this);
         camInfo = new CamInfo();
         CamInfo.thisCamInfo = camInfo;
