@@ -54,6 +54,9 @@ draw_node("rectVol", [], [coll_rect(0, 0, 0, 0, 50, 50)])
 draw_node("hero\\sam__2", [(14, 0, 0, 40), (16, 14, 30, 0), (18, 0, 0, 40), (21, 0, 0, 50)],
           [coll_rect(0, 1, 0, 0, 100, 300, 0)])
 gameplay("hero\\sam", "hero\\sam__2", 23)        # HeroObj.ANIMS_RUN_SHOOT
+# Its layered reload, jump pad throw and weapon swap run once: the arm aims only once they end.
+for i in [20, 21, 22]:
+    write(name_path("anims", "hero\\sam_" + str(i), ".anim"), [0, 1, False, 0])
 
 draw_node("hero\\reticulefar")                 # gameplay hero\reticule (menu data)
 draw_node("hero\\gunstacker")
@@ -640,9 +643,9 @@ def bosses():
     boss_beacon(level, boss, 7000, closing)
     # level7: an armored Thalas, flying in its idle volume.
     level = "level7"
-    intro, closing = movie(level, 6200, 300, (7000, 500), scale=(2, 6)), movie(level, 7000, 5200, (7000, 500))
-    idle = place(level, "GameClasses.Volume", "rectVol", "", 7000, 500, scale=(14, 6))
-    boss = place(level, "ProjectMercury.GameClasses.Thalas", "monsters\\thalas", "", 7000, 500,
+    intro, closing = movie(level, 6200, 300, (7000, 300), scale=(2, 6)), movie(level, 7000, 5200, (7000, 300))
+    idle = place(level, "GameClasses.Volume", "rectVol", "", 7000, 300, scale=(14, 6))
+    boss = place(level, "ProjectMercury.GameClasses.Thalas", "monsters\\thalas", "", 7000, 300,
                  [("HasArmor", True), ("TriggerLink", intro), ("IdleVolLink", idle)])
     boss_beacon(level, boss, 7000, closing)
     # level9: the shemech walks in during its intro until it reaches its movie target, and taunts.
