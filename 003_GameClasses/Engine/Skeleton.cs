@@ -53,8 +53,10 @@ public class Skeleton : AnimNode
         if (scene != null)
         {
             framePos = scene.Pos;
-            frameAngle = scene.Angle;
             frameScale = scene.Scale;
+            // A mirrored scene is turned after its flip (a gun facing left at Angle pi - a points
+            // at a), which is the flip after a turn the other way.
+            frameAngle = frameScale.X * frameScale.Y < 0.0f ? -scene.Angle : scene.Angle;
             baseTint = LowGame.isEditor ? Vector3.Zero : scene.Tint;
             baseAlpha = LowGame.isEditor ? 0.0f : scene.Alpha;
         }
