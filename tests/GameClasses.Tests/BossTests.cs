@@ -163,4 +163,47 @@ public class BossTests : IDisposable
         LevelTests.LevelFrames(10);
         Assert.Equal("level8", game.nextLevelStr);
     }
+
+    // The boss fights on the ground: a heavy burst of damage knocks it back, and it dies when its
+    // health runs out (its beacon, which plays cues, is left out).
+    [Fact]
+    public void BiomechBossIsKnockedBackByHalfItsHealthAndDiesAtNone()
+    {
+        LevelTests.StartLevel("level3");
+        HudObj.staticHud.ClearTalkingWhole();
+        game.playerList[0].PosSam = new Vector2(6600, 100);
+        game.camInfo.Pos = -game.playerList[0].PosSam;
+        BiomechBaseBoss boss = LevelTests.FindFirst<BiomechBaseBoss>();
+        Assert.True(FramesUntil(600, () => boss.GetGroundInfo().OnGround));
+        Hit(boss, boss.HealthMax * 0.6f);
+        Assert.Equal(Enemy.STATES.KNOCK_BACK, boss.CurrentState);
+        Hit(boss, boss.HealthMax * 0.6f);
+        Assert.Equal(Enemy.STATES.DIE, boss.CurrentState);
+        Assert.True(boss.IsDead());
+    }
+
+    // The Thalas flies above the hero: his shots must go where the mouse aims them, facing left
+    // or right (the arm aims once the layered weapon swap has ended; a gun facing left is turned
+    // after its flip).
+    [Fact]
+    public void ArmoredThalasTakesTheShotsTheHeroAimsUpAtIt()
+    {
+        HeroObj hero = WalkIntoIntro("level7");
+        Thalas thalas = LevelTests.FindFirst<Thalas>();
+        Assert.True(FramesUntil(200, () => thalas.CurrentState != Enemy.STATES.TRIGGER_WAIT));
+        ClearMovies();
+        HudObj.staticHud.ClearTalkingWhole();
+        HeroObj.controlConfig[0].usingMouse = true;
+        for (int i = 0; i < 12 && thalas.Health == thalas.HealthMax; i++)
+        {
+            // The hero aims from the middle of the screen towards the mouse.
+            Vector2 aim = thalas.Pos - hero.PosSam;
+            aim.Normalize();
+            Mouse.SetPosition((int)(640 + 300 * aim.X), (int)(360 - 300 * aim.Y));
+            LevelTests.LevelFrames(10);
+            hero.RightGun.FireShot(0);
+            LevelTests.LevelFrames(20);
+        }
+        Assert.True(thalas.Health < thalas.HealthMax);
+    }
 }
