@@ -646,9 +646,9 @@ def bosses():
     boss_beacon(level, boss, 7000, closing)
     # level7: an armored Thalas, flying in its idle volume.
     level = "level7"
-    intro, closing = movie(level, 6200, 300, (7000, 500), scale=(2, 6)), movie(level, 7000, 5200, (7000, 500))
-    idle = place(level, "GameClasses.Volume", "rectVol", "", 7000, 500, scale=(14, 6))
-    boss = place(level, "ProjectMercury.GameClasses.Thalas", "monsters\\thalas", "", 7000, 500,
+    intro, closing = movie(level, 6200, 300, (7000, 300), scale=(2, 6)), movie(level, 7000, 5200, (7000, 300))
+    idle = place(level, "GameClasses.Volume", "rectVol", "", 7000, 300, scale=(14, 6))
+    boss = place(level, "ProjectMercury.GameClasses.Thalas", "monsters\\thalas", "", 7000, 300,
                  [("HasArmor", True), ("TriggerLink", intro), ("IdleVolLink", idle)])
     boss_beacon(level, boss, 7000, closing)
     # level9: the shemech walks in during its intro until it reaches its movie target, and taunts.
