@@ -336,7 +336,6 @@ def enemies_part1():
     # one), a spawner of large biomechs, the useless machine. The spawner also fills the small
     # biomech pools (its shemech pool holds small biomechs).
     enemy_data("monsters\\biomechbig", [(23, 0, 0, 0), (71, 23, 200, 0), (24, 0, 200, 0)], 580, 0.875, 9, [6, 7])
-    enemy_shot("shots\\mech_rocket")
     draw_node("environment\\useless", [], [coll_rect(0, 16, 0, 50, 60, 50, 0)])
     gameplay("environment\\useless", "environment\\useless", 3, 30)
     place("level2", "GameClasses.UselessMachine", "environment\\useless", "", 4100, 0)
@@ -349,7 +348,6 @@ def enemies_part1():
     # The spawner also fills the firecracker, kamikaze and femikaze pools (the last two:
     # enemies_part2).
     enemy_data("monsters\\bomber", [(11, 0, 0, 400), (245, 0, 0, 500)], 200, 0.22, 11, [5, 7, 9, 10])
-    enemy_shot("shots\\Bomber_shot", [(1, 0, 0, 0)])     # sparks joint 1
     enemy_data("monsters\\rocketer", [(9, 0, 0, 450), (270, 9, 100, 0), (12, 9, 50, 0)], 200, 0.22, 11, [5, 7, 9, 10])
     place("level2more", "BomberSoldier", "monsters\\bomber", "", 4200, 100)
     place("level2more", "GameClasses.RocketerSoldier", "monsters\\rocketer", "", 4500, 100)
@@ -369,9 +367,8 @@ def enemies_part1():
     # Females come from a pool of one: each respawn brings back the same gnarr.
     place("level3", "SpawnerGnarr", "monsters\\spawner_gnarr", "", 4900, 100, spawn + [("Gender", 1)])
 
-    # City (level4): a chimputee (ground test joint 1, banana hand 9) and a chimputee spawner.
-    enemy_data("monsters\\Chimputee", [(1, 0, 0, -100), (9, 0, 100, 0)], 100, 0.3, 8, [3, 6])
-    enemy_shot("shots\\banana")
+    # City (level4): a chimputee and a chimputee spawner (the chimputee, its banana and the shots
+    # the soldiers, spiders and caterfighters share are written with the bosses).
     place("level4", "CloudberryKingdom.Chimputee", "monsters\\Chimputee", "", 4400, 200)
     place("level4", "CloudberryKingdom.SpawnerChimputee", "monsters\\spawner_chimputee", "", 4700, 200, spawn)
 
@@ -379,7 +376,8 @@ def enemies_part1():
     # where it kicks and bites), an armored theriz (helmet on its head joint 5, in front of the body
     # (the front is -x) at the hero's shot height, so the armor takes the hit first; armor 189,
     # lights 222 223, gun 190 -> barrel 191, neck 609), a dino spawner (spinos; it also fills the
-    # thalas pool) and right of them a longi (its body stays where it dies).
+    # thalas pool; the thalas is written with the bosses) and right of them a longi (its body stays
+    # where it dies).
     enemy_data("monsters\\longi", [], 40, 0.25, 5, [4])
     enemy_data("monsters\\spino", [(5, 0, 300, -250), (17, 0, 600, -100), (189, 0, 0, 0)], 280, 0.6, 12, [6], 300)
     enemy_data("monsters\\theriz", [(5, 0, -250, -150), (189, 0, 0, 100), (222, 0, 0, 0), (223, 0, 0, 0),
@@ -387,9 +385,6 @@ def enemies_part1():
     draw_node("monsters\\theriz_mask", [], [coll_rect(0, 16, 0, 0, 80, 80, 0)])
     gameplay("monsters\\theriz_mask", "monsters\\theriz_mask", 3, 30)
     enemy_shot("shots\\theriz_shot")
-    enemy_data("monsters\\thalas", [(11, 0, 0, 0), (78, 0, 0, 0), (79, 0, 100, 0)], 250, 0.6, 8, [4, 5, 6, 7])
-    draw_node("monsters\\Thalas_mask", [], [coll_rect(0, 16, 0, 0, 80, 80, 0)])
-    gameplay("monsters\\Thalas_mask", "monsters\\Thalas_mask", 3, 30)
     place("egyptboss", "Longi", "monsters\\longi", "", 4950, 100)
     place("egyptboss", "Spino", "monsters\\spino", "", 4300, 200)
     place("egyptboss", "GameClasses.Theriz", "monsters\\theriz", "", 4600, 200, [("HasArmor", True)])
@@ -470,14 +465,11 @@ def enemies_part2():
           [("TimeBetweenSpawns", 2.0), ("MaxAlive", 1), ("FleaTriggerVolumeLink", trigger),
            ("TargetVolumeLink", target)])
     place("level13", "GameClasses.FleaDrawMarker", "rectVol", "", 5800, 200)
-    # Big spider (SpiderBase ANIMS 7; back missile joints, laser limb 24) and its rocket (fire
-    # limb 4).
+    # Big spider (SpiderBase ANIMS 7; back missile joints, laser limb 24).
     missiles = [74, 116, 77, 67, 72, 75, 68, 73, 76, 79, 78]
     draw_node_quads("monsters\\spiderbig", [(j, 0, 0, 200) for j in missiles + [24]], scaled_enemy_body(0.6),
                     missiles)
     gameplay("monsters\\spiderbig", "monsters\\spiderbig", 7, 30)     # rockets on SHOOT frames 10..22
-    draw_node("shots\\spider_rocket", [(4, 0, 0, 0)])
-    gameplay("shots\\spider_rocket", "shots\\spider_rocket", 1, 3)
     place("level7", "SpawnerSpider", "monsters\\spawner_biomech", "", 5500, 200,
           [("TimeBetweenSpawns", 2.0), ("MaxAlive", 1)])
     # Caterfighter (ANIMS 12; body sections 18, 17, 16, head 19, bomb 236, laser 237, flame 238),
@@ -488,8 +480,6 @@ def enemies_part2():
     gameplay("monsters\\caterpillar", "monsters\\caterpillar", 12, 30)
     draw_node("monsters\\caterpillarhead", [], scaled_enemy_body(0.5))
     gameplay("monsters\\caterpillarhead", "monsters\\caterpillarhead", 4, 10)
-    draw_node("shots\\catshot_laser")
-    gameplay("shots\\catshot_laser", "shots\\catshot_laser", 1, 3)
     draw_node("shots\\catshot_bomb", [(1, 0, 0, 0)])
     gameplay("shots\\catshot_bomb", "shots\\catshot_bomb", 2, 3)
     # Its dead fade and go back to the pool: a corpse left standing keeps its collision, catches
@@ -547,7 +537,9 @@ def boss_data():
     # Thalas: helmet 11, armor 78, grenade exit 79, armor light 109; its head is coll node 0.
     monster("monsters\\thalas", [(11, 0, 100, 100), (78, 0, 0, 0), (79, 0, 100, -50),
                                  (109, 0, 0, 50)], [body(200, 150)], 8)
-    monster("monsters\\Thalas_mask", [], [], 3)          # DinoArmorBase: GLOW, GETHIT_LAYER, DESTROYED
+    # Its helmet (DinoArmorBase: GLOW, GETHIT_LAYER, DESTROYED) has no collision: broken, it would
+    # make the Thalas a friend that never dies, and its beacon waits for its death.
+    monster("monsters\\Thalas_mask", [], [], 3)
     monster("shots\\Bomber_shot", [(1, 0, 0, 0)], [], 1, 3)
     # GeneralBoss: IDLE, FLOAT, SHOOT, DIE.
     monster("monsters\\general_fight", [], [body(400, 600)], 4)
