@@ -670,7 +670,8 @@ def bosses():
                   ("MissileMovieDirectorLink", missile_movie), ("FaceMovieDirectorLink", face_movie),
                   ("DyingMovieDirectorLink", dying)]
                  + boss_stages(level, 7000))
-    place(level, "GeneralBoss", "monsters\\general_fight", "", 6800, 600,
+    # The general floats low enough for the hero's shots (level with his gun) to reach it.
+    place(level, "GeneralBoss", "monsters\\general_fight", "", 6800, 150,
           [("DyingMovieDirectorLink", general_dying), ("DeadFlyMovieDirectorLink", fly_movie),
            ("FinalBossLink", boss)])
     boss_beacon(level, boss, 7000, closing, "FinalBossBeacon", [("CreditsFightTriggerLink", credits_vol)])

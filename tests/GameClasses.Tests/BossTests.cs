@@ -147,6 +147,64 @@ public class BossTests : IDisposable
         Assert.True(FramesUntil(200, () => BananaExplosion.explodeList.CurrentLiving > 0));
     }
 
+    // Shot dead by the hero's rockets (level with his gun), the general plays its dying movie,
+    // then its fly movie, and warps the final boss in as it flies into its chest (the fight
+    // starts on arrival, with jet and blade cues the test game, sound off, has not).
+    [Fact]
+    public void GeneralShotDeadWarpsTheFinalBossIn()
+    {
+        LevelTests.StartLevel("finalboss");
+        HudObj.staticHud.ClearTalkingWhole();
+        HeroObj hero = LevelTests.HeroAt(6300);
+        GeneralBoss general = LevelTests.FindFirst<GeneralBoss>();
+        Tharsis.Game.FinalBoss boss = LevelTests.FindFirst<Tharsis.Game.FinalBoss>();
+        HeroObj.Invincible = true;
+        hero.TurnOnCheats();
+        hero.SetWeapon(HeroPersist.WEAPON_ROCKETLAUNCHER, true);
+        game.currentGamePadStates[0] = new GamePadState(Vector2.Zero, Vector2.UnitX, 0, 1, HeroObj.controlConfig[0].buttonShoot);
+        Assert.True(FramesUntil(900, () => general.IsDead()));
+        game.currentGamePadStates[0] = new GamePadState();
+        Assert.Equal(Enemy.STATES.TRIGGER_WAIT, boss.CurrentState);
+        Assert.True(FramesUntil(900, () => boss.CurrentState != Enemy.STATES.TRIGGER_WAIT));
+        Assert.Equal(Enemy.STATES.SAFE_WAIT, boss.CurrentState);
+        Assert.Equal(Enemy.STATES.MOVIE_WARP, general.CurrentState);
+    }
+
+    // Warped in, the final boss takes its mask off at 90 % health (knocked back, its face movie
+    // on) and switches on a stage volume at each health mark.
+    [Fact]
+    public void FinalBossTakesItsMaskOffAtItsFirstHealthMarkAndSwitchesOnAStageVolumeAtEach()
+    {
+        LevelTests.StartLevel("finalboss");
+        HudObj.staticHud.ClearTalkingWhole();
+        LevelTests.HeroAt(6000);
+        Tharsis.Game.FinalBoss boss = LevelTests.FindFirst<Tharsis.Game.FinalBoss>();
+        boss.WarpIn();
+        Hit(boss, boss.HealthMax * 0.11f);
+        Assert.Equal(Enemy.STATES.KNOCK_BACK, boss.CurrentState);
+        Assert.True(Stage("Stage1Vol").isActive());
+        Assert.False(Stage("Stage2Vol").isActive());
+        Assert.True(FramesUntil(10, () => MidGame.MoviePlaying || MidGame.NonHeroMoviePlaying));
+        Hit(boss, boss.HealthMax * 0.5f);
+        Assert.True(Stage("Stage2Vol").isActive());
+    }
+
+    // The final beacon shot down plays its closing movie, counts the game beaten, then rolls the
+    // credits and switches on its credits-fight volume.
+    [Fact]
+    public void FinalBeaconShotDownCountsTheGameBeatenAndRollsTheCredits()
+    {
+        LevelTests.StartLevel("finalboss");
+        HudObj.staticHud.ClearTalkingWhole();
+        LevelTests.HeroAt(6000);
+        FinalBossBeacon beacon = LevelTests.FindFirst<FinalBossBeacon>();
+        int beaten = MidGame.heroPersist.BeatGameCount;
+        Hit(beacon, 100);
+        Assert.True(FramesUntil(600, () => beacon.rollCredits));
+        Assert.Equal(beaten + 1, MidGame.heroPersist.BeatGameCount);
+        Assert.True(Stage("CreditsFightTrigger").isActive());
+    }
+
     // A boss level's exit starts shut: the hero standing in it goes nowhere until the beaten
     // boss's beacon opens it (BossBeacon calls LoadLevelVolume.changeLevel; the beacon itself
     // plays cues, which the test game, sound off, has not).
