@@ -675,6 +675,9 @@ def bosses():
           [("DyingMovieDirectorLink", general_dying), ("DeadFlyMovieDirectorLink", fly_movie),
            ("FinalBossLink", boss)])
     boss_beacon(level, boss, 7000, closing, "FinalBossBeacon", [("CreditsFightTriggerLink", credits_vol)])
+    # A ledge left of the arena: standing on it the hero is above the final boss's boots, which
+    # draws its blade, missiles and eye shots; on the floor below them it fires its boot gun.
+    place(level, "GameClasses.EnvObj", "bosses\\wall", "", 6250, 0, [("CollOn", True)])
 
 
 def coll_mat(cid, flags, material, x, y, half_x, half_y, bind=0):
