@@ -413,11 +413,13 @@ public class GeneralBoss : Enemy
 			{
 				float single = this.vel.Length();
 				// Within 100 units counts as arrival. This stops the boss overshooting the joint
-				// by a full step at flySpeed.
+				// by a full step at flySpeed; arrived, it stays there (the offset left in vel
+				// would move it on by that much every millisecond).
 				if (single < 100f)
 				{
 					this.finalBossObj.StartFight();
 					this.CurrentState = Enemy.STATES.DEAD_VISIBLE;
+					this.vel = Vector2.Zero;
 					FlashObj.LaunchGroupSpread(1, this.MidGameAccess, this, this.Pos, 5f, 30f, 1000f, Color.Green);
 					FlashObj.LaunchGroupSpread(3, this.MidGameAccess, this, this.Pos + MathHelp.RandVector2(level.Rand, 100f), 2f, 10f, 1000f, Color.White);
 					MovieDirectorVolume movieDirectorVolume1 = (MovieDirectorVolume)this.ConnectObj(this.deadFlyMovieDirectorLink);

@@ -548,8 +548,9 @@ def boss_data():
     # GeneralBoss: IDLE, FLOAT, SHOOT, DIE.
     monster("monsters\\general_fight", [], [body(400, 600)], 4)
     # FinalBoss: boot exits 6..8, chest 13, heads 37 / 559 / 603 / 604, blade 25 -> 1066, missile
-    # exit 432, claw 474 (uniform scale 2.8).
-    monster("monsters\\FinalBoss", [(6, 0, 50, -100), (7, 0, 80, -100), (8, 0, 110, -100),
+    # exit 432, claw 474 (uniform scale 2.8). Its boots sit just above the hero's middle on the
+    # floor: standing, the hero draws the boot gun; in the air, its blade, missiles and eye shots.
+    monster("monsters\\FinalBoss", [(6, 0, 50, -134), (7, 0, 80, -134), (8, 0, 110, -134),
                                     (13, 0, 0, 150), (25, 0, 100, 100), (1066, 25, 150, 0),
                                     (37, 0, 0, 250), (559, 0, 0, 250), (603, 0, -40, 250),
                                     (604, 0, 40, 250), (432, 0, 50, 200), (474, 0, 120, 50)],
@@ -675,9 +676,6 @@ def bosses():
           [("DyingMovieDirectorLink", general_dying), ("DeadFlyMovieDirectorLink", fly_movie),
            ("FinalBossLink", boss)])
     boss_beacon(level, boss, 7000, closing, "FinalBossBeacon", [("CreditsFightTriggerLink", credits_vol)])
-    # A ledge left of the arena: standing on it the hero is above the final boss's boots, which
-    # draws its blade, missiles and eye shots; on the floor below them it fires its boot gun.
-    place(level, "GameClasses.EnvObj", "bosses\\wall", "", 6250, 0, [("CollOn", True)])
 
 
 def coll_mat(cid, flags, material, x, y, half_x, half_y, bind=0):
