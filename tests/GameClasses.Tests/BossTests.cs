@@ -38,6 +38,7 @@ public class BossTests : IDisposable
 
     public void Dispose()
     {
+        HeroObj.Invincible = false;
         game.currentGamePadStates[0] = new GamePadState();
         ClearMovies();
         levelTests.Dispose();
