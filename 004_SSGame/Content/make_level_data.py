@@ -23,12 +23,12 @@ def draw_node(name, joints=(), colls=()):
     write(name_path("drawnodes", name, ".drawnode"),
           [0.4, 0] + CAM + [0, 1 + len(joints)] + lines + [0, 0] + coll_lines + [0])
 
-def gameplay(name, ref_pose, count, frame_end=1):
+def gameplay(name, ref_pose, count, frame_end=1, once=()):
     anims = [name + "_" + str(i) for i in range(count)]
     write(name_path("gameplay", name, ".gameplay"), [ref_pose, count] + anims)
-    for anim in anims:
-        # FrameStart, FrameEnd, Looping, keyed channels
-        write(name_path("anims", anim, ".anim"), [0, frame_end, True, 0])
+    for i, anim in enumerate(anims):
+        # FrameStart, FrameEnd, Looping (the clips in `once` play once), keyed channels
+        write(name_path("anims", anim, ".anim"), [0, frame_end, i not in once, 0])
 
 def obj(type_name, oid, node, gameplay_name, x, y, props=(), scale=None):
     # type, two empty byte blocks, blend not set, id, draw node, has gameplay, gameplay,
@@ -53,11 +53,9 @@ draw_node("rectVol", [], [coll_rect(0, 0, 0, 0, 50, 50)])
 # Its body is one rectangle on the root, hit as the hero (ALL_HERO).
 draw_node("hero\\sam__2", [(14, 0, 0, 40), (16, 14, 30, 0), (18, 0, 0, 40), (21, 0, 0, 50)],
           [coll_rect(0, 1, 0, 0, 100, 300, 0)])
-gameplay("hero\\sam", "hero\\sam__2", 23)        # HeroObj.ANIMS_RUN_SHOOT
-# The layered one-shots the hero waits out (recoil, reload, jump pad throw, weapon swap) end: a
-# looping swap never ends, and the gun stops following the aim.
-for i in [5, 20, 21, 22]:
-    write(name_path("anims", "hero\\sam_" + str(i), ".anim"), [0, 1, False, 0])
+# HeroObj.ANIMS_RUN_SHOOT. The layered one-shots the hero waits out (recoil, reload, jump pad
+# throw, weapon swap) end: a looping swap never ends, and the gun stops following the aim.
+gameplay("hero\\sam", "hero\\sam__2", 23, once=[5, 20, 21, 22])
 
 draw_node("hero\\reticulefar")                 # gameplay hero\reticule (menu data)
 draw_node("hero\\gunstacker")
@@ -312,9 +310,7 @@ def enemy_data(name, joints, feet, scale, clips, once=(), half_x=150, frames=30)
     frame most enemies act on is 20). The clips in `once` play once (the code waits for the end of a layered
     clip; a death or jump clip would repeat its frame's effect on each loop)."""
     draw_node(name, joints, enemy_body(feet, scale, half_x))
-    gameplay(name, name, clips, frames)
-    for i in once:
-        write(name_path("anims", name + "_" + str(i), ".anim"), [0, frames, False, 0])
+    gameplay(name, name, clips, frames, once)
 
 
 def enemy_shot(name, joints=()):

@@ -50,10 +50,7 @@ public class BossTests : IDisposable
     {
         LevelTests.StartLevel(level);
         HudObj.staticHud.ClearTalkingWhole();
-        HeroObj hero = game.playerList[0];
-        hero.PosSam = new Vector2(5900, 100);
-        game.camInfo.Pos = -hero.PosSam;
-        LevelTests.LevelFrames(30);
+        HeroObj hero = LevelTests.HeroAt(5900);
         LevelTests.LevelFrames(60, HeroObj.controlConfig[0].keyMoveRight, HeroObj.controlConfig[0].keyJump);
         LevelTests.LevelFrames(40, HeroObj.controlConfig[0].keyMoveRight);
         return hero;

@@ -31,11 +31,7 @@ public class EnemiesPart2Tests : IDisposable
     private static HeroObj HeroAt(string level, float x)
     {
         LevelTests.StartLevel(level);
-        HeroObj hero = game.playerList[0];
-        hero.PosSam = new Vector2(x, 100);
-        game.camInfo.Pos = -hero.PosSam;
-        LevelTests.LevelFrames(30);
-        return hero;
+        return LevelTests.HeroAt(x);
     }
 
     // The spawner nearest the hero (other sections place their own in the same levels).
