@@ -149,6 +149,8 @@ public class CamInfo
         yOffset = 0;
         offsetAngle = 0;
         lookPos = Vector2.Zero;
+        // A level starts with the default update range (a quick load then sets the saved one).
+        UpdateModifier = 1f;
     }
 
     public void PostUpdate(FrameTime frameTime)

@@ -943,13 +943,14 @@ public class SheMech : BossBase
             {
                 float oldHealth = health;
                 health -= DamageMod(damage.amount);
-                // The stage advances at most once per hit and only when health crosses its
-                // threshold from above, so each stage fires once; once past the last one,
-                // currentStage stays at 3 and no index goes out of range.
+                // The stage advances at most once per hit and only when health falls below its
+                // threshold from at or above it (a hit may end exactly on a mark), so each stage
+                // fires once; once past the last one, currentStage stays at 3 and no index goes
+                // out of range.
                 if (currentStage < healthThreshes.Length)
                 {
                     float healthTest = healthThreshes[currentStage] * healthMax;
-                    if (health < healthTest && oldHealth > healthTest)
+                    if (health < healthTest && oldHealth >= healthTest)
                     {
                         PlaySound(hurtSounds[currentStage]);
                         if (stages[currentStage] != null)

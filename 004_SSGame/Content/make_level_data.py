@@ -219,9 +219,9 @@ def story_levels():
     warps = {"level1": 2}
     for level in STORY_LEVELS[1:]:
         new_level(level)
-        # A floor piece collides only while the camera is within its update range (1300): one
-        # every 2000.
-        for x in range(0, EXIT_X + 1, 2000):
+        # A floor piece collides only while the camera is within its update range (EnvObj: 1700):
+        # one every 2000. level4's UpdateModVolume (modifier 2) halves that range: one every 1000.
+        for x in range(0, EXIT_X + 1, 1000 if level == "level4" else 2000):
             place(level, "GameClasses.EnvObj", "level1\\ground", "", x, 0, [("CollOn", True)])
         warps[level] = place(level, "HeroWarp", "rectVol", "", 0, 100, [("HeroStart", True)])
         # As in level1, the floor under the start loads first: the hero joins the level right
@@ -360,8 +360,9 @@ def enemies_part1():
     enemy_data("monsters\\gnarr_female", [(252, 0, 0, 0), (253, 0, 0, 0)], 180, 0.3, 12, [6, 7, 8, 9, 10, 11])
     place("level3", "GameClasses.GnarrMale", "monsters\\gnarr_female", "", 4600, 100)
     place("level3", "GameClasses.GnarrFemale", "monsters\\gnarr_female", "", 4750, 100)
-    # Females come from a pool of one: each respawn brings back the same gnarr.
-    place("level3", "SpawnerGnarr", "monsters\\spawner_gnarr", "", 4900, 100, spawn + [("Gender", 1)])
+    # The spawner sends males (a pool of 100; the females' pool holds one, and a gnarr's corpse
+    # keeps its place).
+    place("level3", "SpawnerGnarr", "monsters\\spawner_gnarr", "", 4900, 100, spawn)
 
     # City (level4): a chimputee and a chimputee spawner (the chimputee, its banana and the shots
     # the soldiers, spiders and caterfighters share are written with the bosses).
@@ -466,8 +467,10 @@ def enemies_part2():
     draw_node_quads("monsters\\spiderbig", [(j, 0, 0, 200) for j in missiles + [24]], scaled_enemy_body(0.6),
                     missiles)
     gameplay("monsters\\spiderbig", "monsters\\spiderbig", 7, 30)     # rockets on SHOOT frames 10..22
+    # Its spiders take its update range (U_D): a leap peaks 1500 above the floor, beyond the
+    # default 1300 from the camera.
     place("level7", "SpawnerSpider", "monsters\\spawner_biomech", "", 5500, 200,
-          [("TimeBetweenSpawns", 2.0), ("MaxAlive", 1)])
+          [("TimeBetweenSpawns", 2.0), ("MaxAlive", 1), ("U_D", 2000.0)])
     # Caterfighter (ANIMS 12; body sections 18, 17, 16, head 19, bomb 236, laser 237, flame 238),
     # its head (ANIMS 4) and shots.
     draw_node("monsters\\caterpillar", [(18, 0, 0, 100), (17, 0, 0, 100), (16, 0, 0, 100), (19, 0, 300, 200),

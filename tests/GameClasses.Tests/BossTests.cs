@@ -131,11 +131,18 @@ public class BossTests : IDisposable
         SheMech shemech = LevelTests.FindFirst<SheMech>();
         Assert.True(FramesUntil(300, () => shemech.CurrentState == Enemy.STATES.TAUNT_INTRO));
         Assert.True(FramesUntil(600, () => shemech.CurrentState != Enemy.STATES.TAUNT_INTRO));
-        Hit(shemech, shemech.HealthMax * 0.3f);
-        Assert.True(Stage("Stage1Vol").isActive());
-        Assert.False(Stage("Stage2Vol").isActive());
-        Hit(shemech, shemech.HealthMax * 0.3f);
-        Assert.True(Stage("Stage2Vol").isActive());
+        // Many small hits, as the laser's: the health steps onto each mark (75, 50, 25 %) and on
+        // below it.
+        string[] stages = { "Stage1Vol", "Stage2Vol", "Stage3Vol" };
+        for (int i = 0; i < stages.Length; i++)
+        {
+            float mark = shemech.HealthMax * (0.75f - 0.25f * i);
+            for (int hits = 0; hits < 200 && shemech.Health >= mark; hits++)
+                Hit(shemech, 5);
+            Assert.True(Stage(stages[i]).isActive(), stages[i]);
+            if (i + 1 < stages.Length)
+                Assert.False(Stage(stages[i + 1]).isActive());
+        }
     }
 
     [Fact]

@@ -67,25 +67,23 @@ public class EnemiesPart1Tests : IDisposable
     }
 
     [Fact]
-    public void GnarrBackFromItsPoolIsHitAgain()
+    public void GnarrSpawnerSendsAnotherOnceItsGnarrIsKilled()
     {
-        // The female gnarr spawner's pool holds one gnarr: each spawn brings back the same one.
         HeroObj.Invincible = true;
         Start("level3", 4650);
         GameObj.RecursiveCall(game.actionLevel.GameObjList, o => { if (o is Worm || o is WormSpawner) o.UpdateDead = true; });
         SpawnerGnarr spawner = LevelTests.FindFirst<SpawnerGnarr>();
-        Assert.True(Until(() => spawner.LastSpawned is GnarrFemale, 300));
-        GnarrFemale gnarr = (GnarrFemale)spawner.LastSpawned;
+        Assert.True(Until(() => spawner.LastSpawned is Enemy, 300));
+        Enemy gnarr = (Enemy)spawner.LastSpawned;
         Assert.True(ShootUntil(gnarr, () => gnarr.IsDead(), 1000));
-        // Its corpse is only ground now: shots pass it.
+        // Its corpse stays, only ground now: shots pass it.
         Assert.True(Until(() => gnarr.DrawNode.CollNodes.CollStart.HitFlags == CollNode.ONE_SIDED_PASSTHROUGH, 100));
-        // A purge volume hands the corpse back to the pool; the spawner brings it back.
-        gnarr.DieByPurge();
-        Assert.True(Until(() => !gnarr.IsDead(), 600));
-        Assert.Same(gnarr, spawner.LastSpawned);
-        Assert.Equal(CollNode.ALL_ENEMY, gnarr.DrawNode.CollNodes.CollStart.HitFlags);
-        float health = gnarr.Health;
-        Assert.True(ShootUntil(gnarr, () => gnarr.Health < health, 600));
+        // The next one comes from the pool and is hit by the hero's shots.
+        Assert.True(Until(() => spawner.LastSpawned != gnarr && spawner.LastSpawned != null, 600));
+        Enemy next = (Enemy)spawner.LastSpawned;
+        Assert.Equal(CollNode.ALL_ENEMY, next.DrawNode.CollNodes.CollStart.HitFlags);
+        float health = next.Health;
+        Assert.True(ShootUntil(next, () => next.Health < health, 600));
     }
 
     // The first object of the running level whose class is exactly the type.

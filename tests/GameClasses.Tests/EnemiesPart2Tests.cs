@@ -148,6 +148,24 @@ public class EnemiesPart2Tests : IDisposable
         Assert.True(SpiderRocket.ObjListAccess.CurrentLiving > 0);
     }
 
+    // Leaping at a hero too far away, the spider rises about 1500 above the floor and comes
+    // down again, at the program's zoom (1).
+    [Fact]
+    public void SpiderLandsAfterItsLeapAtTheProgramsZoom()
+    {
+        HeroAt("level7", 5000);
+        Enemy spider = Spawned(120);
+        game.camInfo.Zoom = 1f;
+        LevelTests.HeroAt(spider.Pos.X - 1200);
+        for (int i = 0; i < 900 && spider.Pos.Y < 1200; i++)
+            LevelTests.LevelFrames(1);
+        Assert.True(spider.Pos.Y >= 1200);
+        for (int i = 0; i < 300 && spider.CurrentState == Enemy.STATES.FALLING; i++)
+            LevelTests.LevelFrames(1);
+        Assert.NotEqual(Enemy.STATES.FALLING, spider.CurrentState);
+        Assert.InRange(spider.Pos.Y, 0f, 300f);
+    }
+
     [Fact]
     public void CaterfighterShootsTheHeroDiesAndComesAgain()
     {

@@ -62,6 +62,34 @@ public class StoryLevelTests : IDisposable
         Assert.Equal("level2", game.loadedLevelStr);
     }
 
+    // level4's update volume (x 3000) halves the update ranges at the program's zoom (1): level4's
+    // floor still holds the hero there, and the next level, reached through the exit, starts
+    // with the default ranges and its floor holds him.
+    [Fact]
+    public void Level4sUpdateModifierHoldsItsFloorAndEndsWithTheLevel()
+    {
+        // The volumes set the modifier of the camera made last (another test class's game's).
+        CamInfo.thisCamInfo = game.camInfo;
+        LevelTests.StartLevel("level4");
+        game.camInfo.Zoom = 1f;
+        HeroAt(new Vector2(3000, 100));
+        LevelTests.LevelFrames(2);
+        Assert.Equal(2f, game.camInfo.UpdateModifier);
+        foreach (float x in new[] { 3000f, 5000f, 7000f })
+        {
+            HeroAt(new Vector2(x, 100));
+            Assert.InRange(LevelTests.LevelFrames(60).Y, 0f, 100f);
+        }
+        HeroAt(LevelTests.FindFirst<LoadLevelVolume>().Pos);
+        LevelTests.LevelFrames(10);
+        game.GameUpdate(LevelTests.NewFrameTime());
+        Assert.Equal("egyptboss", game.currentLevelStr);
+        Assert.Equal(1f, game.camInfo.UpdateModifier);
+        game.camInfo.Zoom = 1f;
+        HeroAt(new Vector2(1000, 100));
+        Assert.InRange(LevelTests.LevelFrames(60).Y, 0f, 100f);
+    }
+
     [Fact]
     public void EveryStoryLevelStartsTheHeroAndChainsToTheNextOrEndsTheGame()
     {
