@@ -135,7 +135,7 @@ public class BEffect
         // this single draw.
         spriteBatch.Begin(SpriteSortMode.FrontToBack, BlendState.NonPremultiplied);
         // The rectangle is in whole pixels and the fractions are dropped.
-        spriteBatch.Draw(texture, new Rectangle((int)drawPos.X, (int)drawPos.Y, (int)drawHalfSize.X, (int)drawHalfSize.Y), null, new Color(color), angle, origin, SpriteEffects.None, 0);
+        spriteBatch.Draw(texture, new Rectangle((int)drawPos.X, (int)drawPos.Y, (int)drawHalfSize.X, (int)drawHalfSize.Y), null, new Color(new Vector4(color, alpha)), angle, origin, SpriteEffects.None, 0);
         spriteBatch.End();
     }
 
