@@ -387,9 +387,9 @@ public class DebugDraw
 
         DrawLine(point, prev, drawColor);
 
-        // The loop draws nrPoints-1 chords. The final vertex, at startAng + (nrPoints-1)·step,
-        // stops one step short of endAng and is joined back to the centre.
-        for (int i = 1; i < nrPoints; i++)
+        // The loop draws nrPoints chords. The final vertex, at startAng + nrPoints·step,
+        // lands on endAng and is joined back to the centre.
+        for (int i = 1; i <= nrPoints; i++)
         {
             Vector2 curr = new Vector2((float)(radius * Math.Cos(currAng)) + point.X, (float)(radius * Math.Sin(currAng)) + point.Y);
             DrawLine(prev, curr, drawColor);
