@@ -277,7 +277,10 @@ public class FileBox : TBox
             // The last segment of FullPath is located inside partialPath. This relies on
             // partialPath ending with the same segment as FullPath.
             int pathLength = partialPath.LastIndexOf(str2);
-            partialPath = partialPath.Remove(pathLength, str2.Length);
+            if (pathLength >= 0)
+                partialPath = partialPath.Remove(pathLength, str2.Length);
+            else
+                startFilePath = dirPath;
 
         }
         clear = true;
