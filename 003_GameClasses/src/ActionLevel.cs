@@ -273,17 +273,17 @@ public class ActionLevel : Level
 							if ((testTargetFlags & 4) != 0
 								&& (target.TargetFlags & 4) != 0)
 							{
-								// The later clauses read topTarget without a null check. They are
+								// The later clauses check topTarget for null before reading it. They are
 								// only reached once the first clause has failed, and on the first
 								// candidate that clause holds only when the target's dot beats
 								// minTargetDot and its weight is at least 1.
 								if ((targetDirDot > highestWeightedDot && target.TargetWeight >= topWeight)
 									|| (targetDirDot > GameTargetNode.minTargetDot
-									&& topTarget.gameObj.IsDead() && !target.gameObj.IsDead())
+									&& topTarget != null && topTarget.gameObj.IsDead() && !target.gameObj.IsDead())
 									|| (targetDirDot > GameTargetNode.minTargetDot
-									&& !topTarget.IsThrowable && target.IsThrowable)
+									&& topTarget != null && !topTarget.IsThrowable && target.IsThrowable)
 									|| (targetDirDot > GameTargetNode.minTargetDot
-									&& (topTarget.TargetFlags & 16) != 0
+									&& topTarget != null && (topTarget.TargetFlags & 16) != 0
 									&& (target.TargetFlags & 16) == 0))
 								{
 									highestWeightedDot = targetDirDot;
@@ -303,11 +303,11 @@ public class ActionLevel : Level
 								}
 								else
 								{
-									// The same short-circuit applies here: the first clause must
-									// have picked a target before topTarget is read.
+									// The same null check applies here: topTarget must
+									// be set before it is read.
 									if ((target.TargetWeight >= topWeight && targetDist < closestTargetDist)
-										|| (topTarget.gameObj.IsDead() && !target.gameObj.IsDead())
-										|| ((topTarget.TargetFlags & 16) != 0
+										|| (topTarget != null && topTarget.gameObj.IsDead() && !target.gameObj.IsDead())
+										|| (topTarget != null && (topTarget.TargetFlags & 16) != 0
 										&& (target.TargetFlags & 16) == 0))
 									{
 										topTarget = target;
