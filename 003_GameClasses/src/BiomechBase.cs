@@ -656,9 +656,8 @@ public class BiomechBase : Enemy
 			break;
 		case STATES.RUN:
 			AimGuns(useLastShot: false);
-			// Overwrites the walk speed set by CalcWalkSpeed in CheckAttack with a fixed value
-			// every frame.
-			vel.X = 0.3f;
+			// Recomputes the walk speed with CalcWalkSpeed every frame.
+			CalcWalkSpeed();
 			if (JustPastFrame(15f) || JustPastFrame(29f))
 			{
 				MidGameAccess.CamShakeAndControllerVibration(LevelAccess.Rand, 1f, 4f, 400f, 10f, 10f, 1000f);
