@@ -733,7 +733,7 @@ public class BiomechBaseBoss : BossBase
                 this.AimGuns(false);
 
 				// Run speed is this constant, not walkSpeed.
-				this.vel.X = .3f;
+				this.vel.X = .3f * this.facingDirX;
 
                 // Frames 15 and 29 are taken as footfalls of the run cycle; each gets a light
                 // shake and a step sound.
@@ -945,6 +945,11 @@ public class BiomechBaseBoss : BossBase
             }
             else
             {
+                if (this.dead == true)
+                {
+                    return true;
+                }
+
                 this.SetObjToAttack(damage.damager);
                 this.PlayLayeredAnim((int)(BiomechBaseBoss.ANIMS.GETHIT_LAYER),
                                      AnimBlend.defaultBlendTime, this.playSpeed);
