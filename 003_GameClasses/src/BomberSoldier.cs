@@ -85,6 +85,8 @@ public class BomberSoldier : SoldierBase
         if (LineOfSight(startPos, nearResult) == true && LineOfSight(nearResult, targetPos) == true)
         {
             GrenaderGrenade grenadeObj = (GrenaderGrenade)shoot.GetNew();
+            if (grenadeObj == null)
+                return;
 
             Vector2 moveBase = targetPos - startPos;
             Vector2 moveDir = Vector2.Zero;
