@@ -324,7 +324,8 @@ public class ButtonBase : GameObj
 
 
         // Nice box drawing
-        drawBack(lastDrawPos, graphics, ddraw, camInfo, GetName(), parentMenu.Scale.X * 1.4f * camInfo.Zoom);
+        if (parentMenu != null)
+            drawBack(lastDrawPos, graphics, ddraw, camInfo, GetName(), parentMenu.Scale.X * 1.4f * camInfo.Zoom);
 
       
 
