@@ -296,6 +296,7 @@ public class CatTopShot : EnemyShot
                 // Explodes on the frame after the HIT state is set, using the object stored by
                 // collTest.
                 MakeExplosion(newThreadIndex, bombHitObj, collInfo);
+                dead = true;
                 Die();
                 return;
         }
