@@ -847,7 +847,7 @@ public class Caterfighter : Enemy
 			
 			AimGuns(false);
 			
-			vel.X = 0.3f;
+			CalcWalkSpeed();
 			
 			if (JustPastFrame(15))
 			{
