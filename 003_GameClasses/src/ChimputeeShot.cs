@@ -159,6 +159,7 @@ public class ChimputeeShot : EnemyShot
         vel = newDir;
         health = healthMax;
         dead = false;
+        bounceCount = 5;
 
         Angle = MathHelp.VectorToAng(vel);
 
