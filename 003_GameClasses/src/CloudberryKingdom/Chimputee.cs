@@ -194,7 +194,7 @@ namespace CloudberryKingdom
 
         public void SpawnThis(ManyList newManyList, GameObj newMaker, Vector2 newPos, int newFaceX, Vector2 newDir, int newThreadIndex)
         {
-            Pos = Pos;
+            Pos = newPos;
             oldPos = Pos;
 
             manyList = newManyList;
