@@ -153,9 +153,8 @@ public class SubtitleGroups
 
 
             tries++;
-            // The assert counts the end marker, so countAmt groups with the marker go past the
-            // limit.
-            LowObj.ASSERT_LOW(tries < countAmt, "SubtitleGroups load past " + countAmt + " groups.");
+            // The assert counts the end marker, so it allows countAmt groups plus the marker.
+            LowObj.ASSERT_LOW(tries <= countAmt + 1, "SubtitleGroups load past " + countAmt + " groups.");
         } while (key > -1);
     }
 
