@@ -126,12 +126,16 @@ public class Enemy : GameObj
         // Health fraction is scaled to 0..3 and truncated to pick a color: 0 to under a third
         // gives red, a third to under two thirds gives yellow, above that green. Full health gives
         // index 3, which is why the table has a fourth green entry. Negative health is clamped to
-        // index 0, but health above healthMax would run past the table.
+        // index 0, and health above healthMax is clamped to the last entry.
         float healthRange = ((float)health / (float)healthMax) * 3f;
         int index = (int)healthRange;
         if (index < 0)
         {
             index = 0;
+        }
+        if (index > healthColors.Length - 1)
+        {
+            index = healthColors.Length - 1;
         }
         return healthColors[index];
     }
