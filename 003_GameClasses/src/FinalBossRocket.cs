@@ -593,6 +593,7 @@ public class FinalBossRocket : EnemyShot
 
     public override void Die()
     {
+        dead = true;
         base.Die();
 	}
 
@@ -631,8 +632,8 @@ public class FinalBossRocket : EnemyShot
             targetPos.X += 5;
         }
 
-	    // The dead check stops a second kill from replaying death effects, but dead is only ever
-	    // false here.
+	    // The dead check stops a second kill from replaying death effects once the rocket has
+	    // died.
 	    if (health <= 0 && !dead)
 	    {
 	        Enemy.StandardDamageEffects(this, damage.hitPos, touchDirect, 1.0f);
