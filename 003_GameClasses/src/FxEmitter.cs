@@ -177,7 +177,7 @@ public class FxEmitter : Volume
 		switch (index)
 		{
 			case 0:
-				return BugFallingFx.Launch(MidGameAccess, this, Pos, Angle, Scale, particleSpeedStart, particleLifetime,
+				return BugFallingFx.Launch(MidGameAccess, this, spawnPos, Angle, Scale, particleSpeedStart, particleLifetime,
 					particleSpinBase, new Color(Tint), particleGravityY, U_D);
 		}
 		return true;
