@@ -181,6 +181,7 @@ namespace Game
                         {
                             gnarrLiveCount--;
                             dead = true;
+                            KillCountAchievementRegister();
                         }
                         PlayAnim((int)ANIMS.FALLING_DEAD, AnimBlend.defaultBlendTime, playSpeedDef);
                         health = 0;
