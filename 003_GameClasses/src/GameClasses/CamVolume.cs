@@ -119,10 +119,15 @@ namespace GameClasses
 
             if (triggerObj != null)
             {
-                // When a trigger object is linked and inactive, this returns before anything runs,
-                // including the zoom unlock below.
+                // When a trigger object is linked and inactive, any zoom lock this volume holds is
+                // released, then this returns before anything else runs.
                 if (!triggerObj.isActive())
                 {
+                    if (zoomSet)
+                    {
+                        zoomSet = false;
+                        CamAccess.UnlockGameZoom();
+                    }
                     return;
                 }
             }
@@ -187,11 +192,11 @@ namespace GameClasses
                     }
                 }
 
-                // considerActive is never cleared, so this fires once the volume has been active
-                // and is then inactive on a later frame. It restarts the fast-follow window each
-                // frame that holds.
+                // considerActive is cleared here, so this fires once on the first inactive frame
+                // after the volume has been active. It starts the fast-follow window.
                 if (considerActive && !cameraBoundsWasActive)
                 {
+                    considerActive = false;
                     fastCamActive = true;
                     fastCamTimer = 0;
                 }
