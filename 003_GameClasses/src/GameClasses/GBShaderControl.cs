@@ -20,8 +20,7 @@ namespace GameClasses
         private static float settingsAnimationGoalTime;
         private static BloomSettings settingsGoal;
         /// <summary>
-        /// Taken only once, on the first LoadSettings, so every later blend starts from that first
-        /// snapshot and not from the current values.
+        /// Taken on every LoadSettings, so each blend starts from the values current at that call.
         /// </summary>
         private static BloomSettings settingsStart;
         private static BloomSettings settingsDefault;
@@ -78,8 +77,8 @@ namespace GameClasses
             {
                 //end
                 settingsAnimationCurrentTime = 0;
-                // Both times are cleared but settingsGoal is kept, so this branch runs again and
-                // OnSetComplete fires on every later Update.
+                // Both times are cleared and settingsGoal is released below, so this branch runs once
+                // per goal and OnSetComplete fires once.
                 settingsAnimationGoalTime = 0;
                 bloomComponent.Settings.BloomThreshold = settingsGoal.BloomThreshold;
                 bloomComponent.Settings.BlurAmount = settingsGoal.BlurAmount;
@@ -87,6 +86,7 @@ namespace GameClasses
                 bloomComponent.Settings.BaseIntensity = settingsGoal.BaseIntensity;
                 bloomComponent.Settings.BloomSaturation = settingsGoal.BloomSaturation;
                 bloomComponent.Settings.BaseSaturation = settingsGoal.BaseSaturation;
+                settingsGoal = null;
 
                 if (OnSetComplete != null) OnSetComplete(null, EventArgs.Empty);
                 
@@ -113,18 +113,15 @@ namespace GameClasses
 
         public static void LoadSettings(BloomSettings settings, float time)
         {
-            if (settingsStart == null)
-            {
-                // The snapshot copies the current values, so later changes to the component do not
-                // alter the blend start.
-                settingsStart = new BloomSettings("start", bloomComponent.Settings.BloomThreshold, 
-                    bloomComponent.Settings.BlurAmount,
-                    bloomComponent.Settings.BloomIntensity,
-                    bloomComponent.Settings.BaseIntensity,
-                    bloomComponent.Settings.BloomSaturation,
-                    bloomComponent.Settings.BaseSaturation,
-                    bloomComponent.Settings.allowBloomPass);
-            }
+            // The snapshot copies the current values, so later changes to the component do not
+            // alter the blend start.
+            settingsStart = new BloomSettings("start", bloomComponent.Settings.BloomThreshold, 
+                bloomComponent.Settings.BlurAmount,
+                bloomComponent.Settings.BloomIntensity,
+                bloomComponent.Settings.BaseIntensity,
+                bloomComponent.Settings.BloomSaturation,
+                bloomComponent.Settings.BaseSaturation,
+                bloomComponent.Settings.allowBloomPass);
             settingsGoal = settings;
             
             
