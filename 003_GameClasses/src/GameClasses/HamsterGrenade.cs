@@ -184,6 +184,7 @@ namespace GameClasses
         public override void Die()
         {
             base.Die();
+            dead = true;
             stopLoopSound();
         }
 
