@@ -1,6 +1,7 @@
 using System;
 using GameClasses;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using SSGame;
 using Xunit;
 
@@ -82,6 +83,17 @@ public class DialogMovieMusicTests : IDisposable
         Assert.Equal(0, HudObj.staticHud.TalkingBitIndex);
         NextLine();
         Assert.Equal(1, HudObj.staticHud.TalkingBitIndex);
+        // Fire held on shows the next line only: the lines after it wait for a new press.
+        LevelTests.LevelFrames(90);
+        game.currentGamePadStatesRaw[0] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, HeroObj.controlConfig[0].buttonShoot);
+        LevelTests.LevelFrames(200);
+        game.currentGamePadStatesRaw[0] = new GamePadState();
+        Assert.Equal(2, HudObj.staticHud.TalkingBitIndex);
+        // The talk ends, and the gun sees fire let go outside a movie (else it stays blocked).
+        for (int line = 3; line < 8; line++)
+            NextLine();
+        LevelTests.LevelFrames(200);
+        Assert.False(MidGame.MoviePlaying);
     }
 
     [Fact]

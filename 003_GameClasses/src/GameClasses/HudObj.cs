@@ -1664,7 +1664,7 @@ namespace GameClasses
                     if (talkingBitTimer <= bitTimeEnd)
                     {
                         bool buttonPromt = false;
-                        if (releasedPrompt || talkingBitTimer < bitTimeEnd)
+                        if (releasedPrompt)
                             buttonPromt = CheckTalkingButtonPrompt(MidGameAccess);
 
                         if (buttonPromt)
