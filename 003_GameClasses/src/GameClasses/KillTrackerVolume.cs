@@ -235,10 +235,13 @@ namespace GameClasses
                 GameObj.read(fs, ref tempid);
 
                 GameObj tempobj = null;
-                // Ids resolve to the objects loaded in this session; if an id isn't found, null
-                // may be added, and countKills skips null entries.
+                // Ids resolve to the objects loaded in this session; if an id isn't found, nothing
+                // is added.
                 level.FindGameObjQuickSave(tempid, ref tempobj);
-                enemyList.Add(tempobj);
+                if (tempobj != null)
+                {
+                    enemyList.Add(tempobj);
+                }
             }
         }
 
