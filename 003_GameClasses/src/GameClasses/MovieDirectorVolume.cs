@@ -196,7 +196,8 @@ namespace GameClasses
                     // Every run starts from the head of the chain, and focusPos starts at this
                     // volume, so the first leg pans from here.
                     targetMovieInfoVolume = startMovieInfoVolume;
-                    SetNewTarget();
+                    if( targetMovieInfoVolume != null )
+                        SetNewTarget();
                     if( zoom != -1f )
                     {
                         CamAccess.Zoom = zoom;
