@@ -73,6 +73,7 @@ namespace GameClasses
 		protected static float gunsAvailableHeight = 620;
 		protected static float gunsAvailableOff = 460;
 		public static float inventoryBoxWidth = 123;
+		private static readonly float baseInventoryBoxWidth = inventoryBoxWidth;
 		public static float quickSelectOff = 320;
 		public static float quickSelectY = 320;
 
@@ -107,7 +108,7 @@ namespace GameClasses
 
 			// Applies the icon scale to the static box width. Every later width, spacing and
 			// left-edge value uses the scaled width.
-			inventoryBoxWidth *= GSGunIconBox.gunIconScale;
+			inventoryBoxWidth = baseInventoryBoxWidth * GSGunIconBox.gunIconScale;
 			
 			// The quick-select row sits one box-height below a full gun stack, and the
 			// available-guns row sits 1.5 box-heights below that.
@@ -173,7 +174,7 @@ namespace GameClasses
 		/// </summary>
 		public override void unset()
 		{
-			for (int i = 0; i < stacks.Length; ++i)
+			for (int i = 0; stacks != null && i < stacks.Length; ++i)
 			{
 				if (stacks[i] != null)
 				{
@@ -332,10 +333,11 @@ namespace GameClasses
 								QuickSelectStack tQS = (QuickSelectStack)currentButton;
 								// Skips quick-select stacks that hold no active gun, stepping in
 								// the last move direction. It stops at the first button that is
-								// not a stack. If every stack is empty and no other button is
-								// linked, this loop never ends.
-								while (GetHero().HeroPersistAccess.gunsQuickselect[tQS.stackNumber].activeNum < 1)
+								// not a stack. If every stack is empty, it stops after one pass.
+								int tries = 0;
+								while (GetHero().HeroPersistAccess.gunsQuickselect[tQS.stackNumber].activeNum < 1 && tries < stacks.Length)
 								{
+									tries++;
 									currentButton.onLooseFocus();
 									currentButton = currentButton.getNext(lastMoved);
 									reticule.offset = currentButton.getCursorPos();
