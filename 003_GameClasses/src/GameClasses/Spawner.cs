@@ -322,23 +322,20 @@ namespace GameClasses
                                     if (playEffect)
                                         lastSpawned.PlaySpawnEffect();
 
+                                    if (maxAlive != -1 && !liveList.Contains(lastSpawned))
+                                        liveList.Add(lastSpawned);
+
                                     if (killTrackerVolume != null)
                                         killTrackerVolume.registerWatchObject(lastSpawned);
                                 }
                             }
 
-                            // Checks only the last enemy of the batch, so one wave counts once and
-                            // only the last enemy enters liveList.
+                            // Checks only the last enemy of the batch, so one wave counts once.
                             if (lastSpawned != null)
                             {
                                 if (maxSpawned > 0)
                                 {
                                     maxSpawned--;
-                                }
-
-                                if (maxAlive != -1)
-                                {
-                                    liveList.Add(lastSpawned);
                                 }
                             }
                         }
