@@ -98,7 +98,7 @@ namespace GameClasses
                     list = BiomechSmall.ObjListAccess;
                     // GetNew can return null when the pool is used up; nothing spawns then.
                     newObj = BiomechSmall.ObjListAccess.GetNew();
-                    if (DoIntro)
+                    if (DoIntro && newObj != null)
                     {
                         ((BiomechSmall)newObj).squishSoldier = squishSoldier;
                     }
