@@ -93,10 +93,11 @@ namespace GameClasses
 
         public override void Draw(GraphicsDeviceManager graphics, DebugDraw ddraw, CamInfo camInfo)
         {
-            // This offset is taken away on every Draw call, so it keeps growing frame after frame.
+            // This offset is taken away for this Draw call only and restored after the base draw.
             buttonDescStartOff -= new Vector2(0, 100);
             
             base.Draw(graphics, ddraw, camInfo);
+            buttonDescStartOff += new Vector2(0, 100);
 
             if (currentState == STATES.ACTIVE)
             {
