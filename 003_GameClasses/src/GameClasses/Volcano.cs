@@ -134,6 +134,7 @@ namespace GameClasses
             {
                 if (shutOffVol.isActive())
                 {
+                    deactivate();
                     CurrentState = STATES.DORMANT;
                 }
             }
@@ -142,7 +143,7 @@ namespace GameClasses
         switch (currentState)
         {
             case STATES.DORMANT:
-                if (triggerObj != null && triggerObj.isActive())
+                if (triggerObj != null && triggerObj.isActive() && !(shutOffVol != null && shutOffVol.isActive()))
                 {
                     DrawOn = true;
                     CurrentState = STATES.ERUPTING;
