@@ -250,8 +250,8 @@ public class GameLayer : GameObj
     {
         id = LowObj.ReadInt(sr);
         // Raises the global counter past the loaded id so later layers get new ids. An id equal to
-        // the counter is not bumped.
-        if (layerIdNum < id)
+        // the counter is bumped too.
+        if (layerIdNum <= id)
             layerIdNum = id + 1;
 
         string objName = AnimNode.ReadString(sr);
