@@ -1889,9 +1889,13 @@ public class GameObj : LowObj {
         // outer caller set it.
         bool origPostLoading = postLoading;
         postLoading = true;
+        // The depth totals are cached here and only read afterwards, so a later layer depth change
+        // is not reflected until PostLoadWrap runs again.
+        depthFull = CalcDepthFull();
+        depthFullY = CalcDepthFullY();
         // Objects with collision take their layer offset before the skeleton refresh and extents
         // gathering below, so collision nodes are built at the final position. Other objects take
-        // it after the depth totals are computed.
+        // it after that work.
         if (collOn) {
             PreDrawLayerWork();
         }
@@ -1909,10 +1913,6 @@ public class GameObj : LowObj {
         if (PlaceHolder) {
             DrawOn = false;
         }
-        // The depth totals are cached here and only read afterwards, so a later layer depth change
-        // is not reflected until PostLoadWrap runs again.
-        depthFull = CalcDepthFull();
-        depthFullY = CalcDepthFullY();
         if (!collOn) {
             PreDrawLayerWork();
         }
@@ -2246,7 +2246,7 @@ public class GameObj : LowObj {
             ref newGameplayName, ref hasGameplay, ref isPlaceHolder);
         // Keep the global id counter ahead of every loaded id so objects spawned later never reuse
         // one. For example, a loaded id of 40 with the counter at 12 moves the counter to 41.
-        if (LowObj.objIdNum < newId) {
+        if (LowObj.objIdNum <= newId) {
             LowObj.objIdNum = newId + 1;
         }
         Type makeType = gameClassAss.GetType(typeStr, true);
