@@ -352,7 +352,14 @@ namespace GameplayDefs
             }
 
             this.objToAttack = null;
-            this.FindNewEnemy();
+            if (this.isPlayerFriend)
+            {
+                this.FindNewEnemy();
+            }
+            else
+            {
+                this.objToAttack = this.GetHero();
+            }
         }
 
         public override void InstantDeath(GameObj damager, int newThreadIndex)
