@@ -96,6 +96,7 @@ public class GunStackMenu : MenuBase
     Vector2 titleOffset = Vector2.Zero;
     protected static float inventoryLeft = 72, stacksLeft = 62, gunsAvailableHeight = 620f, gunsAvailableOff = 460f;
     public static float inventoryBoxWidth = 123;
+    private static readonly float baseInventoryBoxWidth = inventoryBoxWidth;
     public static float quickSelectOff = 320f, quickSelectY = 320f;
     
     public float topMargin = 0;  //pushes all gun drawn boxes to vertical center
@@ -189,7 +190,7 @@ public class GunStackMenu : MenuBase
         PlayAnim(0, 0f, .6f);
 
 
-        inventoryBoxWidth *= GSGunIconBox.gunIconScale;
+        inventoryBoxWidth = baseInventoryBoxWidth * GSGunIconBox.gunIconScale;
         quickSelectOff = ((float)GunStack.stackMax + 1) * WeaponStack.boxHeight;
 
         gunsAvailableOff = quickSelectOff + 1.5f * WeaponStack.boxHeight;
