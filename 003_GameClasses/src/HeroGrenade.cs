@@ -156,7 +156,7 @@ public class HeroGrenade:HeroShot
     {
         if (currentStateTime > flyTime)
         {
-            HeroGrenadeExplosion boom = HeroGrenadeExplosion.MakeDuringGameplay(Pos, chargeAmount * HeroGrenadeExplosion.chargeDamage, this, Vector2.Zero, newThreadIndex);
+            HeroGrenadeExplosion boom = HeroGrenadeExplosion.MakeDuringGameplay(Pos, chargeAmount * HeroGrenadeExplosion.chargeDamage, GetHero(), Vector2.Zero, newThreadIndex);
 
             this.Die();
             return true;
