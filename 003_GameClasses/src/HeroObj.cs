@@ -4569,7 +4569,7 @@ public class HeroObj : GameObj
             #endregion
             #region PUNCHED_HARD
             case STATES.PUNCHED_HARD:
-                JumppadUpState(timeStep, jumpPadLaunchTime);
+                JumppadUpState(timeStep, punchedHardLaunchTime);
                 break;
             #endregion
             #region JUMP_DOWN
@@ -4610,10 +4610,13 @@ public class HeroObj : GameObj
                             vel.X = -jumpPadSpeedX;
                         }
                     }
-                    vel.X -= airSideAcc * timeStep;
-                    if (vel.X < -walkSpeed && !jumppadFastX)
+                    else
                     {
-                        vel.X = -walkSpeed;
+                        vel.X -= airSideAcc * timeStep;
+                        if (vel.X < -walkSpeed)
+                        {
+                            vel.X = -walkSpeed;
+                        }
                     }
                 }
                 else
