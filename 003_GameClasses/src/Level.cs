@@ -331,6 +331,10 @@ public class Level : LowObj
 
         Quad.staticTexture = null;
 
+        if (ContentMan != null)
+        {
+            ContentMan.Dispose();
+        }
         ContentMan = null;
     }
 
