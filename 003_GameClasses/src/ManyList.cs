@@ -274,12 +274,11 @@ public class ManyList
 
     public void toggleToLive(GameObjLinkNode node)
     {
-        // This moves the dead list's head, not the node passed in. The counter and flag below act
-        // on the given node.
-        Transfer(dead.head, dead, live);
-
+        // The given node is moved from dead to live only when it is not already living. The
+        // counter and flag below act on the same node.
         if (!node.isLiving)
         {
+            Transfer(node, dead, live);
             currentLiving++;
         }
         node.isLiving = true;
@@ -334,10 +333,12 @@ public class ManyList
         CollSharedInfo collInfo = CollSharedInfo.collShared[newThreadIndex];
 
         // Each live object gets a bomb-style hit with upward normal, reusing the per-thread shared
-        // DamageInfo. The loop follows node.next, so if DamageHit moves the node to dead,
-        // iteration continues along the dead list.
-        for (GameObjLinkNode node = live.head; node != null; node = node.next)
+        // DamageInfo. The next node is read before the hit, so if DamageHit moves the node to
+        // dead, iteration still continues along the live list.
+        GameObjLinkNode next;
+        for (GameObjLinkNode node = live.head; node != null; node = next)
         {
+            next = node.next;
             collInfo.damageInfo.Setup((float)damage, node.obj.Pos,
                      Vector2.UnitY, collInfo.generalCollHit.collNode,
                      DamageInfo.Style.BOMB, damager);
@@ -426,8 +427,10 @@ public class ManyList
 
     public void ObjUpdate(FrameTime frameTime, int newThreadIndex)
     {
-        for (GameObjLinkNode node = live.head; node != null; node = node.next)
+        GameObjLinkNode next;
+        for (GameObjLinkNode node = live.head; node != null; node = next)
         {
+            next = node.next;
             node.obj.Update(frameTime, newThreadIndex);
         }
     }
