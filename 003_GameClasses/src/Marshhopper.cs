@@ -280,9 +280,10 @@ public class Marshhopper : Enemy
         desiredPos = Pos + forwardTestLen * dirMult * UniformScale * Vector2.UnitX;
         collShared.generalCollHit.Reset();
         debugDraw.DrawLine(currentPos, desiredPos, Vector3.UnitZ);
-        // Cleared on every test so that only a wall found by this forward probe can boost the next
-        // jump.
-        hittingWall = false;
+        // Cleared on every test with horizontal speed, and on a turn, so that only a wall found by
+        // this forward probe can boost the next jump.
+        if (vel.X != 0)
+            hittingWall = false;
         if (level.LineCollFull(this, envSideCollFlags, currentPos, desiredPos, collShared.generalCollHit))
         {
             if (!collShared.generalCollHit.startInside && collShared.generalCollHit.collNode != null &&
@@ -317,10 +318,12 @@ public class Marshhopper : Enemy
                     if (objToAttack.Pos.X < pos.X-turnAroundRangeX && facingDirX > 0)
                     {
                         FacingDirX = -1;
+                        hittingWall = false;
                     }
                     else if (objToAttack.Pos.X > pos.X + turnAroundRangeX && facingDirX < 0)
                     {
                         FacingDirX = 1;
+                        hittingWall = false;
                     }
                     CurrentState = Enemy.STATES.JUMP_ATTACK;
                 }
@@ -405,7 +408,7 @@ public class Marshhopper : Enemy
                 {
                     CurrentState = Enemy.STATES.DIE;
                 }
-                if (groundInfo.OnGround)
+                else if (groundInfo.OnGround)
                 {
                     CurrentState = Enemy.STATES.STAND;
                 }
