@@ -625,8 +625,8 @@ public class MenuBase : GameObj
                 stringLastWrapped = str;
             }
 
-            // Line starts are held in 20 slots but the wrapped lines go into strWrappedArray,
-            // which has only 10.
+            // Line starts are held in 20 slots and the wrapped lines go into strWrappedArray,
+            // which grows when more lines are needed.
             newLineIndex = new int[20];
             subtitleLineCount = 0;
             
@@ -657,6 +657,12 @@ public class MenuBase : GameObj
                     // instead of in the middle of a word, which is hideous
 
                     stringEnd = strToDraw.LastIndexOf(' ', stringEnd - 1, stringEnd - stringBegin);
+                    if (stringEnd < 0)
+                    {
+                        // no space to break at, so the rest stays on this line
+                        stringEnd = stringMaxLength;
+                        stringBegin = stringMaxLength;
+                    }
                 }
                 else
                 {
@@ -683,6 +689,10 @@ public class MenuBase : GameObj
 
                 string lineStr = strToDraw.Substring(lineStart, lineEnd - lineStart);
 
+                if (i >= strWrappedArray.Length)
+                {
+                    Array.Resize(ref strWrappedArray, subtitleLineCount + 1);
+                }
                 strWrappedArray[i] = lineStr;
 
                 lepos.Y += lineHeight * drawScale.Y;
@@ -1066,7 +1076,7 @@ public class MenuBase : GameObj
             Vector2 joyStickMove = MidGame.GetPadMoveInputMenus(MidGameAccess.pads[i], MidGameAccess, i, allowKeys);
             
             if (joyStickMove.Y > stickMoveY &&
-                joyStickMove.Y <= stickMoveY)
+                MidGame.GetPadMoveInputMenus(MidGameAccess.oldPads[i], MidGameAccess, i, allowKeys).Y <= stickMoveY)
             {
                 return true;
             }
@@ -1089,7 +1099,7 @@ public class MenuBase : GameObj
         Vector2 joyStickMove = MidGame.GetPadMoveInputMenus(MidGameAccess.pads[padIndex], MidGameAccess, padIndex, allowKeys);
 
         if (joyStickMove.Y > stickMoveY &&
-            joyStickMove.Y < stickMoveY)
+            MidGame.GetPadMoveInputMenus(MidGameAccess.oldPads[padIndex], MidGameAccess, padIndex, allowKeys).Y <= stickMoveY)
         {
             return true;
         }
@@ -1159,7 +1169,7 @@ public class MenuBase : GameObj
             Vector2 joyStickMove = MidGame.GetPadMoveInputMenus(MidGameAccess.pads[i], MidGameAccess, i, allowKeys);
             
             if (joyStickMove.Y < -stickMoveY &&
-                joyStickMove.Y >= -stickMoveY)
+                MidGame.GetPadMoveInputMenus(MidGameAccess.oldPads[i], MidGameAccess, i, allowKeys).Y >= -stickMoveY)
             {
                 return true;
             }
@@ -1181,7 +1191,7 @@ public class MenuBase : GameObj
         Vector2 joyStickMove = MidGame.GetPadMoveInputMenus(MidGameAccess.pads[padIndex], MidGameAccess, padIndex, allowKeys);
 
         if (joyStickMove.Y < -stickMoveY &&
-            joyStickMove.Y >= -stickMoveY)
+            MidGame.GetPadMoveInputMenus(MidGameAccess.oldPads[padIndex], MidGameAccess, padIndex, allowKeys).Y >= -stickMoveY)
         {
             return true;
         }
