@@ -691,9 +691,9 @@ public class ObbedexHorse : Enemy
             {
                 StandardDamageEffects(this, damage.hitPos, incomingDir);
                 health = 0.0f;
-                // A grounded kill goes through FALLING_DEAD, which moves to DIE on the next Update
-                // while still on the ground.
-                if (groundInfo.OnGround)
+                // An airborne kill goes through FALLING_DEAD, which falls under gravity and moves
+                // to DIE once it lands.
+                if (!groundInfo.OnGround)
                 {
                     CurrentState = Enemy.STATES.FALLING_DEAD;
                 }
