@@ -227,12 +227,14 @@ public class ScarabFlame : EnemyShot
                         }
                         else
                         {
+                            dead = true;
                             Die();
                         }
                         return;
                     }
                     else if (currentStateTime > flyTime)
                     {
+                        dead = true;
                         Die();
                         return;
                     }
@@ -240,6 +242,7 @@ public class ScarabFlame : EnemyShot
                 break;
 
             case (int)STATES.HIT:
+                dead = true;
                 Die();
                 return;
         }
