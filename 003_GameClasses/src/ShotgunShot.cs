@@ -293,7 +293,7 @@ public class ShotgunShot : HeroShot
                     Die();
                 }
                 else
-                    UniformScale = (shrinkDieTime - currentStateTime) / shrinkDieTime;
+                    UniformScale = CheckGoldenScale(.32f) * (shrinkDieTime - currentStateTime) / shrinkDieTime;
                 break;
             case 1: //hit target
                 Die();
