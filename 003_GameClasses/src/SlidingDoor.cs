@@ -22,7 +22,7 @@ public class SlidingDoor : GameObj
     private bool slidesUp = true;
     /// <summary>
     /// While above or equal to 1, counts down in the closed state and opens the door when it
-    /// reaches 1; it is then held at 1.
+    /// reaches 1; it is then set to 0 so it fires only once.
     /// </summary>
     private float openAfterCloseTimeMS = 0f;
 
@@ -400,7 +400,7 @@ public class SlidingDoor : GameObj
                     openAfterCloseTimeMS -= frameTime.GetStep();
                     if (openAfterCloseTimeMS <= 1f)
                     {
-                        openAfterCloseTimeMS = 1;
+                        openAfterCloseTimeMS = 0;
                         itShouldOpen = true;
                         changedSet = true;
                     }
