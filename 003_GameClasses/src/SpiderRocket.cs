@@ -325,7 +325,6 @@ public class SpiderRocket : EnemyShot
                             hitNormal = MathHelp.RandVector2Norm(level.Rand);
                         }
                         hitObj.DamageHit(collInfo.damageInfo);
-                        MakeExplosion(newThreadIndex);
                         CurrentState = (int)STATES.HIT;
                         return;
                     }
@@ -369,7 +368,6 @@ public class SpiderRocket : EnemyShot
                         hitObj = (GameObj)collInfo.generalCollHit.gameObj;
                         if (hitObj is SamSkelObj)
                         {
-                            MakeExplosion(newThreadIndex);
                             hitObj.DamageHit(collInfo.damageInfo);
                             CurrentState = (int)STATES.HIT;
                             return;
@@ -384,7 +382,6 @@ public class SpiderRocket : EnemyShot
                             hitNormal = MathHelp.RandVector2Norm(level.Rand);
                         }
                         hitObj.DamageHit(collInfo.damageInfo);
-                        MakeExplosion(newThreadIndex);
                         CurrentState = (int)STATES.HIT;
                         return;
                     }
@@ -440,8 +437,9 @@ public class SpiderRocket : EnemyShot
             {
                 targetPos.X += 5f;
             }
+            // Health drops by the damage amount of each hit.
+            health -= Enemy.DamageMod(damage.amount);
         }
-        // Health is not reduced in this method.
         if (health <= 0f && !dead)
         {
             Enemy.StandardDamageEffects(this, damage.hitPos, hitDir, 1f);

@@ -146,6 +146,16 @@ public class EnemiesPart2Tests : IDisposable
         HeroObj.Invincible = false;
         UntilHurt(hero, 2400);
         Assert.True(SpiderRocket.ObjListAccess.CurrentLiving > 0);
+        // A rocket the hero's bullets hit for its health (10) explodes.
+        GameObj rocket = SpiderRocket.ObjListAccess.Live.head.obj;
+        DamageInfo bullet = new DamageInfo();
+        for (int i = 0; i < 10; i++)
+        {
+            bullet.Setup(1, rocket.Pos, Vector2.UnitY, null, DamageInfo.Style.BULLET, hero);
+            rocket.DamageHit(bullet);
+        }
+        LevelTests.LevelFrames(1);
+        Assert.True(rocket.UpdateDead);
     }
 
     // Leaping at a hero too far away, the spider rises about 1500 above the floor and comes
