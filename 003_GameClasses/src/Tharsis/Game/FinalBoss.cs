@@ -768,11 +768,14 @@ namespace Tharsis.Game
                             {
                                 PlaySound("FinalbossPlasma");
                                 FinalBossEyeShot fires = (FinalBossEyeShot)FinalBossEyeShot.ObjListAccess.GetNew();
-                                Vector2 eyePos = GetJoint(603).DrawPos;
-                                Vector2 vecToHero = GetHero().PosSam - eyePos;
-                                vecToHero.Normalize();
-                                vecToHero *= 1.5f;
-                                fires.Fire(FinalBossEyeShot.ObjListAccess, eyePos, 1, 1, vecToHero, newThreadIndex);
+                                if (fires != null)
+                                {
+                                    Vector2 eyePos = GetJoint(603).DrawPos;
+                                    Vector2 vecToHero = GetHero().PosSam - eyePos;
+                                    vecToHero.Normalize();
+                                    vecToHero *= 1.5f;
+                                    fires.Fire(FinalBossEyeShot.ObjListAccess, eyePos, 1, 1, vecToHero, newThreadIndex);
+                                }
                             }
                             if (AnimDone())
                             {
