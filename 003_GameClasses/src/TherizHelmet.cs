@@ -41,6 +41,10 @@ public class TherizHelmet : DinoArmorBase
     /// </summary>
     public static TherizHelmet spawnInGameplay()
     {
+        if (ObjListAccess == null)
+        {
+            return null;
+        }
         TherizHelmet newGameObj = (TherizHelmet)ObjListAccess.GetNew();
         if (newGameObj == null)
         {

@@ -814,7 +814,8 @@ namespace GameClasses
                 if (helmet == null)
                 {
                     helmet = TherizHelmet.spawnInGameplay();
-                    helmet.setParentDino(this);
+                    if (helmet != null)
+                        helmet.setParentDino(this);
                 }
                 Joint armorJoint = GetJoint(armorJointId);
                 // Armour shows the helmet and limits which hit types reach the body; without
