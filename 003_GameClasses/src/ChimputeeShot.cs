@@ -350,6 +350,7 @@ public class ChimputeeShot : EnemyShot
         Vector2 randVel = MathHelp.RandVector2(level.Rand, 1);
         randVel = Vector2.Zero;
         BananaExplosion.MakeBananaExplosionDuringGame(pos + randDir, this, randVel, newThreadIndex);
+        dead = true;
         Die();
     }
 

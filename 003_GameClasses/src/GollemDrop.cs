@@ -293,6 +293,7 @@ public class GollemDrop : EnemyShot
 
 				case (int)STATES.HIT:
                     cInfo = CollSharedInfo.collShared[this.updateThreadIndex];
+                    dead = true;
                     Die();
 					return;
 

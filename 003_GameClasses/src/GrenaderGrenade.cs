@@ -329,6 +329,7 @@ public class GrenaderGrenade : EnemyShot
 					// something was struck.
 					MakeExplosion(newThreadIndex, bombHitObj, collShared);
 
+					dead = true;
 					Die();
 
 					return;

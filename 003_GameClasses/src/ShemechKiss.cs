@@ -206,12 +206,14 @@ public class ShemechKiss : EnemyShot
                 // Shots that hit nothing are removed after flyTime, which is 10000 time units.
                 if (currentStateTime > flyTime)
                 {
+                    dead = true;
                     Die();
                     return;
                 }
                 break;
             // HIT lasts a single update before the shot is removed.
             case (int)STATES.HIT:
+                dead = true;
                 Die();
                 return;
         }

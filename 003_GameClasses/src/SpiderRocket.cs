@@ -404,6 +404,7 @@ public class SpiderRocket : EnemyShot
 
     public override void Die()
     {
+        dead = true;
         base.Die();
     }
 

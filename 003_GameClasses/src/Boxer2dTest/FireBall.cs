@@ -429,6 +429,7 @@ namespace Boxer2dTest
                     // bombHitObj stored at impact.
                     sharedInfo = CollSharedInfo.collShared[updateThreadIndex];
                     MakeExplosion(newThreadIndex, bombHitObj, sharedInfo);
+                    dead = true;
                     Die();
                     return;
             }

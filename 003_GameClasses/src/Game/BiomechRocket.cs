@@ -330,6 +330,7 @@ namespace Game
                     //Update helper to check if time is greater than flytime and kill
                     if (currentStateTime > flyTime)
                     {
+                        dead = true;
                         Die();
                         return;
                     }
@@ -340,6 +341,7 @@ namespace Game
                     //Remain in state until anim is complete
                     AnimDone();
 
+                    dead = true;
                     Die();
                     return;
 

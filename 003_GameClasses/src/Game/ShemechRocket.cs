@@ -410,6 +410,7 @@ namespace Game
                     //Update helper to check if time is greater than flytime and kill
                     if (currentStateTime > flyTime)
                     {
+                        dead = true;
                         Die();
                         return;
                     }
@@ -497,6 +498,7 @@ namespace Game
                     if (currentStateTime > damageFlyTime)
                     {
                         MakeExplosion(newThreadIndex);
+                        dead = true;
                         Die();
                         return;
                     }
@@ -508,6 +510,7 @@ namespace Game
                     //Remain in state until anim is complete
                     AnimDone();
 
+                    dead = true;
                     Die();
                     return;
 
@@ -557,8 +560,8 @@ namespace Game
 
             
 
-            // dead is never set to true here, so this guard does not stop repeated entry. The HIT
-            // state does stop collision, though.
+            // dead is set only when the rocket dies, so this guard does not stop repeated entry
+            // before that. The HIT state does stop collision, though.
             if (health <= 0 && dead == false)
             {
                 Enemy.StandardDamageEffects(this, damage.hitPos, hitNormal, 1);

@@ -308,6 +308,7 @@ namespace GameClasses
                     // If the shot flies 10000 ms without finishing, it is removed quietly.
                     if (currentStateTime > flyTime)
                     {
+                        dead = true;
                         Die();
                         return;
                     }
@@ -320,6 +321,7 @@ namespace GameClasses
                     // animation does not play out.
                     AnimDone();
                     {
+                        dead = true;
                         Die();
                         return;
                     }

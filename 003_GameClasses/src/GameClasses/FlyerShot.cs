@@ -173,6 +173,7 @@ namespace GameClasses
                     else if ( currentStateTime > flyTime)
                     {
                         // Lifetime is flyTime, 3000 ms.
+                        dead = true;
                         Die();
                         return;
                     }
@@ -181,6 +182,7 @@ namespace GameClasses
                 case (int)STATES.HIT:
                     if (AnimDone())
                     {
+                        dead = true;
                         Die();
                         return;
                     }

@@ -292,6 +292,7 @@ namespace GameClasses
                     // time.
                     if( currentStateTime > flyTime )
                     {
+                        dead = true;
                         Die();
                         return;
                     }
@@ -302,6 +303,7 @@ namespace GameClasses
                 {
                     // HIT ends on the next update, so the death anim never plays out in full.
                     AnimDone();
+                    dead = true;
                     Die();
                     return;
                 }
