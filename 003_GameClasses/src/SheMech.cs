@@ -973,6 +973,11 @@ public class SheMech : BossBase
             }
             else
             {
+                if (dead)
+                {
+                    return true;
+                }
+
                 SetObjToAttack(damage.damager);
                 knockbackTracker.addDamage(damage.amount);
                 // Knockback needs the boss on the ground and not already knocked back, so airborne
