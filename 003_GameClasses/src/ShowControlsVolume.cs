@@ -222,8 +222,13 @@ public class ShowControlsVolume : Volume
 
                 if (textWidth > sSubtitleLengthMax)
                 {
-                    // A word wider than the limit yields -1 here, which breaks the next Substring.
                     nextLastIndex = volumeText.LastIndexOf(' ', nextLastIndex - 1, nextLastIndex - i);
+                    if (nextLastIndex < 0)
+                    {
+                        // no space to break at, so the rest stays on this line
+                        nextLastIndex = lastIndex;
+                        i = lastIndex;
+                    }
                 }
                 else
                 {
