@@ -12,13 +12,13 @@ public class SpawnNameTests
     public void EveryClassNamedByStringIsInGameClassesDll()
     {
         string dir = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "003_GameClasses")))
+        while (!Directory.Exists(Path.Combine(dir, "GameClasses")))
         {
             dir = Path.GetDirectoryName(dir);
         }
         Regex call = new Regex("(?:SpawnObj|InitEffect)\\s*\\(\\s*\"([^\"]*)\"|AllocateWeapon\\s*\\([^,]*,\\s*\"([^\"]*)\"");
         string[] names = Directory.GetFiles(dir, "*.cs", SearchOption.AllDirectories)
-            .Where(f => f.Contains("00") && !f.Contains("/bin/") && !f.Contains("/obj/"))
+            .Where(f => !f.Contains("/tests/") && !f.Contains("/bin/") && !f.Contains("/obj/"))
             .SelectMany(f => call.Matches(File.ReadAllText(f)).Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value))
             .Distinct().ToArray();
 

@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Writes the placeholder content beside this file: blank PNG textures and the XACT audio files.
 
-    python3 004_SSGame/Content/make_content.py
+    python3 SSGame/Content/make_content.py
 
 Textures: one PNG per name the code loads through a ContentManager (root "Content"); MonoGame
 loads a raw .png when no .xnb is there. Sizes cover the source rectangles the code reads (sprite
