@@ -362,34 +362,34 @@ public class BiomechBase : Enemy
 	protected void CollTest()
 	{
 		CollSharedInfo collSharedInfo = CollSharedInfo.collShared[updateThreadIndex];
-		Vector2 vector = oldPos;
+		Vector2 currentPos = oldPos;
 		// Sign convention: vel.Y > 0 probes upward (+1); otherwise downward (-1), which includes
 		// standing still.
-		int num = ((vel.Y > 0f) ? 1 : (-1));
-		Vector2 vector2 = Pos;
-		float num2 = 0f;
-		if (num < 0)
+		int dirMult = ((vel.Y > 0f) ? 1 : (-1));
+		Vector2 desiredPos = Pos;
+		float attachedExtraLen = 0f;
+		if (dirMult < 0)
 		{
 			if (attachInfo.UseAttachPos())
 			{
-				// The attached probe is longer than footDownTestLen; num2 is the extra length,
-				// removed again when snapping so the robot lands at the same height as an
+				// The attached probe is longer than footDownTestLen; attachedExtraLen is the extra
+				// length, removed again when snapping so the robot lands at the same height as an
 				// unattached probe.
-				num2 = UniformScale * (footDownTestAttachedLen - footDownTestLen);
-				vector2 = Pos - footDownTestAttachedLen * UniformScale * Vector2.UnitY;
+				attachedExtraLen = UniformScale * (footDownTestAttachedLen - footDownTestLen);
+				desiredPos = Pos - footDownTestAttachedLen * UniformScale * Vector2.UnitY;
 			}
 			else
 			{
-				vector2 = Pos + (float)num * footDownTestLen * UniformScale * Vector2.UnitY;
+				desiredPos = Pos + dirMult * footDownTestLen * UniformScale * Vector2.UnitY;
 			}
 		}
 		else
 		{
-			vector2 = Pos + (float)num * footDownTestLen * UniformScale * Vector2.UnitY;
+			desiredPos = Pos + dirMult * footDownTestLen * UniformScale * Vector2.UnitY;
 		}
 		collSharedInfo.generalCollHit.Reset();
-		debugDraw.DrawLine(vector, vector2, Vector3.UnitZ);
-		if (level.LineCollFull(this, envCollFlagsCurrent, vector, vector2, collSharedInfo.generalCollHit))
+		debugDraw.DrawLine(currentPos, desiredPos, Vector3.UnitZ);
+		if (level.LineCollFull(this, envCollFlagsCurrent, currentPos, desiredPos, collSharedInfo.generalCollHit))
 		{
 			if (checkForJumpPad(collSharedInfo))
 			{
@@ -405,14 +405,14 @@ public class BiomechBase : Enemy
 			else if (collSharedInfo.generalCollHit.collNode != null && ((collSharedInfo.generalCollHit.collNode.HitFlags & 0x40) != 0 || ((collSharedInfo.generalCollHit.collNode.HitFlags & 0x80) != 0 && !collSharedInfo.generalCollHit.startInside && vel.Y <= 0f)))
 			{
 				collTestTimer = 0f;
-				Vector2 lhs = collSharedInfo.generalCollHit.pos - vector2;
-				if (num < 0)
+				Vector2 amountToMove = collSharedInfo.generalCollHit.pos - desiredPos;
+				if (dirMult < 0)
 				{
-					lhs.Y -= num2;
+					amountToMove.Y -= attachedExtraLen;
 				}
 				// Move so the probe end lands on the hit point, one unit short, to avoid resting
 				// exactly on the surface.
-				Pos = pos + lhs - Vector2.UnitY;
+				Pos = pos + amountToMove - Vector2.UnitY;
 				vel.Y = 0f;
 				if (collSharedInfo.generalCollHit.startInside)
 				{
@@ -420,7 +420,7 @@ public class BiomechBase : Enemy
 				}
 				if (!groundInfo.OnGround)
 				{
-					if (num < 0)
+					if (dirMult < 0)
 					{
 						if (!IsDead())
 						{
@@ -446,24 +446,24 @@ public class BiomechBase : Enemy
 				CurrentState = STATES.FALLING;
 			}
 		}
-		vector = oldPos;
-		num = ((vel.X > 0f) ? 1 : (-1));
+		currentPos = oldPos;
+		dirMult = ((vel.X > 0f) ? 1 : (-1));
 		// With no horizontal velocity the side probe uses the facing direction.
 		if (vel.X == 0f)
 		{
-			num = facingDirX;
+			dirMult = facingDirX;
 		}
 		if (state == STATES.FALLING)
 		{
 			// While falling, also probe backward so a wall behind the robot pushes it out.
-			vector2 = vector - (float)num * forwardTestLen * UniformScale * Vector2.UnitX;
+			desiredPos = currentPos - dirMult * forwardTestLen * UniformScale * Vector2.UnitX;
 			collSharedInfo.generalCollHit.Reset();
-			debugDraw.DrawLine(vector, vector2, Vector3.UnitZ);
-			if (level.LineCollFull(this, envCollFlagsCurrent, vector, vector2, collSharedInfo.generalCollHit) && !collSharedInfo.generalCollHit.startInside && collSharedInfo.generalCollHit.collNode != null && (collSharedInfo.generalCollHit.collNode.HitFlags & 0x40) != 0)
+			debugDraw.DrawLine(currentPos, desiredPos, Vector3.UnitZ);
+			if (level.LineCollFull(this, envCollFlagsCurrent, currentPos, desiredPos, collSharedInfo.generalCollHit) && !collSharedInfo.generalCollHit.startInside && collSharedInfo.generalCollHit.collNode != null && (collSharedInfo.generalCollHit.collNode.HitFlags & 0x40) != 0)
 			{
 				collTestTimer = 0f;
-				Vector2 lhs2 = collSharedInfo.generalCollHit.pos - vector2;
-				Pos = pos + lhs2 - Vector2.UnitX;
+				Vector2 amountToMove = collSharedInfo.generalCollHit.pos - desiredPos;
+				Pos = pos + amountToMove - Vector2.UnitX;
 				if ((vel.X > 0f && facingDirX > 0) || (vel.X < 0f && facingDirX < 0))
 				{
 					vel.X = 0f;
@@ -474,14 +474,14 @@ public class BiomechBase : Enemy
 				}
 			}
 		}
-		vector2 = Pos + (float)num * forwardTestLen * UniformScale * Vector2.UnitX;
+		desiredPos = Pos + dirMult * forwardTestLen * UniformScale * Vector2.UnitX;
 		collSharedInfo.generalCollHit.Reset();
-		debugDraw.DrawLine(vector, vector2, Vector3.UnitZ);
-		if (level.LineCollFull(this, envSideCollFlags, vector, vector2, collSharedInfo.generalCollHit) && !collSharedInfo.generalCollHit.startInside && collSharedInfo.generalCollHit.collNode != null && (collSharedInfo.generalCollHit.collNode.HitFlags & 0x40) != 0)
+		debugDraw.DrawLine(currentPos, desiredPos, Vector3.UnitZ);
+		if (level.LineCollFull(this, envSideCollFlags, currentPos, desiredPos, collSharedInfo.generalCollHit) && !collSharedInfo.generalCollHit.startInside && collSharedInfo.generalCollHit.collNode != null && (collSharedInfo.generalCollHit.collNode.HitFlags & 0x40) != 0)
 		{
 			collTestTimer = 0f;
-			Vector2 lhs3 = collSharedInfo.generalCollHit.pos - vector2;
-			Pos = pos + lhs3 - Vector2.UnitX;
+			Vector2 amountToMove = collSharedInfo.generalCollHit.pos - desiredPos;
+			Pos = pos + amountToMove - Vector2.UnitX;
 			if ((vel.X > 0f && facingDirX > 0) || (vel.X < 0f && facingDirX < 0))
 			{
 				vel.X = 0f;
@@ -739,36 +739,36 @@ public class BiomechBase : Enemy
 			objToAttack = GetHero();
 			return;
 		}
-		Joint joint = GetJoint(armJointClose);
-		Joint joint2 = GetJoint(armJointFar);
-		Vector2 vector = objToAttack.Pos - joint.DrawPos;
-		Vector2 vector2;
+		Joint armClose = GetJoint(armJointClose);
+		Joint armFar = GetJoint(armJointFar);
+		Vector2 toTarget = objToAttack.Pos - armClose.DrawPos;
+		Vector2 aimVec;
 		if (useLastShot)
 		{
-			vector2 = lastShotVec;
+			aimVec = lastShotVec;
 		}
 		else
 		{
-			vector2 = vector;
+			aimVec = toTarget;
 		}
 		// Halfway blend toward the aim target each frame smooths arm rotation.
-		lastShotVecLerp = Vector2.Lerp(lastShotVecLerp, vector2, 0.5f);
+		lastShotVecLerp = Vector2.Lerp(lastShotVecLerp, aimVec, 0.5f);
 		// Arms only rotate when the target is on the facing side; otherwise they keep their last
 		// angle.
-		if (vector.X > 0f && facingDirX > 0)
+		if (toTarget.X > 0f && facingDirX > 0)
 		{
-			joint.drawInfo.angle = MathHelp.VectorToAng(lastShotVecLerp);
-			ReprocessJoint(joint, updateThreadIndex);
-			joint2.drawInfo.angle = joint.drawInfo.angle;
-			ReprocessJoint(joint2, updateThreadIndex);
+			armClose.drawInfo.angle = MathHelp.VectorToAng(lastShotVecLerp);
+			ReprocessJoint(armClose, updateThreadIndex);
+			armFar.drawInfo.angle = armClose.drawInfo.angle;
+			ReprocessJoint(armFar, updateThreadIndex);
 		}
-		else if (vector.X < 0f && facingDirX < 0)
+		else if (toTarget.X < 0f && facingDirX < 0)
 		{
 			// Facing left the skeleton is mirrored, so the angle is negated and turned by π.
-			joint.drawInfo.angle = (0f - MathHelp.VectorToAng(lastShotVecLerp)) + (float)Math.PI;
-			ReprocessJoint(joint, updateThreadIndex);
-			joint2.drawInfo.angle = joint.drawInfo.angle;
-			ReprocessJoint(joint2, updateThreadIndex);
+			armClose.drawInfo.angle = -MathHelp.VectorToAng(lastShotVecLerp) + MathHelper.Pi;
+			ReprocessJoint(armClose, updateThreadIndex);
+			armFar.drawInfo.angle = armClose.drawInfo.angle;
+			ReprocessJoint(armFar, updateThreadIndex);
 		}
 	}
 
@@ -797,9 +797,8 @@ public class BiomechBase : Enemy
 		{
 			return false;
 		}
-		Vector2 vector = Vector2.UnitY;
-		vector = ((damage.hitColl == null) ? (damage.hitPos - Pos) : (damage.hitPos - damage.hitColl.Pos));
-		vector.Normalize();
+		Vector2 hitDir = (damage.hitColl == null) ? (damage.hitPos - Pos) : (damage.hitPos - damage.hitColl.Pos);
+		hitDir.Normalize();
 		if (!invincible)
 		{
 			base.DamageHit(damage);
@@ -809,7 +808,7 @@ public class BiomechBase : Enemy
 			}
 			if (health <= 0f && !dead)
 			{
-				Enemy.StandardDamageEffects(this, damage.hitPos, vector, 1f);
+				Enemy.StandardDamageEffects(this, damage.hitPos, hitDir, 1f);
 				health = 0f;
 				CurrentState = STATES.DIE;
 				return true;

@@ -59,8 +59,7 @@ public class BiomechLarge : BiomechBase
 			biomechRocket.UpdateDead = false;
 			Joint joint = GetJoint(laserLimb);
 			Vector2 drawPos = joint.DrawPos;
-			Vector2 vector = GetHero().PosSam - drawPos;
-			lastShotVec = vector;
+			lastShotVec = GetHero().PosSam - drawPos;
 			biomechRocket.Fire(objListAccess, drawPos, facingDirX, 1, lastShotVec, newThreadIndex);
 		}
 	}

@@ -75,7 +75,7 @@ public class BugFallingFx : ChunksObj
 		float launchSpeed, float newlifeTime,
 		float spinBase, Color newColor, float newGravityY, float updateRangeX)
 	{
-		int num = 0;
+		int launched = 0;
 
         Vector2 distAng;
 		Vector2 launchVec = MathHelp.AngToVector(launchAngle);
@@ -93,7 +93,7 @@ public class BugFallingFx : ChunksObj
             {
 				if (midGame.NewFxSpecial(fxList[k]))
 				{
-					++num;
+					++launched;
 
 					fxList[k].LaunchInternal(newOwner, startPos + MathHelp.RandVector2(MidGame.Rand, posRange),
 						distAng, new Vector2(0, newGravityY), newScale.X, ang,

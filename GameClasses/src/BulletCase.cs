@@ -153,8 +153,7 @@ public class BulletCase : ChunksObj
 		{
 			BulletCase.spriteSheet = new SpriteSheet(content.Load<Texture2D>("textures\\effects\\bullet_case"));
 		}
-		float single = 62.5f;
-		this.InitAnim(BulletCase.spriteSheet, 0, true, 1, 1, new Microsoft.Xna.Framework.Point(0, 0), 1, single);
+		this.InitAnim(BulletCase.spriteSheet, 0, true, 1, 1, new Microsoft.Xna.Framework.Point(0, 0), 1, 62.5f);
 		base.CurrentState = ChunksObj.STATES.DEAD;
 	}
 
@@ -178,26 +177,26 @@ public class BulletCase : ChunksObj
 	public override void InitUpdate(FrameTime frameTime, int newThreadIndex)
 	{
 		this.IdleUpdate(frameTime);
-		Vector2 vector2 = Vector2.Zero;
+		Vector2 rayDir = Vector2.Zero;
 		if (this.vel.X < 0f)
 		{
-			vector2.X = -1f;
+			rayDir.X = -1f;
 		}
 		else
 		{
-			vector2.X = 1f;
+			rayDir.X = 1f;
 		}
 		// Casts a ray down and out in the travel direction from just below testStartPos, 800 units
 		// long, against collision flags 64.
-		Vector2 vector21 = this.testStartPos + vector2 * BulletCase.caseXStartOfs + new Vector2(0f, BulletCase.caseYStartOfs);
-		vector2.Y = -BulletCase.downYMult;
-		Vector2 vector22 = vector21 + vector2 * BulletCase.testGroundDist;
-		CollSharedInfo item = CollSharedInfo.collShared[newThreadIndex];
-		item.generalCollHit.Reset();
-		this.owner.debugDraw.DrawLine(vector21, vector22, Vector3.UnitZ);
-		if (this.LevelAccess.LineCollFull(this.owner, this.testCollFlags, vector21, vector22, item.generalCollHit))
+		Vector2 rayStart = this.testStartPos + rayDir * BulletCase.caseXStartOfs + new Vector2(0f, BulletCase.caseYStartOfs);
+		rayDir.Y = -BulletCase.downYMult;
+		Vector2 rayEnd = rayStart + rayDir * BulletCase.testGroundDist;
+		CollSharedInfo collShared = CollSharedInfo.collShared[newThreadIndex];
+		collShared.generalCollHit.Reset();
+		this.owner.debugDraw.DrawLine(rayStart, rayEnd, Vector3.UnitZ);
+		if (this.LevelAccess.LineCollFull(this.owner, this.testCollFlags, rayStart, rayEnd, collShared.generalCollHit))
 		{
-			float single = Math.Abs(vector21.X - item.generalCollHit.pos.X);
+			float distX = Math.Abs(rayStart.X - collShared.generalCollHit.pos.X);
 			if (this.vel.X == 0f)
 			{
 				this.bounceTime = 0f;
@@ -206,9 +205,9 @@ public class BulletCase : ChunksObj
 			{
 				// Time to reach the hit's X at the current horizontal speed. For example, 40 units
 				// at 0.4 per ms gives 100 ms. Zero X speed bounces at once.
-				this.bounceTime = Math.Abs(single / this.vel.X);
+				this.bounceTime = Math.Abs(distX / this.vel.X);
 			}
-			this.collNormal = item.generalCollHit.normal;
+			this.collNormal = collShared.generalCollHit.normal;
 		}
 		else
 		{

@@ -411,11 +411,11 @@ public class GeneralBoss : Enemy
 			this.vel = this.finalBossObj.GetJoint(GeneralBoss.seekJointId).DrawPos - this.Pos;
 			if (this.vel != Vector2.Zero)
 			{
-				float single = this.vel.Length();
+				float dist = this.vel.Length();
 				// Within 100 units counts as arrival. This stops the boss overshooting the joint
 				// by a full step at flySpeed; arrived, it stays there (the offset left in vel
 				// would move it on by that much every millisecond).
-				if (single < 100f)
+				if (dist < 100f)
 				{
 					this.finalBossObj.StartFight();
 					this.CurrentState = Enemy.STATES.DEAD_VISIBLE;
@@ -461,16 +461,16 @@ public class GeneralBoss : Enemy
 		}
 		// Direction from the hit collider, or from the boss centre when there is none. It is used
 		// only for the death effects.
-		Vector2 vector2 = Vector2.UnitY;
+		Vector2 hitDir = Vector2.UnitY;
 		if (damage.hitColl != null)
 		{
-			vector2 = damage.hitPos - damage.hitColl.Pos;
+			hitDir = damage.hitPos - damage.hitColl.Pos;
 		}
 		else
 		{
-			vector2 = damage.hitPos - this.Pos;
+			hitDir = damage.hitPos - this.Pos;
 		}
-		vector2.Normalize();
+		hitDir.Normalize();
 		if (Enemy.invincible)
 		{
 			return false;
@@ -484,7 +484,7 @@ public class GeneralBoss : Enemy
 		// re-trigger the cutscene and the sounds.
 		if (this.health <= 0f && !this.dead)
 		{
-			Enemy.StandardDamageEffects(this, damage.hitPos, vector2, 1f);
+			Enemy.StandardDamageEffects(this, damage.hitPos, hitDir, 1f);
 			this.health = 0f;
 			this.CurrentState = Enemy.STATES.DIE;
 			return true;

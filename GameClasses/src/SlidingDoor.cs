@@ -326,13 +326,13 @@ public class SlidingDoor : GameObj
         if (cue != null)
         {
             this.distSquaredToTarget = Vector2.DistanceSquared(pos, this.Pos);
-            if ((double)this.distSquaredToTarget > (double)GameObj.soundDistSquared)
+            if (this.distSquaredToTarget > GameObj.soundDistSquared)
                 this.distSquaredToTarget = GameObj.soundDistSquared;
             // Example: at half of soundDistSquared, with defaultVolume 0.5, the volume is 0.5 +
             // 0.5*0.5 = 0.75; at or past that distance it falls to defaultVolume.
-            float num1 = this.distSquaredToTarget / GameObj.soundDistSquared;
-            float num2 = (float)((1.0 - (double)num1) * (1.0 - (double)GameObj.defaultVolume));
-            cue.SetVariable("setVolume", GameObj.defaultVolume + num2);
+            float distFraction = this.distSquaredToTarget / GameObj.soundDistSquared;
+            float volumeAdd = (1f - distFraction) * (1f - GameObj.defaultVolume);
+            cue.SetVariable("setVolume", GameObj.defaultVolume + volumeAdd);
         }
     }
 

@@ -1174,8 +1174,8 @@ namespace SSGame
 
             for (int i = 0; i < barray.Length; i++)
             {
-                int num = (barray[i] == true) ? 1 : 0;
-                LowGame.fonts[3].DrawString( num.ToString(), fpos, drawColor);
+                int bit = (barray[i] == true) ? 1 : 0;
+                LowGame.fonts[3].DrawString( bit.ToString(), fpos, drawColor);
                 fpos.X += 15;
             }
 

@@ -84,8 +84,7 @@ public class FileBox : TBox
             string str =  partialPath + "\\" + partialFile;
             if (str.Length > 0 && str[0] == '\\')
             {
-                string str2 = str.Remove(0, 1);
-                return str2;
+                return str.Remove(0, 1);
             }
             return str;
         }
@@ -114,10 +113,9 @@ public class FileBox : TBox
                 {
                     partialPath = "\\" + partialPath;
                 }
-                string str2 = file;
-                if (str2.Length > 0 && str2[0] == '\\')
+                if (file.Length > 0 && file[0] == '\\')
                 {
-                    partialFile = str2.Remove(0, 1);
+                    partialFile = file.Remove(0, 1);
                 }
                 else
                 {
@@ -141,8 +139,7 @@ public class FileBox : TBox
             string str = partialPath + "\\" + file;
             if (str.Length > 0 && str[0] == '\\')
             {
-                string str2 = str.Remove(0, 1);
-                return str2;
+                return str.Remove(0, 1);
             }
             return str;
         }
@@ -156,8 +153,7 @@ public class FileBox : TBox
             string str = partialPath + "\\" + file;
             if (str.Length > 0 && str[0] == '\\')
             {
-                string str2 = str.Remove(0, 1);
-                return str2;
+                return str.Remove(0, 1);
             }
             return str;
         }
@@ -273,12 +269,12 @@ public class FileBox : TBox
             string path = FullPath;
             string dirPath = Path.GetDirectoryName(FullPath);
             int slashIndex = path.LastIndexOf('\\');
-            string str2 = path.Substring(slashIndex);
+            string lastSegment = path.Substring(slashIndex);
             // The last segment of FullPath is located inside partialPath. This relies on
             // partialPath ending with the same segment as FullPath.
-            int pathLength = partialPath.LastIndexOf(str2);
+            int pathLength = partialPath.LastIndexOf(lastSegment);
             if (pathLength >= 0)
-                partialPath = partialPath.Remove(pathLength, str2.Length);
+                partialPath = partialPath.Remove(pathLength, lastSegment.Length);
             else
                 startFilePath = dirPath;
 
@@ -422,8 +418,8 @@ public class FileBox : TBox
                     else if ((int)pressedKeys[pressIndex] >= (int)Keys.D0 && (int)pressedKeys[pressIndex] <= (int)Keys.D9)
                     {
                         somethingChanged = true;
-                        int num = (int)pressedKeys[pressIndex] - (int)Keys.D0;
-                        partialFile += num.ToString();
+                        int digit = (int)pressedKeys[pressIndex] - (int)Keys.D0;
+                        partialFile += digit.ToString();
                     }
                     else if (pressedKeys[pressIndex] == Keys.Space)
                     {
