@@ -606,9 +606,9 @@ public class MenuBase : GameObj
     {
         Viewport viewport = graphics.GraphicsDevice.Viewport;
 
-        Vector2 lepos = Vector2.Zero;
+        Vector2 linePos = Vector2.Zero;
         Vector2 textpos = Vector2.Zero;
-        Vector2 tadd = Vector2.Zero;
+        Vector2 subtitleOffset = Vector2.Zero;
 
         int[] newLineIndex;
 
@@ -678,9 +678,9 @@ public class MenuBase : GameObj
             }
 
 
-            lepos += new Vector2(viewport.Width / 2f, viewport.Height / 2f);
-            tadd = new Vector2(subtitleOfs.X, subtitleOfs.Y);
-            lepos += tadd * drawScale;
+            linePos += new Vector2(viewport.Width / 2f, viewport.Height / 2f);
+            subtitleOffset = new Vector2(subtitleOfs.X, subtitleOfs.Y);
+            linePos += subtitleOffset * drawScale;
 
             for (int i = 0; i <= subtitleLineCount; i++)
             {
@@ -695,18 +695,18 @@ public class MenuBase : GameObj
                 }
                 strWrappedArray[i] = lineStr;
 
-                lepos.Y += lineHeight * drawScale.Y;
+                linePos.Y += lineHeight * drawScale.Y;
             }
         }
 
         // Drawing always uses the shared cached lines and line count, so they belong to whichever
         // string was wrapped last.
-        lepos = Vector2.Zero;
+        linePos = Vector2.Zero;
         textpos = Vector2.Zero;
 
-        lepos += new Vector2(viewport.Width / 2f, viewport.Height / 2f);
-        tadd = new Vector2(subtitleOfs.X, subtitleOfs.Y);
-        lepos += tadd * drawScale;
+        linePos += new Vector2(viewport.Width / 2f, viewport.Height / 2f);
+        subtitleOffset = new Vector2(subtitleOfs.X, subtitleOfs.Y);
+        linePos += subtitleOffset * drawScale;
 
         for (int i = 0; i <= subtitleLineCount; i++)
         {
@@ -718,7 +718,7 @@ public class MenuBase : GameObj
                     batch,
                     font,
                     strWrappedArray[i],
-                    lepos + startOfs, subtitleScale * drawScale, drawColor, 0, useOrigin);
+                    linePos + startOfs, subtitleScale * drawScale, drawColor, 0, useOrigin);
             }
             else
             {
@@ -726,10 +726,10 @@ public class MenuBase : GameObj
                     batch,
                     font,
                     strWrappedArray[i],
-                    lepos + startOfs, subtitleScale * drawScale, drawColor);
+                    linePos + startOfs, subtitleScale * drawScale, drawColor);
             }
 
-            lepos.Y += lineHeight * drawScale.Y;
+            linePos.Y += lineHeight * drawScale.Y;
         }
     }
 

@@ -1244,8 +1244,8 @@ namespace GameClasses
                         {
                             // The speaker of the first line gets its talk animation and a sound.
                             // Every other portrait is set to anim 0.
-                            int tptp = (int)talkingParts[talkingWholeIndex].bits[talkingBitIndex].headType;
-                            if (tptp != i)
+                            int speakerType = (int)talkingParts[talkingWholeIndex].bits[talkingBitIndex].headType;
+                            if (speakerType != i)
                             {
                                 headBox[i].PlayAnim(0, 0.0f, talkPlaySpeed);
                             }
@@ -1638,13 +1638,13 @@ namespace GameClasses
 
                     float oldTimer = talkingBitTimer;
                     //bit time shrink = speed
-                    float rez = (bitTimeEnd - (talkingParts[talkingWholeIndex].bits[talkingBitIndex].drawStr.Length * 50.0f));
+                    float mouthStopTime = (bitTimeEnd - (talkingParts[talkingWholeIndex].bits[talkingBitIndex].drawStr.Length * 50.0f));
 
                     talkingBitTimer -= step;
 
                     // Fires once, on the frame the timer crosses the stop point, and switches the
                     // speaker to its idle animation.
-                    if (oldTimer >= rez && talkingBitTimer < rez)
+                    if (oldTimer >= mouthStopTime && talkingBitTimer < mouthStopTime)
                     {
                         //head is done talking
                         if (headBox[(int)talkingParts[talkingWholeIndex].bits[talkingBitIndex].headType] != null)
@@ -1675,24 +1675,24 @@ namespace GameClasses
                             {
                                 talkingBitIndex++;
 
-                                int thtType = (int)talkingParts[talkingWholeIndex].bits[talkingBitIndex].headType;
+                                int speakerType = (int)talkingParts[talkingWholeIndex].bits[talkingBitIndex].headType;
 
-                                int deebb = 0;
-                                for (; deebb < headBox.Length; deebb++)
+                                int headIndex = 0;
+                                for (; headIndex < headBox.Length; headIndex++)
                                 {
-                                    if (headBox[deebb] != null)
+                                    if (headBox[headIndex] != null)
                                     {
-                                        if (thtType != deebb)
+                                        if (speakerType != headIndex)
                                         {
-                                            headBox[deebb].PlayAnim(0, 0.0f, talkPlaySpeed);
+                                            headBox[headIndex].PlayAnim(0, 0.0f, talkPlaySpeed);
                                         }
                                         else
                                         {
-                                            headBox[deebb].PlayAnim(talkingParts[talkingWholeIndex].bits[talkingBitIndex]
+                                            headBox[headIndex].PlayAnim(talkingParts[talkingWholeIndex].bits[talkingBitIndex]
                                                 .talkingAnim, AnimBlend.defaultBlendTime, talkPlaySpeed);
 
                                             //play random head talk sound
-                                            PlayHeadTalkSound(deebb);
+                                            PlayHeadTalkSound(headIndex);
                                         }
                                     }
                                 }
