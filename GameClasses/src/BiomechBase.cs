@@ -397,12 +397,12 @@ public class BiomechBase : Enemy
 			}
 			// Starting inside a jumpthrough surface (0x80) while standing and not rising holds the
 			// robot at its previous height instead of snapping it.
-			if ((collSharedInfo.generalCollHit.collNode.HitFlags & 0x80) != 0 && collSharedInfo.generalCollHit.startInside && vel.Y <= 0f && groundInfo.OnGround)
+			if ((collSharedInfo.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && collSharedInfo.generalCollHit.startInside && vel.Y <= 0f && groundInfo.OnGround)
 			{
 				vel.Y = 0f;
 				pos.Y = oldPos.Y;
 			}
-			else if (collSharedInfo.generalCollHit.collNode != null && ((collSharedInfo.generalCollHit.collNode.HitFlags & 0x40) != 0 || ((collSharedInfo.generalCollHit.collNode.HitFlags & 0x80) != 0 && !collSharedInfo.generalCollHit.startInside && vel.Y <= 0f)))
+			else if (collSharedInfo.generalCollHit.collNode != null && ((collSharedInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 || ((collSharedInfo.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && !collSharedInfo.generalCollHit.startInside && vel.Y <= 0f)))
 			{
 				collTestTimer = 0f;
 				Vector2 amountToMove = collSharedInfo.generalCollHit.pos - desiredPos;
@@ -459,7 +459,7 @@ public class BiomechBase : Enemy
 			desiredPos = currentPos - dirMult * forwardTestLen * UniformScale * Vector2.UnitX;
 			collSharedInfo.generalCollHit.Reset();
 			debugDraw.DrawLine(currentPos, desiredPos, Vector3.UnitZ);
-			if (level.LineCollFull(this, envCollFlagsCurrent, currentPos, desiredPos, collSharedInfo.generalCollHit) && !collSharedInfo.generalCollHit.startInside && collSharedInfo.generalCollHit.collNode != null && (collSharedInfo.generalCollHit.collNode.HitFlags & 0x40) != 0)
+			if (level.LineCollFull(this, envCollFlagsCurrent, currentPos, desiredPos, collSharedInfo.generalCollHit) && !collSharedInfo.generalCollHit.startInside && collSharedInfo.generalCollHit.collNode != null && (collSharedInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
 			{
 				collTestTimer = 0f;
 				Vector2 amountToMove = collSharedInfo.generalCollHit.pos - desiredPos;
@@ -477,7 +477,7 @@ public class BiomechBase : Enemy
 		desiredPos = Pos + dirMult * forwardTestLen * UniformScale * Vector2.UnitX;
 		collSharedInfo.generalCollHit.Reset();
 		debugDraw.DrawLine(currentPos, desiredPos, Vector3.UnitZ);
-		if (level.LineCollFull(this, envSideCollFlags, currentPos, desiredPos, collSharedInfo.generalCollHit) && !collSharedInfo.generalCollHit.startInside && collSharedInfo.generalCollHit.collNode != null && (collSharedInfo.generalCollHit.collNode.HitFlags & 0x40) != 0)
+		if (level.LineCollFull(this, envSideCollFlags, currentPos, desiredPos, collSharedInfo.generalCollHit) && !collSharedInfo.generalCollHit.startInside && collSharedInfo.generalCollHit.collNode != null && (collSharedInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
 		{
 			collTestTimer = 0f;
 			Vector2 amountToMove = collSharedInfo.generalCollHit.pos - desiredPos;

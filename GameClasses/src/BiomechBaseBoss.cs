@@ -385,8 +385,8 @@ public class BiomechBaseBoss : BossBase
             {
                 // Flag 64 surfaces are always solid; flag 128 ones only count when the probe
                 // started outside and the boss is not moving down in vel.Y, like a one-way floor.
-                if (((csi.generalCollHit.collNode.HitFlags & 64) != 0) ||
-                    ((csi.generalCollHit.collNode.HitFlags & 128) != 0 &&
+                if (((csi.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0) ||
+                    ((csi.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 &&
                     csi.generalCollHit.startInside == false &&
                     this.vel.Y <= 0.0f))
                 {
@@ -479,7 +479,7 @@ public class BiomechBaseBoss : BossBase
             {
                 if ((csi.generalCollHit.startInside == false) &&
                     (csi.generalCollHit.collNode != null) &&
-                    ((csi.generalCollHit.collNode.HitFlags & 64) != 0))
+                    ((csi.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0))
                 {
                     this.collTestTimer = 0.0f;
                     Vector2 trueDiff = csi.generalCollHit.pos - endPos;
@@ -512,7 +512,7 @@ public class BiomechBaseBoss : BossBase
         {
             if ((csi.generalCollHit.startInside == false) &&
                 (csi.generalCollHit.collNode != null) &&
-                ((csi.generalCollHit.collNode.HitFlags & 64) != 0))
+                ((csi.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0))
             {
                 this.collTestTimer = 0.0f;
                 Vector2 trueDiff = csi.generalCollHit.pos - endPos;

@@ -179,7 +179,7 @@ public class BiomechLaser : EnemyShot
                     {
                         // Collision nodes with HitFlags bit 2048 set reflect the shot instead of
                         // taking damage.
-                        if ((collShared.generalCollHit.collNode.HitFlags & 2048) != 0)
+                        if ((collShared.generalCollHit.collNode.HitFlags & CollNode.FENCE) != 0)
                         {
                             BounceShot(ref collShared, timeMult);
                         }

@@ -204,7 +204,7 @@ public class CatLaser : EnemyShot
                     if (bulletColl && level.LineCollFull(this, attackCollFlagsUse,
 						startPos, endPos, collInfo.generalCollHit ) )
 					{
-						if ( (collInfo.generalCollHit.collNode.HitFlags & 2048) != 0 )
+						if ( (collInfo.generalCollHit.collNode.HitFlags & CollNode.FENCE) != 0 )
 						{
 							BounceShot( ref collInfo, step );
 						}

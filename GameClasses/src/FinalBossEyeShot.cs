@@ -196,7 +196,7 @@ public class FinalBossEyeShot : EnemyShot
 						startPos, endPos, collInfo.generalCollHit ) )
 					{
 						// Surfaces flagged 2048 bounce the shot instead of absorbing it.
-						if ( (collInfo.generalCollHit.collNode.HitFlags & 2048) != 0 )
+						if ( (collInfo.generalCollHit.collNode.HitFlags & CollNode.FENCE) != 0 )
 						{
 							BounceShot( ref collInfo, step );
 						}

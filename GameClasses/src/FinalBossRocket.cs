@@ -492,7 +492,7 @@ public class FinalBossRocket : EnemyShot
                                     startPos2, endPos2, collInfo.generalCollHit))
                     {
                         // Surfaces flagged 2048 bounce the shot back rather than taking damage.
-                        if ((collInfo.generalCollHit.collNode.HitFlags & 2048) != 0)
+                        if ((collInfo.generalCollHit.collNode.HitFlags & CollNode.FENCE) != 0)
                         {
                             BounceShot(ref collInfo, elapsed);
                         }

@@ -192,7 +192,7 @@ public class HeroGrenade:HeroShot
                 if (bulletColl && level.LineCollFull(this, defaultHitFlags, testLocStart, testLoc, cInfo.generalCollHit))
                 {
                     //might just hit its bounce material..
-                    if ((cInfo.generalCollHit.collNode.HitFlags & 2048)!=0)
+                    if ((cInfo.generalCollHit.collNode.HitFlags & CollNode.FENCE)!=0)
                     {
                         // Flag 2048 marks a bounce surface, handled by the base bounce instead of
                         // the hit logic below.
@@ -206,7 +206,7 @@ public class HeroGrenade:HeroShot
 
                         // Began the step already inside a surface with flag 64: step back to last
                         // frame's position and see if the fuse is out.
-                        if (cInfo.generalCollHit.startInside && (cInfo.generalCollHit.collNode.HitFlags & 64) != 0)
+                        if (cInfo.generalCollHit.startInside && (cInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                         {
                             Pos = oldPos;
                             if (TimeOutCheck(newThreadIndex))

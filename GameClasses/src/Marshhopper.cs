@@ -198,8 +198,8 @@ public class Marshhopper : Enemy
             // the probe didn't start inside them and the hopper isn't rising, so it can pass up
             // through them from below.
             if ((collShared.generalCollHit.collNode != null) &&
-                ((collShared.generalCollHit.collNode.HitFlags & 64) != 0 ||
-                ((collShared.generalCollHit.collNode.HitFlags & 128) != 0 && !collShared.generalCollHit.startInside && vel.Y <= 0)))
+                ((collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 ||
+                ((collShared.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && !collShared.generalCollHit.startInside && vel.Y <= 0)))
             {
                 collTestTimer = 0;
                 Vector2 amountToMove = collShared.generalCollHit.pos - desiredPos;
@@ -264,7 +264,7 @@ public class Marshhopper : Enemy
             if (level.LineCollFull(this, envSideCollFlags, currentPos, desiredPos, collShared.generalCollHit))
             {
                 if (!collShared.generalCollHit.startInside && collShared.generalCollHit.collNode != null &&
-                    (collShared.generalCollHit.collNode.HitFlags & 64) != 0)
+                    (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                 {
                     collTestTimer = 0;
                     Vector2 amountToMove = collShared.generalCollHit.pos - desiredPos;
@@ -287,7 +287,7 @@ public class Marshhopper : Enemy
         if (level.LineCollFull(this, envSideCollFlags, currentPos, desiredPos, collShared.generalCollHit))
         {
             if (!collShared.generalCollHit.startInside && collShared.generalCollHit.collNode != null &&
-                (collShared.generalCollHit.collNode.HitFlags & 64)!=0)
+                (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID)!=0)
             {
                 collTestTimer = 0;
                 Vector2 amountToMove = collShared.generalCollHit.pos - desiredPos;

@@ -142,7 +142,7 @@ public class MgunShot : HeroShot
                     // and leave the bullet in FLY.
                     if (((info.generalCollHit.collNode.HitFlags & 512) != 0))
                         BlockedShotEffect(ref info, dt);
-                    else if ((info.generalCollHit.collNode.HitFlags & 2048) != 0)
+                    else if ((info.generalCollHit.collNode.HitFlags & CollNode.FENCE) != 0)
                         BounceShot(ref info, dt);
                     else
                     {

@@ -698,7 +698,7 @@ public class Scarab : Enemy
 
                     if (collShared.generalCollHit.collNode != null &&
                         ( (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 ||
-                          (collShared.generalCollHit.collNode.HitFlags & 128) != 0 &&
+                          (collShared.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 &&
                                 !collShared.generalCollHit.startInside && vel.Y <= 0)
                         )
                     {

@@ -384,8 +384,8 @@ public class SheMech : BossBase
             // Flag 64 counts as ground from any side; flag 128 only stops the boss from above,
             // when the ray did not start inside it and it is not rising.
             if (collShared.generalCollHit.collNode != null 
-                && ((collShared.generalCollHit.collNode.HitFlags & 64) != 0 
-                || (collShared.generalCollHit.collNode.HitFlags & 128) != 0
+                && ((collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 
+                || (collShared.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0
                 && collShared.generalCollHit.startInside == false && vel.Y <= 0.0f))
             {
                 collTestTimer = 0.0f;
@@ -462,7 +462,7 @@ public class SheMech : BossBase
 
             if (level.LineCollFull(this, envCollFlagsCurrent, downPos, hitDownEnd, collShared.generalCollHit))
             {
-                if (collShared.generalCollHit.startInside == false && collShared.generalCollHit.collNode != null && (collShared.generalCollHit.collNode.HitFlags & 64) != 0)
+                if (collShared.generalCollHit.startInside == false && collShared.generalCollHit.collNode != null && (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                 {
                     collTestTimer = 0.0f;
                     Vector2 diff = (collShared.generalCollHit.pos - hitDownEnd);
@@ -485,7 +485,7 @@ public class SheMech : BossBase
 
         if (level.LineCollFull(this, envCollFlagsCurrent, downPos, hitEnd, collShared.generalCollHit))
         {
-            if (collShared.generalCollHit.startInside == false && collShared.generalCollHit.collNode != null && (collShared.generalCollHit.collNode.HitFlags & 64) != 0)
+            if (collShared.generalCollHit.startInside == false && collShared.generalCollHit.collNode != null && (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
             {
                 collTestTimer = 0.0f;
                 Vector2 diff = (collShared.generalCollHit.pos - hitEnd);

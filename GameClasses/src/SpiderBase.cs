@@ -469,7 +469,7 @@ public class SpiderBase : Enemy
             // Standing on a jumpthrough surface (flag 128) while the probe starts inside it: hold
             // height rather than snap, so a platform the spider is already inside does not pull it
             // up.
-            if ((collInfo.generalCollHit.collNode.HitFlags & 128) != 0 && collInfo.generalCollHit.startInside && vel.Y <= 0 && groundInfo.OnGround)
+            if ((collInfo.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && collInfo.generalCollHit.startInside && vel.Y <= 0 && groundInfo.OnGround)
             {
                 vel.Y = 0;
                 pos.Y = oldPos.Y;
@@ -478,7 +478,7 @@ public class SpiderBase : Enemy
 
 
             else if (collInfo.generalCollHit.collNode != null &&
-                ((collInfo.generalCollHit.collNode.HitFlags & 64) != 0 || (collInfo.generalCollHit.collNode.HitFlags & 128) != 0 && !collInfo.generalCollHit.startInside && vel.Y <= 0))
+                ((collInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 || (collInfo.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && !collInfo.generalCollHit.startInside && vel.Y <= 0))
             {
                 {
                     collTestTimer = 0;
@@ -589,7 +589,7 @@ public class SpiderBase : Enemy
             {
 
                 if (collInfo.generalCollHit.startInside == false && collInfo.generalCollHit.collNode != null &&
-                    (collInfo.generalCollHit.collNode.HitFlags & 64) != 0)
+                    (collInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                 {
                     collTestTimer = 0;
 
@@ -619,7 +619,7 @@ public class SpiderBase : Enemy
         if (level.LineCollFull(this, envSideCollFlags, testStartPos, moveEnd, collInfo.generalCollHit))
         {
             if (collInfo.generalCollHit.startInside == false && collInfo.generalCollHit.collNode != null &&
-                (collInfo.generalCollHit.collNode.HitFlags & 64) != 0)
+                (collInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
             {
                 collTestTimer = 0;
 

@@ -293,7 +293,7 @@ public class SpiderRocket : EnemyShot
                 if (Shot.bulletColl && level.LineCollFull(this, EnemyShot.attackCollFlags, startPos, endPos, collInfo.generalCollHit))
                 {
                     // Hit flag 2048 makes the rocket bounce off that surface instead of exploding.
-                    if ((collInfo.generalCollHit.collNode.HitFlags & 2048) != 0)
+                    if ((collInfo.generalCollHit.collNode.HitFlags & CollNode.FENCE) != 0)
                     {
                         BounceShot(ref collInfo, step);
                     }
@@ -356,7 +356,7 @@ public class SpiderRocket : EnemyShot
                 collInfo.generalCollHit.Reset();
                 if (Shot.bulletColl && level.LineCollFull(this, EnemyShot.attackCollFlags, startPos, endPos, collInfo.generalCollHit))
                 {
-                    if ((collInfo.generalCollHit.collNode.HitFlags & 2048) != 0)
+                    if ((collInfo.generalCollHit.collNode.HitFlags & CollNode.FENCE) != 0)
                     {
                         BounceShot(ref collInfo, step);
                     }

@@ -251,7 +251,7 @@ public class TherizLaser : EnemyShot
                     {
 
                         // Interactive environment makes the shot bounce instead of taking damage.
-                        if ((thread.generalCollHit.collNode.HitFlags & 2048) != 0)
+                        if ((thread.generalCollHit.collNode.HitFlags & CollNode.FENCE) != 0)
                         {
                             // Hit an interactive env
                             BounceShot(ref thread, updateStep);

@@ -184,7 +184,7 @@ namespace CloudberryKingdom
                     {
                         // Flag 2048 marks a bouncy surface; those reflect the shot instead of
                         // ending it.
-                        if ((sharedInfo.generalCollHit.collNode.HitFlags & 2048) != 0)
+                        if ((sharedInfo.generalCollHit.collNode.HitFlags & CollNode.FENCE) != 0)
                         {
                             // Bounce off bouncy walls
                             BounceShot(ref sharedInfo, step);

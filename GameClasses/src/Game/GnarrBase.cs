@@ -424,18 +424,18 @@ namespace Game
                 // Hits that start inside an enemy or a jump-through are not treated as landings;
                 // only approaching them from outside counts.
                 bool hitEnemy = (collShared.generalCollHit.HitObj is Enemy) && !collShared.generalCollHit.startInside;
-                bool hitJumpthrough = (collShared.generalCollHit.collNode.HitFlags & 128) != 0 && !collShared.generalCollHit.startInside && (vel.Y <= 0);
+                bool hitJumpthrough = (collShared.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && !collShared.generalCollHit.startInside && (vel.Y <= 0);
                 // Inside a jump-through while grounded and not moving down means the enemy was
                 // pushed up through it, so it is put back at its old height instead of landing
                 // again.
-                if ((collShared.generalCollHit.collNode.HitFlags & 128) != 0 && collShared.generalCollHit.startInside && (vel.Y <= 0) && groundInfo.OnGround)
+                if ((collShared.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && collShared.generalCollHit.startInside && (vel.Y <= 0) && groundInfo.OnGround)
                 {
                     // we have probaly been pushed up through the jumpthrough
                     vel.Y = 0;
                     pos.Y = oldPos.Y;
                     groundTestEnd = false;
                 }
-                else if (collShared.generalCollHit.collNode != null && ((collShared.generalCollHit.collNode.HitFlags & (64)) != 0 || hitEnemy || hitJumpthrough))
+                else if (collShared.generalCollHit.collNode != null && ((collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 || hitEnemy || hitJumpthrough))
                 {
                     groundTestEnd = false;
                     // this equals 0 only if the actual stop position is 1 unit below the thing we hit, just move up 1 unit and use that y
@@ -590,7 +590,7 @@ namespace Game
                             {
                                 Pos = oldPos;
                             }
-                            if (!collShared.generalCollHit.startInside && collShared.generalCollHit.collNode != null && (collShared.generalCollHit.collNode.HitFlags & 64) != 0)
+                            if (!collShared.generalCollHit.startInside && collShared.generalCollHit.collNode != null && (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                             {
                                 collTestTimer = 0;
                                 Vector2 dif = collShared.generalCollHit.pos - gndTestPos;
@@ -612,7 +612,7 @@ namespace Game
                     {
                         Pos = oldPos;
                     }
-                    if (!collShared.generalCollHit.startInside && collShared.generalCollHit.collNode != null && (collShared.generalCollHit.collNode.HitFlags & 64) != 0)
+                    if (!collShared.generalCollHit.startInside && collShared.generalCollHit.collNode != null && (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                     {
                         collTestTimer = 0;
                         Vector2 dif = collShared.generalCollHit.pos - gndTestPos;

@@ -224,7 +224,7 @@ namespace GameClasses
                     {
                         // Surfaces with this hit flag go straight to BounceShot and skip the
                         // bounce counting below.
-                        if ((shared.generalCollHit.collNode.HitFlags & 2048) != 0)
+                        if ((shared.generalCollHit.collNode.HitFlags & CollNode.FENCE) != 0)
                         {
                             BounceShot(ref shared, moveAmount);
                         }

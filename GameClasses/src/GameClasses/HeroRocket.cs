@@ -156,7 +156,7 @@ namespace GameClasses
                        Vector2 hitPos = collShared.generalCollHit.pos;
 
                        // handle bouncing
-                       if ((collShared.generalCollHit.collNode.HitFlags & 2048) != 0)
+                       if ((collShared.generalCollHit.collNode.HitFlags & CollNode.FENCE) != 0)
                        {
                            BounceShot(ref collShared, stepMod);
 

@@ -175,7 +175,7 @@ namespace GameClasses
                        {
                            BlockedShotEffect(ref collShared, stepMod);
                        }
-                       else if ((collShared.generalCollHit.collNode.HitFlags & 2048) != 0)
+                       else if ((collShared.generalCollHit.collNode.HitFlags & CollNode.FENCE) != 0)
                        {
                            BounceShot(ref collShared, stepMod);
                        }

@@ -407,8 +407,8 @@ namespace GameClasses {
                 // Flag 64 is always solid. Flag 128 is hit only when entered from outside while
                 // not moving up, so the worm can pass up through it.
                 if (collInfo.generalCollHit.collNode != null
-                    && ((collInfo.generalCollHit.collNode.HitFlags & 64) != 0
-                    || (collInfo.generalCollHit.collNode.HitFlags & 128) != 0 && !collInfo.generalCollHit.startInside && vel.Y <= 0))
+                    && ((collInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0
+                    || (collInfo.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 && !collInfo.generalCollHit.startInside && vel.Y <= 0))
                 {
                     collTestTimer = 0;
 
@@ -507,7 +507,7 @@ namespace GameClasses {
                 debugDraw.DrawLine(footTestStart, footTestEnd, Vector3.UnitZ);
                 if (level.LineCollFull(this, envSideCollFlags, footTestStart, footTestEnd, collInfo.generalCollHit))
                 {
-                    if (!collInfo.generalCollHit.startInside && collInfo.generalCollHit.collNode != null && (collInfo.generalCollHit.collNode.HitFlags & 64) != 0)
+                    if (!collInfo.generalCollHit.startInside && collInfo.generalCollHit.collNode != null && (collInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                     {
                         collTestTimer = 0;
 
@@ -528,7 +528,7 @@ namespace GameClasses {
             debugDraw.DrawLine(footTestStart, footTestEnd, Vector3.UnitZ);
             if (level.LineCollFull(this, envSideCollFlags, footTestStart, footTestEnd, collInfo.generalCollHit))
             {
-                if (!collInfo.generalCollHit.startInside && collInfo.generalCollHit.collNode != null && (collInfo.generalCollHit.collNode.HitFlags & 64) != 0)
+                if (!collInfo.generalCollHit.startInside && collInfo.generalCollHit.collNode != null && (collInfo.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                 {
                     collTestTimer = 0;
 

@@ -229,7 +229,7 @@ namespace GameplayClasses
                 // When the hit surface has flag 128, the ray began inside it, vel.Y is not
                 // positive and the body is already grounded, only the vertical motion is cancelled
                 // and Y restored. No new ground is registered in that case.
-                if ((collShared.generalCollHit.collNode.HitFlags & 128) != 0 &&
+                if ((collShared.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 &&
                 collShared.generalCollHit.startInside && vel.Y <= 0.0f &&
                 groundInfo.OnGround)
                 {
@@ -237,8 +237,8 @@ namespace GameplayClasses
                     pos.Y = oldPos.Y;
                 }
                 else if (collShared.generalCollHit.collNode != null &&
-                 ((collShared.generalCollHit.collNode.HitFlags & 64) != 0 ||
-                 ((collShared.generalCollHit.collNode.HitFlags & 128) != 0 &&
+                 ((collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0 ||
+                 ((collShared.generalCollHit.collNode.HitFlags & CollNode.ONE_SIDED_PASSTHROUGH) != 0 &&
                 !collShared.generalCollHit.startInside && vel.Y <= 0.0f)))
                 {
                     // Reached for flag 64 surfaces, or for flag 128 surfaces entered from outside
@@ -319,7 +319,7 @@ namespace GameplayClasses
                 {
                     if (!collShared.generalCollHit.startInside &&
                         collShared.generalCollHit.collNode != null &&
-                        (collShared.generalCollHit.collNode.HitFlags & 64) != 0)
+                        (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                     {
                         collTestTimer = 0.0f;
 
@@ -349,7 +349,7 @@ namespace GameplayClasses
             {
                 if (!collShared.generalCollHit.startInside &&
                     collShared.generalCollHit.collNode != null &&
-                    (collShared.generalCollHit.collNode.HitFlags & 64) != 0)
+                    (collShared.generalCollHit.collNode.HitFlags & CollNode.SOLID) != 0)
                 {
                     collTestTimer = 0.0f;
 
