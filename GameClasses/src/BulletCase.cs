@@ -119,7 +119,7 @@ public class BulletCase : ChunksObj
 		this.testStartPos = newTestStartPos;
 		this.origin = new Vector2(0.5f * this.scale.X * (float)this.cellWidth, 0.5f * this.scale.Y * (float)this.cellWidth);
 		this.Pos = startPos;
-		this.angle = (float)(2 * this.LevelAccess.Rand.NextDouble() * 3.1415926535897931);
+		this.angle = (float)(2 * this.LevelAccess.Rand.NextDouble() * Math.PI);
 		this.angleSpin = BulletCase.angleSpinAdd * (float)this.LevelAccess.Rand.NextDouble() + BulletCase.angleSpinBase;
 		this.bounced = false;
 		this.owner = newOwner;

@@ -180,7 +180,7 @@ namespace GameClasses
             // Leftward shots mirror the angle so the sprite does not draw upside down.
             if (facingDirX < 0)
             {
-                Angle = -angle + 3.1415926535f;
+                Angle = -angle + MathHelper.Pi;
             }
 
             // Collision is off, so the shot cannot be damaged; its own line sweep still hits
@@ -211,7 +211,7 @@ namespace GameClasses
 
                     if (facingDirX < 0)
                     {
-                        Angle = -angle + 3.1415926535f;
+                        Angle = -angle + MathHelper.Pi;
                     }
 
 

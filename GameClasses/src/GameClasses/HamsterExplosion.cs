@@ -87,8 +87,8 @@ namespace GameClasses
                 newExp.Explode(explodeList, newExp, newPos, (float)(newMaker.LevelAccess.Rand.NextDouble() * Math.PI), explodeDamageRadius, explodeDamage,
                     1, 1f, newThreadIndex);
 
-                SparkNormal.LaunchGroupSpread(8, newExp.MidGameAccess, FxSparkLists.thisObj, newExp.Pos, 6.28318548f, Vector2.UnitY, Vector2.One, true, Color.BlueViolet);
-                FireballFx.LaunchGroupSpread(5, newExp.MidGameAccess, FxSparkLists.thisObj, newExp.Pos, 6.28318548f, Vector2.UnitY, Vector2.One, true, Color.BlueViolet);
+                SparkNormal.LaunchGroupSpread(8, newExp.MidGameAccess, FxSparkLists.thisObj, newExp.Pos, MathHelper.TwoPi, Vector2.UnitY, Vector2.One, true, Color.BlueViolet);
+                FireballFx.LaunchGroupSpread(5, newExp.MidGameAccess, FxSparkLists.thisObj, newExp.Pos, MathHelper.TwoPi, Vector2.UnitY, Vector2.One, true, Color.BlueViolet);
                 FlashObj.LaunchGroupSpread(1, newExp.MidGameAccess, FxSparkLists.thisObj, newExp.Pos, 2, 4, 300, Color.BlueViolet);
 
                 newExp.PlaySound("ExplosionBomb");
