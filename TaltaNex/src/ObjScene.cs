@@ -1024,33 +1024,23 @@ public class ObjScene : Scene
     }
 
     /// <summary>
-    /// The write order must match LoadHeader and Load. The iteration value and the skin list are
-    /// written only in the editor, yet LoadHeader always reads both, so a file saved outside the
-    /// editor does not read back the same way.
+    /// The write order must match LoadHeader and Load. LoadHeader always reads the iteration value
+    /// and the skin list, so both are written in and out of the editor.
     /// </summary>
     public override void Save(
                 FileStream fs )
     {
         AnimNode.AddTextLine( fs, fileVersion.ToString() );
 
-        if ( editorInUse == true )
-        {
-            AnimNode.AddTextLine( fs, editor.EasySaverIteration.ToString() );
-        }
+        AnimNode.AddTextLine( fs, editor.EasySaverIteration.ToString() );
 
         editor.camInfo.Save( fs );
 
-        if ( editorInUse == true )
+        AnimNode.AddTextLine( fs, textureFileList.Count.ToString() );
+
+        foreach ( TextureFileName asset in textureFileList )
         {
-            // In game engine, don't bother saving.
-            // Just don't load back into textureFileList.
-
-            AnimNode.AddTextLine( fs, textureFileList.Count.ToString() );
-
-            foreach ( TextureFileName asset in textureFileList )
-            {
-                AnimNode.AddTextLine( fs, asset.fileName );
-            }
+            AnimNode.AddTextLine( fs, asset.fileName );
         }
 
         skeleton.Save( fs, fileVersion );
