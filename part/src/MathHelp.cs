@@ -198,14 +198,15 @@ public static class MathHelp
         public static float VectorAngDiff(Vector2 dir1, Vector2 dir2)
         {
             double ang1 = VectorToAng(dir1);
-            // Angles below pi are lifted by 2pi, so the difference can exceed pi, e.g. 0.1 and 3.2
-            // give 3.1, not the shorter gap the other way.
             ang1 = ang1 < Math.PI ? ang1 + Math.PI * 2 : ang1;
 
             double ang2 = VectorToAng(dir2);
             ang2 = ang2 < Math.PI ? ang2 + Math.PI * 2 : ang2;
 
+            // The lift moves the wrap to pi, so angles on either side of it, e.g. 3.0 and 3.3,
+            // come out 2pi apart less their gap; the shorter way round is taken.
             double diffAng = Math.Abs(ang1 - ang2);
+            diffAng = diffAng > Math.PI ? Math.PI * 2 - diffAng : diffAng;
 
             return (float)diffAng;
         }

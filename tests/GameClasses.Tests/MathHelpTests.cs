@@ -17,6 +17,9 @@ public class MathHelpTests
         Assert.Equal(System.Math.PI * 2 - 1, MathHelp.ConvertAngle(-1), 6);
         float turned = MathHelp.OrientJointAngle(6.2f, 0.1f, 1f, 0.01f, 0.2f);
         Assert.InRange(turned, 0f, 0.2f);
+        Vector2 below = new Vector2((float)System.Math.Cos(3.0), (float)System.Math.Sin(3.0));
+        Vector2 above = new Vector2((float)System.Math.Cos(3.3), (float)System.Math.Sin(3.3));
+        Assert.Equal(0.3f, MathHelp.VectorAngDiff(below, above), 4);
     }
 
     [Fact]
