@@ -27,8 +27,8 @@ namespace GameClasses
 		{
 			cellX = newX;
 			cellY = newY;
-			grid = newGrid;
 			Reset();
+			grid = newGrid;
 		}
 
 		public void Reset()
