@@ -22,8 +22,8 @@ namespace GameClasses.Low
         {
             base.PostLoad();
 
-            // The shared scene is built once per level and then copied into each instance's
-            // drawNode, so later instances skip loading it again.
+            // The shared scene is built once per level as a copy of the first instance's drawNode;
+            // every instance keeps the drawNode it loaded itself.
             if (staticDrawNodeReference == null)
             {
                 if (staticDrawNodeReference == null)
