@@ -1321,7 +1321,7 @@ namespace CloudberryKingdom
                 // spread across the jets that are off. With only one jet off, they all share it.
                 int thrust = getThrusterToFix();
                 
-                c.SpawnInGameplay( listAccess , spawnPos, false, this, thrust, newThreadIndex );
+                c.SpawnInGameplay( listAccess , spawnPos, doAttack, this, thrust, newThreadIndex );
 
                 c.Maker = this;
                 c.UpdateDead = false;
@@ -1332,7 +1332,7 @@ namespace CloudberryKingdom
                 {
                     c.FacingDirX = -1;
                 }
-                c.DoAttack = false;
+                c.DoAttack = doAttack;
             }
             PlaySound("SpawnEffect");
         }
