@@ -997,7 +997,7 @@ namespace CloudberryKingdom
                     break;
 
                 case STATES.SWIPE:
-                    if (GetAnimFrame() > swipeFrame)
+                    if (JustPastFrame(swipeFrame))
                     {
                         PlaySound("swishbig");
                     }
