@@ -1563,8 +1563,9 @@ public class HamsterBoss : BossBase
 		GameObj.read(sr, ref inWheel);
 		currentStage = AnimNode.ReadIntInternational(sr);
 		// The boss bar is restored only when the boss was fighting when saved. The check uses the
-		// state that base.QuickLoad restored.
-		if (state != Enemy.STATES.INIT && !IsDead())
+		// state that base.QuickLoad restored; IsDead is true only late in DIE, so the states are
+		// tested.
+		if (state != Enemy.STATES.INIT && state != Enemy.STATES.DIE && state != Enemy.STATES.DEAD)
 		{
 			MidGame.BossCurrent = this;
 		}

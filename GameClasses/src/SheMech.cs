@@ -1132,8 +1132,9 @@ public class SheMech : BossBase
         base.QuickLoad(sr);
         currentStage = AnimNode.ReadIntInternational(sr);
         // Restoring the current boss only when the fight has started and the boss is still alive
-        // mirrors how the trigger and death paths set and clear it.
-        if (CurrentState != STATES.TRIGGER_WAIT && IsDead() == false)
+        // mirrors how the trigger and death paths set and clear it. IsDead is false early in DIE
+        // and in DEAD, so those states are tested too.
+        if (CurrentState != STATES.TRIGGER_WAIT && IsDead() == false && CurrentState != STATES.DIE && CurrentState != STATES.DEAD)
         {
             MidGame.BossCurrent = this;
         }

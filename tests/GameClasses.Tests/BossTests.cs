@@ -186,6 +186,21 @@ public class BossTests : IDisposable
         Assert.True(Stage("Stage1Vol").isActive());
         Assert.True(FramesUntil(3000, () => gorilla.CurrentAttack == CloudberryKingdom.GorillaBoss.ATTACKS.SHOOT_BLADE));
         Assert.True(FramesUntil(300, () => Game.GorillaSawBlade.ObjListAccess.CurrentLiving > 0));
+        // Quick saved as it starts to die, it does not take the boss bar back on a quick load.
+        Hit(gorilla, gorilla.HealthMax);
+        Assert.Equal(Enemy.STATES.DIE, gorilla.CurrentState);
+        // (Its own entry, as MidGame.QuickLoadObjects reads it: the level's beacon plays cues on a
+        // load, which the test game, sound off, has not.)
+        System.IO.MemoryStream save = new System.IO.MemoryStream();
+        gorilla.QuickSave(new System.IO.BinaryWriter(save));
+        save.Position = 0;
+        System.IO.BinaryReader load = new System.IO.BinaryReader(save);
+        int id = -1;
+        string type = null;
+        GameObj.loadId(load, ref id, ref type);
+        gorilla.QuickLoad(load);
+        Assert.Equal(Enemy.STATES.DIE, gorilla.CurrentState);
+        Assert.Null(MidGame.BossCurrent);
     }
 
     // Shot dead by the hero's rockets (level with his gun), the general plays its dying movie,

@@ -1526,9 +1526,9 @@ namespace CloudberryKingdom
             int val2 = AnimNode.ReadIntInternational( sr );
             attackToPick = (ATTACKS) val2;
 
-            // A boss still waiting on its trigger or already dead must not reclaim the
-            // current-boss slot.
-            if (state != STATES.TRIGGER_WAIT && !IsDead())
+            // A boss still waiting on its trigger, dying or dead must not reclaim the current-boss
+            // slot. IsDead is true only late in DIE, so the states are tested.
+            if (state != STATES.TRIGGER_WAIT && state != STATES.DIE && state != STATES.DEAD)
             {
                 MidGame.BossCurrent = this;
             }
