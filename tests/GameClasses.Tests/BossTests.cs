@@ -73,6 +73,25 @@ public class BossTests : IDisposable
         target.DamageHit(damage);
     }
 
+    // Quick saved as it starts to die, then quick loaded, a boss does not take the boss bar back.
+    // (Its own entry, as MidGame.QuickLoadObjects reads it: the boss levels' beacons play cues on
+    // a load, which the test game, sound off, has not.)
+    private static void DiesAndQuickLoadsWithoutTheBossBar(Enemy boss)
+    {
+        Hit(boss, boss.HealthMax);
+        Assert.Equal(Enemy.STATES.DIE, boss.CurrentState);
+        System.IO.MemoryStream save = new System.IO.MemoryStream();
+        boss.QuickSave(new System.IO.BinaryWriter(save));
+        save.Position = 0;
+        System.IO.BinaryReader load = new System.IO.BinaryReader(save);
+        int id = -1;
+        string type = null;
+        GameObj.loadId(load, ref id, ref type);
+        boss.QuickLoad(load);
+        Assert.Equal(Enemy.STATES.DIE, boss.CurrentState);
+        Assert.Null(MidGame.BossCurrent);
+    }
+
     private static BossVolume Stage(string name)
     {
         BossVolume found = null;
@@ -112,6 +131,7 @@ public class BossTests : IDisposable
         LevelTests.HeroAt(7850);
         Assert.True(FramesUntil(1500, () => hamster.FacingDirX == 1));
         Assert.True(hamster.Pos.X > 6100);
+        DiesAndQuickLoadsWithoutTheBossBar(hamster);
     }
 
     [Fact]
@@ -143,6 +163,7 @@ public class BossTests : IDisposable
             if (i + 1 < stages.Length)
                 Assert.False(Stage(stages[i + 1]).isActive());
         }
+        DiesAndQuickLoadsWithoutTheBossBar(shemech);
     }
 
     [Fact]
@@ -186,21 +207,7 @@ public class BossTests : IDisposable
         Assert.True(Stage("Stage1Vol").isActive());
         Assert.True(FramesUntil(3000, () => gorilla.CurrentAttack == CloudberryKingdom.GorillaBoss.ATTACKS.SHOOT_BLADE));
         Assert.True(FramesUntil(300, () => Game.GorillaSawBlade.ObjListAccess.CurrentLiving > 0));
-        // Quick saved as it starts to die, it does not take the boss bar back on a quick load.
-        Hit(gorilla, gorilla.HealthMax);
-        Assert.Equal(Enemy.STATES.DIE, gorilla.CurrentState);
-        // (Its own entry, as MidGame.QuickLoadObjects reads it: the level's beacon plays cues on a
-        // load, which the test game, sound off, has not.)
-        System.IO.MemoryStream save = new System.IO.MemoryStream();
-        gorilla.QuickSave(new System.IO.BinaryWriter(save));
-        save.Position = 0;
-        System.IO.BinaryReader load = new System.IO.BinaryReader(save);
-        int id = -1;
-        string type = null;
-        GameObj.loadId(load, ref id, ref type);
-        gorilla.QuickLoad(load);
-        Assert.Equal(Enemy.STATES.DIE, gorilla.CurrentState);
-        Assert.Null(MidGame.BossCurrent);
+        DiesAndQuickLoadsWithoutTheBossBar(gorilla);
     }
 
     // Shot dead by the hero's rockets (level with his gun), the general plays its dying movie,
